@@ -1,0 +1,24 @@
+namespace Sydelia.Logger
+{
+	/// <summary>日志级别枚举</summary>
+	public enum LogLevel
+	{
+		/// <summary>
+		/// Numbers order severity: filters keep entries whose value is at most the appender's
+		/// level, so ALL at 99 keeps everything.
+		/// </summary>
+		NONE = 0,
+		/// <summary>致命的错误，一般表示过滤掉此错例之后无法正常工作</summary>
+		FATAL = 1,
+		/// <summary>一般错误</summary>
+		ERROR = 2,
+		/// <summary>警告</summary>
+		WARNING = 3,
+		/// <summary>消息</summary>
+		INFO = 4,
+		/// <summary>调试</summary>
+		DEBUG = 5,
+		/// <summary>所有日志级别</summary>
+		ALL = 99
+	}
+}

@@ -1,0 +1,10 @@
+namespace Sydelia.SimTradeV4.Client.OperationLogic
+{
+    public interface ICheckDocsBehavior
+    {
+        /// <summary>
+        /// Results are written back into result, which is passed by ref.
+        /// </summary>
+        void CheckDocs(IOperationData data, ref OperationResult result);
+    }
+}
