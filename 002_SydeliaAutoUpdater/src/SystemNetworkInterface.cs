@@ -36,6 +36,16 @@ namespace Sydelia.AutoUpdater
 		}
 	}
 
+	public class NetworkInterface
+	{
+		/// <summary>The adapter record of iphlpapi's GetAdaptersAddresses: the two fields read here.</summary>
+		public struct IP_ADAPTER_ADDRESSES
+		{
+			public uint PhysicalAddressLength;
+			public byte[] PhysicalAddress;
+		}
+	}
+
 	public class SystemNetworkInterface
 	{
 		private  NetworkInterface.IP_ADAPTER_ADDRESSES _ipAdapterAddresses;

@@ -19,6 +19,22 @@ namespace Sydelia.Logger
 		/// <summary>调试</summary>
 		DEBUG = 5,
 		/// <summary>所有日志级别</summary>
-		ALL = 99
+		ALL = 99,
+		// Names the client writes with, each standing for the level above that it means.
+		Fatal = FATAL,
+		High = FATAL,
+		System = FATAL,
+		Error = ERROR,
+		ErrorLvl = ERROR,
+		Exception = ERROR,
+		Failure = ERROR,
+		Business_Error = ERROR,
+		Warn = WARNING,
+		WARN = WARNING,
+		Warning = WARNING,
+		WarningLvl = WARNING,
+		INFORMATION = INFO,
+		Business_Important = INFO,
+		Debug = DEBUG
 	}
 }
