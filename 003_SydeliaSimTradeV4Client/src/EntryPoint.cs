@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using Sydelia.Logger;
 using Sydelia.SimTradeV4.Client.OperationLogic;
 using Sydelia.SimTradeV4.Client.Utility;
-using Sydelia.SimTradeV4.Transfer;
 using System.Threading;
 
 namespace Sydelia.SimTradeV4.Client

@@ -5,8 +5,6 @@ namespace Sydelia.SimTradeV4.Client
     using System.Drawing;
     using System.Net.Sockets;
     using Sydelia.Logger;
-    using Sydelia.March.Connectivity;
-    using Sydelia.SimTradeV4.Client.Mediator;
     using Sydelia.SimTradeV4.Client.UI;
 	using Sydelia.SimTradeV4.Client.Utility;
 	using mshtml;
@@ -208,9 +206,9 @@ namespace Sydelia.SimTradeV4.Client
                 if (doc != null)
                 {
                     IHTMLWindow2 wnd = doc.parentWindow;
-                    // Proxy type is sent as a code: Socks5 is 2, Socks is 1, anything else is 0.
+                    // Proxy type is sent as a code: Http is 2, Socks4 is 1, anything else is 0, as LoginManager.SaveProxySettings reads it.
                     wnd.execScript(string.Format("loadProxySettings('{0}', '{1}', '{2}', '{3}', '{4}')",
-                        (LoginManager.Instance.ProxyType == ProxyTypes.Socks5) ? "2" : (LoginManager.Instance.ProxyType == ProxyTypes.Socks) ? "1" : "0", EscapeScriptString(LoginManager.Instance.ProxyHost),
+                        (LoginManager.Instance.ProxyType == Sydelia.March.Connectivity.ProxyTypes.Http) ? "2" : (LoginManager.Instance.ProxyType == Sydelia.March.Connectivity.ProxyTypes.Socks4) ? "1" : "0", EscapeScriptString(LoginManager.Instance.ProxyHost),
                         EscapeScriptString(LoginManager.Instance.ProxyPort), EscapeScriptString(LoginManager.Instance.ProxyUsername),
                         EscapeScriptString(LoginManager.Instance.ProxyPassword)), "javascript");
                 }

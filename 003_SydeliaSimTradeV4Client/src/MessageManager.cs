@@ -1,10 +1,8 @@
 using System;
 using System.Windows.Forms;
-using Sydelia.March.Packet;
 using Sydelia.March.Message;
 using Sydelia.March.Message.Binary;
 using Sydelia.March;
-using Sydelia.March.Log;
 using System.Data;
 using System.Data.OleDb;
 using Sydelia.Logger;

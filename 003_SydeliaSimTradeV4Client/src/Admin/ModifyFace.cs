@@ -3,13 +3,10 @@ using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
 using AxSHDocVw;
-using MSHTML;
 
 
-using Sydelia.SimTradeV4.Client.InformationLogic;
 using Sydelia.SimTradeV4.Client.OperationLogic;
 using Sydelia.SimTradeV4.Client.Utility;
-using Sydelia.SimTradeV4.Transfer;
 
 using Sydelia.March;
 using Sydelia.March.Utility;

@@ -16,7 +16,6 @@ using Sydelia.SimTradeV4.Client.PingZheng;
 using Sydelia.SimTradeV4.Client.Utility;
 
 using Sydelia.SimTradeV4.Client.Common;
-using Sydelia.SimTradeV4.Client.DB;
 using Sydelia.SimTradeV4.Client.OperationLogic;
 using Sydelia.SimTradeV4.Client.SimMessage;
 

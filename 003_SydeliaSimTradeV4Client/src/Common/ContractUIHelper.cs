@@ -1,5 +1,4 @@
 using Sydelia.SimTradeV4.Client.OperationLogic;
-using Sydelia.SimTradeV4.Client.DataEntity.Learner.Generation;
 
 namespace Sydelia.SimTradeV4.Client.Common
 {

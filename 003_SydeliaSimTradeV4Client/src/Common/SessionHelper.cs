@@ -1,6 +1,5 @@
 using System;
 using Sydelia.March;
-using Sydelia.March.Net;
 using Sydelia.March.Utility;
 using Sydelia.March.Message.Binary;
 using Sydelia.Logger;

@@ -9,7 +9,6 @@ using System.Threading;
 using System.Web;
 
 using Sydelia.March;
-using Sydelia.March.Filter;
 using Sydelia.March.Message.Binary;
 using Sydelia.Logger;
 

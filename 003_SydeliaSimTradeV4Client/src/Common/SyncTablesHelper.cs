@@ -3,7 +3,6 @@ using System.Collections;
 using System.Data.OleDb;
 using System.Threading;
 using System.Windows.Forms;
-using Sydelia.DirectSockLibrary;
 using Sydelia.Logger;
 using Sydelia.SimTradeV4.Client.OperationLogic;
 using System.Collections.Generic;
@@ -108,7 +107,7 @@ namespace Sydelia.SimTradeV4.Client.Common
                 // shared.
                 if (transIdArrayList.Contains(args.TransId))
                 {
-                    if (args.SyncState == TransferState.Successful)
+                    if (args.SyncState == SyncState.Success)
                     {
                         transIdArrayList.Remove(args.TransId);
 
@@ -143,7 +142,7 @@ namespace Sydelia.SimTradeV4.Client.Common
             {
                 if (transIdArrayList.Contains(args.TransId))
                 {
-                    if (args.SyncState == TransferState.Successful)
+                    if (args.SyncState == SyncState.Success)
                     {
                         transIdArrayList.Remove(args.TransId);
 

@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Data;
 using Sydelia.March;
-using Sydelia.March.Forms;
 using Sydelia.March.Message.Binary;
 using Sydelia.March.Utility;
 using Sydelia.SimTradeV4.Client.UI;

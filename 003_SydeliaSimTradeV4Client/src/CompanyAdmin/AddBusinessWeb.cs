@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using Sydelia.March;
 using Sydelia.March.Utility;
 using Sydelia.SimTradeV4.Client.OperationLogic;
-using Sydelia.SimTradeV4.Client.Resources;
 using Sydelia.SimTradeV4.Client.Utility;
 using Sydelia.March.Message;
 using Sydelia.March.Message.Binary;

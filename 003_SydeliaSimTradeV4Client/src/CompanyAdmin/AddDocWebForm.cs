@@ -17,14 +17,9 @@ using Sydelia.SimTradeV4.Client.UI;
 using Sydelia.SimTradeV4.Client.SimMessage;
 using Sydelia.SimTradeV4.Client.CheckDocFolder;
 
-using Sydelia.SimTradeV4.Client.Transaction;
 
-using Sydelia.SimTradeV4.Client.FormWatching;
-using Sydelia.SimTradeV4.Client.Materials;
-using Sydelia.SimTradeV4.Client.LanguageResources;
 
 using Sydelia.SimTradeV4.Client.Utility;
-using Sydelia.SimTradeV4.Client.Struct;
 
 namespace Sydelia.SimTradeV4.Client.CompanyAdmin
 {

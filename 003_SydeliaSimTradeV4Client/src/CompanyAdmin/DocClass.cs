@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using System.Data.OleDb;
-using Sydelia.Pub;
 
 namespace Sydelia.SimTradeV4.Client.CompanyAdmin
 {

@@ -8,12 +8,10 @@ using System.Web.UI.WebControls;
 using Sydelia.SimTradeV4.Client;
 using Sydelia.SimTradeV4.Client.Common;
 using Sydelia.SimTradeV4.Client.CompanyAdmin;
-using Sydelia.SimTradeV4.Client.Display;
 using Sydelia.SimTradeV4.Client.PingZheng;
 using Sydelia.SimTradeV4.Client.SimMessage;
 using Sydelia.SimTradeV4.Client.UI;
 using Sydelia.SimTradeV4.Client.Utility;
-using Sydelia.SimTradeV4.Client.Variables;
 
 using Sydelia.March;
 using Sydelia.March.Utility;

@@ -1481,7 +1481,7 @@ namespace Sydelia.SimTradeV4.Client.CompanyAdmin
         public void HeTongCheck_Click()
         {
             //问题合同修改保存
-            DataSet ds1 = Pz_ope.LoadDoc(this.selM0001, this.selM0002);
+            DataSet ds1 = this.Pz_ope.LoadDoc(this.selM0001, this.selM0002);
             if (ds1.Tables[0].Rows[0]["M0011"].ToString() != "")
             {
                 int changedFlag = int.Parse(ds1.Tables[0].Rows[0]["M0011"].ToString());

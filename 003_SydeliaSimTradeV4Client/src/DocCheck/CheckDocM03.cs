@@ -142,7 +142,7 @@ namespace Sydelia.SimTradeV4.Client.DocCheck
                 this.CheckWithOneToOneByFuzzyM07(strM0405Result, "M0405",
                     string.Format("商品{0}包装数量及货名规格填写不准确，应填写货物包装数（英文、数字和单位）、货物英文名称、货物英文描述",
                     m0403),
-                    Sydelia.SimTradeV4.Client.digitaltest.Reportaps.Saynumeric(number),
+                    global::digitaltest.Reportaps.Saynumeric(number),
                     string.Format("({0})", number),
                     Sydelia.SimTradeV4.Client.OperationLogic.ProductInfo.外包装单位(number),
                     "OF",

@@ -3,7 +3,6 @@ using System.Xml;
 using System.Data;
 using System.Text;
 using Sydelia.SimTradeV4.Client.CheckDocFolder;
-using Sydelia.SimTradeV4.Client.Base;
 using Sydelia.SimTradeV4.Client.OperationLogic;
 using Sydelia.SimTradeV4.Client.PingZheng;
 

@@ -5,7 +5,6 @@ using Sydelia.Logger;
 using Sydelia.SimTradeV4.Client.PingZheng;
 using Sydelia.SimTradeV4.Client.CheckDocFolder;
 using Sydelia.SimTradeV4.Client.OperationLogic;
-using Sydelia.SimTradeV4.Client.OperationLogic.BlackBoard;
 
 namespace Sydelia.SimTradeV4.Client.DocCheck
 {

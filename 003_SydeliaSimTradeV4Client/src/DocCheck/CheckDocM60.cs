@@ -1,5 +1,4 @@
 using System;
-using DocCheck;
 using Sydelia.SimTradeV4.Client.OperationLogic.CheckDoc;
 using Sydelia.SimTradeV4.Client.OperationLogic;
 using System.Xml;

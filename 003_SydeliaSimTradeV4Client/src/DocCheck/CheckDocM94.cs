@@ -89,7 +89,7 @@ namespace Sydelia.SimTradeV4.Client.DocCheck
             docM07.LoadXml(pubfun.GetContractInfo(sM0001, busineessno));
             // 出口预登记
             XmlDocument xdocM30 = new XmlDocument();
-            xdocM30 = pubfun.GetM30(sM0001, busineessno);
+            xdocM30.LoadXml(pubfun.GetM30(sM0001, busineessno));
 
             DataSet dsbusData = pubfun.GetBusinessData(sM0001, busineessno);
 

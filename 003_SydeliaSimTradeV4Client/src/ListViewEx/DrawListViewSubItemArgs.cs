@@ -183,5 +183,26 @@ namespace Sydelia.SimTradeV4.Client.ListViewEx
         #endregion
 
         #endregion
+
+
+        #region 构造函数
+
+        public DrawListViewSubItemArgs(Graphics graphics, Rectangle bounds, ListViewItem item, ListViewItem.ListViewSubItem subItem,
+            int itemIndex, int columnIndex, ColumnHeader header, ListViewItemStates itemState)
+        {
+            this.graphics = graphics;
+            this.bounds = bounds;
+            this.item = item;
+            this.subItem = subItem;
+            this.itemIndex = itemIndex;
+            this.columnIndex = columnIndex;
+            this.header = header;
+            this.itemState = itemState;
+            // The centre is taken within the cell, since the cell is drawn on a bitmap of its own
+            // size before it is copied to Bounds.
+            this.ptCenter = new Point(bounds.Width / 2, bounds.Height / 2);
+        }
+
+        #endregion
     }
 }

@@ -5,16 +5,6 @@ using System.Runtime.InteropServices;
 
 namespace Sydelia.SimTradeV4.Client.ListViewEx
 {
-    public enum LVGridLinesMode
-    {
-        SystemDraw, OwnerDraw , None
-    }
-    public enum LVDrawMode
-    {
-        LargeIcon,
-        Detais,
-        None
-    }
     public abstract class OwnerDrawListView : ListView
     {
         #region 用于重绘Header Win32 消息定义

@@ -6,7 +6,6 @@ using System.Data;
 
 using AxSHDocVw;
 using Sydelia.March;
-using Sydelia.March.Net;
 using Sydelia.March.Message.Binary;
 using Sydelia.March.Utility;
 using Sydelia.SimTradeV4.Client.SimMessage;

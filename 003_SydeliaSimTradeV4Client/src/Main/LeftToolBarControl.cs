@@ -3,11 +3,7 @@ using System.ComponentModel;
 using System.Windows.Forms;
 
 using Sydelia.SimTradeV4.Client.Common;
-using Sydelia.SimTradeV4.Client.MainBusiness;
 using Sydelia.SimTradeV4.Client.UI;
-using Sydelia.SimTradeV4.Client.OperationUI;
-using Sydelia.SimTradeV4.Client.Dry;
-using Sydelia.SimTradeV4.Client.Dry.Common;
 
 namespace Sydelia.SimTradeV4.Client.Main
 {

@@ -10,10 +10,8 @@ using Sydelia.SimTradeV4.Client;
 using Sydelia.SimTradeV4.Client.UI;
 using Sydelia.SimTradeV4.Client.OperationLogic;
 using Sydelia.SimTradeV4.Client.Utility;
-using Sydelia.SimTradeV4.Client.Account.BusinessData;
 using Sydelia.SimTradeV4.Client.CompanyAdmin;
 using Sydelia.SimTradeV4.Client.Mail.Logic.Manager;
-using Sydelia.SimTradeV4.Client.Mail.Logic.Domain;
 using Sydelia.SimTradeV4.Client.SimMessage;
 
 namespace Sydelia.SimTradeV4.Client.Main
@@ -334,7 +332,7 @@ namespace Sydelia.SimTradeV4.Client.Main
 
         private void MailManager_ReadMessageCompleteHandler(OperationResult result)
         {
-            if (result.Result == OperationResultType.Success)
+            if (result.Result == OTResult.Success)
             {
                 OnReadMessageComplete();
                 // Reloads the current page so the message just read shows its new read status.

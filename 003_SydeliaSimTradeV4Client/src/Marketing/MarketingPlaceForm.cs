@@ -14,7 +14,6 @@ using mshtml;
 using SHDocVw;
 
 using Sydelia.SimTradeV4.Client;
-using Sydelia.SimTradeV4.Client.Business;
 using Sydelia.SimTradeV4.Client.Common;
 using Sydelia.SimTradeV4.Client.OperationLogic;
 using Sydelia.SimTradeV4.Client.SimMessage;

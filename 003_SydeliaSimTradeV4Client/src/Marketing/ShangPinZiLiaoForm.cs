@@ -14,14 +14,11 @@ using Sydelia.Logger;
 
 
 using Sydelia.SimTradeV4.Client.Common; 
-using Sydelia.SimTradeV4.Client.Struct;
 using Sydelia.SimTradeV4.Client.Utility;
 using Sydelia.SimTradeV4.Client.SimMessage;
 
 using Sydelia.SimTradeV4.Client.UI;
 
-using Sydelia.SimTradeV4.Client.Materials;
-using Sydelia.SimTradeV4.Client.LanguageResources;
 
 namespace Sydelia.SimTradeV4.Client.Marketing
 {

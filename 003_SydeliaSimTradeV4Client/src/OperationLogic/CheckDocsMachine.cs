@@ -184,6 +184,14 @@ namespace Sydelia.SimTradeV4.Client.OperationLogic
 		}
 
         /// <summary>
+        /// 是否包含指定单据
+        /// </summary>
+        public static bool Contain(string account, int operationNo, DocType decDoc)
+        {
+            return Contain(account, operationNo, new DocType[] { decDoc });
+        }
+
+        /// <summary>
         /// 校验单据
         /// </summary>
         /// <param name="sourceDocs"></param>

@@ -1,7 +1,6 @@
 using Sydelia.March.Message.Binary;
 using Sydelia.Logger;
 using Sydelia.SimTradeV4.Client.Common;
-using Sydelia.SimTradeV4.Client.MainBusiness;
 using Sydelia.SimTradeV4.Client.OperationLogic.OperationData;
 
 namespace Sydelia.SimTradeV4.Client.OperationLogic

@@ -33,6 +33,15 @@ namespace Sydelia.SimTradeV4.Client.SimMessage
 			newfrm.ShowDialog();
 		}
 
+		/// <summary>
+		/// 显示消息指针web页面，级别为 0（与异常信息的其他调用相同）
+		/// </summary>
+		/// <param name="MessageStr"></param>
+		public static void ShowSimMessageWebForm(string MessageStr)
+		{
+			ShowSimMessageWebForm(MessageStr, 0);
+		}
+
         /// <summary>
         /// 显示消息指针web页面
         /// </summary>

@@ -8,7 +8,6 @@ using System.IO;
 using Sydelia.Logger;
 using Sydelia.March;
 using Sydelia.March.Message.Binary;
-using Sydelia.March.Exceptions;
 using Sydelia.March.Utility;
 using Sydelia.SimTradeV4.Client.Common;
 

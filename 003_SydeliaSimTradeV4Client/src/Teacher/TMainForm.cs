@@ -8,7 +8,6 @@ using System.IO;
 
 using Sydelia.March;
 using Sydelia.March.Message.Binary;
-using Sydelia.March.Connectivity;
 using Sydelia.March.Utility;
 using Sydelia.Logger;
 using Sydelia.SimTradeV4.Client.UI;

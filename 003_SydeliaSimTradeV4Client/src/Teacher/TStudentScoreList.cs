@@ -5,9 +5,7 @@ namespace Sydelia.SimTradeV4.Client.Teacher
 	using System.ComponentModel;
 	using System.Windows.Forms;
 	using Sydelia.March.Utility;
-	using com.sydelia.march;
 	using com.sydelia.msg;
-	using com.sydelia.sim.web.attribute;
 	using Sydelia.March.Message.Binary;
 	using Sydelia.SimTradeV4.Client.UI;
 

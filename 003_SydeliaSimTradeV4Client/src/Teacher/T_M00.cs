@@ -13,9 +13,6 @@ using Sydelia.SimTradeV4.Client.SimMessage;
 using Sydelia.SimTradeV4.Client.Seal;
 using Sydelia.SimTradeV4.Client.DocCheck;
 using Sydelia.SimTradeV4.Client.PingZheng;
-using Sydelia.SimTradeV4.Client.Entity;
-using Sydelia.SimTradeV4.Client.Entity.Dbo;
-using Sydelia.SimTradeV4.Client.Request;
 using AxSHDocVw;
 
 

@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using System.Web;
 
 using AxSHDocVw;
-using MSHTML;
 using System.Runtime.InteropServices;
 using Sydelia.SimTradeV4.Client.Utility;
 using Sydelia.March;

@@ -315,6 +315,14 @@ namespace Sydelia.SimTradeV4 {
         public const int TakeAPhotoReply = 36868;
         public const int GetVoice2 = 36869;
         public const int RecordOver = 36870;
+        // Other names that some callers use for codes above.
+        public const int CommonNack = AdminErr;
+        public const int LoginAck = LoginReply;
+        public const int VerifyAccountReply = LoginSubSessionReply;
+        public const int MSG_UPDATE_M01 = DeleteM01;
+        public const int MSG_RESULT_MANAGER_M01 = DeleteM01Reply;
+        public const int NormalBankOperation_CheckProduct = CheckProduct;
+        public const int cCheckProductReply = CheckProductReply;
         public MessageId() {
         }
     }

@@ -9,7 +9,7 @@ namespace Sydelia.SimTradeV4.Client.Common.DoOperationBehavior
     {
         public OperationResult Execute(M01 m01, string docList, string companyNo, CompanyType ctType)
         {
-            OperationData.OperationDataByBaoJian data = OperationWaiter.Instance.GetOperationData(OperationType.办理出口收汇核销) as OperationData.OperationDataByBaoJian;
+            OperationLogic.OperationData.OperationDataByBaoJian data = OperationWaiter.Instance.GetOperationData(OperationType.办理出口收汇核销) as OperationLogic.OperationData.OperationDataByBaoJian;
             data.M0101 = m01.M0101;
             data.M0107 = m01.M0107;
             data.M0108 = m01.M0108;

@@ -11,7 +11,7 @@ namespace Sydelia.SimTradeV4.Client.Common.DoOperationBehavior
        {
             // The cast yields null if the waiter returns a different data type, and the next line
             // would then throw.
-            OperationData.OperationDataByDirect data = OperationWaiter.Instance.GetOperationData(OperationType.索要发票) as OperationData.OperationDataByDirect;
+            OperationLogic.OperationData.OperationDataByDirect data = OperationWaiter.Instance.GetOperationData(OperationType.索要发票) as OperationLogic.OperationData.OperationDataByDirect;
             data.M0101 = m01.M0101;
             data.M0107 = m01.M0107;
             data.M0108 = m01.M0108;

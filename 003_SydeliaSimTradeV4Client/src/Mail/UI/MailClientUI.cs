@@ -729,7 +729,7 @@ namespace Sydelia.SimTradeV4.Client.Mail.UI
 
         private void MailManager_ReadMessageCompleteHandler(OperationResult result)
         {
-            if (result.Result == OperationResultCode.Success)
+            if (result.Result == OTResult.Success)
             {
                 UpdateMailList();
             }

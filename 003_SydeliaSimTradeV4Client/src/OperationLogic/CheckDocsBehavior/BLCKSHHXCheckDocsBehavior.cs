@@ -1,5 +1,4 @@
 using Sydelia.March.Message.Binary;
-using Sydelia.SimTradeV4.Client.OperationLogic.View;
 using Sydelia.SimTradeV4.Client.OperationLogic.OperationData;
 using Sydelia.SimTradeV4.Client.Common;
 

@@ -1,5 +1,4 @@
 using Sydelia.SimTradeV4.Client.OperationLogic.OperationData;
-using Sydelia.SimTradeV4.V4SystemCode.Doc;
 
 namespace Sydelia.SimTradeV4.Client.OperationLogic.CheckDocsBehavior
 {

@@ -1,9 +1,5 @@
 using System;
-using Sydelia.SimTradeV4.Client.Variables;
-using Sydelia.SimTradeV4.Client.OperationLogic.Exception;
 using Sydelia.SimTradeV4.Client.OperationLogic.OperationData;
-using Sydelia.SimTradeV4.Client.OperationLogic.MoneyBehavior;
-using Sydelia.SimTradeV4.Client.OperationLogic.ErrorHandleBehavior;
 
 namespace Sydelia.SimTradeV4.Client.OperationLogic.CheckDocsBehavior
 {
@@ -24,11 +20,11 @@ namespace Sydelia.SimTradeV4.Client.OperationLogic.CheckDocsBehavior
 			// M0139 "2" requires two document types and "1" requires one; any other value throws.
 			if(data1.M0139.Equals("2"))	//期货提货
 			{
-				DocTypes = new DocType[]{Variables.DocType.提货通知单,Variables.DocType.航空运单};
+				DocTypes = new DocType[]{DocType.提货通知单,DocType.航空运单};
 			}
 			else if(data1.M0139.Equals("1"))	//现货提货
 			{
-				DocTypes = new DocType[]{Variables.DocType.提货单};
+				DocTypes = new DocType[]{DocType.提货单};
 			}
 			else
 				throw new ArgumentException("TiHuoCheckDocsBehavior:CheckDocs() - 不存在的M0139。");

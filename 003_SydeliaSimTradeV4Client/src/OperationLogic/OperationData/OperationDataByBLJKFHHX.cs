@@ -1,5 +1,4 @@
 using System.Data.OleDb;
-using Sydelia.March.Rmi;
 using Sydelia.SimTradeV4.Client.OperationLogic.CheckDoc;
 
 namespace Sydelia.SimTradeV4.Client.OperationLogic.OperationData
@@ -31,6 +30,12 @@ namespace Sydelia.SimTradeV4.Client.OperationLogic.OperationData
             get { return a0444; }
             set { a0444 = value; }
         }        
+
+        //M0001 单据所属账号，即 M0101
+        public string M0001
+        {
+            get { return this.M0101; }
+        }
 
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using Sydelia.March.Message.Binary;
 using Sydelia.SimTradeV4.Client.OperationLogic.OperationData;
-using Sydelia.SimTradeV4.Client.OperationLogic.OperationProcessor.Professional;
 namespace Sydelia.SimTradeV4.Client.OperationLogic.OperationProcessor
 {
     public class BLCKSHHXProcessor : OperationProcessorBase

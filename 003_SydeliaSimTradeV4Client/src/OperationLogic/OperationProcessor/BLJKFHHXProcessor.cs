@@ -1,7 +1,6 @@
 using Sydelia.Logger;
 using Sydelia.March.Message.Binary;
 using Sydelia.SimTradeV4.Client;
-using Sydelia.SimTradeV4.Client.OperationLogic.View;
 using Sydelia.SimTradeV4.Client.OperationLogic.OperationData;
 using Sydelia.SimTradeV4.Client.Common;
 

@@ -1,12 +1,9 @@
 using System;
 using Sydelia.SimTradeV4.Client.OperationLogic.OperationData;
-using Sydelia.SimTradeV4.Client.OperationLogic.Copyright;
 using Sydelia.March;
 using Sydelia.March.Message.Binary;
-using Sydelia.March.Log;
 using Sydelia.SimTradeV4.Client.OperationLogic;
 using System.Data.OleDb;
-using Sydelia.March.Log.LogItem;
 
 namespace Sydelia.SimTradeV4.Client.OperationLogic.OperationProcessor
 {
@@ -71,7 +68,7 @@ namespace Sydelia.SimTradeV4.Client.OperationLogic.OperationProcessor
             {
                 //检查规则
                 CheckDocsResult chkResult = CheckDocsMachine.Validate(this.OperationData.M0101, hlData.DanJuList);
-                if (chkResult.Result == CheckDocsResults.Success)
+                if (chkResult.Result == CDResult.Success)
                 {
                     result.Result = OTResult.Success;
                 }

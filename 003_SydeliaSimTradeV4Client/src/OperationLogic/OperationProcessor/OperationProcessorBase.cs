@@ -4,7 +4,6 @@ using Sydelia.March;
 using Sydelia.March.Message.Binary;
 using Sydelia.Logger;
 using Sydelia.SimTradeV4.Client.Common;
-using Sydelia.SimTradeV4.Client.MainBusiness;
 using Sydelia.SimTradeV4.Client.OperationLogic.OperationData;
 using Sydelia.SimTradeV4.Client.CheckDocFolder;
 

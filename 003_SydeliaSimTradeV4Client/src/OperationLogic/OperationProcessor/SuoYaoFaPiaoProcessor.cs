@@ -9,7 +9,7 @@ namespace Sydelia.SimTradeV4.Client.OperationLogic.OperationProcessor
     /// <summary>
     /// 索要发票处理逻辑类
     /// </summary>
-    public class SuoYaoFaPiaoProcessor : Sydelia.SimTradeV4.Client.OperationLogic.OperationProcessorByDirect
+    public class SuoYaoFaPiaoProcessor : Sydelia.SimTradeV4.Client.OperationLogic.OperationProcessor.OperationProcessorByDirect
     {
         /// <summary>
         /// Set only by the 32851 reply handler; Process and ClearUp read it after StartNet returns

@@ -7,10 +7,8 @@ using System.Windows.Forms;
 using Sydelia.March;
 using Sydelia.March.Message.Binary;
 using Sydelia.SimTradeV4.Client.Common;
-using Sydelia.SimTradeV4.Client.Clearing.Logic.Business;
 using Sydelia.SimTradeV4.Client.OperationLogic;
 using Sydelia.SimTradeV4.Client.Utility;
-using Sydelia.SimTradeV4.Client.Mail.Data;
 
 //POCIBClient转自MailWin/MailManager
 
@@ -1187,6 +1185,10 @@ namespace Sydelia.SimTradeV4.Client.Mail.Logic.Manager
         #endregion
     }
 
+    /// <summary>
+    /// Passes the OperationResult from a sync to the handler.
+    /// </summary>
+    public delegate void SyncMessageListTableDelegate(OperationResult result);
     //ReadmessageDelegate
     public delegate void ReadmessageDelegate(OperationResult result);
 }

@@ -1,0 +1,264 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Windows.Forms;
+
+using Sydelia.Logger;
+using Sydelia.March;
+using Sydelia.March.Message.Binary;
+
+namespace Sydelia.SimTradeV4.Client
+{
+	/// <summary>
+	/// 应用程序管理器：保存登录后的帐户、设置和连接信息，管理主会话，并运行应用程序的消息循环。
+	/// </summary>
+	public class ApplicationManager
+	{
+		private static ApplicationManager instance = new ApplicationManager();
+
+		private object sessionLock = new object();
+		/// <summary>
+		/// 主会话。Null before login and while the connection is lost.
+		/// </summary>
+		private ISession session;
+
+		private Account account;
+		private CommonSettings commonSettings;
+		private Connectivity connectivity;
+		private Form mainForm;
+
+		/// <summary>
+		/// Raised on the session's thread once a session has become the main session.
+		/// </summary>
+		public event EventHandler Started;
+		/// <summary>
+		/// Raised on the session's thread when the main session is lost (closed, or an exception
+		/// after which it is no longer started).
+		/// </summary>
+		public event EventHandler Stopped;
+		/// <summary>
+		/// Fatal errors handed to Exit; MainApplicationContext shows them and ends the program.
+		/// </summary>
+		public event ExceptionEventHandler ExceptionCaught;
+		/// <summary>
+		/// Every message the main session receives, with the session as sender.
+		/// </summary>
+		public event SessionEventHandler MessageReceived;
+
+		private ApplicationManager()
+		{
+		}
+
+		public static ApplicationManager Instance
+		{
+			get { return instance; }
+		}
+
+		public Account Account
+		{
+			get { return this.account; }
+			set { this.account = value; }
+		}
+
+		public CommonSettings CommonSettings
+		{
+			get { return this.commonSettings; }
+			set { this.commonSettings = value; }
+		}
+
+		public Connectivity Connectivity
+		{
+			get { return this.connectivity; }
+			set { this.connectivity = value; }
+		}
+
+		/// <summary>
+		/// 登录窗体；用于把事件调度回界面线程，也作为代理认证对话框的所有者。
+		/// </summary>
+		public Form MainForm
+		{
+			get { return this.mainForm; }
+			set { this.mainForm = value; }
+		}
+
+		/// <summary>
+		/// 运行应用程序：在当前（STA）线程上以 MainApplicationContext 运行消息循环，直到程序结束才返回。
+		/// </summary>
+		public void Initialize()
+		{
+			Application.Run(new MainApplicationContext());
+		}
+
+		/// <summary>
+		/// 把已通过认证的会话设为主会话，然后引发 Started。
+		/// </summary>
+		public void Start(ISession session)
+		{
+			lock (this.sessionLock)
+			{
+				// Setting the same session again must not subscribe twice, so the handlers are
+				// always removed from the current one first.
+				this.Detach(this.session);
+				this.session = session;
+				this.Attach(session);
+			}
+
+			EventHandler handler = this.Started;
+			if (handler != null)
+			{
+				handler(this, EventArgs.Empty);
+			}
+		}
+
+		/// <summary>
+		/// 在主会话上发送消息；没有主会话时抛出 InvalidOperationException。
+		/// </summary>
+		public void Send(CommonMessage message)
+		{
+			ISession current = this.session;
+			if (current == null)
+			{
+				throw new InvalidOperationException("与服务器的连接尚未建立。");
+			}
+			current.Send(message);
+		}
+
+		/// <summary>
+		/// 把一条消息当作主会话收到的消息交给 MessageReceived 的订阅者。
+		/// </summary>
+		public void ByManualSessionMessageReceived(CommonMessage message)
+		{
+			ISession current = this.session;
+			this.Session_MessageReceived(current, new SessionEventArgs(current, message));
+		}
+
+		/// <summary>
+		/// 以致命错误结束应用程序：引发 ExceptionCaught。
+		/// </summary>
+		public void Exit(Exception cause)
+		{
+			LogManager.Instance.Write(LogLevel.ERROR, cause);
+
+			ExceptionEventHandler handler = this.ExceptionCaught;
+			if (handler != null)
+			{
+				handler(this, new ExceptionEventArgs(cause));
+			}
+		}
+
+		/// <summary>
+		/// 用外部浏览器打开链接：CommonSettings.IEPath 指向的浏览器，否则系统默认的浏览器。
+		/// 打不开时显示 OpenLinkForm，用户可复制地址并选择浏览器。
+		/// </summary>
+		public void OpenLink(string url)
+		{
+			try
+			{
+				string browser = this.commonSettings == null ? null : this.commonSettings.IEPath;
+				if (browser != null && File.Exists(browser))
+				{
+					Process.Start(browser, "\"" + url + "\"");
+				}
+				else
+				{
+					Process.Start(url);
+				}
+			}
+			catch (Exception ex)
+			{
+				LogManager.Instance.Write(LogLevel.WARNING, ex);
+				using (Main.OpenLinkForm form = new Main.OpenLinkForm(url))
+				{
+					form.ShowDialog();
+				}
+			}
+		}
+
+		/// <summary>
+		/// 打开百科（帮助网站）中关键字对应的页面：HelpUrl/关键字（URL 编码）。
+		/// </summary>
+		public void OpenBaike(string keyword)
+		{
+			string helpUrl = this.commonSettings.HelpUrl;
+			if (!helpUrl.EndsWith("/") && !helpUrl.EndsWith("\\"))
+			{
+				helpUrl += "/";
+			}
+			this.OpenLink(helpUrl + Uri.EscapeDataString(keyword));
+		}
+
+		#region 主会话的事件处理
+
+		private void Attach(ISession session)
+		{
+			if (session != null)
+			{
+				session.Closed += new SessionEventHandler(this.Session_Closed);
+				session.ExceptionCaught += new ExceptionEventHandler(this.Session_ExceptionCaught);
+				session.MessageReceived += new SessionEventHandler(this.Session_MessageReceived);
+			}
+		}
+
+		private void Detach(ISession session)
+		{
+			if (session != null)
+			{
+				session.Closed -= new SessionEventHandler(this.Session_Closed);
+				session.ExceptionCaught -= new ExceptionEventHandler(this.Session_ExceptionCaught);
+				session.MessageReceived -= new SessionEventHandler(this.Session_MessageReceived);
+			}
+		}
+
+		private void Session_MessageReceived(object sender, SessionEventArgs e)
+		{
+			SessionEventHandler handler = this.MessageReceived;
+			if (handler != null)
+			{
+				handler(sender, e);
+			}
+		}
+
+		private void Session_Closed(object sender, SessionEventArgs e)
+		{
+			this.SessionLost(e.Session);
+		}
+
+		private void Session_ExceptionCaught(object sender, ExceptionEventArgs e)
+		{
+			LogManager.Instance.Write(LogLevel.ERROR, e.Cause);
+
+			// A handler's exception also arrives here while the session goes on; only a session
+			// that has stopped is lost.
+			ISession lost = sender as ISession;
+			if (lost != null && !lost.IsStarted)
+			{
+				this.SessionLost(lost);
+			}
+		}
+
+		/// <summary>
+		/// Drops the lost session and raises Stopped once for it. Stopped is raised outside the lock:
+		/// its handler waits for the reconnect dialog, which calls Start from another thread.
+		/// </summary>
+		private void SessionLost(ISession lost)
+		{
+			lock (this.sessionLock)
+			{
+				if (lost == null || lost != this.session)
+				{
+					return;
+				}
+				this.Detach(lost);
+				this.session = null;
+			}
+
+			EventHandler handler = this.Stopped;
+			if (handler != null)
+			{
+				handler(this, EventArgs.Empty);
+			}
+		}
+
+		#endregion
+	}
+}

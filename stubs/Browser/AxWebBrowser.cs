@@ -1,0 +1,342 @@
+// Stand-in for the Internet Explorer WebBrowser control as the client hosts it: AxSHDocVw (its
+// ActiveX wrapper) and SHDocVw (its type library). Mono's AxHost cannot host anything, so the
+// control is a plain Control with the members the client uses. There is no renderer: a navigation
+// records the address, starts a fresh mshtml document and raises BeforeNavigate2 and
+// DocumentComplete. In place of the page the control shows a page panel: the address, a button
+// for each method of the host's window.external object (a box for each argument), the page's
+// elements with their values (editable) and the scripts run; so a person can do, from the
+// running program, what the page would have done.
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.Globalization;
+using System.Reflection;
+using System.Windows.Forms;
+using Interop.MSHTMLHost;
+using mshtml;
+using SHDocVw;
+
+namespace SHDocVw
+{
+    public enum tagREADYSTATE
+    {
+        READYSTATE_UNINITIALIZED = 0,
+        READYSTATE_COMPLETE = 4
+    }
+}
+
+namespace AxSHDocVw
+{
+    public delegate void DWebBrowserEvents2_BeforeNavigate2EventHandler(object sender, DWebBrowserEvents2_BeforeNavigate2Event e);
+
+    public delegate void DWebBrowserEvents2_DocumentCompleteEventHandler(object sender, DWebBrowserEvents2_DocumentCompleteEvent e);
+
+    public class DWebBrowserEvents2_BeforeNavigate2Event
+    {
+    }
+
+    public class DWebBrowserEvents2_DocumentCompleteEvent
+    {
+    }
+
+    public class AxWebBrowser : Control, ISupportInitialize, IOleObject
+    {
+        private readonly Panel page = new Panel();
+        private readonly Panel content = new Panel();
+        // Texts of the argument boxes, and the results of the calls, by control name.
+        private readonly Dictionary<string, string> kept = new Dictionary<string, string>();
+        private readonly Dictionary<string, string> results = new Dictionary<string, string>();
+        private HTMLDocumentClass document;
+        private string address = "";
+        private IOleClientSite site;
+        private bool pending;
+        private object shownExternal;
+        private HTMLDocumentClass shownDocument;
+        private int shownCount;
+        private int x, y, right;
+
+        public AxWebBrowser()
+        {
+            page.Name = "pagePanel";
+            page.Dock = DockStyle.Fill;
+            page.AutoScroll = true;
+            page.BackColor = SystemColors.Window;
+            content.Name = "pagePanelContent";
+            page.Controls.Add(content);
+            Controls.Add(page);
+            document = new HTMLDocumentClass("", new List<string>(), Changed);
+        }
+
+        public event DWebBrowserEvents2_BeforeNavigate2EventHandler BeforeNavigate2;
+        public event DWebBrowserEvents2_DocumentCompleteEventHandler DocumentComplete;
+
+        public AxHost.State OcxState { get; set; }
+        public ContainerControl ContainingControl { get; set; }
+        public bool RegisterAsBrowser { get; set; }
+        public bool RegisterAsDropTarget { get; set; }
+        public bool Silent { get; set; }
+        public tagREADYSTATE ReadyState { get; private set; }
+        public object Document { get { return document; } }
+
+        public object GetOcx()
+        {
+            return this;
+        }
+
+        public void BeginInit()
+        {
+        }
+
+        public void EndInit()
+        {
+        }
+
+        void IOleObject.SetClientSite(IOleClientSite pClientSite)
+        {
+            site = pClientSite;
+            Changed();
+        }
+
+        public void Navigate(string URL, ref object Flags, ref object TargetFrameName, ref object PostData, ref object Headers)
+        {
+            Load(URL);
+        }
+
+        public void Navigate2(ref object URL, ref object Flags, ref object TargetFrameName, ref object PostData, ref object Headers)
+        {
+            Load(Convert.ToString(URL));
+        }
+
+        public void Refresh2(ref object Level)
+        {
+            Load(address);
+        }
+
+        private void Load(string url)
+        {
+            if (BeforeNavigate2 != null) BeforeNavigate2(this, new DWebBrowserEvents2_BeforeNavigate2Event());
+            address = url;
+            document = new HTMLDocumentClass("", new List<string>(), Changed);
+            ReadyState = tagREADYSTATE.READYSTATE_COMPLETE;
+            Changed();
+            if (DocumentComplete != null) DocumentComplete(this, new DWebBrowserEvents2_DocumentCompleteEvent());
+        }
+
+        /// <summary>
+        /// Asks for a redraw of the page panel on the UI thread; calls from any thread before the
+        /// redraw runs come to one redraw.
+        /// </summary>
+        private void Changed()
+        {
+            if (pending || !IsHandleCreated || IsDisposed) return;
+            pending = true;
+            BeginInvoke(new MethodInvoker(ShowPage));
+        }
+
+        protected override void OnHandleCreated(EventArgs e)
+        {
+            base.OnHandleCreated(e);
+            pending = false;
+            Changed();
+        }
+
+        private void ShowPage()
+        {
+            pending = false;
+            object external = null;
+            IDocHostUIHandler host = site as IDocHostUIHandler;
+            if (host != null) host.GetExternal(out external);
+            List<HTMLElementClass> elements = new List<HTMLElementClass>();
+            document.Collect(elements);
+            if (external != shownExternal || document != shownDocument || elements.Count != shownCount) LayOut(external, elements);
+
+            // Values are set in place, so a box being typed in keeps its text and focus.
+            foreach (HTMLElementClass element in elements)
+            {
+                TextBox box = (TextBox)content.Controls["element_" + element.Name];
+                if (!box.Focused) box.Text = element.Value;
+                SetLabel("element_" + element.Name + "_info", element.Describe());
+            }
+            foreach (KeyValuePair<string, string> result in results) SetLabel(result.Key, result.Value);
+            ListBox scripts = (ListBox)content.Controls["pagePanelScripts"];
+            lock (document.Scripts)
+                for (int i = scripts.Items.Count; i < document.Scripts.Count; i++) scripts.Items.Add(document.Scripts[i]);
+            scripts.Height = scripts.ItemHeight * Math.Max(4, scripts.Items.Count) + 8;
+            content.Size = new Size(Math.Max(right, scripts.Right) + 4, scripts.Bottom + 4);
+        }
+
+        private void LayOut(object external, List<HTMLElementClass> elements)
+        {
+            shownExternal = external;
+            shownDocument = document;
+            shownCount = elements.Count;
+            string focused = null;
+            foreach (Control control in content.Controls)
+                if (control.Focused) focused = control.Name;
+            content.SuspendLayout();
+            while (content.Controls.Count > 0) content.Controls[0].Dispose();
+            x = y = 4;
+            right = 0;
+            Put(NewLabel("pagePanelAddress", address));
+            NextRow();
+
+            if (external != null)
+            {
+                Put(NewLabel(null, "window.external (" + external.GetType().Name + "):"));
+                NextRow();
+                foreach (MethodInfo method in external.GetType().GetMethods(BindingFlags.DeclaredOnly | BindingFlags.Public | BindingFlags.Instance))
+                    if (!method.IsSpecialName) PutMethod(external, method);
+            }
+
+            Put(NewLabel(null, "Elements:"));
+            NextRow();
+            int nameWidth = 0;
+            foreach (HTMLElementClass element in elements) nameWidth = Math.Max(nameWidth, Measure(element.Name));
+            foreach (HTMLElementClass element in elements) PutElement(element, nameWidth);
+
+            Put(NewLabel(null, "Scripts run:"));
+            NextRow();
+            ListBox scripts = new ListBox();
+            scripts.Name = "pagePanelScripts";
+            scripts.HorizontalScrollbar = true;
+            scripts.SetBounds(x, y, Math.Max(400, page.ClientSize.Width - 8 - SystemInformation.VerticalScrollBarWidth), 0);
+            content.Controls.Add(scripts);
+            content.ResumeLayout();
+
+            Control[] again = focused == null ? new Control[0] : content.Controls.Find(focused, false);
+            if (again.Length == 0) return;
+            again[0].Focus();
+            TextBox typing = again[0] as TextBox;
+            if (typing != null) typing.Select(typing.TextLength, 0);
+        }
+
+        private void PutMethod(object external, MethodInfo method)
+        {
+            Button button = new Button();
+            button.Name = method.Name;
+            button.Text = method.Name;
+            button.Width = Measure(method.Name) + 12;
+            Put(button);
+            ParameterInfo[] parameters = method.GetParameters();
+            TextBox[] boxes = new TextBox[parameters.Length];
+            for (int i = 0; i < parameters.Length; i++)
+            {
+                Put(NewLabel(null, parameters[i].Name));
+                boxes[i] = NewBox(method.Name + "_" + parameters[i].Name, Kept(method.Name + "_" + parameters[i].Name), 120);
+                boxes[i].TextChanged += delegate(object sender, EventArgs e) { kept[((TextBox)sender).Name] = ((TextBox)sender).Text; };
+                Put(boxes[i]);
+            }
+            Put(NewLabel(method.Name + "_result", ""));
+            button.Click += delegate { Call(external, method, boxes); };
+            NextRow();
+        }
+
+        /// <summary>
+        /// Calls the method as the page would have, with the boxes' texts converted to the
+        /// parameter types, and keeps the return value or the exception's message to show.
+        /// </summary>
+        private void Call(object external, MethodInfo method, TextBox[] boxes)
+        {
+            string result;
+            try
+            {
+                ParameterInfo[] parameters = method.GetParameters();
+                object[] arguments = new object[parameters.Length];
+                for (int i = 0; i < parameters.Length; i++) arguments[i] = Argument(boxes[i].Text, parameters[i].ParameterType);
+                object returned = method.Invoke(external, arguments);
+                result = method.ReturnType == typeof(void) ? "done" : "= " + (returned ?? "null");
+            }
+            catch (Exception e)
+            {
+                Exception cause = e is TargetInvocationException && e.InnerException != null ? e.InnerException : e;
+                result = cause.GetType().Name + ": " + cause.Message;
+            }
+            results[method.Name + "_result"] = result;
+            Changed();
+        }
+
+        private static object Argument(string text, Type type)
+        {
+            if (type.IsByRef) type = type.GetElementType();
+            if (type == typeof(string) || type == typeof(object)) return text;
+            if (type.IsEnum) return Enum.Parse(type, text);
+            return Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
+        }
+
+        private void PutElement(HTMLElementClass element, int nameWidth)
+        {
+            Label name = NewLabel(null, element.Name);
+            name.Width = nameWidth;
+            Put(name);
+            TextBox box = NewBox("element_" + element.Name, "", 160);
+            box.TextChanged += delegate { element.Value = box.Text; };
+            Put(box);
+            Put(NewLabel("element_" + element.Name + "_info", ""));
+            NextRow();
+        }
+
+        private string Kept(string name)
+        {
+            string text;
+            return kept.TryGetValue(name, out text) ? text : "";
+        }
+
+        private Label NewLabel(string name, string text)
+        {
+            Label label = new Label();
+            label.Name = name ?? "";
+            label.Text = text;
+            label.TextAlign = ContentAlignment.MiddleLeft;
+            label.Width = Measure(text);
+            return label;
+        }
+
+        private void SetLabel(string name, string text)
+        {
+            Control label = content.Controls[name];
+            if (label == null) return;
+            label.Text = text;
+            label.Width = Measure(text);
+            right = Math.Max(right, label.Right + 4);
+        }
+
+        private int Measure(string text)
+        {
+            return TextRenderer.MeasureText(text, Font).Width + 8;
+        }
+
+        private static TextBox NewBox(string name, string text, int width)
+        {
+            TextBox box = new TextBox();
+            box.Name = name;
+            box.Text = text;
+            box.Width = width;
+            return box;
+        }
+
+        // Lays the control out next in the current row.
+        private void Put(Control control)
+        {
+            control.SetBounds(x, y, control.Width, 23);
+            content.Controls.Add(control);
+            control.Enter += delegate { ScrollIntoView(control); };
+            x += control.Width + 4;
+            right = Math.Max(right, x);
+        }
+
+        // Mono's ScrollControlIntoView takes only direct children; the rows are in the content panel.
+        private void ScrollIntoView(Control control)
+        {
+            int top = content.Top + control.Top;
+            if (top < 0 || top + control.Height > page.ClientSize.Height)
+                page.AutoScrollPosition = new Point(-page.AutoScrollPosition.X, Math.Max(0, control.Bottom + 8 - page.ClientSize.Height));
+        }
+
+        private void NextRow()
+        {
+            x = 4;
+            y += 27;
+        }
+    }
+}
