@@ -6,11 +6,16 @@
 // for each method of the host's window.external object (a box for each argument), the page's
 // elements with their values (editable) and the scripts run; so a person can do, from the
 // running program, what the page would have done.
+// For tests, with BROWSER_STANDIN_TRACE naming a file, each navigation, script and call result is
+// written to that file, and each line put into that file + ".in" ("Method<TAB>arg1<TAB>arg2") is
+// called on the window.external of a shown browser whose page declares that method, as a click
+// on its button would.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Globalization;
+using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
 using Interop.MSHTMLHost;
@@ -55,9 +60,20 @@ namespace AxSHDocVw
         private HTMLDocumentClass shownDocument;
         private int shownCount;
         private int x, y, right;
+        private static readonly string tracePath = Environment.GetEnvironmentVariable("BROWSER_STANDIN_TRACE");
+        private static readonly Queue<string> commands = new Queue<string>();
+        private static long commandsRead;
 
         public AxWebBrowser()
         {
+            if (tracePath != null)
+            {
+                Timer timer = new Timer();
+                timer.Interval = 100;
+                timer.Tick += delegate { TakeCommand(); };
+                timer.Start();
+                Disposed += delegate { timer.Dispose(); };
+            }
             page.Name = "pagePanel";
             page.Dock = DockStyle.Fill;
             page.AutoScroll = true;
@@ -117,6 +133,7 @@ namespace AxSHDocVw
         {
             if (BeforeNavigate2 != null) BeforeNavigate2(this, new DWebBrowserEvents2_BeforeNavigate2Event());
             address = url;
+            Trace("navigate " + url);
             document = new HTMLDocumentClass("", new List<string>(), Changed);
             ReadyState = tagREADYSTATE.READYSTATE_COMPLETE;
             Changed();
@@ -228,7 +245,7 @@ namespace AxSHDocVw
                 Put(boxes[i]);
             }
             Put(NewLabel(method.Name + "_result", ""));
-            button.Click += delegate { Call(external, method, boxes); };
+            button.Click += delegate { Call(external, method, Array.ConvertAll(boxes, box => box.Text)); };
             NextRow();
         }
 
@@ -236,14 +253,14 @@ namespace AxSHDocVw
         /// Calls the method as the page would have, with the boxes' texts converted to the
         /// parameter types, and keeps the return value or the exception's message to show.
         /// </summary>
-        private void Call(object external, MethodInfo method, TextBox[] boxes)
+        private void Call(object external, MethodInfo method, string[] texts)
         {
             string result;
             try
             {
                 ParameterInfo[] parameters = method.GetParameters();
                 object[] arguments = new object[parameters.Length];
-                for (int i = 0; i < parameters.Length; i++) arguments[i] = Argument(boxes[i].Text, parameters[i].ParameterType);
+                for (int i = 0; i < parameters.Length; i++) arguments[i] = Argument(i < texts.Length ? texts[i] : "", parameters[i].ParameterType);
                 object returned = method.Invoke(external, arguments);
                 result = method.ReturnType == typeof(void) ? "done" : "= " + (returned ?? "null");
             }
@@ -253,7 +270,40 @@ namespace AxSHDocVw
                 result = cause.GetType().Name + ": " + cause.Message;
             }
             results[method.Name + "_result"] = result;
+            Trace("result " + method.Name + " " + result);
             Changed();
+        }
+
+        internal static void Trace(string line)
+        {
+            if (tracePath == null) return;
+            lock (commands) File.AppendAllText(tracePath, line.Replace("\n", " ") + "\n");
+        }
+
+        /// <summary>Takes the next test command if this browser is shown and its page declares the method.</summary>
+        private void TakeCommand()
+        {
+            string commandsPath = tracePath + ".in";
+            if (File.Exists(commandsPath) && new FileInfo(commandsPath).Length > commandsRead)
+                using (FileStream stream = File.OpenRead(commandsPath))
+                {
+                    stream.Seek(commandsRead, SeekOrigin.Begin);
+                    string text = new StreamReader(stream).ReadToEnd();
+                    int end = text.LastIndexOf('\n') + 1;
+                    commandsRead += System.Text.Encoding.UTF8.GetByteCount(text.Substring(0, end));
+                    foreach (string line in text.Substring(0, end).Split(new char[] { '\n' }, StringSplitOptions.RemoveEmptyEntries)) commands.Enqueue(line);
+                }
+            object external = null;
+            IDocHostUIHandler host = site as IDocHostUIHandler;
+            if (commands.Count == 0 || !Visible || host == null) return;
+            host.GetExternal(out external);
+            string[] parts = commands.Peek().Split('\t');
+            MethodInfo method = external == null ? null : external.GetType().GetMethod(parts[0], BindingFlags.DeclaredOnly | BindingFlags.Public | BindingFlags.Instance);
+            if (method == null) return;
+            commands.Dequeue();
+            string[] texts = new string[parts.Length - 1];
+            Array.Copy(parts, 1, texts, 0, texts.Length);
+            Call(external, method, texts);
         }
 
         private static object Argument(string text, Type type)

@@ -196,6 +196,7 @@ namespace mshtml
         public object execScript(string code, string language = "JScript")
         {
             lock (page.Scripts) page.Scripts.Add(page.Prefix + code);
+            AxSHDocVw.AxWebBrowser.Trace("script " + page.Prefix + code);
             page.Changed();
             return null;
         }

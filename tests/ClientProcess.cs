@@ -1,0 +1,69 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+
+namespace Sydelia.Tests
+{
+	/// <summary>
+	/// Runs the client as its users do, from a copy of out/Main, under the test run's X display; the
+	/// browser stand-in writes what the pages get into a trace file and calls what is put into its
+	/// command file (see stubs/Browser/AxWebBrowser.cs).
+	/// </summary>
+	public sealed class ClientProcess : IDisposable
+	{
+		public readonly string Folder;
+		public readonly Process Process;
+		readonly string trace;
+
+		public static string InstallFolder
+		{
+			get
+			{
+				string dir = AppDomain.CurrentDomain.BaseDirectory;
+				while (!Directory.Exists(Path.Combine(dir, "out/Main")))
+					dir = Path.GetDirectoryName(dir.TrimEnd('/'));
+				return Path.Combine(dir, "out/Main");
+			}
+		}
+
+		public ClientProcess(params string[] args)
+		{
+			Folder = Path.Combine(Path.GetTempPath(), "client-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(Folder);
+			foreach (string file in Directory.GetFiles(InstallFolder))
+				File.Copy(file, Path.Combine(Folder, Path.GetFileName(file)));
+			trace = Path.Combine(Folder, "trace.txt");
+			File.WriteAllText(trace, "");
+			ProcessStartInfo start = new ProcessStartInfo("mono", "SYRANORClient.exe " + string.Join(" ", args));
+			start.WorkingDirectory = Folder;
+			start.UseShellExecute = false;
+			start.EnvironmentVariables["BROWSER_STANDIN_TRACE"] = trace;
+			start.EnvironmentVariables["MONO_IOMAP"] = "all";
+			Process = Process.Start(start);
+		}
+
+		public string Trace { get { return File.ReadAllText(trace); } }
+
+		/// <summary>Waits until the trace holds the text; returns whether it came.</summary>
+		public bool WaitFor(string text, int seconds = 30)
+		{
+			for (DateTime end = DateTime.Now.AddSeconds(seconds); DateTime.Now < end; Thread.Sleep(100))
+				if (Trace.Contains(text)) return true;
+			return false;
+		}
+
+		/// <summary>Calls a method of a shown page's window.external, as the page would.</summary>
+		public void Call(string method, params string[] args)
+		{
+			File.AppendAllText(trace + ".in", method + (args.Length > 0 ? "\t" + string.Join("\t", args) : "") + "\n");
+		}
+
+		public void Dispose()
+		{
+			if (!Process.HasExited) Process.Kill();
+			Process.WaitForExit();
+			Directory.Delete(Folder, true);
+		}
+	}
+}
