@@ -127,6 +127,12 @@ namespace Sydelia.AutoUpdater
 
         private void Updater_UpdateError(object sender, UpdateErrorEventArgs e)
         {
+            // The updater reports from its own thread; the error window opens on the form's thread.
+            if (this.InvokeRequired)
+            {
+                this.Invoke(new Updater.UpdateErrorEventHandler(Updater_UpdateError), new object[] { sender, e });
+                return;
+            }
             UpdateProgressNumber(100, 100);
             UpdateProgressText(resourceManager.GetString("UpdateError"));
 
@@ -403,7 +409,9 @@ namespace Sydelia.AutoUpdater
             }
             else
             {
-                this.ShowMainForm();
+                // Posted, so the update check starts once Load is over and the form's thread is known
+                // to Invoke (on Mono, Invoke from the updater's thread would otherwise run in place).
+                this.BeginInvoke(new MethodInvoker(this.ShowMainForm));
             }
         }
 
@@ -464,7 +472,7 @@ namespace Sydelia.AutoUpdater
             }
             else
             {
-                ShowMainForm();
+                this.BeginInvoke(new MethodInvoker(this.ShowMainForm));
             }
         }
     }
