@@ -70,6 +70,9 @@ namespace Sydelia.SimTradeV4.Client
 
 			this.Text = string.Format("{1} - {0}", ApplicationManager.Instance.Account.ExternalUserId, ApplicationManager.Instance.CommonSettings.ProductName);
 
+			// 模拟时钟从登录应答的开始时间起走（首页每秒显示它的时间）。
+			Sydelia.SimTradeV4.Client.Utility.SimClock.Instance.Start(ApplicationManager.Instance.CommonSettings.StartTime);
+
 			Thread kaThread = new Thread(new ThreadStart(this.KeepAliveThreadMain));
 			kaThread.IsBackground = true;
 			kaThread.Start();            
