@@ -15,6 +15,7 @@ namespace Sydelia.Tests
 		public readonly string Folder;
 		public readonly Process Process;
 		readonly string trace;
+		bool handedOn;
 
 		public static string InstallFolder
 		{
@@ -27,13 +28,29 @@ namespace Sydelia.Tests
 			}
 		}
 
-		public ClientProcess(params string[] args)
+		public ClientProcess(params string[] args) : this(null, args)
 		{
-			Folder = Path.Combine(Path.GetTempPath(), "client-" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(Folder);
-			foreach (string file in Directory.GetFiles(InstallFolder))
-				File.Copy(file, Path.Combine(Folder, Path.GetFileName(file)));
-			trace = Path.Combine(Folder, "trace.txt");
+		}
+
+		/// <summary>
+		/// Starts the client again in the folder of an earlier run that has ended, so that it finds
+		/// what that run saved; the folder is then this run's to delete.
+		/// </summary>
+		public ClientProcess(ClientProcess earlier, params string[] args)
+		{
+			if (earlier != null)
+			{
+				Folder = earlier.Folder;
+				earlier.handedOn = true;
+			}
+			else
+			{
+				Folder = Path.Combine(Path.GetTempPath(), "client-" + Guid.NewGuid().ToString("N"));
+				Directory.CreateDirectory(Folder);
+				foreach (string file in Directory.GetFiles(InstallFolder))
+					File.Copy(file, Path.Combine(Folder, Path.GetFileName(file)));
+			}
+			trace = Path.Combine(Folder, "trace-" + Guid.NewGuid().ToString("N") + ".txt");
 			File.WriteAllText(trace, "");
 			ProcessStartInfo start = new ProcessStartInfo("mono", "SYRANORClient.exe " + string.Join(" ", args));
 			start.WorkingDirectory = Folder;
@@ -45,11 +62,11 @@ namespace Sydelia.Tests
 
 		public string Trace { get { return File.ReadAllText(trace); } }
 
-		/// <summary>Waits until the trace holds the text; returns whether it came.</summary>
-		public bool WaitFor(string text, int seconds = 30)
+		/// <summary>Waits until the trace holds the text (from the index on); returns whether it came.</summary>
+		public bool WaitFor(string text, int seconds = 30, int from = 0)
 		{
 			for (DateTime end = DateTime.Now.AddSeconds(seconds); DateTime.Now < end; Thread.Sleep(100))
-				if (Trace.Contains(text)) return true;
+				if (Trace.IndexOf(text, from, StringComparison.Ordinal) >= 0) return true;
 			return false;
 		}
 
@@ -63,7 +80,7 @@ namespace Sydelia.Tests
 		{
 			if (!Process.HasExited) Process.Kill();
 			Process.WaitForExit();
-			Directory.Delete(Folder, true);
+			if (!handedOn) Directory.Delete(Folder, true);
 		}
 	}
 }

@@ -1,6 +1,6 @@
 // Stand-in for the product's web site as the launcher and the client reach it: a plain HTTP/1.0
 // server on 127.0.0.1 (one request per connection, then close). Route() maps each request to its
-// reply; the update server's part is in UpdateSite.cs.
+// reply; the update server's part is in UpdateSite.cs, the login server's in LoginSite.cs.
 using System;
 using System.IO;
 using System.Net;
@@ -20,6 +20,8 @@ namespace Sydelia.StandInServer
 		private UpdateSite updateSite;
 
 		public int Port;
+		// The simulation server that logins go on to (LoginSite.cs) and GET /sim/<command> controls.
+		public SimServer Sim;
 
 		public HttpServer(int port, string dataFolder)
 		{
@@ -144,6 +146,18 @@ namespace Sydelia.StandInServer
 			{
 				return Encoding.UTF8.GetBytes(string.Format("<site manifestUrl=\"{0}\" baikeUrl=\"{1}\">{2}</site>",
 					updateSite.ManifestUrl, BaseUrl + "baike", SiteMarker));
+			}
+
+			// The login server: POST login.aspx gives the <r> reply. GET /sim/<command> controls the
+			// simulation server (SimServer.Control).
+			if (Sim != null && method == "POST" && path.ToLower().EndsWith("/login.aspx"))
+			{
+				return LoginSite.Reply(body, Sim, BaseUrl);
+			}
+			if (Sim != null && method == "GET" && path.StartsWith("/sim/"))
+			{
+				contentType = "text/plain; charset=utf-8";
+				return Encoding.UTF8.GetBytes(Sim.Control(path.Substring(5)) + "\n");
 			}
 
 			// The update servers: manifest.xml, the packages and test.zip.

@@ -261,6 +261,12 @@ namespace Sydelia.SimTradeV4.Client.Main
         private void Session_ExceptionCaught(object sender, ExceptionEventArgs e)
         {
             LogManager.Instance.Write(LogLevel.ERROR, e.Cause);
+            // A connect that fails raises no Closed, so the next attempt is scheduled here; a
+            // session that the server ends raises Closed next, which schedules it.
+            if (!((ISession)sender).IsStarted && !(e.Cause is Sydelia.March.Session.AIO.RemoteSocketClosedException))
+            {
+                BeginInvoke(new NonParamMethodDelegate(StartReconnect));
+            }
         }
 
         private void Session_MessageReceived(object sender, SessionEventArgs e)

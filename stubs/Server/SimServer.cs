@@ -1,0 +1,141 @@
+// Stand-in for the simulation server (notes/protocol-db.md §2): takes the client's Sydelia.March
+// sessions on 127.0.0.1 and answers each message in Answer(), one case per message id. A session
+// logs in first: 34305 makes it a main session (LoginManager, ReconnectForm), 34309 a sub-session
+// (one per business action); both are checked against the accounts (Accounts.cs), and the account
+// is kept for the session's later messages. To answer more messages (the data sync 32856 -> 32857,
+// the requests of §2.5), add their cases to Answer(). The server never closes a session first,
+// except when told to by Control() (GET /sim/<command>, HttpServer.Route):
+//   drop       closes the main sessions (the client's reconnect window takes over)
+//   push/<id>  sends a message with that id (e.g. 34450) on each main session
+//   stop       takes no more sessions and closes all: the server is down
+using System;
+using System.Collections;
+using System.Net;
+using System.Xml;
+using Sydelia.March;
+using Sydelia.March.Message.Binary;
+using Sydelia.March.Server;
+
+namespace Sydelia.StandInServer
+{
+	public class SimServer
+	{
+		private SessionListener listener;
+		// Session -> the account it logged in with.
+		private Hashtable accountOf = Hashtable.Synchronized(new Hashtable());
+		private ArrayList sessions = ArrayList.Synchronized(new ArrayList());
+		private ArrayList mains = ArrayList.Synchronized(new ArrayList());
+
+		public readonly Accounts Accounts;
+		public readonly SyncData Sync = new SyncData();
+		public readonly int Port;
+		// The web site's address (HttpServer.BaseUrl): the logon reply's String0 (PIPAPath).
+		public string SiteUrl = "";
+		// What the server did, one line each ("<account id> <message id>" for a message taken); printed too.
+		public readonly ArrayList Log = ArrayList.Synchronized(new ArrayList());
+
+		public SimServer(int port, Accounts accounts)
+		{
+			Port = port;
+			Accounts = accounts;
+			listener = new SessionListener(IPAddress.Loopback, port);
+			listener.SessionAccepted += delegate(object sender, SessionEventArgs e)
+			{
+				sessions.Add(e.Session);
+				e.Session.MessageReceived += Received;
+				e.Session.Closed += delegate(object s, SessionEventArgs c)
+				{
+					sessions.Remove(c.Session);
+					mains.Remove(c.Session);
+				};
+			};
+			listener.Start();
+		}
+
+		public void Write(string line)
+		{
+			Log.Add(line);
+			Console.WriteLine("sim: " + line);
+		}
+
+		private void Received(object sender, SessionEventArgs e)
+		{
+			CommonMessage message = (CommonMessage)e.Message;
+			XmlElement account = (XmlElement)accountOf[e.Session];
+			Write((account != null ? account.GetAttribute("id") : message.String0) + " " + message.Id);
+			if (account == null && message.Id != 34305 && message.Id != 34309)
+			{
+				Write("not logged in: no answer");
+				return;
+			}
+			CommonMessage reply = Answer(e.Session, message, account);
+			if (reply != null)
+				e.Session.Send(reply);
+		}
+
+		// The reply to a message, or null for none.
+		private CommonMessage Answer(ISession session, CommonMessage message, XmlElement account)
+		{
+			CommonMessage reply = new CommonMessage(message.Id + 1);
+			switch (message.Id)
+			{
+				case 34305:	// Login (main session) -> 34306: Int0 0 or the refusal code; Int1 language, Int2 type, String0..3 PIPAPath, name, privilege, database
+				case 34309:	// LoginSubSession -> 34310: Int0 0 or the refusal code
+					account = Accounts.Find("id", message.String0);
+					reply.Int0 = account == null ? 1 : account.GetAttribute("password") != message.String1 ? 2
+						: account.HasAttribute("refuse") ? int.Parse(account.GetAttribute("refuse")) : 0;
+					if (reply.Int0 != 0)
+						return reply;
+					accountOf[session] = account;
+					if (message.Id == 34305)
+					{
+						mains.Add(session);
+						reply.Int1 = 0;	// Chinese pages
+						reply.Int2 = int.Parse(account.GetAttribute("type"));
+						reply.String0 = SiteUrl;
+						reply.String1 = account.GetAttribute("name");
+						reply.String2 = "";
+						reply.String3 = account.GetAttribute("db");
+					}
+					return reply;
+
+				case 33553:	// GetIsMatch -> 33554: Int0 0 (not a match), Int1 how long a contract offer stands, in minutes
+					reply.Int1 = 30;
+					return reply;
+
+				case 32856:	// SyncDatabase -> 32857: the account's rows of one table (SyncData.cs)
+					return Sync.Answer(message, account.GetAttribute("id"));
+
+				case 34448:	// KeepAlive: no reply
+					return null;
+
+				case 32818:	// TgetSQLConn (teacher's window) -> 32819: String0 the connection string, String1 the site, String2 the login id
+					reply.String0 = account.GetAttribute("conn");
+					reply.String1 = SiteUrl;
+					reply.String2 = account.GetAttribute("user");
+					return reply;
+			}
+			Write("no answer for " + message.Id);
+			return null;
+		}
+
+		public string Control(string command)
+		{
+			ArrayList closing = new ArrayList(command == "stop" ? sessions : mains);
+			if (command == "stop")
+				listener.Stop();
+			else if (command.StartsWith("push/"))
+			{
+				foreach (ISession session in closing)
+					session.Send(new CommonMessage(int.Parse(command.Substring(5))));
+				return "pushed to " + closing.Count;
+			}
+			else if (command != "drop")
+				return "commands: drop, push/<id>, stop";
+			foreach (ISession session in closing)
+				session.Close();
+			Write(command + ": closed " + closing.Count);
+			return "closed " + closing.Count;
+		}
+	}
+}

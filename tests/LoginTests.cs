@@ -1,0 +1,237 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Runtime.InteropServices;
+using System.Text.RegularExpressions;
+using System.Threading;
+using System.Windows.Forms;
+using Sydelia.StandInServer;
+using Xunit;
+
+namespace Sydelia.Tests
+{
+	// Logging in, staying connected, reconnecting and exiting: the client run as its users run it
+	// (ClientProcess), driven through its pages' calls, against the stand-in login server,
+	// simulation server and proxy (stubs/Server, accounts.xml), started here. Needs an X display.
+	public class LoginTests : IDisposable
+	{
+		readonly HttpServer http = new HttpServer(0, Path.Combine(Path.GetDirectoryName(ClientProcess.InstallFolder), "../stubs/Server/site"));
+		readonly SimServer sim;
+		readonly Proxy proxy = new Proxy(0);
+
+		public LoginTests()
+		{
+			TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+			free.Start();
+			int port = ((IPEndPoint)free.LocalEndpoint).Port;
+			free.Stop();
+			sim = new SimServer(port, new Accounts(Path.Combine(Path.GetDirectoryName(typeof(SimServer).Assembly.Location), "accounts.xml")));
+			sim.SiteUrl = http.BaseUrl;
+			http.Sim = sim;
+			http.Start();
+		}
+
+		public void Dispose()
+		{
+			sim.Control("stop");
+			http.Stop();
+		}
+
+		// Starts the client as the launcher does and loads its login page.
+		ClientProcess Start(ClientProcess earlier = null)
+		{
+			ClientProcess client = new ClientProcess(earlier, "/launcher", "-pocibmainweburl", http.BaseUrl + "login.aspx", "-pocibbaikeurl", http.BaseUrl + "baike");
+			Assert.True(client.WaitFor("html-login.html"));
+			client.Call("WebPage_Load");
+			Assert.True(client.WaitFor("result WebPage_Load done"));
+			return client;
+		}
+
+		static bool Until(Func<bool> condition, int seconds = 30)
+		{
+			for (DateTime end = DateTime.Now.AddSeconds(seconds); DateTime.Now < end; Thread.Sleep(200))
+				if (condition()) return true;
+			return false;
+		}
+
+		bool Logged(string line) { return Until(() => sim.Log.Contains(line)); }
+
+		// Waits for the client's message window, copies its text with the page's copy button, closes it.
+		static string Alert(ClientProcess client, int from)
+		{
+			Assert.True(client.WaitFor("html-alert.html", 30, from));
+			client.Call("WebPage_Copy");
+			Assert.True(client.WaitFor("result WebPage_Copy done", 30, from));
+			string text = null;
+			Thread reader = new Thread(() => text = Clipboard.GetText());
+			reader.SetApartmentState(ApartmentState.STA);
+			reader.Start();
+			reader.Join();
+			client.Call("WebPage_Ok");
+			return text;
+		}
+
+		static string X(string arguments)
+		{
+			Process xwininfo = Process.Start(new ProcessStartInfo("xwininfo", arguments) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
+			return xwininfo.StandardOutput.ReadToEnd();
+		}
+
+		static bool Shown(string title) { return X("-name \"" + title + "\"").Contains("IsViewable"); }
+
+		[DllImport("libX11.so.6")] static extern IntPtr XOpenDisplay(IntPtr name);
+		[DllImport("libX11.so.6")] static extern IntPtr XInternAtom(IntPtr display, string name, bool onlyIfExists);
+		[DllImport("libX11.so.6")] static extern int XSendEvent(IntPtr display, IntPtr window, bool propagate, IntPtr mask, long[] xevent);
+		[DllImport("libX11.so.6")] static extern int XCloseDisplay(IntPtr display);
+
+		// Closes a window as its title bar's close button would: a WM_DELETE_WINDOW message.
+		static void CloseWindow(string title)
+		{
+			IntPtr window = (IntPtr)Convert.ToInt64(Regex.Match(X("-name \"" + title + "\""), "Window id: (0x[0-9a-f]+)").Groups[1].Value, 16);
+			IntPtr display = XOpenDisplay(IntPtr.Zero);
+			// XClientMessageEvent on LP64: type, serial, send_event, display, window, message_type, format, data.
+			long[] xevent = new long[24];
+			xevent[0] = 33;
+			xevent[2] = 1;
+			xevent[3] = (long)display;
+			xevent[4] = (long)window;
+			xevent[5] = (long)XInternAtom(display, "WM_PROTOCOLS", false);
+			xevent[6] = 32;
+			xevent[7] = (long)XInternAtom(display, "WM_DELETE_WINDOW", false);
+			XSendEvent(display, window, false, IntPtr.Zero, xevent);
+			XCloseDisplay(display);
+		}
+
+		void LogInAsTeacher(ClientProcess client)
+		{
+			client.Call("StartLogin", "teacher", "teacher1", "2", "");
+			Assert.True(client.WaitFor("html-Teacher-dstList.html"));
+			Assert.True(client.WaitFor("/hr/Admin/UserListOfTeacher.aspx?"));
+		}
+
+		[Fact]
+		public void TheTeacherLogsInAndStaysConnected()
+		{
+			using (ClientProcess client = Start())
+			{
+				LogInAsTeacher(client);
+				Assert.True(Shown("POCIB"));
+				// The keep-alive thread sends at once, then every 30 s.
+				Assert.True(Logged("T0001 34448"));
+				Assert.True(sim.Log.IndexOf("T0001 34305") < sim.Log.IndexOf("T0001 34448"));
+			}
+		}
+
+		[Fact]
+		public void TheCompanyLogsInAndTheDataSyncWindowOpens()
+		{
+			using (ClientProcess client = Start())
+			{
+				// The page panel's address label is a window of the login window: shown while that is.
+				string login = Regex.Match(client.Trace, @"navigate (\S*html-login\.html)").Groups[1].Value;
+				Assert.True(Shown(login));
+				client.Call("StartLogin", "company", "company1", "0", "");
+				Assert.True(Until(() => Shown("数据同步")));
+				Assert.True(Until(() => !Shown(login)));
+				Assert.True(Logged("C0001 34309"));
+			}
+		}
+
+		[Fact]
+		public void FailedLoginsShowTheClientsMessagesAndTheLoginWindowStays()
+		{
+			using (ClientProcess client = Start())
+			{
+				string[,] cases = {
+					{ "teacher", "wrong", "不存在此账户或者密码错误。错误代码：0x00000003。" },
+					{ "nobody", "x", "不存在此账户或者密码错误。错误代码：0x00000002。" },
+					{ "ended", "ended1", "服务器拒绝登录，原因：该账户选择的课程已结束" },
+					{ "", "x", "请输入正确的用户名和密码。" } };
+				for (int i = 0; i < cases.GetLength(0); i++)
+				{
+					int mark = client.Trace.Length;
+					client.Call("StartLogin", cases[i, 0], cases[i, 1], "0", "");
+					Assert.Contains(cases[i, 2], Alert(client, mark));
+				}
+				Assert.True(sim.Log.Contains("C0002 34305"));
+				LogInAsTeacher(client);
+			}
+		}
+
+		[Fact]
+		public void SavedAccountAndProxyAreUsedAtTheNextStart()
+		{
+			ClientProcess first = Start();
+			try
+			{
+				first.Call("SaveProxySettings", "1", "127.0.0.1", proxy.Port.ToString(), "", "");
+				LogInAsTeacher(first);
+				int socks = proxy.Tunnels;
+				Assert.True(socks > 0);
+				first.Process.Kill();
+				first.Process.WaitForExit();
+
+				using (ClientProcess again = Start(first))
+				{
+					Assert.Contains("loadProxySettings('1', '127.0.0.1', '" + proxy.Port + "', '', '')", again.Trace);
+					Assert.True(Until(() => X("-root -tree").Contains("\"teacher teacher1 2\"")));
+					again.Call("SaveProxySettings", "2", "127.0.0.1", proxy.Port.ToString(), "", "");
+					LogInAsTeacher(again);
+					Assert.True(proxy.Tunnels > socks);
+				}
+			}
+			finally
+			{
+				first.Dispose();
+			}
+		}
+
+		[Fact]
+		public void DroppedMainSessionReconnectsOrTheProgramEnds()
+		{
+			using (ClientProcess client = Start())
+			{
+				LogInAsTeacher(client);
+				int mark = client.Trace.Length;
+				Assert.Equal("closed 1", sim.Control("drop"));
+				Assert.True(client.WaitFor("html-reconnect.html", 30, mark));
+				client.Call("WebPage_Load");
+				Assert.True(client.WaitFor("showTime('4')", 30, mark));
+				client.Call("Login");
+				Assert.True(Until(() => sim.Log.LastIndexOf("T0001 34305") > sim.Log.IndexOf("drop: closed 1")));
+				Assert.True(Until(() => !Shown("自动重连服务器")));
+				Assert.Equal("pushed to 1", sim.Control("push/34450"));
+				Assert.True(Shown("POCIB"));
+
+				// The server goes down: the attempt fails, the next countdown starts, the user gives up.
+				mark = client.Trace.Length;
+				sim.Control("stop");
+				Assert.True(client.WaitFor("html-reconnect.html", 30, mark));
+				client.Call("WebPage_Load");
+				client.Call("Login");
+				Assert.True(client.WaitFor("showTime('15')", 30, mark));
+				client.Call("CancelLogin");
+				Assert.True(client.Process.WaitForExit(20000));
+			}
+		}
+
+		[Fact]
+		public void ExitFromTheLoginWindowAndFromTheTeachersWindow()
+		{
+			using (ClientProcess client = Start())
+			{
+				client.Call("Exit");
+				Assert.True(client.Process.WaitForExit(20000));
+			}
+			using (ClientProcess client = Start())
+			{
+				LogInAsTeacher(client);
+				Assert.True(Until(() => Shown("POCIB")));
+				CloseWindow("POCIB");
+				Assert.True(client.Process.WaitForExit(20000));
+			}
+		}
+	}
+}
