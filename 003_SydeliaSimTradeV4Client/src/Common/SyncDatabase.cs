@@ -146,6 +146,11 @@ namespace Sydelia.SimTradeV4.Client.Common
 		/// </summary>
 		private int 最大延迟时间 = 30;
 
+		/// <summary>
+		/// 等待服务器回复一个表的最长时间，默认 60 秒。
+		/// </summary>
+		private int 同步超时时间 = 60;
+
         #endregion 同步设置的属性
 
         private SyncDatabase()
@@ -596,6 +601,26 @@ namespace Sydelia.SimTradeV4.Client.Common
             syncEvent.Set();
         }
 
+        /// <summary>
+        /// 服务器没有回复：放弃当前的表，关闭会话（下一个表用新的会话），并通知同步超时。
+        /// </summary>
+        private void SyncTimedOut()
+        {
+            SyncTask syncTask = null;
+            lock (tableNameQueue.SyncRoot)
+            {
+                if (tableNameQueue.Count > 0)
+                    syncTask = tableNameQueue.Dequeue() as SyncTask;
+            }
+            hasPendingOperation = false;
+            _isContinueSyncing = false;
+            SessionHelper.UnLoadEvent(tempSession, this);
+            SessionHelper.Stop(tempSession);
+            tempSession = null;
+            if (syncTask != null)
+                OnSyncTimeOut(this.GetSyncArgs(SyncState.Timeout, syncTask.UniqueId, syncTask.TableName, null));
+        }
+
         #endregion 处理会话通讯的方法
 
         // 重新同步 C02 表
@@ -761,7 +786,11 @@ namespace Sydelia.SimTradeV4.Client.Common
 
 							try
 							{
-								syncEvent.WaitOne();
+								if (! syncEvent.WaitOne(同步超时时间 * 1000))
+								{
+									SyncTimedOut();
+									break;
+								}
 								
 								lock(tableNameQueue.SyncRoot)
 								{

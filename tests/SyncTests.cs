@@ -1,0 +1,206 @@
+using System;
+using System.Data;
+using System.Data.Common;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Runtime.InteropServices;
+using System.Runtime.Serialization.Formatters.Binary;
+using System.Threading;
+using System.Windows.Forms;
+using Sydelia.March.Message.Binary;
+using Sydelia.StandInServer;
+using Xunit;
+
+namespace Sydelia.Tests
+{
+	// The data sync after a company login (Common/SyncDatabase.cs, Main/SyncDataForm.cs) against the
+	// stand-in simulation server's rows (stubs/Server/SyncData.cs, syncdata.sql), started here; the
+	// client run as its users run it (ClientProcess). Needs an X display.
+	public class SyncTests : IDisposable
+	{
+		static readonly string[] Tables = { "A04", "A08", "A09", "A10", "A11", "M00", "M01", "M02", "C02", "B04", "R01", "B11", "B02" };
+		readonly HttpServer http = new HttpServer(0, Path.Combine(Path.GetDirectoryName(ClientProcess.InstallFolder), "../stubs/Server/site"));
+		readonly SimServer sim;
+
+		public SyncTests()
+		{
+			TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+			free.Start();
+			int port = ((IPEndPoint)free.LocalEndpoint).Port;
+			free.Stop();
+			sim = new SimServer(port, new Accounts(Path.Combine(Path.GetDirectoryName(typeof(SimServer).Assembly.Location), "accounts.xml")));
+			sim.SiteUrl = http.BaseUrl;
+			http.Sim = sim;
+			http.Start();
+		}
+
+		public void Dispose()
+		{
+			sim.Control("stop");
+			http.Stop();
+		}
+
+		ClientProcess LogIn(ClientProcess earlier = null)
+		{
+			ClientProcess client = new ClientProcess(earlier, "/launcher", "-pocibmainweburl", http.BaseUrl + "login.aspx", "-pocibbaikeurl", http.BaseUrl + "baike");
+			Assert.True(client.WaitFor("html-login.html"));
+			client.Call("WebPage_Load");
+			Assert.True(client.WaitFor("result WebPage_Load done"));
+			client.Call("StartLogin", "company", "company1", "0", "");
+			return client;
+		}
+
+		static object Scalar(DbConnection db, string sql, params object[] values)
+		{
+			using (DbCommand command = db.CreateCommand())
+			{
+				command.CommandText = sql;
+				foreach (object value in values)
+				{
+					DbParameter parameter = command.CreateParameter();
+					parameter.Value = value;
+					command.Parameters.Add(parameter);
+				}
+				return command.ExecuteScalar();
+			}
+		}
+
+		// The client's local database (POCIBClient.dat), opened as the server's is.
+		DbConnection Local(ClientProcess client)
+		{
+			DbConnection db = (DbConnection)Activator.CreateInstance(sim.Sync.Db.GetType(), "Data Source=" + Path.Combine(client.Folder, "POCIBClient.dat"));
+			db.Open();
+			return db;
+		}
+
+		// The message window's text (copied with its copy button); closing it ends the client.
+		static string Alert(ClientProcess client)
+		{
+			Assert.True(client.WaitFor("html-alert.html", 90));
+			client.Call("WebPage_Copy");
+			Assert.True(client.WaitFor("result WebPage_Copy done"));
+			string text = null;
+			Thread reader = new Thread(() => text = Clipboard.GetText());
+			reader.SetApartmentState(ApartmentState.STA);
+			reader.Start();
+			reader.Join();
+			client.Call("WebPage_Ok");
+			Assert.True(client.Process.WaitForExit(20000));
+			return text;
+		}
+
+		static bool Shown(string title)
+		{
+			Process xwininfo = Process.Start(new ProcessStartInfo("xwininfo", "-name \"" + title + "\"") { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
+			return xwininfo.StandardOutput.ReadToEnd().Contains("IsViewable");
+		}
+
+		[DllImport("libz.so.1")]
+		static extern int uncompress(byte[] dest, ref int destLength, byte[] source, int sourceLength);
+
+		DataTable Rows(CommonMessage reply)
+		{
+			byte[] plain = new byte[reply.Int1];
+			int length = plain.Length;
+			Assert.Equal(0, uncompress(plain, ref length, reply.Bytes0, reply.Bytes0.Length));
+			return ((DataSet)new BinaryFormatter().Deserialize(new MemoryStream(plain))).Tables[0];
+		}
+
+		CommonMessage Ask(string table, string newest, int count)
+		{
+			CommonMessage request = new CommonMessage(32856);
+			request.String0 = "C0001";
+			request.String1 = table;
+			request.String2 = newest;
+			request.Int1 = count;
+			return sim.Sync.Answer(request, "C0001");
+		}
+
+		[Fact]
+		public void TheServerGivesNewerRowsInTheClientsTypesPagesM00AndReplacesWhatDiffers()
+		{
+			CommonMessage page = Ask("M00", "", 0);
+			Assert.Equal(0, page.Int0);
+			Assert.Equal(0, page.Int3);
+			DataTable rows = Rows(page);
+			// Three rows a page, but the two of one sync time stay together.
+			Assert.Equal(4, rows.Rows.Count);
+			Assert.Equal(typeof(int), rows.Columns["M0002"].DataType);
+			Assert.Equal(typeof(byte[]), rows.Rows[0]["M0018"].GetType());
+			Assert.Equal(new DateTime(2024, 3, 2, 9, 0, 0), rows.Rows[3]["M0017"]);
+			Assert.Equal(3, Rows(Ask("M00", "2024/03/02 09:00:00.000", 4)).Rows.Count);
+			Assert.Equal(-1, Ask("M00", "2024/03/03 09:00:00.000", 7).Int3);
+			Assert.Equal(-1, Ask("A10", "", 0).Int3);
+			// The client holds rows the server does not: it is told to replace them all.
+			CommonMessage replace = Ask("C02", "2024/03/02 10:20:00.000", 5);
+			Assert.Equal(-2, replace.Int3);
+			Assert.Equal(3, Rows(replace).Rows.Count);
+			// A04 gives the company and the institutions.
+			Assert.Equal(15, Rows(Ask("A04", "", 0)).Rows.Count);
+			sim.Sync.FailTable = "M01";
+			Assert.Equal(1, Ask("M01", "", 0).Int0);
+		}
+
+		[Fact]
+		public void ACompanyLoginSyncsTheTablesThenOpensTheMainWindowAndTheNextLoginTakesOnlyNewerRows()
+		{
+			using (ClientProcess first = LogIn())
+			{
+				Assert.True(first.WaitFor("html-toptoolbar.html", 90));
+				using (DbConnection local = Local(first))
+				{
+					foreach (string table in Tables)
+						Assert.Equal(Scalar(sim.Sync.Db, "SELECT COUNT(*) FROM " + table), Scalar(local, "SELECT COUNT(*) FROM " + table));
+					Assert.Equal("上海明远进出口有限公司", Scalar(local, "SELECT A0438 FROM A04 WHERE A0401 = ?", "C0001"));
+				}
+				first.Process.Kill();
+				first.Process.WaitForExit();
+
+				// A new mail, and a change to the company that keeps its sync time: only the mail is newer.
+				// A deleted document: the client's documents are replaced.
+				Scalar(sim.Sync.Db, "INSERT INTO C02 (C0201, C0202, C0203, C0212, C0215, C0220, C0228) VALUES (?, ?, ?, ?, ?, ?, ?)",
+					"C0001", 4, 1, "付款通知", 0, "2024-03-04 08:00:00", 0);
+				Scalar(sim.Sync.Db, "UPDATE A04 SET A0438 = ? WHERE A0401 = ?", "改名公司", "C0001");
+				Scalar(sim.Sync.Db, "DELETE FROM M00 WHERE M0001 = ? AND M0002 = ?", "C0001", 5);
+				using (ClientProcess second = LogIn(first))
+				{
+					Assert.True(second.WaitFor("html-toptoolbar.html", 90));
+					using (DbConnection local = Local(second))
+					{
+						Assert.Equal("付款通知", Scalar(local, "SELECT C0212 FROM C02 WHERE C0201 = ? AND C0202 = ?", "C0001", 4));
+						Assert.Equal(4L, Scalar(local, "SELECT COUNT(*) FROM C02"));
+						Assert.Equal("上海明远进出口有限公司", Scalar(local, "SELECT A0438 FROM A04 WHERE A0401 = ?", "C0001"));
+						Assert.Equal(0L, Scalar(local, "SELECT COUNT(*) FROM M00 WHERE M0002 = 5"));
+						Assert.Equal(6L, Scalar(local, "SELECT COUNT(*) FROM M00"));
+					}
+				}
+			}
+		}
+
+		[Theory]
+		[InlineData("M01", false)]
+		[InlineData("B02", true)]
+		public void ASyncThatFailsOrGetsNoAnswerEndsTheLoginWithTheClientsMessage(string table, bool mute)
+		{
+			if (mute)
+				sim.Sync.MuteTable = table;
+			else
+				sim.Sync.FailTable = table;
+			using (ClientProcess client = LogIn())
+			{
+				// The sync window waits for the table's answer (60 s at most), then gives up.
+				if (mute)
+					Assert.True(SpinWait.SpinUntil(() => Shown("数据同步"), 30000));
+				Assert.Contains("由于网络原因您的操作没有成功，请检查您的网络环境后登录系统重新操作!", Alert(client));
+				Assert.DoesNotContain("html-toptoolbar.html", client.Trace);
+				using (DbConnection local = Local(client))
+				{
+					Assert.Equal(15L, Scalar(local, "SELECT COUNT(*) FROM A04"));
+					Assert.Equal(0L, Scalar(local, "SELECT COUNT(*) FROM " + table));
+				}
+			}
+		}
+	}
+}
