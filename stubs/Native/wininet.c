@@ -83,6 +83,8 @@ static int SendAll(int fd, const char *data, size_t length)
     while (length > 0)
     {
         ssize_t n = send(fd, data, length, MSG_NOSIGNAL);
+        if (n < 0 && errno == EINTR)
+            continue;
         if (n <= 0)
             return 0;
         data += n;
@@ -143,6 +145,9 @@ int HttpSendRequest(Handle *request, const char *headers, int headersLength, con
         if (request->length % 65536 == 0)
             request->response = realloc(request->response, request->length + 65536 + 1);
         n = recv(fd, request->response + request->length, 65536 - request->length % 65536, 0);
+        /* Mono's runtime signals (garbage collection) interrupt blocking calls: try again. */
+        if (n < 0 && errno == EINTR)
+            continue;
         if (n < 0)
             ok = 0;
         else if (n == 0)
