@@ -1,0 +1,211 @@
+using System;
+using System.Data.Common;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text.RegularExpressions;
+using System.Threading;
+using System.Xml;
+using Sydelia.StandInServer;
+using Xunit;
+
+namespace Sydelia.Tests
+{
+	// The company's main window and its screens (toolbar choices, home page, world and city maps),
+	// reached as a user does: the client started as the launcher starts it, the company logged in
+	// through the login page, its data synced from the stand-in servers (stubs/Server). Needs an X display.
+	public class MainWindowTests : IDisposable
+	{
+		readonly HttpServer http = new HttpServer(0, Path.Combine(Path.GetDirectoryName(ClientProcess.InstallFolder), "../stubs/Server/site"));
+		readonly SimServer sim;
+
+		public MainWindowTests()
+		{
+			TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+			free.Start();
+			int port = ((IPEndPoint)free.LocalEndpoint).Port;
+			free.Stop();
+			sim = new SimServer(port, new Accounts(Path.Combine(Path.GetDirectoryName(typeof(SimServer).Assembly.Location), "accounts.xml")));
+			sim.SiteUrl = http.BaseUrl;
+			http.Sim = sim;
+			http.Start();
+		}
+
+		public void Dispose()
+		{
+			sim.Control("stop");
+			http.Stop();
+		}
+
+		// Sets a column of the company's row (A04) among the server's rows that the sync hands out.
+		void SetCompany(string column, object value)
+		{
+			DbConnection db = sim.Sync.Db;
+			lock (db)
+				using (DbCommand update = db.CreateCommand())
+				{
+					update.CommandText = "UPDATE A04 SET " + column + " = ? WHERE A0401 = 'C0001'";
+					DbParameter parameter = update.CreateParameter();
+					parameter.Value = value;
+					update.Parameters.Add(parameter);
+					Assert.Equal(1, update.ExecuteNonQuery());
+				}
+		}
+
+		// Logs the company in; the main window opens once its data is synced. The external browser
+		// is a script that writes each address it is given into opened.txt.
+		ClientProcess LogIn(string user, string password)
+		{
+			ClientProcess client = new ClientProcess("/launcher", "-pocibmainweburl", http.BaseUrl + "login.aspx", "-pocibbaikeurl", http.BaseUrl + "baike");
+			// The resource folders (the views) beside the program.
+			foreach (string folder in Directory.GetDirectories(ClientProcess.InstallFolder))
+			{
+				Directory.CreateDirectory(Path.Combine(client.Folder, Path.GetFileName(folder)));
+				foreach (string file in Directory.GetFiles(folder))
+					File.Copy(file, Path.Combine(client.Folder, Path.GetFileName(folder), Path.GetFileName(file)), true);
+			}
+			Assert.True(client.WaitFor("html-login.html"));
+			client.Call("WebPage_Load");
+			Assert.True(client.WaitFor("result WebPage_Load done"));
+			client.Call("StartLogin", user, password, "0", "");
+			Assert.True(client.WaitFor("html-toptoolbar.html", 90));
+
+			string browser = Path.Combine(client.Folder, "browser.sh");
+			File.WriteAllText(browser, "#!/bin/sh\necho \"$@\" >> \"" + Path.Combine(client.Folder, "opened.txt") + "\"\n");
+			Process.Start("chmod", "+x " + browser).WaitForExit();
+			string config = Path.Combine(client.Folder, "SYRANORClient.exe.config");
+			XmlDocument settings = new XmlDocument();
+			settings.Load(config);
+			((XmlElement)settings.SelectSingleNode("//appSettings/add[@key='IEPatch']")).SetAttribute("value", browser);
+			settings.Save(config);
+			return client;
+		}
+
+		// Calls a page method and waits for its result line (after the trace's current end).
+		static string Result(ClientProcess client, string method, params string[] args)
+		{
+			int mark = client.Trace.Length;
+			client.Call(method, args);
+			Assert.True(client.WaitFor("result " + method + " ", 30, mark));
+			return Regex.Match(client.Trace.Substring(mark), "result " + method + " (.*)").Groups[1].Value;
+		}
+
+		static string Opened(ClientProcess client)
+		{
+			string file = Path.Combine(client.Folder, "opened.txt");
+			for (int i = 0; i < 100 && !File.Exists(file); i++) Thread.Sleep(100);
+			Thread.Sleep(300);
+			return File.Exists(file) ? File.ReadAllText(file) : "";
+		}
+
+		static string X(string arguments)
+		{
+			Process xwininfo = Process.Start(new ProcessStartInfo("xwininfo", arguments) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
+			return xwininfo.StandardOutput.ReadToEnd();
+		}
+
+		[Fact]
+		public void EachToolbarChoiceOpensItsScreenAndExitAsksAndCloses()
+		{
+			using (ClientProcess client = LogIn("company", "company1"))
+			{
+				string[,] screens = { { "switch_home", "html-home-html.html" }, { "switch_worldmap", "html-worldmap-html.html" },
+					{ "switch_citymap", "html-citymap-html.html" }, { "switch_business", "html-company-BusinessCenter.html" },
+					{ "switch_finance", "html-bank-finance.html" }, { "switch_stock", "html-company-KuCunCenter.html" } };
+				for (int i = 0; i < screens.GetLength(0); i++)
+				{
+					int mark = client.Trace.Length;
+					Assert.Equal("done", Result(client, "MenuItemSelect", screens[i, 0]));
+					Assert.Contains("navigate res://", client.Trace.Substring(mark));
+					Assert.Contains(screens[i, 1], client.Trace.Substring(mark));
+					// The lists of the business, finance and stock screens come through their views.
+					if (i >= 3) Assert.Equal("done", Result(client, "OnLoad"));
+				}
+				Assert.Contains("script setLeftInfo('", client.Trace);
+				// The main window's keep-alive.
+				Assert.True(SpinWait.SpinUntil(() => sim.Log.Contains("C0001 34448"), 30000));
+
+				Assert.Equal("done", Result(client, "MenuItemSelect", "switch_trade"));
+				Assert.Contains(http.BaseUrl.TrimEnd('/') + "/company/14/index.aspx?databasename=", Opened(client));
+
+				client.Call("MenuItemSelect", "exit");
+				Match box = null;
+				for (int i = 0; i < 100 && (box == null || !box.Success); i++, Thread.Sleep(200))
+					box = Regex.Match(X("-root -tree"), "(0x[0-9a-f]+) \"提示\"");
+				Assert.True(box.Success);
+				Assert.False(client.Process.HasExited);
+				// Return answers the question with its default button, Yes.
+				Process.Start(new ProcessStartInfo("xdotool", "key --window " + box.Groups[1].Value + " Return") { UseShellExecute = false, RedirectStandardError = true }).WaitForExit();
+				Assert.True(client.Process.WaitForExit(20000));
+			}
+		}
+
+		[Fact]
+		public void TheHomePageShowsTheCompanyItsScoresTheTickingDateAndTheToDoList()
+		{
+			SetCompany("A0447", "21,18,15,12");
+			using (ClientProcess client = LogIn("company", "company1"))
+			{
+				Assert.Equal("done", Result(client, "MenuItemSelect", "switch_home"));
+				Assert.Equal("done", Result(client, "WebPage_Load"));
+				Assert.Contains("script SetCompanyInfo('上海明远进出口有限公司', 'CN', '", client.Trace);
+				Assert.Contains("script SetCompanyScore('21', '18', '15', '12')", client.Trace);
+				Assert.Contains("script ShowToDoList('<span>1.", client.Trace);
+				// The simulated date starts at the login's start time (the server's now) and ticks each second.
+				string date = @"script SetDateTime\('\d" + DateTime.Now.ToString("yyyyMMdd") + @"(\d{6})'\)";
+				Assert.True(SpinWait.SpinUntil(() => Regex.Matches(client.Trace, date).Count >= 3, 10000));
+				MatchCollection ticks = Regex.Matches(client.Trace, date);
+				Assert.NotEqual(ticks[0].Groups[1].Value, ticks[2].Groups[1].Value);
+			}
+		}
+
+		[Fact]
+		public void TheMapsGiveTheCountriesAndBuildingsOpenWebSitesAndDialogs()
+		{
+			using (ClientProcess client = LogIn("company", "company1"))
+			{
+				Result(client, "MenuItemSelect", "switch_worldmap");
+				string countries = Result(client, "GetCountryInfo");
+				Assert.Contains("<B0201>CN</B0201>", countries);
+				Assert.Contains("<B0201>US</B0201>", countries);
+
+				Result(client, "MenuItemSelect", "switch_citymap");
+				Assert.Equal("= 中国银行上海市分行", Result(client, "GetBuildingName", "08", "1"));
+				Assert.Equal("= 上海海关", Result(client, "GetBuildingName", "13", "1"));
+				Assert.Equal("done", Result(client, "CallWebsite", "08", "1"));
+				Assert.Contains("/company/08/I08/index.aspx?databasename=", Opened(client));
+
+				// Bank task 0 opens the account dialog (table of notes/jobs.md §2.1); its Exit closes it.
+				int mark = client.Trace.Length;
+				client.Call("CallTask", "08", "1", "0");
+				Assert.True(client.WaitFor("html-bank-openaccount.htm", 30, mark));
+				client.Call("Exit");
+				Assert.True(client.WaitFor("result CallTask done", 30, mark));
+				mark = client.Trace.Length;
+				client.Call("CallTask", "15", "1", "1");
+				Assert.True(client.WaitFor("navigate ", 30, mark));
+				Assert.Contains("html-Advertising", client.Trace.Substring(mark), StringComparison.OrdinalIgnoreCase);
+			}
+		}
+
+		[Fact]
+		public void ForACompanyNotYetRegisteredATaskGivesTheClientsPrompt()
+		{
+			SetCompany("A0445", 0);
+			using (ClientProcess client = LogIn("company", "company1"))
+			{
+				Result(client, "MenuItemSelect", "switch_citymap");
+				int mark = client.Trace.Length;
+				client.Call("CallTask", "08", "1", "0");
+				Assert.True(client.WaitFor("html-SimMessage.html", 30, mark));
+				Assert.Equal("done", Result(client, "OnLoad"));
+				// The prompt (X01 X1/100) is the page panel's text of the element "content".
+				Assert.True(SpinWait.SpinUntil(() => X("-root -tree").Contains("公司尚未注册"), 10000));
+				client.Call("Exit");
+				Assert.True(client.WaitFor("result CallTask done", 30, mark));
+				Assert.DoesNotContain("html-bank-openaccount.htm", client.Trace);
+			}
+		}
+	}
+}
