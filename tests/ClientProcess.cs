@@ -49,6 +49,13 @@ namespace Sydelia.Tests
 				Directory.CreateDirectory(Folder);
 				foreach (string file in Directory.GetFiles(InstallFolder))
 					File.Copy(file, Path.Combine(Folder, Path.GetFileName(file)));
+				// The resource folders (the views) beside the program.
+				foreach (string folder in Directory.GetDirectories(InstallFolder))
+				{
+					Directory.CreateDirectory(Path.Combine(Folder, Path.GetFileName(folder)));
+					foreach (string file in Directory.GetFiles(folder))
+						File.Copy(file, Path.Combine(Folder, Path.GetFileName(folder), Path.GetFileName(file)));
+				}
 			}
 			trace = Path.Combine(Folder, "trace-" + Guid.NewGuid().ToString("N") + ".txt");
 			File.WriteAllText(trace, "");

@@ -58,13 +58,6 @@ namespace Sydelia.Tests
 		ClientProcess LogIn(string user, string password)
 		{
 			ClientProcess client = new ClientProcess("/launcher", "-pocibmainweburl", http.BaseUrl + "login.aspx", "-pocibbaikeurl", http.BaseUrl + "baike");
-			// The resource folders (the views) beside the program.
-			foreach (string folder in Directory.GetDirectories(ClientProcess.InstallFolder))
-			{
-				Directory.CreateDirectory(Path.Combine(client.Folder, Path.GetFileName(folder)));
-				foreach (string file in Directory.GetFiles(folder))
-					File.Copy(file, Path.Combine(client.Folder, Path.GetFileName(folder), Path.GetFileName(file)), true);
-			}
 			Assert.True(client.WaitFor("html-login.html"));
 			client.Call("WebPage_Load");
 			Assert.True(client.WaitFor("result WebPage_Load done"));
