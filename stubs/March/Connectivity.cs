@@ -8,11 +8,7 @@ namespace Sydelia.March
 		{
 			None,
 			Http,
-			Socks4,
-			// The names LoginForm shows the proxy type by; the codes it gives them (2, 1) are the
-			// ones LoginManager.SaveProxySettings reads back as Http and Socks4.
-			Socks5 = Http,
-			Socks = Socks4
+			Socks4
 		}
 
 		private ProxyTypes proxyType;
