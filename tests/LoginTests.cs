@@ -1,8 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Runtime.InteropServices;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -15,39 +13,9 @@ namespace Sydelia.Tests
 	// Logging in, staying connected, reconnecting and exiting: the client run as its users run it
 	// (ClientProcess), driven through its pages' calls, against the stand-in login server,
 	// simulation server and proxy (stubs/Server, accounts.xml), started here. Needs an X display.
-	public class LoginTests : IDisposable
+	public class LoginTests : StandInServers
 	{
-		readonly HttpServer http = new HttpServer(0, Path.Combine(Path.GetDirectoryName(ClientProcess.InstallFolder), "../stubs/Server/site"));
-		readonly SimServer sim;
 		readonly Proxy proxy = new Proxy(0);
-
-		public LoginTests()
-		{
-			TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-			free.Start();
-			int port = ((IPEndPoint)free.LocalEndpoint).Port;
-			free.Stop();
-			sim = new SimServer(port, new Accounts(Path.Combine(Path.GetDirectoryName(typeof(SimServer).Assembly.Location), "accounts.xml")));
-			sim.SiteUrl = http.BaseUrl;
-			http.Sim = sim;
-			http.Start();
-		}
-
-		public void Dispose()
-		{
-			sim.Control("stop");
-			http.Stop();
-		}
-
-		// Starts the client as the launcher does and loads its login page.
-		ClientProcess Start(ClientProcess earlier = null)
-		{
-			ClientProcess client = new ClientProcess(earlier, "/launcher", "-pocibmainweburl", http.BaseUrl + "login.aspx", "-pocibbaikeurl", http.BaseUrl + "baike");
-			Assert.True(client.WaitFor("html-login.html"));
-			client.Call("WebPage_Load");
-			Assert.True(client.WaitFor("result WebPage_Load done"));
-			return client;
-		}
 
 		static bool Until(Func<bool> condition, int seconds = 30)
 		{

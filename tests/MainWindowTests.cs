@@ -2,8 +2,6 @@ using System;
 using System.Data.Common;
 using System.Diagnostics;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Text.RegularExpressions;
 using System.Threading;
 using System.Xml;
@@ -15,28 +13,8 @@ namespace Sydelia.Tests
 	// The company's main window and its screens (toolbar choices, home page, world and city maps),
 	// reached as a user does: the client started as the launcher starts it, the company logged in
 	// through the login page, its data synced from the stand-in servers (stubs/Server). Needs an X display.
-	public class MainWindowTests : IDisposable
+	public class MainWindowTests : StandInServers
 	{
-		readonly HttpServer http = new HttpServer(0, Path.Combine(Path.GetDirectoryName(ClientProcess.InstallFolder), "../stubs/Server/site"));
-		readonly SimServer sim;
-
-		public MainWindowTests()
-		{
-			TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-			free.Start();
-			int port = ((IPEndPoint)free.LocalEndpoint).Port;
-			free.Stop();
-			sim = new SimServer(port, new Accounts(Path.Combine(Path.GetDirectoryName(typeof(SimServer).Assembly.Location), "accounts.xml")));
-			sim.SiteUrl = http.BaseUrl;
-			http.Sim = sim;
-			http.Start();
-		}
-
-		public void Dispose()
-		{
-			sim.Control("stop");
-			http.Stop();
-		}
 
 		// Sets a column of the company's row (A04) among the server's rows that the sync hands out.
 		void SetCompany(string column, object value)
@@ -57,10 +35,7 @@ namespace Sydelia.Tests
 		// is a script that writes each address it is given into opened.txt.
 		ClientProcess LogIn(string user, string password)
 		{
-			ClientProcess client = new ClientProcess("/launcher", "-pocibmainweburl", http.BaseUrl + "login.aspx", "-pocibbaikeurl", http.BaseUrl + "baike");
-			Assert.True(client.WaitFor("html-login.html"));
-			client.Call("WebPage_Load");
-			Assert.True(client.WaitFor("result WebPage_Load done"));
+			ClientProcess client = Start();
 			client.Call("StartLogin", user, password, "0", "");
 			Assert.True(client.WaitFor("html-toptoolbar.html", 90));
 

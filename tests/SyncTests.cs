@@ -3,8 +3,6 @@ using System.Data;
 using System.Data.Common;
 using System.Diagnostics;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Runtime.InteropServices;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Threading;
@@ -18,36 +16,13 @@ namespace Sydelia.Tests
 	// The data sync after a company login (Common/SyncDatabase.cs, Main/SyncDataForm.cs) against the
 	// stand-in simulation server's rows (stubs/Server/SyncData.cs, syncdata.sql), started here; the
 	// client run as its users run it (ClientProcess). Needs an X display.
-	public class SyncTests : IDisposable
+	public class SyncTests : StandInServers
 	{
 		static readonly string[] Tables = { "A04", "A08", "A09", "A10", "A11", "M00", "M01", "M02", "C02", "B04", "R01", "B11", "B02" };
-		readonly HttpServer http = new HttpServer(0, Path.Combine(Path.GetDirectoryName(ClientProcess.InstallFolder), "../stubs/Server/site"));
-		readonly SimServer sim;
-
-		public SyncTests()
-		{
-			TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-			free.Start();
-			int port = ((IPEndPoint)free.LocalEndpoint).Port;
-			free.Stop();
-			sim = new SimServer(port, new Accounts(Path.Combine(Path.GetDirectoryName(typeof(SimServer).Assembly.Location), "accounts.xml")));
-			sim.SiteUrl = http.BaseUrl;
-			http.Sim = sim;
-			http.Start();
-		}
-
-		public void Dispose()
-		{
-			sim.Control("stop");
-			http.Stop();
-		}
 
 		ClientProcess LogIn(ClientProcess earlier = null)
 		{
-			ClientProcess client = new ClientProcess(earlier, "/launcher", "-pocibmainweburl", http.BaseUrl + "login.aspx", "-pocibbaikeurl", http.BaseUrl + "baike");
-			Assert.True(client.WaitFor("html-login.html"));
-			client.Call("WebPage_Load");
-			Assert.True(client.WaitFor("result WebPage_Load done"));
+			ClientProcess client = Start(earlier);
 			client.Call("StartLogin", "company", "company1", "0", "");
 			return client;
 		}
