@@ -17,37 +17,7 @@ namespace Sydelia.Tests
 	{
 		readonly Proxy proxy = new Proxy(0);
 
-		static bool Until(Func<bool> condition, int seconds = 30)
-		{
-			for (DateTime end = DateTime.Now.AddSeconds(seconds); DateTime.Now < end; Thread.Sleep(200))
-				if (condition()) return true;
-			return false;
-		}
-
 		bool Logged(string line) { return Until(() => sim.Log.Contains(line)); }
-
-		// Waits for the client's message window, copies its text with the page's copy button, closes it.
-		static string Alert(ClientProcess client, int from)
-		{
-			Assert.True(client.WaitFor("html-alert.html", 30, from));
-			client.Call("WebPage_Copy");
-			Assert.True(client.WaitFor("result WebPage_Copy done", 30, from));
-			string text = null;
-			Thread reader = new Thread(() => text = Clipboard.GetText());
-			reader.SetApartmentState(ApartmentState.STA);
-			reader.Start();
-			reader.Join();
-			client.Call("WebPage_Ok");
-			return text;
-		}
-
-		static string X(string arguments)
-		{
-			Process xwininfo = Process.Start(new ProcessStartInfo("xwininfo", arguments) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
-			return xwininfo.StandardOutput.ReadToEnd();
-		}
-
-		static bool Shown(string title) { return X("-name \"" + title + "\"").Contains("IsViewable"); }
 
 		[DllImport("libX11.so.6")] static extern IntPtr XOpenDisplay(IntPtr name);
 		[DllImport("libX11.so.6")] static extern IntPtr XInternAtom(IntPtr display, string name, bool onlyIfExists);

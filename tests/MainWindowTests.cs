@@ -15,64 +15,6 @@ namespace Sydelia.Tests
 	// through the login page, its data synced from the stand-in servers (stubs/Server). Needs an X display.
 	public class MainWindowTests : StandInServers
 	{
-
-		// Sets a column of the company's row (A04) among the server's rows that the sync hands out.
-		void SetCompany(string column, object value)
-		{
-			DbConnection db = sim.Sync.Db;
-			lock (db)
-				using (DbCommand update = db.CreateCommand())
-				{
-					update.CommandText = "UPDATE A04 SET " + column + " = ? WHERE A0401 = 'C0001'";
-					DbParameter parameter = update.CreateParameter();
-					parameter.Value = value;
-					update.Parameters.Add(parameter);
-					Assert.Equal(1, update.ExecuteNonQuery());
-				}
-		}
-
-		// Logs the company in; the main window opens once its data is synced. The external browser
-		// is a script that writes each address it is given into opened.txt.
-		ClientProcess LogIn(string user, string password)
-		{
-			ClientProcess client = Start();
-			client.Call("StartLogin", user, password, "0", "");
-			Assert.True(client.WaitFor("html-toptoolbar.html", 90));
-
-			string browser = Path.Combine(client.Folder, "browser.sh");
-			File.WriteAllText(browser, "#!/bin/sh\necho \"$@\" >> \"" + Path.Combine(client.Folder, "opened.txt") + "\"\n");
-			Process.Start("chmod", "+x " + browser).WaitForExit();
-			string config = Path.Combine(client.Folder, "SYRANORClient.exe.config");
-			XmlDocument settings = new XmlDocument();
-			settings.Load(config);
-			((XmlElement)settings.SelectSingleNode("//appSettings/add[@key='IEPatch']")).SetAttribute("value", browser);
-			settings.Save(config);
-			return client;
-		}
-
-		// Calls a page method and waits for its result line (after the trace's current end).
-		static string Result(ClientProcess client, string method, params string[] args)
-		{
-			int mark = client.Trace.Length;
-			client.Call(method, args);
-			Assert.True(client.WaitFor("result " + method + " ", 30, mark));
-			return Regex.Match(client.Trace.Substring(mark), "result " + method + " (.*)").Groups[1].Value;
-		}
-
-		static string Opened(ClientProcess client)
-		{
-			string file = Path.Combine(client.Folder, "opened.txt");
-			for (int i = 0; i < 100 && !File.Exists(file); i++) Thread.Sleep(100);
-			Thread.Sleep(300);
-			return File.Exists(file) ? File.ReadAllText(file) : "";
-		}
-
-		static string X(string arguments)
-		{
-			Process xwininfo = Process.Start(new ProcessStartInfo("xwininfo", arguments) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
-			return xwininfo.StandardOutput.ReadToEnd();
-		}
-
 		[Fact]
 		public void EachToolbarChoiceOpensItsScreenAndExitAsksAndCloses()
 		{

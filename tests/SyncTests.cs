@@ -27,51 +27,6 @@ namespace Sydelia.Tests
 			return client;
 		}
 
-		static object Scalar(DbConnection db, string sql, params object[] values)
-		{
-			using (DbCommand command = db.CreateCommand())
-			{
-				command.CommandText = sql;
-				foreach (object value in values)
-				{
-					DbParameter parameter = command.CreateParameter();
-					parameter.Value = value;
-					command.Parameters.Add(parameter);
-				}
-				return command.ExecuteScalar();
-			}
-		}
-
-		// The client's local database (POCIBClient.dat), opened as the server's is.
-		DbConnection Local(ClientProcess client)
-		{
-			DbConnection db = (DbConnection)Activator.CreateInstance(sim.Sync.Db.GetType(), "Data Source=" + Path.Combine(client.Folder, "POCIBClient.dat"));
-			db.Open();
-			return db;
-		}
-
-		// The message window's text (copied with its copy button); closing it ends the client.
-		static string Alert(ClientProcess client)
-		{
-			Assert.True(client.WaitFor("html-alert.html", 90));
-			client.Call("WebPage_Copy");
-			Assert.True(client.WaitFor("result WebPage_Copy done"));
-			string text = null;
-			Thread reader = new Thread(() => text = Clipboard.GetText());
-			reader.SetApartmentState(ApartmentState.STA);
-			reader.Start();
-			reader.Join();
-			client.Call("WebPage_Ok");
-			Assert.True(client.Process.WaitForExit(20000));
-			return text;
-		}
-
-		static bool Shown(string title)
-		{
-			Process xwininfo = Process.Start(new ProcessStartInfo("xwininfo", "-name \"" + title + "\"") { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
-			return xwininfo.StandardOutput.ReadToEnd().Contains("IsViewable");
-		}
-
 		[DllImport("libz.so.1")]
 		static extern int uncompress(byte[] dest, ref int destLength, byte[] source, int sourceLength);
 
@@ -127,7 +82,8 @@ namespace Sydelia.Tests
 				using (DbConnection local = Local(first))
 				{
 					foreach (string table in Tables)
-						Assert.Equal(Scalar(sim.Sync.Db, "SELECT COUNT(*) FROM " + table), Scalar(local, "SELECT COUNT(*) FROM " + table));
+						Assert.Equal(Scalar(sim.Sync.Db, "SELECT COUNT(*) FROM " + table + (table[0] == 'B' ? "" : " WHERE " + table + "01 <> 'C0101'")),
+							Scalar(local, "SELECT COUNT(*) FROM " + table));
 					Assert.Equal("上海明远进出口有限公司", Scalar(local, "SELECT A0438 FROM A04 WHERE A0401 = ?", "C0001"));
 				}
 				first.Process.Kill();
@@ -168,7 +124,9 @@ namespace Sydelia.Tests
 				// The sync window waits for the table's answer (60 s at most), then gives up.
 				if (mute)
 					Assert.True(SpinWait.SpinUntil(() => Shown("数据同步"), 30000));
-				Assert.Contains("由于网络原因您的操作没有成功，请检查您的网络环境后登录系统重新操作!", Alert(client));
+				Assert.Contains("由于网络原因您的操作没有成功，请检查您的网络环境后登录系统重新操作!", Alert(client, 0, 90));
+				// Closing the message window ends the client.
+				Assert.True(client.Process.WaitForExit(20000));
 				Assert.DoesNotContain("html-toptoolbar.html", client.Trace);
 				using (DbConnection local = Local(client))
 				{

@@ -2,7 +2,8 @@
 // ActiveX wrapper) and SHDocVw (its type library). Mono's AxHost cannot host anything, so the
 // control is a plain Control with the members the client uses. There is no renderer: a navigation
 // records the address, starts a fresh mshtml document and raises BeforeNavigate2 and
-// DocumentComplete. In place of the page the control shows a page panel: the address, a button
+// DocumentComplete. A page on a web server (http://) is fetched, and its text shown with the address
+// (the trace gets "page <address> <text>"). In place of the page the control shows a page panel: the address, a button
 // for each method of the host's window.external object (a box for each argument), the page's
 // elements with their values (editable) and the scripts run; so a person can do, from the
 // running program, what the page would have done.
@@ -16,6 +17,8 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Globalization;
 using System.IO;
+using System.Net;
+using System.Text;
 using System.Reflection;
 using System.Windows.Forms;
 using Interop.MSHTMLHost;
@@ -54,6 +57,7 @@ namespace AxSHDocVw
         private readonly Dictionary<string, string> results = new Dictionary<string, string>();
         private HTMLDocumentClass document;
         private string address = "";
+        private string pageText = "";
         private IOleClientSite site;
         private bool pending;
         private object shownExternal;
@@ -133,11 +137,39 @@ namespace AxSHDocVw
         {
             if (BeforeNavigate2 != null) BeforeNavigate2(this, new DWebBrowserEvents2_BeforeNavigate2Event());
             address = url;
+            pageText = "";
             Trace("navigate " + url);
             document = new HTMLDocumentClass("", new List<string>(), Changed);
+            if (url.StartsWith("http://", StringComparison.OrdinalIgnoreCase)) Fetch(url, document);
             ReadyState = tagREADYSTATE.READYSTATE_COMPLETE;
             Changed();
             if (DocumentComplete != null) DocumentComplete(this, new DWebBrowserEvents2_DocumentCompleteEvent());
+        }
+
+        /// <summary>Fetches a web page's text for the page panel, unless another page has been loaded meanwhile.</summary>
+        private void Fetch(string url, HTMLDocumentClass loading)
+        {
+            System.Threading.ThreadPool.QueueUserWorkItem(delegate
+            {
+                string text;
+                try
+                {
+                    using (WebClient client = new WebClient())
+                    {
+                        client.Encoding = Encoding.UTF8;
+                        text = client.DownloadString(url);
+                    }
+                }
+                catch (WebException e)
+                {
+                    text = e.Message;
+                }
+                if (loading != document) return;
+                pageText = text;
+                shownDocument = null;
+                Trace("page " + url + " " + text.Replace("\r", ""));
+                Changed();
+            });
         }
 
         /// <summary>
@@ -197,6 +229,17 @@ namespace AxSHDocVw
             right = 0;
             Put(NewLabel("pagePanelAddress", address));
             NextRow();
+            if (pageText != "")
+            {
+                TextBox text = NewBox("pagePanelText", pageText, Math.Max(400, page.ClientSize.Width - 8 - SystemInformation.VerticalScrollBarWidth));
+                text.Multiline = true;
+                text.ReadOnly = true;
+                text.ScrollBars = ScrollBars.Vertical;
+                Put(text);
+                text.Height = 120;
+                y += 97;
+                NextRow();
+            }
 
             if (external != null)
             {

@@ -75,11 +75,11 @@ namespace Sydelia.StandInServer
 				try
 				{
 					NetworkStream stream = client.GetStream();
-					string method, path;
-					byte[] body = ReadRequest(stream, out method, out path);
+					string method, path, query;
+					byte[] body = ReadRequest(stream, out method, out path, out query);
 
 					string contentType = "text/xml; charset=utf-8";
-					byte[] reply = Route(method, path, body, ref contentType);
+					byte[] reply = Route(method, path, query, body, ref contentType);
 					string status = reply == null ? "404 Not Found" : "200 OK";
 					if (reply == null)
 					{
@@ -99,12 +99,13 @@ namespace Sydelia.StandInServer
 		}
 
 		// Reads the request line, the headers and a body of Content-Length bytes. The path comes
-		// back unescaped and without its query.
-		private static byte[] ReadRequest(Stream stream, out string method, out string path)
+		// back unescaped and without its query; the query (after '?') as it was sent.
+		private static byte[] ReadRequest(Stream stream, out string method, out string path, out string query)
 		{
 			string[] requestLine = ReadLine(stream).Split(' ');
 			method = requestLine[0].ToUpper();
 			path = Uri.UnescapeDataString(requestLine[1].Split('?')[0]);
+			query = requestLine[1].IndexOf('?') < 0 ? "" : requestLine[1].Substring(requestLine[1].IndexOf('?') + 1);
 			int length = 0;
 			string line;
 			while ((line = ReadLine(stream)) != "")
@@ -138,7 +139,7 @@ namespace Sydelia.StandInServer
 		}
 
 		// The routes: one branch for each kind of request. Returns null for 404.
-		private byte[] Route(string method, string path, byte[] body, ref string contentType)
+		private byte[] Route(string method, string path, string query, byte[] body, ref string contentType)
 		{
 			// The site address that the launcher's address prompt probes and the client logs in
 			// at: GET gives the update server's and the help site's addresses with the marker.
@@ -159,6 +160,11 @@ namespace Sydelia.StandInServer
 				contentType = "text/plain; charset=utf-8";
 				return Encoding.UTF8.GetBytes(Sim.Control(path.Substring(5)) + "\n");
 			}
+
+			// The simulation's web pages that the client's forms host (SimServer.Page).
+			byte[] page = Sim != null ? Sim.Page(method, path, query, body, ref contentType) : null;
+			if (page != null)
+				return page;
 
 			// The update servers: manifest.xml, the packages and test.zip.
 			byte[] update = method == "GET" ? updateSite.Get(path) : null;

@@ -10,6 +10,9 @@
 //   stop       takes no more sessions and closes all: the server is down
 using System;
 using System.Collections;
+using System.Data;
+using System.Data.Common;
+using System.Globalization;
 using System.Net;
 using System.Xml;
 using Sydelia.March;
@@ -18,7 +21,7 @@ using Sydelia.March.Server;
 
 namespace Sydelia.StandInServer
 {
-	public class SimServer
+	public partial class SimServer
 	{
 		private SessionListener listener;
 		// Session -> the account it logged in with.
@@ -115,8 +118,62 @@ namespace Sydelia.StandInServer
 					reply.String2 = account.GetAttribute("user");
 					return reply;
 			}
-			Write("no answer for " + message.Id);
-			return null;
+			reply = AnswerCompany(session, message, account) ?? AnswerBusiness(session, message, account)
+				?? AnswerDocuments(session, message, account) ?? AnswerBank(session, message, account)
+				?? AnswerTrade(session, message, account) ?? AnswerMarket(session, message, account)
+				?? AnswerTeacher(session, message, account) ?? AnswerCommunication(session, message, account);
+			if (reply == null)
+				Write("no answer for " + message.Id);
+			return reply;
+		}
+
+		// The web page at the path (the query as given, still escaped), or null for none: the remote
+		// pages that the client's forms host (HttpServer.Route).
+		public byte[] Page(string method, string path, string query, byte[] body, ref string contentType)
+		{
+			return PageCompany(method, path, query, body, ref contentType) ?? PageBusiness(method, path, query, body, ref contentType)
+				?? PageTeacher(method, path, query, body, ref contentType) ?? PageCommunication(method, path, query, body, ref contentType);
+		}
+
+		// The time that a changed row gets in its sync column, newer than every row the client holds.
+		public static string Now
+		{
+			get { return DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture); }
+		}
+
+		// The rows of a query on the server's data (Sync.Db); the values are the parameters @0, @1, ...
+		public DataTable Rows(string sql, params object[] values)
+		{
+			lock (Sync.Db)
+				using (DbCommand command = Command(sql, values))
+				using (DbDataReader reader = command.ExecuteReader())
+				{
+					DataTable rows = new DataTable();
+					rows.Load(reader);
+					return rows;
+				}
+		}
+
+		// Runs a statement on the server's data; gives the number of rows it changed.
+		public int Execute(string sql, params object[] values)
+		{
+			lock (Sync.Db)
+				using (DbCommand command = Command(sql, values))
+					return command.ExecuteNonQuery();
+		}
+
+		private DbCommand Command(string sql, object[] values)
+		{
+			DbCommand command = Sync.Db.CreateCommand();
+			command.CommandText = sql;
+			for (int i = 0; i < values.Length; i++)
+			{
+				DbParameter parameter = command.CreateParameter();
+				parameter.ParameterName = "@" + i;
+				parameter.Value = values[i] ?? DBNull.Value;
+				command.Parameters.Add(parameter);
+			}
+			return command;
 		}
 
 		public string Control(string command)

@@ -11,7 +11,7 @@
 //                   deletes its rows of the table and takes all of them
 //   Int0 1          an error (String0 says which)
 // The rows are in the client's own schema (003_SydeliaSimTradeV4Client/db/schema.sql, copied beside
-// the program) filled from syncdata.sql, in an in-memory SQLite database (Db; the other requests'
+// the program) filled from syncdata.sql and then each area's syncdata-<area>.sql, in an in-memory SQLite database (Db; the other requests'
 // answers may write to it). A table holds the rows whose {T}01 is the account id, but A04 (the
 // account's row and the institutions, A0402 > 2) and B02, B04, B11 (shared). Each column has the
 // CLR type the client's Jet stand-in gives it (stubs/OleDb), so the client can copy ItemArray.
@@ -24,6 +24,7 @@ using System.Data.Common;
 using System.Globalization;
 using System.IO;
 using System.IO.Compression;
+using System.Linq;
 using System.Runtime.Serialization.Formatters.Binary;
 using Mono.Data.Sqlite;
 using Sydelia.March.Message.Binary;
@@ -43,7 +44,9 @@ namespace Sydelia.StandInServer
 		{
 			string folder = Path.GetDirectoryName(typeof(SyncData).Assembly.Location);
 			Db.Open();
-			foreach (string file in new string[] { "schema.sql", "syncdata.sql" })
+			string[] areas = Directory.GetFiles(folder, "syncdata-*.sql");
+			Array.Sort(areas, StringComparer.Ordinal);
+			foreach (string file in new string[] { "schema.sql", "syncdata.sql" }.Concat(areas))
 			{
 				using (SqliteCommand command = new SqliteCommand(File.ReadAllText(Path.Combine(folder, file)), (SqliteConnection)Db))
 					command.ExecuteNonQuery();

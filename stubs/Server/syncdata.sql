@@ -1,6 +1,7 @@
 -- The simulation server's rows for the data sync (SyncData.cs), in the client's schema
 -- (003_SydeliaSimTradeV4Client/db/schema.sql): the company account C0001 (accounts.xml) with its bank accounts,
--- ledger, stock, businesses, documents, budgets and mail; the institutions of its city map (A04, A0402 > 3, A0442
+-- ledger, stock, businesses, documents, budgets and mail, and its partner C0101 (ABC Trading Inc., the account
+-- partner); the institutions of its city map (A04, A0402 > 3, A0442
 -- the building's number on the map) and the shared goods, exchange rates and world map places. Every row has its
 -- sync time (the table's sync column), which the client's newest time is compared with. No loans (A10): that table
 -- syncs as "nothing newer".
@@ -13,6 +14,12 @@ INSERT INTO A04 (A0401, A0402, A0403, A0404, A0405, A0406, A0407, A0408, A0409, 
  'SHANGHAI MINGYUAN IMP. & EXP. CO., LTD.','上海市浦东新区世纪大道100号','100 CENTURY AVENUE, PUDONG, SHANGHAI, CHINA',
  'mingyuan@example.com','200120','有限责任公司','01.gif','C0001','62170001000100010001','RMB','CN',
  1000000,0.1,0,0,1000000,'上海明远进出口有限公司','李明','2024-03-01 09:00:00','','1',1,'85,70,60,90');
+INSERT INTO A04 (A0401, A0402, A0403, A0404, A0405, A0406, A0407, A0408, A0409, A0410, A0411, A0413, A0414, A0415,
+  A0418, A0422, A0425, A0426, A0430, A0431, A0432, A0435, A0437, A0438, A0439, A0440, A0442, A0443, A0445, A0447) VALUES
+('C0101',2,'US-EIN-12-3456789','John Smith','+1-212-5550101','+1-212-5550102','ABC Trading Inc.',
+ 'ABC TRADING INC.','美国纽约第五大道350号','350 FIFTH AVENUE, NEW YORK, NY, USA',
+ 'abc@example.com','10118','Corporation','02.gif','C0101','US0001000100010001','USD','US',
+ 500000,0.1,0,0,500000,'ABC Trading Inc.','John Smith','2024-03-01 09:00:00','','1',1,'80,75,70,85');
 INSERT INTO A04 (A0401, A0402, A0407, A0408, A0409, A0422, A0425, A0426, A0440, A0442) VALUES
 ('I04',4,'中国人民保险公司上海分公司','PICC SHANGHAI BRANCH','上海市中山东一路23号','','RMB','CN','2024-02-01 08:00:00','1'),
 ('I05',5,'国家外汇管理局上海市分局','SAFE SHANGHAI BRANCH','上海市陆家嘴东路181号','','RMB','CN','2024-02-01 08:00:00','1'),
@@ -31,6 +38,7 @@ INSERT INTO A04 (A0401, A0402, A0407, A0408, A0409, A0422, A0425, A0426, A0440, 
 
 -- A08: bank accounts (number, currency, balance).
 INSERT INTO A08 (A0801, A0802, A0803, A0804, A0806R) VALUES
+('C0101','US0001000100010001','USD',500000,'2024-03-01 09:00:00'),
 ('C0001','62170001000100010001','RMB',1000000,'2024-03-01 09:00:00'),
 ('C0001','62170001000100010002','USD',50000,'2024-03-01 09:00:00');
 

@@ -1,0 +1,25 @@
+// Stand-in for the simulation server's answers to the business centre (BusinessCenterWebCtrl,
+// AddBusinessWeb), the businesses' mail (MailClientUI) and budgets (YuSuanWebCrtl); the L/C query page
+// ChaXun/ChaXun.aspx. A part of SimServer (SimServer.cs), which hands it each message of a logged-in
+// session.
+using System.Xml;
+using Sydelia.March;
+using Sydelia.March.Message.Binary;
+
+namespace Sydelia.StandInServer
+{
+	public partial class SimServer
+	{
+		// The reply to a message of this area, or null when it is not one of its own.
+		private CommonMessage AnswerBusiness(ISession session, CommonMessage message, XmlElement account)
+		{
+			return null;
+		}
+
+		// A page of this area (SimServer.Page), or null.
+		private byte[] PageBusiness(string method, string path, string query, byte[] body, ref string contentType)
+		{
+			return null;
+		}
+	}
+}
