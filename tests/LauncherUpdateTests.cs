@@ -82,7 +82,7 @@ class Client {
 
 		// The installed starter and launcher (out/) copied into the test's folder, with settings that
 		// point at the stand-in server.
-		void Install()
+		void Install(HttpServer site = null)
 		{
 			foreach (string file in Directory.GetFiles(Out))
 				File.Copy(file, Path.Combine(root, Path.GetFileName(file)));
@@ -90,7 +90,7 @@ class Client {
 			foreach (string file in Directory.GetFiles(installed, "*.dll").Concat(Directory.GetFiles(installed, "lib*.so")).Concat(Directory.GetFiles(installed, "Launcher.exe*")))
 				File.Copy(file, Path.Combine(main, Path.GetFileName(file)));
 			string config = Path.Combine(main, "Launcher.exe.config");
-			File.WriteAllText(config, File.ReadAllText(config).Replace("127.0.0.1:8765", "127.0.0.1:" + server.Port));
+			File.WriteAllText(config, File.ReadAllText(config).Replace("127.0.0.1:8765", "127.0.0.1:" + (site ?? server).Port));
 		}
 
 		static void Compile(string source, string exe)
@@ -192,6 +192,48 @@ class Client {
 			for (int i = 0; i < 150 && !File.Exists(args); i++)
 				Thread.Sleep(200);
 			Assert.Equal("/launcher|a|-pocibmainweburl|" + server.BaseUrl + "login.aspx|-pocibbaikeurl|" + server.BaseUrl + "baike", File.ReadAllText(args));
+		}
+
+		[Fact]
+		public void ALargeChangedFileIsDownloadedWithItsProgressShownThenTheLauncherRestartsAndStartsTheClient()
+		{
+			byte[] large = new byte[4000000];
+			new Random(1).NextBytes(large);
+			File.WriteAllBytes(Path.Combine(root, "site", "update", "large.bin"), large);
+			HttpServer site = new HttpServer(0, Path.Combine(root, "site"));
+			site.Start();
+			try
+			{
+				Install(site);
+				File.WriteAllText(Path.Combine(main, "readme.txt"), "v2");
+				Compile(Client, Path.Combine(main, "SYRANORClient.exe"));
+				Process starter = Process.Start(new ProcessStartInfo("mono", "Starter.exe a") { WorkingDirectory = root, UseShellExecute = false, RedirectStandardError = true });
+
+				// The update site lists two servers: the launcher asks which one; a click on the first.
+				string choice = null;
+				for (int i = 0; i < 150 && string.IsNullOrEmpty(choice); i++, Thread.Sleep(200))
+					choice = System.Text.RegularExpressions.Regex.Match(StandInServers.X("-root -tree"), "(0x[0-9a-f]+) \"自动更新\"").Groups[1].Value;
+				Assert.NotEmpty(choice);
+				Process.Start(new ProcessStartInfo("xdotool", "mousemove --window " + choice + " 100 125 click 1") { UseShellExecute = false }).WaitForExit();
+
+				// The progress window is shown while the file comes in; then the starter restarts the launcher.
+				bool progress = false;
+				string args = Path.Combine(main, "args.txt");
+				for (int i = 0; i < 600 && !File.Exists(args); i++, Thread.Sleep(200))
+					progress |= StandInServers.X("-root -tree").Contains("\"正在检查更新\"");
+				Assert.True(progress);
+				Assert.True(File.Exists(args));
+				Assert.StartsWith("/launcher|a|-pocibmainweburl|", File.ReadAllText(args));
+				Assert.Equal(large, File.ReadAllBytes(Path.Combine(main, "large.bin")));
+				Assert.True(starter.WaitForExit(30000));
+				Assert.Equal(0, starter.ExitCode);
+				// Neither launcher run printed an exception (its error output is the starter's).
+				Assert.DoesNotContain("Exception", starter.StandardError.ReadToEnd());
+			}
+			finally
+			{
+				site.Stop();
+			}
 		}
 
 		[Fact]

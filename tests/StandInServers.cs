@@ -99,7 +99,7 @@ namespace Sydelia.Tests
 		}
 
 		/// <summary>What xwininfo tells of the X display's windows.</summary>
-		protected static string X(string arguments)
+		internal static string X(string arguments)
 		{
 			Process xwininfo = Process.Start(new ProcessStartInfo("xwininfo", arguments) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
 			return xwininfo.StandardOutput.ReadToEnd();

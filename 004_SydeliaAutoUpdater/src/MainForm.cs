@@ -49,14 +49,23 @@ namespace Sydelia.AutoUpdater
         private void UpdateProgressText(string text)
         {
             this.progressText = text;
-            this.pictureBoxProgress.Invalidate();
+            this.InvalidateProgress();
         }
 
         //当前进度数量
         private void UpdateProgressNumber(long current, long total)
         {
             progressNumber = total <= 0 ? 100 : (int)(100 * current / total);
-            this.pictureBoxProgress.Invalidate();
+            this.InvalidateProgress();
+        }
+
+        // The updater reports from its own thread; the progress is redrawn on the form's thread.
+        private void InvalidateProgress()
+        {
+            if (this.InvokeRequired)
+                this.BeginInvoke(new MethodInvoker(this.InvalidateProgress));
+            else
+                this.pictureBoxProgress.Invalidate();
         }
 
         private delegate ArrayList SelectDefaultUpdateServerEventHandler(SelectDefaultUpdateServerEventArgs e);
@@ -198,8 +207,15 @@ namespace Sydelia.AutoUpdater
             Exit(0);
         }
 
+        private delegate void ExitEventHandler(int exitCode);
         private void Exit(int exitCode)
         {
+            // Restart and RunApplication come from the updater's thread; the forms close on their own thread.
+            if (this.InvokeRequired)
+            {
+                this.Invoke(new ExitEventHandler(Exit), new object[] { exitCode });
+                return;
+            }
             System.Environment.ExitCode = exitCode;
             System.Windows.Forms.Application.Exit();
         }
