@@ -194,6 +194,17 @@ class Client {
 			Assert.Equal("/launcher|a|-pocibmainweburl|" + server.BaseUrl + "login.aspx|-pocibbaikeurl|" + server.BaseUrl + "baike", File.ReadAllText(args));
 		}
 
+		// What xwininfo or xdotool print on an X display.
+		static string X(string display, string program, string arguments)
+		{
+			ProcessStartInfo start = new ProcessStartInfo(program, arguments) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
+			start.EnvironmentVariables["DISPLAY"] = display;
+			Process process = Process.Start(start);
+			string output = process.StandardOutput.ReadToEnd();
+			process.WaitForExit();
+			return output;
+		}
+
 		[Fact]
 		public void ALargeChangedFileIsDownloadedWithItsProgressShownThenTheLauncherRestartsAndStartsTheClient()
 		{
@@ -202,25 +213,30 @@ class Client {
 			File.WriteAllBytes(Path.Combine(root, "site", "update", "large.bin"), large);
 			HttpServer site = new HttpServer(0, Path.Combine(root, "site"));
 			site.Start();
+			// A display of its own, so that the windows looked for are this launcher's.
+			Process xvfb = Process.Start(new ProcessStartInfo("Xvfb", "-displayfd 1 -screen 0 1024x768x24") { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
+			string display = ":" + xvfb.StandardOutput.ReadLine();
 			try
 			{
 				Install(site);
 				File.WriteAllText(Path.Combine(main, "readme.txt"), "v2");
 				Compile(Client, Path.Combine(main, "SYRANORClient.exe"));
-				Process starter = Process.Start(new ProcessStartInfo("mono", "Starter.exe a") { WorkingDirectory = root, UseShellExecute = false, RedirectStandardError = true });
+				ProcessStartInfo start = new ProcessStartInfo("mono", "Starter.exe a") { WorkingDirectory = root, UseShellExecute = false, RedirectStandardError = true };
+				start.EnvironmentVariables["DISPLAY"] = display;
+				Process starter = Process.Start(start);
 
 				// The update site lists two servers: the launcher asks which one; a click on the first.
 				string choice = null;
 				for (int i = 0; i < 150 && string.IsNullOrEmpty(choice); i++, Thread.Sleep(200))
-					choice = System.Text.RegularExpressions.Regex.Match(StandInServers.X("-root -tree"), "(0x[0-9a-f]+) \"自动更新\"").Groups[1].Value;
+					choice = System.Text.RegularExpressions.Regex.Match(X(display, "xwininfo", "-root -tree"), "(0x[0-9a-f]+) \"自动更新\"").Groups[1].Value;
 				Assert.NotEmpty(choice);
-				Process.Start(new ProcessStartInfo("xdotool", "mousemove --window " + choice + " 100 125 click 1") { UseShellExecute = false }).WaitForExit();
+				X(display, "xdotool", "mousemove --window " + choice + " 100 125 click 1");
 
 				// The progress window is shown while the file comes in; then the starter restarts the launcher.
 				bool progress = false;
 				string args = Path.Combine(main, "args.txt");
 				for (int i = 0; i < 600 && !File.Exists(args); i++, Thread.Sleep(200))
-					progress |= StandInServers.X("-root -tree").Contains("\"正在检查更新\"");
+					progress |= X(display, "xwininfo", "-root -tree").Contains("\"正在检查更新\"");
 				Assert.True(progress);
 				Assert.True(File.Exists(args));
 				Assert.StartsWith("/launcher|a|-pocibmainweburl|", File.ReadAllText(args));
@@ -232,6 +248,7 @@ class Client {
 			}
 			finally
 			{
+				xvfb.Kill();
 				site.Stop();
 			}
 		}

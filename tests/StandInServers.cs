@@ -99,7 +99,7 @@ namespace Sydelia.Tests
 		}
 
 		/// <summary>What xwininfo tells of the X display's windows.</summary>
-		internal static string X(string arguments)
+		protected static string X(string arguments)
 		{
 			Process xwininfo = Process.Start(new ProcessStartInfo("xwininfo", arguments) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
 			return xwininfo.StandardOutput.ReadToEnd();
@@ -107,17 +107,24 @@ namespace Sydelia.Tests
 
 		protected static bool Shown(string title) { return X("-name \"" + title + "\"").Contains("IsViewable"); }
 
+		static readonly object clipboard = new object();
+
 		/// <summary>Waits for the client's message window, copies its text with the page's copy button, closes it.</summary>
 		protected static string Alert(ClientProcess client, int from = 0, int seconds = 30)
 		{
 			Assert.True(client.WaitFor("html-alert.html", seconds, from));
-			client.Call("WebPage_Copy");
-			Assert.True(client.WaitFor("result WebPage_Copy done", 30, from));
 			string text = null;
-			Thread reader = new Thread(() => text = Clipboard.GetText());
-			reader.SetApartmentState(ApartmentState.STA);
-			reader.Start();
-			reader.Join();
+			// The X display's clipboard is one for all tests: one test at a time copies and reads it
+			// (and Mono's reads from parallel tests crash the run).
+			lock (clipboard)
+			{
+				client.Call("WebPage_Copy");
+				Assert.True(client.WaitFor("result WebPage_Copy done", 30, from));
+				Thread reader = new Thread(() => text = Clipboard.GetText());
+				reader.SetApartmentState(ApartmentState.STA);
+				reader.Start();
+				reader.Join();
+			}
 			client.Call("WebPage_Ok");
 			return text;
 		}

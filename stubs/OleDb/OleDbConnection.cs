@@ -1,5 +1,5 @@
 // Stand-in for the Jet OLE DB provider (Provider=Microsoft.Jet.OLEDB.4.0) behind System.Data.OleDb, which
-// Mono does not implement ("OleDb is not implemented"). Compiled into the client; a source type wins over
+// Mono does not implement ("OleDb is not implemented"). Compiled into the client and the logger; a source type wins over
 // the framework's (warning CS0436). Only the members the client uses, handing on to SQLite through
 // Mono.Data.Sqlite. The Jet SQL dialect is rewritten for SQLite in JetSql.cs.
 //
