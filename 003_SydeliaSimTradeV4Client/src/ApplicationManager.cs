@@ -175,16 +175,11 @@ namespace Sydelia.SimTradeV4.Client
 		}
 
 		/// <summary>
-		/// 打开百科（帮助网站）中关键字对应的页面：HelpUrl/关键字（URL 编码）。
+		/// 打开百科（帮助网站）中关键字对应的页面：HelpUrl/关键字.html（与 DocUrlHelp 及提示信息的帮助页相同）。
 		/// </summary>
 		public void OpenBaike(string keyword)
 		{
-			string helpUrl = this.commonSettings.HelpUrl;
-			if (!helpUrl.EndsWith("/") && !helpUrl.EndsWith("\\"))
-			{
-				helpUrl += "/";
-			}
-			this.OpenLink(helpUrl + Uri.EscapeDataString(keyword));
+			this.OpenLink(this.commonSettings.DocUrlHelp(keyword));
 		}
 
 		#region 主会话的事件处理

@@ -10,7 +10,11 @@
 // For tests, with BROWSER_STANDIN_TRACE naming a file, each navigation, script and call result is
 // written to that file, and each line put into that file + ".in" ("Method<TAB>arg1<TAB>arg2") is
 // called on the window.external of a shown browser whose page declares that method, as a click
-// on its button would.
+// on its button would. A line "Method@text<TAB>..." is taken only by a browser whose address holds
+// the text (so a dialog's call does not go to the window under it); the method is the one with as
+// many parameters as the line gives. A fetched page also offers the window.external methods that its
+// text calls (inherited ones too, e.g. Close) and its links: a button each, and a line naming a
+// link's text follows it.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -20,6 +24,7 @@ using System.IO;
 using System.Net;
 using System.Text;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using Interop.MSHTMLHost;
 using mshtml;
@@ -245,8 +250,17 @@ namespace AxSHDocVw
             {
                 Put(NewLabel(null, "window.external (" + external.GetType().Name + "):"));
                 NextRow();
-                foreach (MethodInfo method in external.GetType().GetMethods(BindingFlags.DeclaredOnly | BindingFlags.Public | BindingFlags.Instance))
-                    if (!method.IsSpecialName) PutMethod(external, method);
+                foreach (MethodInfo method in Methods(external)) PutMethod(external, method);
+            }
+            foreach (KeyValuePair<string, string> link in Links())
+            {
+                Button button = new Button();
+                button.Text = link.Key;
+                button.Width = Measure(link.Key) + 12;
+                string url = link.Value;
+                button.Click += delegate { Load(url); };
+                Put(button);
+                NextRow();
             }
 
             Put(NewLabel(null, "Elements:"));
@@ -341,12 +355,50 @@ namespace AxSHDocVw
             if (commands.Count == 0 || !Visible || host == null) return;
             host.GetExternal(out external);
             string[] parts = commands.Peek().Split('\t');
-            MethodInfo method = external == null ? null : external.GetType().GetMethod(parts[0], BindingFlags.DeclaredOnly | BindingFlags.Public | BindingFlags.Instance);
+            string[] name = parts[0].Split('@');
+            if (name.Length > 1 && address.IndexOf(name[1], StringComparison.OrdinalIgnoreCase) < 0) return;
+            List<MethodInfo> methods = external == null ? new List<MethodInfo>() : Methods(external);
+            MethodInfo method = methods.Find(m => m.Name == name[0] && m.GetParameters().Length == parts.Length - 1) ?? methods.Find(m => m.Name == name[0]);
+            string link;
+            if (method == null && Links().TryGetValue(name[0], out link))
+            {
+                commands.Dequeue();
+                Load(link);
+                return;
+            }
             if (method == null) return;
             commands.Dequeue();
             string[] texts = new string[parts.Length - 1];
             Array.Copy(parts, 1, texts, 0, texts.Length);
             Call(external, method, texts);
+        }
+
+        /// <summary>
+        /// The methods the page can call: those the external object's class declares, and those a
+        /// fetched page's text calls (window.external.Name(...)), wherever they are declared.
+        /// </summary>
+        private List<MethodInfo> Methods(object external)
+        {
+            List<MethodInfo> methods = new List<MethodInfo>();
+            foreach (MethodInfo method in external.GetType().GetMethods(BindingFlags.DeclaredOnly | BindingFlags.Public | BindingFlags.Instance))
+                if (!method.IsSpecialName) methods.Add(method);
+            foreach (Match call in Regex.Matches(pageText, @"window\.external\.(\w+)\s*\("))
+                if (!methods.Exists(m => m.Name == call.Groups[1].Value))
+                    foreach (MethodInfo method in external.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance))
+                        if (method.Name == call.Groups[1].Value && !method.IsSpecialName) methods.Add(method);
+            return methods;
+        }
+
+        /// <summary>The links of a fetched page: their texts and full addresses.</summary>
+        private Dictionary<string, string> Links()
+        {
+            Dictionary<string, string> links = new Dictionary<string, string>();
+            foreach (Match link in Regex.Matches(pageText, "<a\\s[^>]*href=\"([^\"]*)\"[^>]*>(.*?)</a>", RegexOptions.IgnoreCase | RegexOptions.Singleline))
+            {
+                string text = WebUtility.HtmlDecode(Regex.Replace(link.Groups[2].Value, "<[^>]*>", "")).Trim();
+                links[text] = new Uri(new Uri(address), WebUtility.HtmlDecode(link.Groups[1].Value)).ToString();
+            }
+            return links;
         }
 
         private static object Argument(string text, Type type)
