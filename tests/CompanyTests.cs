@@ -50,6 +50,7 @@ namespace Sydelia.Tests
 			Assert.Equal("done", On(client, "SimMessage", "OnLoad"));
 			Assert.True(Until(() => X("-root -tree").Contains(text), 10), text);
 			On(client, "SimMessage", "Exit");
+			Assert.True(Until(() => !X("-root -tree").Contains(text), 10));
 		}
 
 		// Answers the client's question box ("提示") with its default button, Yes.
@@ -60,6 +61,43 @@ namespace Sydelia.Tests
 				box = Regex.Match(X("-root -tree"), "(0x[0-9a-f]+) \"提示\"");
 			Assert.True(box.Success);
 			Process.Start(new ProcessStartInfo("xdotool", "key --window " + box.Groups[1].Value + " Return") { UseShellExecute = false, RedirectStandardError = true }).WaitForExit();
+		}
+
+		// Sets a setting in the client's configuration file, which it reads at each use.
+		static void Setting(ClientProcess client, string key, string value)
+		{
+			string config = Path.Combine(client.Folder, "SYRANORClient.exe.config");
+			XmlDocument settings = new XmlDocument();
+			settings.Load(config);
+			((XmlElement)settings.SelectSingleNode("//appSettings/add[@key='" + key + "']")).SetAttribute("value", value);
+			settings.Save(config);
+		}
+
+		[Fact]
+		public void TheScoreAndHelpLinksOpenTheirPages()
+		{
+			SetCompany("A0443", "");	// no certificate yet
+			using (ClientProcess client = LogIn("company", "company1"))
+			{
+				Result(client, "MenuItemSelect", "switch_home");
+				Assert.Equal("done", On(client, "html-home", "MenuItemSelect", "fenshu"));
+				Assert.Equal("done", On(client, "html-home", "ShowScore", "3"));
+				string site = Regex.Escape(http.BaseUrl);
+				Assert.True(Until(() => Regex.IsMatch(Opened(client), "^" + site + "hr/Doc/ZiLiao.aspx\\?UserId=([0-9A-F]+)\n" + site + "hr/Doc/ZiLiao.aspx\\?UserId=\\1&index=3\n$")), Opened(client));
+
+				// The public edition: XJobs is the jobs site.
+				Assert.Equal("done", On(client, "html-home", "XinRenCaiClick"));
+				Assert.True(Until(() => Opened(client).EndsWith("\n" + http.BaseUrl + "jobs\n")));
+				// The enterprise edition: XJobs is the picture window, and the to-do list offers the certificate's help page.
+				Setting(client, "IsInternet", "");
+				Assert.Equal("done", On(client, "html-home", "XinRenCaiClick"));
+				Assert.True(Until(() => Shown("鑫人才")));
+				int mark = client.Trace.Length;
+				On(client, "html-home", "ShowToDoList");
+				Assert.Contains("onclick=\\'javascript:window.external.ZhengshuClick();\\'", client.Trace.Substring(mark));
+				Assert.Equal("done", On(client, "html-home", "ZhengshuClick"));
+				Assert.True(Until(() => Opened(client).EndsWith("\n" + http.BaseUrl + "baike/如何申请POCIB证书.html\n")));
+			}
 		}
 
 		[Fact]
@@ -141,6 +179,117 @@ namespace Sydelia.Tests
 					Assert.Equal("03.gif", Scalar(db, "SELECT A0415 FROM A04 WHERE A0401 = 'C0001'"));
 					Assert.Equal(2L, Convert.ToInt64(Scalar(db, "SELECT COUNT(*) FROM M01 WHERE M0101 = 'C0001' AND M0159 = '03.gif'")));
 				}
+			}
+		}
+
+		[Fact]
+		public void ARegisteredCompanySeesItsInformationAndCompletesItWhenItIsSentBack()
+		{
+			for (int i = 1; i < Good.GetLength(0); i++)
+				SetCompany(Good[i, 0], Good[i, 1]);
+			using (ClientProcess client = LogIn("company", "company1"))
+			{
+				Result(client, "MenuItemSelect", "switch_home");
+				int mark = client.Trace.Length;
+				client.Call("MenuItemSelect@html-home", "jibenziliao");
+				Assert.True(client.WaitFor("html-company-CompanyInfo.html", 30, mark));
+				On(client, "CompanyInfo", "OnLoad");
+				Assert.True(Until(() => X("-root -tree").Contains("上海明远进出口贸易有限公司"), 10));
+
+				// Registered: the client refuses to complete it again.
+				mark = client.Trace.Length;
+				client.Call("RegComplete@CompanyInfo");
+				Prompt(client, mark, "公司已完成注册，不能再修改。");
+
+				// The teacher sends the registration back; it reaches the client with the sync after a new picture.
+				SetCompany("A0445", 0);
+				SetCompany("A0440", SimServer.Now);
+				mark = client.Trace.Length;
+				client.Call("Img_Click@CompanyInfo");
+				Assert.True(client.WaitFor("当前头像：01.gif", 30, mark));
+				client.Call("05.gif@UserPhoto");
+				Assert.True(client.WaitFor("头像已保存：05.gif", 30, mark));
+				On(client, "UserPhoto", "Close");
+				Assert.True(client.WaitFor("result Img_Click done", 30, mark));
+				On(client, "CompanyInfo", "OnLoad");
+
+				// Meanwhile the teacher has registered it again: the server's error, in the client's prompt.
+				SetCompany("A0445", 1);
+				mark = client.Trace.Length;
+				client.Call("RegComplete@CompanyInfo");
+				Prompt(client, mark, "公司已完成注册，不能重复提交。");
+				Assert.True(client.WaitFor("result RegComplete done", 30, mark));
+
+				// Sent back once more, the company completes it: 33319, then the A04, M01 sync.
+				SetCompany("A0445", 0);
+				client.Call("RegComplete@CompanyInfo");
+				Assert.True(Until(() => sim.Log.Contains("C0001 registered")));
+				using (var db = Local(client))
+					Assert.True(Until(() => Convert.ToInt32(Scalar(db, "SELECT A0445 FROM A04 WHERE A0401 = 'C0001'")) == 1));
+			}
+		}
+
+		[Fact]
+		public void APromptShowsItsTextAndIsLoggedAndAnAlertCopiesItsText()
+		{
+			using (ClientProcess client = LogIn("company", "company1"))
+			{
+				Result(client, "MenuItemSelect", "switch_home");
+				int mark = client.Trace.Length;
+				client.Call("MenuItemSelect@html-home", "jibenziliao");
+				Assert.True(client.WaitFor("html-company-CompanyInfo.html", 30, mark));
+				// Registered: registering again gives the prompt X1/161, which is logged on the server.
+				mark = client.Trace.Length;
+				client.Call("RegCompany@CompanyInfo");
+				Assert.True(client.WaitFor("html-SimMessage.html", 30, mark));
+				Assert.Equal("done", On(client, "SimMessage", "OnLoad"));
+				Assert.True(Until(() => X("-root -tree").Contains("公司已完成注册。"), 10));
+				Assert.True(Until(() => sim.Log.Contains("C0001 prompt X1/161")));
+				Assert.Equal("done", On(client, "SimMessage", "HelpMe"));
+				Assert.True(Until(() => Opened(client) == http.BaseUrl + "baike/pocib常见问题.html\n"));
+				On(client, "SimMessage", "Exit");
+				Assert.True(client.WaitFor("result RegCompany done", 30, mark));
+				On(client, "CompanyInfo", "Exit");
+
+				// An alert of the city map (an institution it does not know); its copy button.
+				Result(client, "MenuItemSelect", "switch_citymap");
+				mark = client.Trace.Length;
+				client.Call("CallTask", "08", "9", "0");
+				Assert.Contains("未查到此机构信息", Alert(client, mark));
+				Assert.True(client.WaitFor("result CallTask done", 30, mark));
+			}
+		}
+
+		[Fact]
+		public void TheRegistrationPageKeepsItsRules()
+		{
+			SetCompany("A0445", 0);
+			using (ClientProcess client = LogIn("company", "company1"))
+			{
+				Result(client, "MenuItemSelect", "switch_home");
+				int mark = client.Trace.Length;
+				client.Call("MenuItemSelect@html-home", "jibenziliao");
+				Assert.True(client.WaitFor("html-company-RegCompany.html", 30, mark));
+
+				// No country chosen: the prompt X1/105, and nothing is sent.
+				mark = client.Trace.Length;
+				client.Call("RegCompany@RegCompany", Fields("A0426", "SL"));
+				Prompt(client, mark, "请选择适用法律。");
+				Assert.True(client.WaitFor("result RegCompany done", 30, mark));
+				Assert.Equal("= 请选择国家！", On(client, "RegCompany", "CheckInfo"));
+				Assert.DoesNotContain(sim.Log.ToArray(), line => line.ToString().Contains("33046"));
+
+				// Saving an incomplete page stores it and tells what is missing for the registration.
+				mark = client.Trace.Length;
+				client.Call("RegCompany@RegCompany", Fields("A0424", "Too short."));
+				Prompt(client, mark, "保存成功！ 公司介绍（英）不能少于100个字母！");
+				Assert.Equal("Too short.", sim.Rows("SELECT A0424 FROM A04 WHERE A0401 = 'C0001'").Rows[0][0]);
+				using (var db = Local(client))
+					Assert.Equal("Too short.", Scalar(db, "SELECT A0424 FROM A04 WHERE A0401 = 'C0001'"));
+
+				Assert.Equal("= False", On(client, "RegCompany", "HasQuanJiao", "ＡＢＣ"));
+				Assert.Equal("= True", On(client, "RegCompany", "HasQuanJiao", "ABC"));
+				Assert.Equal("= True", On(client, "RegCompany", "HasChineseCharacter", "ab中"));
 			}
 		}
 	}
