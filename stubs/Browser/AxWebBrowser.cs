@@ -10,7 +10,7 @@
 // For tests, with BROWSER_STANDIN_TRACE naming a file, each navigation, script and call result is
 // written to that file, and each line put into that file + ".in" ("Method<TAB>arg1<TAB>arg2") is
 // called on the window.external of a shown browser whose page declares that method, as a click
-// on its button would.
+// on its button would (so not while the form has disabled the browser).
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -323,7 +323,7 @@ namespace AxSHDocVw
             lock (commands) File.AppendAllText(tracePath, line.Replace("\n", " ") + "\n");
         }
 
-        /// <summary>Takes the next test command if this browser is shown and its page declares the method.</summary>
+        /// <summary>Takes the next test command if this browser is shown and enabled and its page declares the method.</summary>
         private void TakeCommand()
         {
             string commandsPath = tracePath + ".in";
@@ -338,7 +338,7 @@ namespace AxSHDocVw
                 }
             object external = null;
             IDocHostUIHandler host = site as IDocHostUIHandler;
-            if (commands.Count == 0 || !Visible || host == null) return;
+            if (commands.Count == 0 || !Visible || !Enabled || host == null) return;
             host.GetExternal(out external);
             string[] parts = commands.Peek().Split('\t');
             MethodInfo method = external == null ? null : external.GetType().GetMethod(parts[0], BindingFlags.DeclaredOnly | BindingFlags.Public | BindingFlags.Instance);

@@ -10,6 +10,8 @@
 //   as ifnull(x, y).
 // - Format(d, 'yyyy-MM-dd HH:mm:ss')  ->  strftime('%Y-%m-%d %H:%M:%S', d), for the date parts yyyy MM dd HH mm ss.
 // - DateDiff('s', a, b)  ->  (strftime('%s', b) - strftime('%s', a)); only the seconds interval.
+// - Round(x, n), n a number: Jet takes a half to the even side (Round(-0.005, 2) is 0), SQLite's round away
+//   from zero; so x*10^n is rounded as Jet does, in a CASE.
 // - '+' joins text when one of its two operands is text: a string literal, a parameter whose value is a
 //   string, or a parenthesised group (a call's arguments) holding a string literal, e.g. 'url'+A0415,
 //   ?+M0159, IsNull(X0701,'')+IsNull(X0702,''). Then it becomes '||'; otherwise it stays an addition,
@@ -83,7 +85,7 @@ namespace System.Data.OleDb
 					limit = items[next].Text;
 					i = next;
 				}
-				else if (next >= 0 && items[next].Items != null && (word == "IIF" || word == "ISNULL" || word == "FORMAT" || word == "DATEDIFF"))
+				else if (next >= 0 && items[next].Items != null && (word == "IIF" || word == "ISNULL" || word == "FORMAT" || word == "DATEDIFF" || word == "ROUND"))
 				{
 					List<string> args = new List<string>();
 					foreach (List<Node> arg in Split(items[next].Items)) args.Add(Emit(arg));
@@ -121,6 +123,12 @@ namespace System.Data.OleDb
 					.Replace("HH", "%H").Replace("mm", "%M").Replace("ss", "%S") + "," + args[0] + ")";
 			if (function == "DATEDIFF" && args.Count == 3 && args[0].Trim().ToLowerInvariant() == "'s'")
 				return "(strftime('%s'," + args[2] + ")-strftime('%s'," + args[1] + "))";
+			if (function == "ROUND" && args.Count == 2 && Regex.IsMatch(args[1].Trim(), @"^\d+$"))
+			{
+				string scaled = "((" + args[0] + ")*1e" + args[1].Trim() + ")", whole = "CAST(" + scaled + " AS INTEGER)";
+				return "(CASE WHEN abs(" + scaled + "-" + whole + ")=0.5 AND " + whole + "%2=0 THEN " + whole
+					+ " ELSE round(" + scaled + ") END/1e" + args[1].Trim() + ")";
+			}
 			return name + "(" + string.Join(",", args) + ")";
 		}
 
