@@ -4,7 +4,7 @@
 <xsl:template match="/">
 <select>
 <xsl:for-each select="NewDataSet/B06">
-<option value="{B0601}"><xsl:value-of select="B0601"/><xsl:text> </xsl:text><xsl:value-of select="B0602"/></option>
+<option value="{B0601}"><xsl:value-of select="concat(B0601, ' ', B0602)"/></option>
 </xsl:for-each>
 </select>
 </xsl:template>
