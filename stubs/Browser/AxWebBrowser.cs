@@ -10,11 +10,13 @@
 // For tests, with BROWSER_STANDIN_TRACE naming a file, each navigation, script and call result is
 // written to that file, and each line put into that file + ".in" ("Method<TAB>arg1<TAB>arg2") is
 // called on the window.external of a shown browser whose page declares that method, as a click
-// on its button would. A line "Method@text<TAB>..." is taken only by a browser whose address holds
-// the text (so a dialog's call does not go to the window under it); the method is the one with as
-// many parameters as the line gives. A fetched page also offers the window.external methods that its
-// text calls (inherited ones too, e.g. Close) and its links: a button each, and a line naming a
-// link's text follows it.
+// on its button would: so not while the form has disabled the browser, and while a dialog is shown
+// modally, only by a page of that dialog. A line "Method@text<TAB>..." or "@text<TAB>Method<TAB>..."
+// is taken only by a browser whose address holds the text (so a dialog's call does not go to the
+// window under it); the method is the one with as many parameters as the line gives. A line
+// "=<element id><TAB>value" sets an element's value, as typing in its box would. A fetched page also
+// offers the window.external methods that its text calls (inherited ones too, e.g. Close) and its
+// links: a button each, and a line naming a link's text follows it.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -337,7 +339,7 @@ namespace AxSHDocVw
             lock (commands) File.AppendAllText(tracePath, line.Replace("\n", " ") + "\n");
         }
 
-        /// <summary>Takes the next test command if this browser is shown and its page declares the method.</summary>
+        /// <summary>Takes the next test command if this browser is shown and enabled and its page declares the method.</summary>
         private void TakeCommand()
         {
             string commandsPath = tracePath + ".in";
@@ -352,13 +354,28 @@ namespace AxSHDocVw
                 }
             object external = null;
             IDocHostUIHandler host = site as IDocHostUIHandler;
-            if (commands.Count == 0 || !Visible || host == null) return;
+            if (commands.Count == 0 || !Visible || !Enabled || host == null) return;
+            // While a dialog is shown modally, only its pages take commands, as only it takes clicks.
+            Form modal = null;
+            foreach (Form open in Application.OpenForms) if (open.Modal && open.Visible) modal = open;
+            if (modal != null && FindForm() != modal) return;
             host.GetExternal(out external);
             string[] parts = commands.Peek().Split('\t');
-            string[] name = parts[0].Split('@');
-            if (name.Length > 1 && address.IndexOf(name[1], StringComparison.OrdinalIgnoreCase) < 0) return;
+            // "@text" in front of the line, or after the method, names the page: only a browser whose address holds the text takes it.
+            int first = parts[0].StartsWith("@") && parts.Length > 1 ? 1 : 0;
+            string[] name = parts[first].Split('@');
+            string page = first == 1 ? parts[0].Substring(1) : name.Length > 1 ? name[1] : null;
+            if (page != null && address.IndexOf(page, StringComparison.OrdinalIgnoreCase) < 0) return;
+            if (name[0].StartsWith("="))
+            {
+                commands.Dequeue();
+                ((HTMLElementClass)document.getElementById(name[0].Substring(1))).value = parts.Length > first + 1 ? parts[first + 1] : "";
+                Trace("result " + name[0] + " done");
+                return;
+            }
+            int count = parts.Length - 1 - first;
             List<MethodInfo> methods = external == null ? new List<MethodInfo>() : Methods(external);
-            MethodInfo method = methods.Find(m => m.Name == name[0] && m.GetParameters().Length == parts.Length - 1) ?? methods.Find(m => m.Name == name[0]);
+            MethodInfo method = methods.Find(m => m.Name == name[0] && m.GetParameters().Length == count) ?? methods.Find(m => m.Name == name[0]);
             string link;
             if (method == null && Links().TryGetValue(name[0], out link))
             {
@@ -368,8 +385,8 @@ namespace AxSHDocVw
             }
             if (method == null) return;
             commands.Dequeue();
-            string[] texts = new string[parts.Length - 1];
-            Array.Copy(parts, 1, texts, 0, texts.Length);
+            string[] texts = new string[count];
+            Array.Copy(parts, 1 + first, texts, 0, count);
             Call(external, method, texts);
         }
 
