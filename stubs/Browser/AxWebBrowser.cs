@@ -10,7 +10,7 @@
 // For tests, with BROWSER_STANDIN_TRACE naming a file, each navigation, script and call result is
 // written to that file, and each line put into that file + ".in" ("Method<TAB>arg1<TAB>arg2") is
 // called on the window.external of a shown browser whose page declares that method, as a click
-// on its button would.
+// on its button would; "@<part of the page's address><TAB>Method<TAB>..." calls it on that page only.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -341,11 +341,14 @@ namespace AxSHDocVw
             if (commands.Count == 0 || !Visible || host == null) return;
             host.GetExternal(out external);
             string[] parts = commands.Peek().Split('\t');
-            MethodInfo method = external == null ? null : external.GetType().GetMethod(parts[0], BindingFlags.DeclaredOnly | BindingFlags.Public | BindingFlags.Instance);
+            // "@<part of the address>" before the method names the page that takes it.
+            int named = parts[0].StartsWith("@") ? 1 : 0;
+            if (named == 1 && (parts.Length < 2 || address.IndexOf(parts[0].Substring(1), StringComparison.OrdinalIgnoreCase) < 0)) return;
+            MethodInfo method = external == null ? null : external.GetType().GetMethod(parts[named], BindingFlags.DeclaredOnly | BindingFlags.Public | BindingFlags.Instance);
             if (method == null) return;
             commands.Dequeue();
-            string[] texts = new string[parts.Length - 1];
-            Array.Copy(parts, 1, texts, 0, texts.Length);
+            string[] texts = new string[parts.Length - 1 - named];
+            Array.Copy(parts, 1 + named, texts, 0, texts.Length);
             Call(external, method, texts);
         }
 
