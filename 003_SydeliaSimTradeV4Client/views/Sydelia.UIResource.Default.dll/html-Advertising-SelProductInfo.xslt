@@ -3,8 +3,10 @@
 <xsl:output method="html" encoding="utf-8"/>
 <xsl:param name="imgpath"/>
 <xsl:template match="/">
+<table>
 <xsl:for-each select="NewDataSet/B04">
-<div><img src="{$imgpath}/{B0401}S.jpg"/> <xsl:value-of select="B0401"/> <xsl:value-of select="B0407"/> <xsl:value-of select="B0406"/></div>
+<tr><td><img src="{$imgpath}/{B0401}S.jpg"/></td><td><xsl:value-of select="B0401"/></td><td><xsl:value-of select="B0407"/></td><td><xsl:value-of select="B0406"/></td></tr>
 </xsl:for-each>
+</table>
 </xsl:template>
 </xsl:stylesheet>
