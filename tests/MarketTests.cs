@@ -2,8 +2,6 @@ using System;
 using System.Data.Common;
 using System.Diagnostics;
 using System.Text.RegularExpressions;
-using System.Threading;
-using Sydelia.StandInServer;
 using Xunit;
 
 namespace Sydelia.Tests
@@ -37,7 +35,7 @@ namespace Sydelia.Tests
 			OnPage(client, "html-SimMessage", "Exit");
 		}
 
-		/// <summary>Opens a city map task's window, here of the building of the type and number 1.</summary>
+		/// <summary>Calls a task of the city map's building of the type (number 1) and waits for its window's page.</summary>
 		static void Task(ClientProcess client, string building, string task, string page)
 		{
 			Result(client, "MenuItemSelect", "switch_citymap");
@@ -52,6 +50,21 @@ namespace Sydelia.Tests
 			Task(client, building, "0", "html-marketing-jiaoyichanpin.html");
 			Assert.Equal("done", OnPage(client, "jiaoyichanpin", "OnPageLoad"));
 			Assert.True(Until(() => X("-root -tree").Contains(listed)), "list " + listed);
+		}
+
+		/// <summary>
+		/// The Yes/No box ("提示") of the client that shows the window of the title (its windows' ids
+		/// share their X client's bits), or null; other tests' clients may show theirs meanwhile.
+		/// </summary>
+		static string Question(string title)
+		{
+			string tree = X("-root -tree");
+			Match own = Regex.Match(tree, "(0x[0-9a-f]+) \"" + title + "\"");
+			if (!own.Success) return null;
+			foreach (Match box in Regex.Matches(tree, "(0x[0-9a-f]+) \"提示\": [^\n]*\n(?:[^\n]*\n){0,3}?[^\n]*\"Yes\""))
+				if ((Convert.ToInt64(box.Groups[1].Value, 16) & ~0x1FFFFFL) == (Convert.ToInt64(own.Groups[1].Value, 16) & ~0x1FFFFFL))
+					return box.Groups[1].Value;
+			return null;
 		}
 
 		/// <summary>How many messages of the id the company's sessions have sent.</summary>
@@ -226,10 +239,10 @@ namespace Sydelia.Tests
 				// The factory is making 500 T-shirts for the company: the client asks before it buys more.
 				int mark = client.Trace.Length;
 				Result(client, "Buy", "01001", "10", "纯棉T恤", "件");
-				Match box = null;
-				Assert.True(Until(() => (box = Regex.Match(X("-root -tree"), "(0x[0-9a-f]+) \"提示\"")).Success));
+				string box = null;
+				Assert.True(Until(() => (box = Question("国内工厂")) != null));
 				// Return answers with the default button, Yes: the purchase is sent again, confirmed.
-				Process.Start(new ProcessStartInfo("xdotool", "key --window " + box.Groups[1].Value + " Return") { UseShellExecute = false, RedirectStandardError = true }).WaitForExit();
+				Process.Start(new ProcessStartInfo("xdotool", "key --window " + box + " Return") { UseShellExecute = false, RedirectStandardError = true }).WaitForExit();
 				Prompt(client, mark, "购买成功。");
 				Assert.Equal(2, Calls(34338));
 				Assert.Equal(510L, Server("SELECT A1104 FROM A11 WHERE A1101 = 'C0001' AND A1102 = '01001' AND A1109 = '国内生产'"));
