@@ -93,10 +93,9 @@ namespace Sydelia.SimTradeV4.Client
         {
             try
             {
-                // @C0201 appears twice in the SQL, but with positional OleDb binding the
-                // parameters are matched in order: the second slot is given the title value meant
-                // for @C0212, and @C0203 has no value to bind to.
-                string sql = "select * from c02 where C0216=@C0216 and   C0207= @C0201 and C0201= @C0201 and C0212=@C0212  and C0215=3 and C0203=@C0203";
+                // OleDb binds parameters by position, one for each placeholder in order; the
+                // sender C0207 is compared with the owner C0201, the account itself.
+                string sql = "select * from c02 where C0216=@C0216 and   C0207= C0201 and C0201= @C0201 and C0212=@C0212  and C0215=3 and C0203=@C0203";
                 using (System.Data.OleDb.OleDbCommand cmd = new OleDbCommand(sql))
                 {
                     cmd.Parameters.Add(new OleDbParameter("@C0216", OleDbType.Integer));

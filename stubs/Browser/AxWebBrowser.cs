@@ -10,7 +10,8 @@
 // For tests, with BROWSER_STANDIN_TRACE naming a file, each navigation, script and call result is
 // written to that file, and each line put into that file + ".in" ("Method<TAB>arg1<TAB>arg2") is
 // called on the window.external of a shown browser whose page declares that method, as a click
-// on its button would.
+// on its button would; "@<part of the address><TAB>" in front gives the line to that page only,
+// and "=<element id><TAB>value" sets an element's value, as typing in its box would.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -341,11 +342,22 @@ namespace AxSHDocVw
             if (commands.Count == 0 || !Visible || host == null) return;
             host.GetExternal(out external);
             string[] parts = commands.Peek().Split('\t');
-            MethodInfo method = external == null ? null : external.GetType().GetMethod(parts[0], BindingFlags.DeclaredOnly | BindingFlags.Public | BindingFlags.Instance);
+            // "@<text>" in front names the page: only a browser whose address holds the text takes the line.
+            int first = parts[0].StartsWith("@") ? 1 : 0;
+            if (first == 1 && (parts.Length < 2 || address.IndexOf(parts[0].Substring(1), StringComparison.OrdinalIgnoreCase) < 0)) return;
+            // "=<id>" and a value set that element's value, as typing in its box does.
+            if (parts[first].StartsWith("="))
+            {
+                commands.Dequeue();
+                ((HTMLElementClass)document.getElementById(parts[first].Substring(1))).value = parts.Length > first + 1 ? parts[first + 1] : "";
+                Trace("result " + parts[first] + " done");
+                return;
+            }
+            MethodInfo method = external == null ? null : external.GetType().GetMethod(parts[first], BindingFlags.DeclaredOnly | BindingFlags.Public | BindingFlags.Instance);
             if (method == null) return;
             commands.Dequeue();
-            string[] texts = new string[parts.Length - 1];
-            Array.Copy(parts, 1, texts, 0, texts.Length);
+            string[] texts = new string[parts.Length - 1 - first];
+            Array.Copy(parts, 1 + first, texts, 0, texts.Length);
             Call(external, method, texts);
         }
 

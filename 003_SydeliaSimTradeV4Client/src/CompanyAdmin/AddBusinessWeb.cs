@@ -261,12 +261,12 @@ namespace Sydelia.SimTradeV4.Client.CompanyAdmin
                             {
                                 return;
                             }
+                            this.ControlWebBrowser(this.axWebBrowser1,true);
                             this.DialogResult = DialogResult.OK;
                             flagEvent = "0";
                             sessionState = true;
                             session.Close();
                             this.Close();
-                            this.ControlWebBrowser(this.axWebBrowser1,true);
                         }
                         else if (retInt == -1)
                         {
