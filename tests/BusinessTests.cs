@@ -57,6 +57,11 @@ namespace Sydelia.Tests
 				using (DbConnection db = Local(client))
 					Assert.True(Until(() => Convert.ToInt32(Scalar(db, "SELECT COUNT(*) FROM M01 WHERE M0101 = 'C0001' AND M0102 = 3")) == 0));
 				Assert.True(Shows("\"业务编号 对方编号 对方名称 进出口 阶段 建立日期 第1页，共0页\""));
+
+				// The page's menu goes to the main window's other screens.
+				mark = client.Trace.Length;
+				Assert.Equal("done", On(client, "BusinessCenter.html", "MenuItemSelect", "switch_home"));
+				Assert.Contains("html-home-html.html", client.Trace.Substring(mark));
 			}
 		}
 
@@ -130,6 +135,8 @@ namespace Sydelia.Tests
 				Prompt(client, mark, "邮件已发送。");
 				using (DbConnection db = Local(client))
 					Assert.Equal(2L, Scalar(db, "SELECT C0215 FROM C02 WHERE C0201 = 'C0001' AND C0202 = 4 AND C0212 = '装运安排'"));
+				Assert.Equal("done", On(client, "html-company-sms.html", "UpdateMailList", "3"));
+				Assert.True(Shows("\"状态 标题 发件人 收件人 时间 草稿 装运安排 上海明远进出口有限公司 ABC Trading Inc. "));
 
 				// The draft, shown again in the editor, is sent.
 				mark = client.Trace.Length;
@@ -197,8 +204,11 @@ namespace Sydelia.Tests
 				using (DbConnection db = Local(client))
 					Assert.Equal(12000.0, Scalar(db, "SELECT M0238 FROM M02 WHERE M0201 = 'C0001' AND M0202 = 2"));
 
+				Assert.Equal("done", On(client, "jinkouyusuan.html", "OpenDoc", "M02"));
+				Assert.Contains(http.BaseUrl + "baike/M02.html", Opened(client));
+
 				// Back on the page, the figures fill its boxes again: saved once more untouched, they stay.
-				Assert.Equal("done", On(client, "BusinessManagerMenu.htm", "ChangePage", "5"));
+				Assert.Equal("done", On(client, "jinkouyusuan.html", "ChangePage", "5"));
 				mark = client.Trace.Length;
 				Assert.Equal("done", On(client, "BusinessManagerMenu.htm", "ChangePage", "2"));
 				Assert.Equal("done", On(client, "jinkouyusuan.html", "OnLoad"));
