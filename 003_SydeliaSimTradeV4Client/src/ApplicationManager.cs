@@ -211,10 +211,41 @@ namespace Sydelia.SimTradeV4.Client
 
 		private void Session_MessageReceived(object sender, SessionEventArgs e)
 		{
+			this.OpenPushedForm(e.Message as CommonMessage);
+
 			SessionEventHandler handler = this.MessageReceived;
 			if (handler != null)
 			{
 				handler(sender, e);
+			}
+		}
+
+		/// <summary>
+		/// 服务器推送：StartRecord 打开声音采集窗口（String0 要朗读的文字，Int0 为 1 时须打开视频，
+		/// String1 未打开视频时的提示），TakeAPhoto 打开报名视频窗口。窗口在界面线程上打开。
+		/// </summary>
+		private void OpenPushedForm(CommonMessage message)
+		{
+			if (message == null || this.mainForm == null)
+			{
+				return;
+			}
+			switch (message.Id)
+			{
+				case MessageId.StartRecord:
+					this.mainForm.BeginInvoke(new MethodInvoker(delegate
+					{
+						Main.RecordForm recordForm = new Main.RecordForm();
+						recordForm.SetRecordInfo(message.String0, message.Int0, message.String1);
+						recordForm.Show();
+					}));
+					break;
+				case MessageId.TakeAPhoto:
+					this.mainForm.BeginInvoke(new MethodInvoker(delegate
+					{
+						new Main.CameraForm().Show();
+					}));
+					break;
 			}
 		}
 

@@ -10,7 +10,7 @@
 // For tests, with BROWSER_STANDIN_TRACE naming a file, each navigation, script and call result is
 // written to that file, and each line put into that file + ".in" ("Method<TAB>arg1<TAB>arg2") is
 // called on the window.external of a shown browser whose page declares that method, as a click
-// on its button would.
+// on its button would (while a dialog is shown modally, only a page of that dialog).
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -339,6 +339,10 @@ namespace AxSHDocVw
             object external = null;
             IDocHostUIHandler host = site as IDocHostUIHandler;
             if (commands.Count == 0 || !Visible || host == null) return;
+            // While a dialog is shown modally, only its pages take commands, as only it takes clicks.
+            Form modal = null;
+            foreach (Form open in Application.OpenForms) if (open.Modal && open.Visible) modal = open;
+            if (modal != null && FindForm() != modal) return;
             host.GetExternal(out external);
             string[] parts = commands.Peek().Split('\t');
             MethodInfo method = external == null ? null : external.GetType().GetMethod(parts[0], BindingFlags.DeclaredOnly | BindingFlags.Public | BindingFlags.Instance);

@@ -2,6 +2,9 @@
 // only what recoreder/SoundRecord.cs uses. One capture device; capturing gives silence: once started,
 // the ring buffer fills with zero bytes at the format's byte rate, the capture position moves on,
 // and a timer sets the notification events whose positions have been passed.
+// With the environment variable DIRECTX_STANDIN_LEVEL set to a percentage (1..100), the device hears a
+// steady tone instead (16-bit samples, a 1 kHz square wave at that share of full scale): the client's
+// recording window counts its seconds down only while it hears sound.
 using System;
 using System.Threading;
 using Microsoft.Win32.SafeHandles;
@@ -165,10 +168,28 @@ namespace Microsoft.DirectX.DirectSound
 			}
 		}
 
-		/// <summary>Reads captured data: silence, so zeros of the asked type and shape.</summary>
+		/// <summary>
+		/// Reads captured data: silence, so zeros of the asked type and shape; or, with
+		/// DIRECTX_STANDIN_LEVEL, the tone's 16-bit samples as bytes.
+		/// </summary>
 		public Array Read(int bufferStartingLocation, Type returnedDataType, LockFlag flag, params int[] ranks)
 		{
-			return Array.CreateInstance(returnedDataType, ranks);
+			Array data = Array.CreateInstance(returnedDataType, ranks);
+			int level;
+			byte[] bytes = data as byte[];
+			if (bytes == null || _format.BitsPerSample != 16 || !int.TryParse(Environment.GetEnvironmentVariable("DIRECTX_STANDIN_LEVEL"), out level) || level <= 0)
+				return data;
+			short amplitude = (short)(Math.Min(level, 100) * 32767 / 100);
+			int period = Math.Max(2, _format.SamplesPerSecond / 1000);
+			for (int i = 0; i + 1 < bytes.Length; i += 2)
+			{
+				// The sample's place in the stream, so the wave goes on across reads.
+				int sample = ((bufferStartingLocation + i) / 2) % period;
+				short value = sample < period / 2 ? amplitude : (short)-amplitude;
+				bytes[i] = (byte)value;
+				bytes[i + 1] = (byte)(value >> 8);
+			}
+			return data;
 		}
 	}
 

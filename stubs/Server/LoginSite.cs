@@ -2,7 +2,7 @@
 // body <r><i>user</i><p>password</p><l>line</l></r>, checked against the accounts (Accounts.cs).
 // The reply is an <r>: c 0, then where the client goes on: h/p the simulation server, i the
 // account id, s/hrs/ass/bks/jb the web sites (here all on this site), t the start time, y the
-// account type, hs/ps the media server (the simulation server's port). A failure is <r><c>code</c></r>,
+// account type, hs/ps the audio (media) server (AudioServer.cs, started with the first login). A failure is <r><c>code</c></r>,
 // which the client shows as "no such account or wrong password" with the code: 2 no such user,
 // 3 wrong password.
 using System;
@@ -28,9 +28,9 @@ namespace Sydelia.StandInServer
 			string site = baseUrl.TrimEnd('/');
 			return Encoding.UTF8.GetBytes(string.Format(
 				"<r><c>0</c><h>127.0.0.1</h><p>{0}</p><i>{1}</i><s>{2}</s><hrs>{2}/hr</hrs><ass>{2}/ask</ass><t>{3}</t><y>{4}</y>" +
-				"<hs>127.0.0.1</hs><ps>{0}</ps><bks>{2}/baike</bks><jb>{2}/jobs</jb></r>",
+				"<hs>127.0.0.1</hs><ps>{5}</ps><bks>{2}/baike</bks><jb>{2}/jobs</jb></r>",
 				sim.Port, SecurityElement.Escape(account.GetAttribute("id")), site,
-				DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), account.GetAttribute("type")));
+				DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), account.GetAttribute("type"), sim.Audio.Port));
 		}
 	}
 }

@@ -6,7 +6,8 @@
 // the requests of §2.5), add their cases to Answer(). The server never closes a session first,
 // except when told to by Control() (GET /sim/<command>, HttpServer.Route):
 //   drop       closes the main sessions (the client's reconnect window takes over)
-//   push/<id>  sends a message with that id (e.g. 34450) on each main session
+//   push/<id>  sends a message with that id (e.g. 34450) on each main session; fields may follow,
+//              push/<id>/<field>=<value>/... (e.g. push/36864/Int0=1/String0=text: Int0..3, String0..3)
 //   stop       takes no more sessions and closes all: the server is down
 using System;
 using System.Collections;
@@ -183,8 +184,16 @@ namespace Sydelia.StandInServer
 				listener.Stop();
 			else if (command.StartsWith("push/"))
 			{
+				string[] parts = command.Substring(5).Split('/');
+				CommonMessage push = new CommonMessage(int.Parse(parts[0]));
+				for (int i = 1; i < parts.Length; i++)
+				{
+					string[] field = parts[i].Split(new char[] { '=' }, 2);
+					System.Reflection.PropertyInfo property = typeof(CommonMessage).GetProperty(field[0]);
+					property.SetValue(push, Convert.ChangeType(field[1], property.PropertyType, CultureInfo.InvariantCulture), null);
+				}
 				foreach (ISession session in closing)
-					session.Send(new CommonMessage(int.Parse(command.Substring(5))));
+					session.Send(push);
 				return "pushed to " + closing.Count;
 			}
 			else if (command != "drop")

@@ -155,9 +155,7 @@ namespace Sydelia.SimTradeV4.Client.CompanyAdmin
                     string blockC0202 = GetC0202(selC0201, type, beforeRow, rw);
                     if (blockC0202 == "")
                     {
-                        // This empty query omits the alias "a", so "a." in mySql has nothing to
-                        // bind to here.
-                        strSql = string.Format("select {0},'' AS M0110 from C02 where 1=2", mySql);
+                        strSql = string.Format("select {0},'' AS M0110 from C02 a where 1=2", mySql);
                     }
                     else
                     {

@@ -47,10 +47,29 @@ namespace Sydelia.SimTradeV4.Client.Main
 		}
 
 		/// <summary>
-		/// page→MenuItemSelect：切换主窗体的功能页（"switch_home"、"switch_business"、"exit" 等）。
+		/// page→MenuItemSelect：打开聊天室（"chatroom"）、信息中心（"message"）、仲裁申请（"arbitration"）；
+		/// 其余切换主窗体的功能页（"switch_home"、"switch_business"、"exit" 等）。
 		/// </summary>
 		public void MenuItemSelect(string menuItemName)
 		{
+			switch (menuItemName)
+			{
+				case "chatroom":
+					ChatRoom.ChatRoomManager.Instance.ShowUI();
+					return;
+				case "message":
+					using (MessageListForm messageListForm = new MessageListForm())
+					{
+						messageListForm.ShowDialog(this.ParentForm);
+					}
+					return;
+				case "arbitration":
+					using (Arbitration arbitration = new Arbitration())
+					{
+						arbitration.ShowDialog(this.ParentForm);
+					}
+					return;
+			}
 			(this.ParentForm as MainForm).MenuItemSelect(menuItemName);
 		}
 	}
