@@ -61,7 +61,7 @@ namespace Sydelia.Tests
 		[Fact]
 		public void TheMessageCentreListsByTypeAndPageAndAReadMessageOpensItsSurvey()
 		{
-			using (ClientProcess client = LogIn("company", "company1"))
+			using (ClientProcess client = LogIn("partner", "partner1"))
 			{
 				int mark = client.Trace.Length;
 				client.Call("MenuItemSelect", "message");
@@ -81,9 +81,9 @@ namespace Sydelia.Tests
 				int before = client.Trace.Length;
 				client.Call("ReadMessageInfo", "119");
 				Assert.True(client.WaitFor("html-main-MessageInfo.html", 30, before));
-				Assert.Equal(1L, Convert.ToInt64(Scalar(sim.Sync.Db, "SELECT C0215 FROM C02 WHERE C0201 = 'C0001' AND C0202 = 119")));
+				Assert.Equal(1L, Convert.ToInt64(Scalar(sim.Sync.Db, "SELECT C0215 FROM C02 WHERE C0201 = 'C0101' AND C0202 = 119")));
 				using (DbConnection db = Local(client))
-					Assert.True(Until(() => Convert.ToInt64(Scalar(db, "SELECT C0215 FROM C02 WHERE C0201 = 'C0001' AND C0202 = 119")) == 1));
+					Assert.True(Until(() => Convert.ToInt64(Scalar(db, "SELECT C0215 FROM C02 WHERE C0201 = 'C0101' AND C0202 = 119")) == 1));
 				Assert.Equal("done", Result(client, "OnLoad"));
 				Assert.True(Until(() => X("-root -tree").Contains("实训满意度调查 发信人：教师")));
 				Assert.Equal("done", Result(client, "StartSurvey", "7"));
@@ -159,7 +159,8 @@ namespace Sydelia.Tests
 					Assert.Equal("仲裁申请已受理", Scalar(db, "SELECT C0212 FROM C02 WHERE C0201 = 'C0001' AND C0203 = 1 AND C0208 = 2"));
 					Assert.Equal(3L, Convert.ToInt64(Scalar(db, "SELECT COUNT(*) FROM A09 WHERE A0901 = 'C0001'")));
 				}
-				Assert.Equal("仲裁通知", Scalar(sim.Sync.Db, "SELECT C0212 FROM C02 WHERE C0201 = 'C0101'"));
+				// The other party is told.
+				Assert.Equal(1L, Convert.ToInt64(Scalar(sim.Sync.Db, "SELECT COUNT(*) FROM C02 WHERE C0201 = 'C0101' AND C0212 = '仲裁通知'")));
 
 				// The server refuses a second request for the same business: its text is shown.
 				mark = client.Trace.Length;
@@ -168,6 +169,72 @@ namespace Sydelia.Tests
 				client.Call("isOK", "1");
 				Prompt(client, mark, "这笔业务已申请过仲裁，请等待仲裁结果。");
 				Assert.True(client.WaitFor("result MenuItemSelect done", 30, mark));
+			}
+		}
+
+		[Fact]
+		public void TheMessageCentreFiltersByTypeAndReadStateAndShowsTheServersRefusal()
+		{
+			using (ClientProcess client = LogIn("partner", "partner1"))
+			{
+				int mark = client.Trace.Length;
+				client.Call("MenuItemSelect", "message");
+				Assert.True(client.WaitFor("html-main-MessageList.html", 30, mark));
+				Assert.Equal("done", Result(client, "OnLoad"));
+				Assert.True(Until(() => X("-root -tree").Contains("系统信息 第1页，共2页")));
+
+				// The other messages (neither system messages nor questionnaires): the unread mail.
+				Assert.Equal("done", Result(client, "MessageTypeChange", "2", "YN"));
+				Assert.True(Until(() => X("-root -tree").Contains("其他信息 第1页，共1页")));
+				Assert.Contains("\"120 报价确认 上海明远进出口有限公司 ", X("-root -tree"));
+				// No system message has been read yet.
+				Assert.Equal("done", Result(client, "MessageTypeChange", "0", "NY"));
+				Assert.True(Until(() => X("-root -tree").Contains("系统信息 第0页，共0页")));
+				Assert.Equal("done", Result(client, "MessageTypeChange", "0", "YN"));
+				Assert.True(Until(() => X("-root -tree").Contains("\"118 期中成绩公布 ")));
+
+				// A message that the server no longer has: its refusal is shown, the message stays unread.
+				Scalar(sim.Sync.Db, "UPDATE C02 SET C0228 = 1 WHERE C0201 = 'C0101' AND C0202 = 117");
+				mark = client.Trace.Length;
+				client.Call("ReadMessageInfo", "117");
+				Prompt(client, mark, "该信息不存在。");
+				Assert.True(client.WaitFor("result ReadMessageInfo done", 30, mark));
+				using (DbConnection db = Local(client))
+					Assert.Equal(0L, Convert.ToInt64(Scalar(db, "SELECT C0215 FROM C02 WHERE C0201 = 'C0101' AND C0202 = 117")));
+
+				// A message read leaves the list of unread ones, and opens.
+				mark = client.Trace.Length;
+				client.Call("ReadMessageInfo", "118");
+				Assert.True(client.WaitFor("html-main-MessageInfo.html", 30, mark));
+				Assert.True(Until(() => X("-root -tree").Contains("\"117 实训进度通报 ")));
+				Assert.DoesNotContain("\"118 期中成绩公布 ", X("-root -tree"));
+				Assert.Equal("done", Result(client, "OnLoad"));
+				Assert.True(Until(() => X("-root -tree").Contains("期中成绩公布：请登录后查看详细说明。")));
+			}
+		}
+
+		[Fact]
+		public void TheRecordingWaitsForTheCameraWhenItIsNeededAndCountsDownOnlyWhileItHearsSound()
+		{
+			Environment.SetEnvironmentVariable("DIRECTX_STANDIN_LEVEL", null);
+			using (ClientProcess client = LogIn("company", "company1"))
+			{
+				sim.Control("push/36864/Int0=1/String0=请朗读。/String1=请先打开视频。");
+				Assert.True(Until(() => Shown("请先打开视频。")));
+				// The record button stays disabled until the camera is open: no question comes.
+				Click("开始录音");
+				Thread.Sleep(2000);
+				Assert.Single(Regex.Matches(X("-root -tree"), "\"声音采集\"").Cast<Match>());
+				Click("打开视频");
+				Assert.True(Until(() => Shown("视频组件启动成功！请开始录音。")));
+				Click("开始录音");
+				Assert.True(Until(() => Regex.Matches(X("-root -tree"), "\"声音采集\"").Count == 2));
+				Answer("声音采集", "Return");
+				Assert.True(Until(() => Shown("正在录音")));
+				// The DirectX stand-in hears silence: the 20 seconds do not run, nothing is sent.
+				Thread.Sleep(4000);
+				Assert.True(Shown("20"));
+				Assert.Empty(sim.Media.Keys.Cast<string>());
 			}
 		}
 
