@@ -4,6 +4,7 @@
 // (Int0 1 stored, 0 not: an unknown account or no picture). The picture is kept with the simulation
 // server's media (SimServer.Media, "<account id>-photo.bmp"), which its web site serves under /media/.
 using System.Net;
+using System.Net.Sockets;
 using Sydelia.March;
 using Sydelia.March.Message.Binary;
 using Sydelia.March.Server;
@@ -22,7 +23,7 @@ namespace Sydelia.StandInServer
 			this.sim = sim;
 			if (port == 0)
 			{
-				System.Net.Sockets.TcpListener free = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+				TcpListener free = new TcpListener(IPAddress.Loopback, 0);
 				free.Start();
 				port = ((IPEndPoint)free.LocalEndpoint).Port;
 				free.Stop();
