@@ -10,7 +10,7 @@
 // For tests, with BROWSER_STANDIN_TRACE naming a file, each navigation, script and call result is
 // written to that file, and each line put into that file + ".in" ("Method<TAB>arg1<TAB>arg2") is
 // called on the window.external of a shown browser whose page declares that method, as a click
-// on its button would.
+// on its button would ("Method@text<TAB>...": only by a browser whose address holds the text).
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -341,7 +341,10 @@ namespace AxSHDocVw
             if (commands.Count == 0 || !Visible || host == null) return;
             host.GetExternal(out external);
             string[] parts = commands.Peek().Split('\t');
-            MethodInfo method = external == null ? null : external.GetType().GetMethod(parts[0], BindingFlags.DeclaredOnly | BindingFlags.Public | BindingFlags.Instance);
+            // "Method@text": only a browser whose address holds the text takes it (a dialog's page over its owner's).
+            string[] target = parts[0].Split('@');
+            if (target.Length > 1 && address.IndexOf(target[1], StringComparison.OrdinalIgnoreCase) < 0) return;
+            MethodInfo method = external == null ? null : external.GetType().GetMethod(target[0], BindingFlags.DeclaredOnly | BindingFlags.Public | BindingFlags.Instance);
             if (method == null) return;
             commands.Dequeue();
             string[] texts = new string[parts.Length - 1];

@@ -111,12 +111,6 @@ namespace Sydelia.StandInServer
 
 				case 34448:	// KeepAlive: no reply
 					return null;
-
-				case 32818:	// TgetSQLConn (teacher's window) -> 32819: String0 the connection string, String1 the site, String2 the login id
-					reply.String0 = account.GetAttribute("conn");
-					reply.String1 = SiteUrl;
-					reply.String2 = account.GetAttribute("user");
-					return reply;
 			}
 			reply = AnswerCompany(session, message, account) ?? AnswerBusiness(session, message, account)
 				?? AnswerDocuments(session, message, account) ?? AnswerBank(session, message, account)
