@@ -70,7 +70,7 @@ namespace Sydelia.Tests
 				Assert.Contains("window.external.onClickZaiXian('C0101','C0101')", list);
 				Assert.Contains("<td>C0003</td><td>陈静</td><td>广州海天贸易有限公司</td>", list);
 				Assert.Contains("window.external.onClickDst('C0003')", list);
-				Assert.Contains("window.external.onClickDiaoCha('1')", list);
+				Assert.Contains("window.external.onClickDiaoCha('7')", list);
 				// The window's keep-alive goes on the main session as the company's does.
 				Assert.True(Until(() => sim.Log.Contains("T0001 34448")));
 			}
@@ -142,13 +142,13 @@ namespace Sydelia.Tests
 			using (ClientProcess client = LogInTeacher())
 			{
 				int mark = client.Trace.Length;
-				client.Call("onClickDiaoCha", "1");
+				client.Call("onClickDiaoCha", "7");
 				// Its own sub-session asks for the connection string; the page is on the host that the reply names.
 				Assert.True(Until(() => sim.Log.LastIndexOf("T0001 32818") > sim.Log.IndexOf("T0001 32818")));
 				string survey = Page(client, http.BaseUrl + "Teacher/WenJuan.aspx?", mark);
-				Assert.Matches(@"WenJuan\.aspx\?A0113=[0-9A-F]{16}&databasename=[0-9A-F]{16}&UserFlag=[0-9A-F]{16}&y0101=1 ", survey);
-				Assert.Contains("调查问卷 1 外贸实训满意度调查", survey);
-				Assert.Contains("<td>C0101</td><td>John Smith</td><td>ABC Trading Inc.</td><td>是</td>", survey);
+				Assert.Matches(@"WenJuan\.aspx\?A0113=[0-9A-F]{16}&databasename=[0-9A-F]{16}&UserFlag=[0-9A-F]{16}&y0101=7 ", survey);
+				Assert.Contains("调查问卷 7 实训满意度调查", survey);
+				Assert.Contains("<td>C0101</td><td>John Smith</td><td>ABC Trading Inc.</td><td>否</td>", survey);
 
 				// The questionnaire page's onClickDsc: the student's score window, with the summary page.
 				mark = client.Trace.Length;

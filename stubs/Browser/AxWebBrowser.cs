@@ -11,7 +11,7 @@
 // written to that file, and each line put into that file + ".in" ("Method<TAB>arg1<TAB>arg2") is
 // called on the window.external of a shown browser whose page declares that method, as a click
 // on its button would: so not while the form has disabled the browser, and while a dialog is shown
-// modally, only by a page of that dialog. A line "Method@text<TAB>..." or "@text<TAB>Method<TAB>..."
+// modally, only by a page of that dialog or of a form opened after it. A line "Method@text<TAB>..." or "@text<TAB>Method<TAB>..."
 // is taken only by a browser whose address holds the text (so a dialog's call does not go to the
 // window under it); the method is the one with as many parameters as the line gives. A line
 // "=<element id><TAB>value" sets an element's value, as typing in its box would. A fetched page also
@@ -355,10 +355,15 @@ namespace AxSHDocVw
             object external = null;
             IDocHostUIHandler host = site as IDocHostUIHandler;
             if (commands.Count == 0 || !Visible || !Enabled || host == null) return;
-            // While a dialog is shown modally, only its pages take commands, as only it takes clicks.
-            Form modal = null;
-            foreach (Form open in Application.OpenForms) if (open.Modal && open.Visible) modal = open;
-            if (modal != null && FindForm() != modal) return;
+            // While a dialog is shown modally, only its pages (and those of forms opened after it) take
+            // commands, as only they take clicks.
+            int modal = -1, mine = -1;
+            for (int i = 0; i < Application.OpenForms.Count; i++)
+            {
+                if (Application.OpenForms[i].Modal && Application.OpenForms[i].Visible) modal = i;
+                if (Application.OpenForms[i] == FindForm()) mine = i;
+            }
+            if (mine < modal) return;
             host.GetExternal(out external);
             string[] parts = commands.Peek().Split('\t');
             // "@text" in front of the line, or after the method, names the page: only a browser whose address holds the text takes it.

@@ -294,7 +294,7 @@ namespace mshtml
                 foreach (KeyValuePair<string, object> attribute in attributes) line.Append(" ").Append(attribute.Key).Append("=").Append(attribute.Value);
             line.Append(inlineStyle).Append(currentStyle);
             string shown = Regex.Replace(line.ToString(), @"\s+", " ").Trim();
-            return shown.Length > 300 ? shown.Substring(0, 300) + "..." : shown;
+            return shown.Length > 2000 ? shown.Substring(0, 2000) + "..." : shown;
         }
     }
 

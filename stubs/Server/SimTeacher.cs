@@ -79,7 +79,9 @@ namespace Sydelia.StandInServer
 					foreach (DataRow table in Rows("SELECT name FROM main.sqlite_master WHERE type = 'table'").Rows)
 					{
 						string name = (string)table[0];
-						if (Rows("SELECT 1 FROM main." + name + " LIMIT 1").Rows.Count == 0)
+						// The server's own tables (not the client's) and empty ones stay out.
+						if (Rows("SELECT 1 FROM class.sqlite_master WHERE type = 'table' AND name = @0", name).Rows.Count == 0
+							|| Rows("SELECT 1 FROM main." + name + " LIMIT 1").Rows.Count == 0)
 							continue;
 						Execute("DELETE FROM class." + name);
 						Execute("INSERT INTO class." + name + " SELECT * FROM main." + name);
@@ -110,8 +112,8 @@ namespace Sydelia.StandInServer
 						Call("onClickDst", "单据", student["A0401"]), Call("onClickDsc", "成绩", student["A0401"]),
 						Call("onClickZaiXian", "模拟在线", student["A0401"], student["A0418"]));
 				page.Append("</table><h3>调查问卷</h3><ul>");
-				foreach (DataRow survey in Rows("SELECT C0222, MIN(C0212) AS C0212, COUNT(*) AS sent FROM C02 WHERE C0216 = 100 GROUP BY C0222 ORDER BY C0222").Rows)
-					page.AppendFormat("<li>{0}（{1}）：发给{2}人</li>", Call("onClickDiaoCha", Html(survey["C0212"]), survey["C0222"]), survey["C0222"], survey["sent"]);
+				foreach (DataRow survey in Rows("SELECT C0203, MIN(C0212) AS C0212, COUNT(*) AS sent FROM C02 WHERE C0216 = 100 GROUP BY C0203 ORDER BY C0203").Rows)
+					page.AppendFormat("<li>{0}（{1}）：发给{2}人</li>", Call("onClickDiaoCha", Html(survey["C0212"]), survey["C0203"]), survey["C0203"], survey["sent"]);
 				page.Append("</ul>");
 			}
 			else if (path.EndsWith("/Doc/Summary.aspx"))
@@ -125,7 +127,7 @@ namespace Sydelia.StandInServer
 			else if (path.EndsWith("/Teacher/WenJuan.aspx"))
 			{
 				string y0101 = Query(query, "y0101");
-				DataTable sent = Rows("SELECT C0201, C0212, C0215 FROM C02 WHERE C0216 = 100 AND C0222 = @0 ORDER BY C0201", y0101);
+				DataTable sent = Rows("SELECT C0201, C0212, C0215 FROM C02 WHERE C0216 = 100 AND C0203 = @0 ORDER BY C0201", y0101);
 				page.AppendFormat("<h3>调查问卷 {0} {1}</h3><table><tr><th>学号</th><th>姓名</th><th>公司</th><th>已读</th><th></th></tr>",
 					Html(y0101), sent.Rows.Count > 0 ? Html(sent.Rows[0]["C0212"]) : "（无此问卷）");
 				foreach (DataRow to in sent.Rows)
