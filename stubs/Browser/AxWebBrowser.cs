@@ -10,7 +10,8 @@
 // For tests, with BROWSER_STANDIN_TRACE naming a file, each navigation, script and call result is
 // written to that file, and each line put into that file + ".in" ("Method<TAB>arg1<TAB>arg2") is
 // called on the window.external of a shown browser whose page declares that method, as a click
-// on its button would.
+// on its button would ("Method@page" only on a page whose address holds "page"; "=id<TAB>value" sets
+// an element's value, as the page's script would).
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -341,7 +342,25 @@ namespace AxSHDocVw
             if (commands.Count == 0 || !Visible || host == null) return;
             host.GetExternal(out external);
             string[] parts = commands.Peek().Split('\t');
+            // "Method@page" goes only to a page whose address holds "page"; "=id" sets the value of
+            // the page's element id (the text "[checked]" checks it), as the page's own script would.
+            int at = parts[0].IndexOf('@');
+            if (at >= 0 && address.IndexOf(parts[0].Substring(at + 1), StringComparison.OrdinalIgnoreCase) < 0) return;
+            if (at >= 0) parts[0] = parts[0].Substring(0, at);
+            if (parts[0].StartsWith("="))
+            {
+                commands.Dequeue();
+                HTMLElementClass element = (HTMLElementClass)document.getElementById(parts[0].Substring(1));
+                string value = parts.Length > 1 ? parts[1] : "";
+                if (value == "[checked]") element.@checked = true;
+                else element.value = value;
+                Trace("set " + parts[0].Substring(1) + " " + value);
+                return;
+            }
             MethodInfo method = external == null ? null : external.GetType().GetMethod(parts[0], BindingFlags.DeclaredOnly | BindingFlags.Public | BindingFlags.Instance);
+            // A page named in the command may also call what its window inherits (its form's Close).
+            if (method == null && at >= 0 && external != null)
+                method = Array.Find(external.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance), m => m.Name == parts[0] && m.GetParameters().Length == parts.Length - 1);
             if (method == null) return;
             commands.Dequeue();
             string[] texts = new string[parts.Length - 1];

@@ -14,12 +14,14 @@ namespace Sydelia.SimTradeV4.Client.OperationLogic
     }
 
     /// <summary>
-    /// The trader's role in a business, as M01.M0107 holds it.
+    /// The partner's role in a business, by M01.M0107: an import (1) is made with an exporter, an
+    /// export (2) with an importer (DoOperationBehaviorByBaoJian turns an importer away from the
+    /// export inspection with "此步骤应由出口商完成").
     /// </summary>
     public enum DealRoleType
     {
-        进口商 = 1,
-        出口商 = 2,
+        出口商 = 1,
+        进口商 = 2,
     }
 
     /// <summary>
