@@ -33,6 +33,62 @@ namespace Sydelia.Tests
 				Says(client, Submit(client, "1"), "报检成功");
 				Assert.Equal("Y", Flag(local, 1301, 13));
 				Close(client);
+
+				// The certificate of origin from the same bureau: the certificate becomes the bureau's (sent).
+				Open(client, "06", "2");
+				Choose(client, 1301);
+				Attach(client, 13003, 13004, 13007);
+				Says(client, Submit(client, "1"), "证明申请成功");
+				Assert.Equal(0L, Scalar(local, "SELECT M0011 FROM M00 WHERE M0002 = 13007"));
+				Close(client);
+
+				// Booking at the shipping company: the shipping order (配舱通知, 16) comes back.
+				Open(client, "11", "0");
+				Choose(client, 1301);
+				Attach(client, 13003, 13004, 13008);
+				Says(client, Submit(client, "1"), "租船订舱成功");
+				long order = Document(local, 1301, 16);
+				Close(client);
+
+				// The goods to the port (customs): they leave the stock.
+				Open(client, "13", "1");
+				Choose(client, 1301);
+				Says(client, Submit(client, "1"), "送货成功");
+				Assert.Equal(100L, Scalar(local, "SELECT A1104 FROM A11 WHERE A1102 = '01001'"));
+				Close(client);
+
+				// Export declaration at the customs.
+				Open(client, "13", "2");
+				Choose(client, 1301);
+				Attach(client, 13009, 13003, 13004);
+				Says(client, Submit(client, "1"), "出口报关成功");
+				Close(client);
+
+				// The bill of lading from the shipping company, against the shipping order.
+				Open(client, "11", "1");
+				Choose(client, 1301);
+				Attach(client, (int)order);
+				Says(client, Submit(client, "1"), "取提单成功");
+				long bill = Document(local, 1301, 1);
+				Close(client);
+
+				// The documents presented at the bank under the L/C: the bank pays the amount (USD 2080).
+				Open(client, "08", "6");
+				Choose(client, 1301);
+				Attach(client, 13005, 13003, (int)bill, 13004, 13007);
+				Says(client, Submit(client, "1"), "交单成功");
+				Assert.Equal("Y", Flag(local, 1301, 30));
+				Assert.Equal(52080.0, Scalar(sim.Sync.Db, "SELECT A0804 FROM A08 WHERE A0802 = '62170001000100010002'"));
+				Close(client);
+
+				// The foreign exchange settled: USD 2080 sold for RMB at 7.10.
+				Open(client, "08", "12", "html-danju_Common-HeTong.html");
+				int mark = client.Trace.Length;
+				client.Call("btnJieHui_Click@html-danju_Common", "<r><A0802>62170001000100010002</A0802><Money>2080</Money></r>");
+				Says(client, mark, "结汇成功");
+				Assert.Equal(50000.0, Scalar(local, "SELECT A0804 FROM A08 WHERE A0802 = '62170001000100010002'"));
+				Assert.Equal(1014768.0, Scalar(local, "SELECT A0804 FROM A08 WHERE A0802 = '62170001000100010001'"));
+				Close(client, "html-danju_Common");
 			}
 		}
 
@@ -89,7 +145,7 @@ namespace Sydelia.Tests
 		// The prompt shown after the mark holds the text; it is closed.
 		void Says(ClientProcess client, int mark, string text)
 		{
-			Assert.True(client.WaitFor("html-SimMessage.html", 60, mark));
+			Assert.True(client.WaitFor("html-SimMessage.html", 60, mark), client.Trace.Substring(mark));
 			Call(client, "html-SimMessage", "OnLoad");
 			bool shown = Until(() => X("-root -tree").Contains(text), 10);
 			string tree = shown ? "" : X("-root -tree");
@@ -104,6 +160,14 @@ namespace Sydelia.Tests
 			client.Call(method + "@" + page, args);
 			Assert.True(client.WaitFor("result " + method + " ", 30, mark), method + "@" + page);
 			return Regex.Match(client.Trace.Substring(mark), "result " + method + " (.*)").Groups[1].Value;
+		}
+
+		// The number (M0002) of the business's document of the type, in the client's database.
+		static long Document(DbConnection local, int business, int type)
+		{
+			object number = Scalar(local, "SELECT M0002 FROM M00 WHERE M0001 = 'C0001' AND M0022 = ? AND M0005 = ?", business, type);
+			Assert.NotNull(number);
+			return Convert.ToInt64(number);
 		}
 
 		// The business's step flag in the client's database.
