@@ -89,6 +89,38 @@ namespace Sydelia.Tests
 				Assert.Equal(50000.0, Scalar(local, "SELECT A0804 FROM A08 WHERE A0802 = '62170001000100010002'"));
 				Assert.Equal(1014768.0, Scalar(local, "SELECT A0804 FROM A08 WHERE A0802 = '62170001000100010001'"));
 				Close(client, "html-danju_Common");
+
+				// The receipts declared on the SAFE platform: the business is on its export list, its record is
+				// opened (the page hands its number, record number and amount on) and filled in.
+				mark = client.Trace.Length;
+				client.Call("CallTask", "05", "1", "1");
+				Assert.True(client.WaitFor("html-safesvc-Log.html", 30, mark));
+				Call(client, "html-safesvc", "pageload");
+				Call(client, "html-safesvc", "pageload3");
+				Set(client, "html-safesvc", "M0102", "1301", "ShenbaoNo", "310115004501240305N000", "Money", "2080");
+				Call(client, "html-safesvc", "pageload4");
+				Set(client, "html-safesvc", "sel-M0131", "america", "radio1", "[checked]", "sel-bianma", "101010", "txtM0140t", "2080", "txtfuyan", "一般贸易收入");
+				mark = client.Trace.Length;
+				client.Call("SaveClick@html-safesvc");
+				Says(client, mark, "核销单据已提交");
+				Assert.Equal("Y", Flag(local, 1301, 32));
+
+				// The SAFE's approval (a notice, C02 1808) comes with the next full sync: the company logs in again
+				// and claims the tax refund with the invoice and the VAT invoice.
+				client.Process.Kill();
+				client.Process.WaitForExit();
+				using (ClientProcess again = Start(client))
+				{
+					again.Call("StartLogin", "company", "company1", "0", "");
+					Assert.True(again.WaitFor("html-toptoolbar.html", 90));
+					Result(again, "MenuItemSelect", "switch_citymap");
+					Open(again, "10", "0");
+					Choose(again, 1301);
+					Attach(again, 13003, 13010);
+					Says(again, Submit(again, "1"), "出口退税办理成功");
+					Assert.Equal("Y", Flag(local, 1301, 33));
+					Assert.Equal(1016687.84, Scalar(sim.Sync.Db, "SELECT A0804 FROM A08 WHERE A0802 = '62170001000100010001'"));
+				}
 			}
 		}
 
@@ -151,6 +183,15 @@ namespace Sydelia.Tests
 			string tree = shown ? "" : X("-root -tree");
 			Call(client, "html-SimMessage", "Exit");
 			Assert.True(shown, "prompt: " + Regex.Match(tree, "\"([^\"]*(成功|失败|请|不|已)[^\"]*)\"").Groups[1].Value);
+		}
+
+		// Sets elements of the page (id, value, id, value...), as its script does.
+		static void Set(ClientProcess client, string page, params string[] values)
+		{
+			int mark = client.Trace.Length;
+			for (int i = 0; i < values.Length; i += 2)
+				client.Call("=" + values[i] + "@" + page, values[i + 1]);
+			Assert.True(client.WaitFor("set " + values[values.Length - 2] + " ", 30, mark));
 		}
 
 		// Calls a method of the page whose address holds the text, and waits for its result.
