@@ -95,13 +95,13 @@ namespace Sydelia.Tests
 				mark = client.Trace.Length;
 				client.Call("CallTask", "05", "1", "1");
 				Assert.True(client.WaitFor("html-safesvc-Log.html", 30, mark));
-				Call(client, "html-safesvc", "pageload");
-				Call(client, "html-safesvc", "pageload3");
-				Set(client, "html-safesvc", "M0102", "1301", "ShenbaoNo", "310115004501240305N000", "Money", "2080");
-				Call(client, "html-safesvc", "pageload4");
-				Set(client, "html-safesvc", "sel-M0131", "america", "radio1", "[checked]", "sel-bianma", "101010", "txtM0140t", "2080", "txtfuyan", "一般贸易收入");
+				Call(client, "safesvc-Log", "pageload");
+				Call(client, "safesvc-Log", "pageload3");
+				Set(client, "safesvc-Log", "M0102", "1301", "ShenbaoNo", "310115004501240305N000", "Money", "2080");
+				Call(client, "safesvc-Log", "pageload4");
+				Set(client, "safesvc-Log", "sel-M0131", "america", "radio1", "[checked]", "sel-bianma", "101010", "txtM0140t", "2080", "txtfuyan", "一般贸易收入");
 				mark = client.Trace.Length;
-				client.Call("SaveClick@html-safesvc");
+				client.Call("SaveClick@safesvc-Log");
 				Says(client, mark, "核销单据已提交");
 				Assert.Equal("Y", Flag(local, 1301, 32));
 
@@ -121,6 +121,94 @@ namespace Sydelia.Tests
 					Assert.Equal("Y", Flag(local, 1301, 33));
 					Assert.Equal(1016687.84, Scalar(sim.Sync.Db, "SELECT A0804 FROM A08 WHERE A0802 = '62170001000100010001'"));
 				}
+			}
+		}
+
+		[Fact]
+		public void AnImportBusinessGoesThroughItsStepsFromTheLetterOfCreditToThePaymentVerification()
+		{
+			using (ClientProcess client = LogIn("company", "company1"))
+			using (DbConnection local = Local(client))
+			{
+				Result(client, "MenuItemSelect", "switch_citymap");
+
+				// The L/C applied for at the bank with the contract and the application: the bank issues it (30).
+				Open(client, "08", "4");
+				Choose(client, 1302);
+				Attach(client, 13022, 13021);
+				Says(client, Submit(client, "1"), "开证申请已提交");
+				Assert.Equal("Y", Flag(local, 1302, 8));
+				long credit = Document(local, 1302, 30);
+				Close(client);
+
+				// Paid against the documents, with the L/C: USD 12000 from the USD account.
+				Open(client, "08", "8");
+				Choose(client, 1302);
+				Attach(client, (int)credit);
+				Says(client, Submit(client, "1"), "付款成功");
+				Assert.Equal(38000.0, Scalar(local, "SELECT A0804 FROM A08 WHERE A0802 = '62170001000100010002'"));
+				Close(client);
+
+				// The documents retrieved from the bank: the bill of lading, invoice and packing list.
+				Open(client, "08", "10");
+				Choose(client, 1302);
+				Says(client, Submit(client, "0"), "单据已取回");
+				long bill = Document(local, 1302, 1);
+				Close(client);
+
+				// The delivery order from the shipping company, against the bill of lading.
+				Open(client, "11", "2");
+				Choose(client, 1302);
+				Attach(client, (int)bill);
+				Says(client, Submit(client, "1"), "取提货单成功");
+				long order = Document(local, 1302, 41);
+				Close(client);
+
+				// Import declaration at the customs: the duty notice and the payment proofs come back.
+				Open(client, "13", "3");
+				Choose(client, 1302);
+				Attach(client, 13023, 13021, (int)Document(local, 1302, 19), (int)Document(local, 1302, 21), (int)order);
+				Says(client, Submit(client, "1"), "进口报关成功");
+				Close(client);
+
+				// The duty paid (5% of RMB 85200), which releases the goods.
+				Open(client, "13", "4");
+				Choose(client, 1302);
+				Attach(client, (int)Document(local, 1302, 82), (int)Document(local, 1302, 83));
+				Says(client, Submit(client, "1"), "进口缴税成功");
+				Assert.Equal(995740.0, Scalar(local, "SELECT A0804 FROM A08 WHERE A0802 = '62170001000100010001'"));
+				Close(client);
+
+				// The goods taken at the customs (ContractUI with the delivery behaviour): they come into the stock.
+				Open(client, "13", "5");
+				Choose(client, 1302);
+				Attach(client, (int)order);
+				Says(client, Submit(client, "1"), "提货成功");
+				Assert.Equal(1L, Scalar(local, "SELECT A1104 FROM A11 WHERE A1102 = '02001'"));
+				Close(client);
+
+				// The payment verified on the SAFE platform: the business is on its import list; its record,
+				// chosen, opens the verification window, where the verification documents are attached.
+				int mark = client.Trace.Length;
+				client.Call("CallTask", "05", "1", "3");
+				Assert.True(client.WaitFor("html-safesvc-Log.html", 30, mark));
+				Call(client, "safesvc-Log", "pageload");
+				Call(client, "safesvc-Log", "pageloadj3");
+				Set(client, "safesvc-Log", "HM0102", "1302", "HShenbaoNo", "310115004501240305N001", "Money", "12000");
+				mark = client.Trace.Length;
+				client.Call("addClick@safesvc-Log");
+				Assert.True(client.WaitFor("html-safesvc-j-4.html", 30, mark));
+				Call(client, "safesvc-j-4", "pageload");
+				client.Call("addClick@safesvc-j-4");
+				Assert.True(client.WaitFor("html-bank-SelectDanJu.html", 30, mark));
+				Call(client, "SelectDanJu", "OnLoad");
+				client.Call("btnSel_Click@SelectDanJu", Document(local, 1302, 84) + ",13024,13025");
+				Assert.True(client.WaitFor("result addClick done", 30, mark));
+				mark = client.Trace.Length;
+				client.Call("SaveClick@safesvc-j-4");
+				Says(client, mark, "进口付汇核销办理成功");
+				Assert.True(client.WaitFor("result addClick done", 30, mark));
+				Assert.Equal("Y", Flag(local, 1302, 48));
 			}
 		}
 

@@ -1,18 +1,26 @@
-using System.Windows.Forms;
+using System.Data;
 
 namespace Sydelia.SimTradeV4.Client.Insurance
 {
 	/// <summary>
-	/// 投保窗口（由 InsuranceMainForm 以模态打开）。For now an empty dialog: only what
-	/// InsuranceMainForm needs to open it.
+	/// 投保窗口（由 InsuranceMainForm 以模态打开）：即保险公司的投保业务，shenqingkaizhengWebForm 的
+	/// 投保步骤（flag 3），向城市地图上的保险公司（A0402 为 4）投保。
 	/// </summary>
-	public class InsureForm : Form
+	public class InsureForm : Bank.shenqingkaizhengWebForm
 	{
-		public InsureForm()
+		public InsureForm() : base(GetInsurer(), "3")
 		{
-			this.Name = "InsureForm";
-			this.Text = "投保";
-			this.StartPosition = FormStartPosition.CenterParent;
+		}
+
+		private static string GetInsurer()
+		{
+			DataSet buildings = ApplicationManager.Instance.Account.A04BuildingList;
+			if (buildings == null || buildings.Tables.Count == 0)
+			{
+				return null;
+			}
+			DataRow[] rows = buildings.Tables[0].Select("A0402 = 4");
+			return rows.Length > 0 ? rows[0]["A0401"] as string : null;
 		}
 	}
 }
