@@ -212,6 +212,91 @@ namespace Sydelia.Tests
 			}
 		}
 
+		[Fact]
+		public void AStepWithoutItsDocumentGetsTheClientsMessageAndOneTheServerRefusesGetsItsError()
+		{
+			using (ClientProcess client = LogIn("company", "company1"))
+			using (DbConnection local = Local(client))
+			{
+				Result(client, "MenuItemSelect", "switch_citymap");
+				Open(client, "08", "4");
+				Choose(client, 1302);
+				// The L/C application without the application form: the client's own refusal, nothing sent.
+				Attach(client, 13021);
+				Says(client, Submit(client, "1"), "申请开证需附合同和不可撤销信用证开证申请书");
+				Assert.DoesNotContain("C0001 33317", sim.Log.ToArray());
+
+				// The application form is gone from the server's rows (the client's copy is stale): the server
+				// refuses with its text (33033), and the business stays as it was.
+				Scalar(sim.Sync.Db, "DELETE FROM M00 WHERE M0001 = 'C0001' AND M0002 = 13022");
+				Attach(client, 13021, 13022);
+				Says(client, Submit(client, "1"), "单据LCA-1302不存在或不是该业务的单据");
+				Assert.Contains("C0001 33317", sim.Log.ToArray());
+				Assert.Equal("N", Flag(local, 1302, 8));
+				Assert.Equal("N", ((string)Scalar(sim.Sync.Db, "SELECT M0108 FROM M01 WHERE M0101 = 'C0001' AND M0102 = 1302")).Substring(7, 1));
+			}
+		}
+
+		[Fact]
+		public void TheSafePlatformListsTheExportAndImportRecordsAndOpensTheVerificationWindowForAChosenOne()
+		{
+			using (ClientProcess client = LogIn("company", "company1"))
+			{
+				Result(client, "MenuItemSelect", "switch_citymap");
+
+				// Export: the company's codes on the login page, the declaration system linked, the businesses
+				// whose proceeds came in (1304, not 1301) on the list.
+				int mark = client.Trace.Length;
+				client.Call("CallTask", "05", "1", "1");
+				Assert.True(client.WaitFor("html-safesvc-Log.html", 30, mark));
+				Call(client, "safesvc-Log", "pageload");
+				Call(client, "safesvc-Log", "pageload2");
+				Call(client, "safesvc-Log", "pageload3");
+				Assert.True(Until(() => X("-root -tree").Contains("EX2024134")));
+				Assert.DoesNotContain("EX2024131", X("-root -tree"));
+				Assert.Contains("/baike/", Call(client, "safesvc-Log", "CHelp", "国际收支网上申报"));
+				// A record filled in with a wrong transaction code: the platform's own message, nothing sent.
+				Set(client, "safesvc-Log", "M0102", "1304", "ShenbaoNo", "310115004501240305N000", "Money", "30000");
+				Call(client, "safesvc-Log", "pageload4");
+				Set(client, "safesvc-Log", "sel-M0131", "america", "radio1", "[checked]", "sel-bianma", "102010", "txtM0140t", "30000", "txtfuyan", "一般贸易收入");
+				mark = client.Trace.Length;
+				client.Call("SaveClick@safesvc-Log");
+				Says(client, mark, "交易编码选择错误");
+				Assert.DoesNotContain("C0001 32838", sim.Log.ToArray());
+				client.Call("Close@safesvc-Log");
+
+				// Import: the paid businesses (1303) on the list; without a record chosen, the platform's message.
+				mark = client.Trace.Length;
+				client.Call("CallTask", "05", "1", "3");
+				Assert.True(client.WaitFor("html-safesvc-Log.html", 30, mark));
+				Call(client, "safesvc-Log", "pageload");
+				Call(client, "safesvc-Log", "pageloadj3");
+				Assert.True(Until(() => X("-root -tree").Contains("IM2024133")));
+				mark = client.Trace.Length;
+				client.Call("addClick@safesvc-Log");
+				Says(client, mark, "请选择一条记录");
+
+				// The chosen record opens the verification window with its business, record and amount.
+				Set(client, "safesvc-Log", "HM0102", "1303", "HShenbaoNo", "310115004501240305N000", "Money", "24000");
+				mark = client.Trace.Length;
+				client.Call("addClick@safesvc-Log");
+				Assert.True(client.WaitFor("html-safesvc-j-4.html", 30, mark));
+				Call(client, "safesvc-j-4", "pageload");
+				// Its document picker offers that business's documents.
+				client.Call("addClick@safesvc-j-4");
+				Assert.True(client.WaitFor("html-bank-SelectDanJu.html", 30, mark));
+				Call(client, "SelectDanJu", "OnLoad");
+				Assert.True(Until(() => X("-root -tree").Contains("HX-1303")));
+				Call(client, "SelectDanJu", "btnCancel_Click");
+				// Without documents it sends nothing.
+				mark = client.Trace.Length;
+				client.Call("SaveClick@safesvc-j-4");
+				Says(client, mark, "请先添加单据");
+				client.Call("Close@safesvc-j-4");
+				Assert.True(client.WaitFor("result addClick done", 30, mark));
+			}
+		}
+
 		// Opens the task of the city map's institution of that type (its number 1 on the map).
 		void Open(ClientProcess client, string type, string task, string page = Dialog)
 		{
