@@ -297,8 +297,108 @@ namespace Sydelia.Tests
 			}
 		}
 
+		[Fact]
+		public void TheInspectionBureauTurnsAwayTheWrongTraderAndIncompleteDocumentsAndTheServerARefusedStep()
+		{
+			using (ClientProcess client = LogIn("company", "company1"))
+			using (DbConnection local = Local(client))
+			{
+				Result(client, "MenuItemSelect", "switch_citymap");
+				Open(client, "06", "0");
+				Says(client, Submit(client, "1"), "请先选择合同");
+				Choose(client, 1302);
+				Says(client, Submit(client, "1"), "请先添加单据");
+				// The export inspection is the exporter's, the import inspection the importer's.
+				Attach(client, 13021);
+				Says(client, Submit(client, "1"), "此步骤应由出口商完成");
+				Close(client);
+				Open(client, "06", "1");
+				Choose(client, 1301);
+				Attach(client, 13001);
+				Says(client, Submit(client, "1"), "此步骤应由进口商完成");
+				Close(client);
+
+				// Under an L/C the L/C is one of the inspection's documents.
+				Open(client, "06", "0");
+				Choose(client, 1301);
+				Attach(client, 13001, 13002, 13003, 13004);
+				Says(client, Submit(client, "1"), "所附单据不全");
+				// The L/C is gone from the server's rows: the server refuses the step (32839), the client says so.
+				Scalar(sim.Sync.Db, "DELETE FROM M00 WHERE M0001 = 'C0001' AND M0002 = 13005");
+				Attach(client, 13001, 13002, 13003, 13004, 13005);
+				Says(client, Submit(client, "1"), "业务没有成功处理");
+				Assert.Contains("C0001 32838", sim.Log.ToArray());
+				Assert.Equal("N", Flag(local, 1301, 13));
+			}
+		}
+
+		[Fact]
+		public void TheInsurerInsuresAnImportUnderFobForItsPremiumAndTakesAClaimWithItsDocuments()
+		{
+			using (ClientProcess client = LogIn("company", "company1"))
+			using (DbConnection local = Local(client))
+			{
+				Result(client, "MenuItemSelect", "switch_citymap");
+				Open(client, "04", "0");
+				// Under CFR the exporter does not insure.
+				Choose(client, 1301);
+				Says(client, Submit(client, "1"), "出口商不需要办理投保");
+				// Under FOB the importer does, with the application: 0.3% of 110% of the amount, in RMB.
+				Choose(client, 1302);
+				Attach(client, 13026);
+				Says(client, Submit(client, "1"), "投保成功，保险费已从账户中扣除");
+				Assert.Equal("Y", Flag(local, 1302, 17));
+				Assert.Equal(999718.84, Scalar(local, "SELECT A0804 FROM A08 WHERE A0802 = '62170001000100010001'"));
+				long policy = Document(local, 1302, 54);
+				Close(client);
+
+				// The claim needs the inspection certificate, the policy and the claim list.
+				Open(client, "04", "1");
+				Choose(client, 1302);
+				Attach(client, 13027, (int)policy);
+				Says(client, Submit(client, "1"), "索赔需附检验证书、保险单和索赔清单");
+				Attach(client, 13027, (int)policy, 13028);
+				Says(client, Submit(client, "1"), "索赔申请已提交");
+				Assert.Equal("Y", Flag(local, 1302, 40));
+			}
+		}
+
+		[Fact]
+		public void TheBankRefusesAPaymentBeyondTheAccountAndASettlementWithoutAccountOrNumberOrBeyondIt()
+		{
+			// The import's L/C issued and its documents arrived, but only USD 100 on the USD account.
+			Scalar(sim.Sync.Db, "UPDATE M01 SET M0108 = ?, M0109 = 35 WHERE M0101 = 'C0001' AND M0102 = 1302",
+				"YYYYYN2Y" + new string('N', 26) + "Y" + new string('N', 25));
+			Scalar(sim.Sync.Db, "INSERT INTO M00 (M0001, M0002, M0004, M0005, M0007, M0011, M0017, M0018, M0021, M0022) "
+				+ "VALUES ('C0001', 13029, 'LC-1302', 30, '信用证', 0, '2024-03-05 09:18:00', CAST('<ROOT><M00/></ROOT>' AS BLOB), 'Y', 1302)");
+			Scalar(sim.Sync.Db, "UPDATE A08 SET A0804 = 100 WHERE A0802 = '62170001000100010002'");
+			using (ClientProcess client = LogIn("company", "company1"))
+			using (DbConnection local = Local(client))
+			{
+				Result(client, "MenuItemSelect", "switch_citymap");
+				Open(client, "08", "8");
+				Choose(client, 1302);
+				Attach(client, 13029);
+				Says(client, Submit(client, "1"), "账户余额不足，付款失败");
+				Assert.Equal("N", Flag(local, 1302, 36));
+				Close(client);
+
+				Open(client, "08", "12", "html-danju_Common-HeTong.html");
+				string[,] settlements = { { "<r><Money>50</Money></r>", "请选择付款账户" },
+					{ "<r><A0802>62170001000100010002</A0802><Money>五十</Money></r>", "结汇金额请填写数字" },
+					{ "<r><A0802>62170001000100010002</A0802><Money>500</Money></r>", "结汇金额超出可结汇额度" } };
+				for (int i = 0; i < settlements.GetLength(0); i++)
+				{
+					int mark = client.Trace.Length;
+					client.Call("btnJieHui_Click@html-danju_Common", settlements[i, 0]);
+					Says(client, mark, settlements[i, 1]);
+				}
+				Assert.Equal(100.0, Scalar(sim.Sync.Db, "SELECT A0804 FROM A08 WHERE A0802 = '62170001000100010002'"));
+			}
+		}
+
 		// Opens the task of the city map's institution of that type (its number 1 on the map).
-		void Open(ClientProcess client, string type, string task, string page = Dialog)
+		protected void Open(ClientProcess client, string type, string task, string page = Dialog)
 		{
 			int mark = client.Trace.Length;
 			client.Call("CallTask", type, "1", task);
@@ -308,7 +408,7 @@ namespace Sydelia.Tests
 		}
 
 		// Closes the dialog (its page's close button), back to the city map.
-		void Close(ClientProcess client, string page = Dialog)
+		protected void Close(ClientProcess client, string page = Dialog)
 		{
 			int mark = client.Trace.Length;
 			client.Call("Close@" + page);
@@ -316,7 +416,7 @@ namespace Sydelia.Tests
 		}
 
 		// Chooses the business in the contract picker and reloads the dialog's page.
-		void Choose(ClientProcess client, int business, string page = Dialog)
+		protected void Choose(ClientProcess client, int business, string page = Dialog)
 		{
 			int mark = client.Trace.Length;
 			client.Call("btnSelect_Click@" + page);
@@ -328,7 +428,7 @@ namespace Sydelia.Tests
 		}
 
 		// Attaches the documents in the document picker and reloads the dialog's page.
-		void Attach(ClientProcess client, params int[] documents)
+		protected void Attach(ClientProcess client, params int[] documents)
 		{
 			int mark = client.Trace.Length;
 			client.Call("btnAdd_Click@" + Dialog);
@@ -340,7 +440,7 @@ namespace Sydelia.Tests
 		}
 
 		// Sends the dialog's step; gives where the trace stood.
-		int Submit(ClientProcess client, string index)
+		protected int Submit(ClientProcess client, string index)
 		{
 			int mark = client.Trace.Length;
 			client.Call("BusinessTreatment@" + Dialog, index);
@@ -348,7 +448,7 @@ namespace Sydelia.Tests
 		}
 
 		// The prompt shown after the mark holds the text; it is closed.
-		void Says(ClientProcess client, int mark, string text)
+		protected void Says(ClientProcess client, int mark, string text)
 		{
 			Assert.True(client.WaitFor("html-SimMessage.html", 60, mark), client.Trace.Substring(mark));
 			Call(client, "html-SimMessage", "OnLoad");
@@ -359,7 +459,7 @@ namespace Sydelia.Tests
 		}
 
 		// Sets elements of the page (id, value, id, value...), as its script does.
-		static void Set(ClientProcess client, string page, params string[] values)
+		protected static void Set(ClientProcess client, string page, params string[] values)
 		{
 			int mark = client.Trace.Length;
 			for (int i = 0; i < values.Length; i += 2)
@@ -368,7 +468,7 @@ namespace Sydelia.Tests
 		}
 
 		// Calls a method of the page whose address holds the text, and waits for its result.
-		static string Call(ClientProcess client, string page, string method, params string[] args)
+		protected static string Call(ClientProcess client, string page, string method, params string[] args)
 		{
 			int mark = client.Trace.Length;
 			client.Call(method + "@" + page, args);
@@ -377,7 +477,7 @@ namespace Sydelia.Tests
 		}
 
 		// The number (M0002) of the business's document of the type, in the client's database.
-		static long Document(DbConnection local, int business, int type)
+		protected static long Document(DbConnection local, int business, int type)
 		{
 			object number = Scalar(local, "SELECT M0002 FROM M00 WHERE M0001 = 'C0001' AND M0022 = ? AND M0005 = ?", business, type);
 			Assert.NotNull(number);
@@ -385,7 +485,7 @@ namespace Sydelia.Tests
 		}
 
 		// The business's step flag in the client's database.
-		static string Flag(DbConnection local, int business, int position)
+		protected static string Flag(DbConnection local, int business, int position)
 		{
 			string flags = (string)Scalar(local, "SELECT M0108 FROM M01 WHERE M0101 = 'C0001' AND M0102 = ?", business);
 			return flags.Substring(position - 1, 1);
