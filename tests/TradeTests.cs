@@ -1,9 +1,6 @@
 using System;
 using System.Data.Common;
-using System.Diagnostics;
 using System.Text.RegularExpressions;
-using System.Threading;
-using Sydelia.StandInServer;
 using Xunit;
 
 namespace Sydelia.Tests
@@ -398,7 +395,7 @@ namespace Sydelia.Tests
 		}
 
 		// Opens the task of the city map's institution of that type (its number 1 on the map).
-		protected void Open(ClientProcess client, string type, string task, string page = Dialog)
+		void Open(ClientProcess client, string type, string task, string page = Dialog)
 		{
 			int mark = client.Trace.Length;
 			client.Call("CallTask", type, "1", task);
@@ -408,7 +405,7 @@ namespace Sydelia.Tests
 		}
 
 		// Closes the dialog (its page's close button), back to the city map.
-		protected void Close(ClientProcess client, string page = Dialog)
+		void Close(ClientProcess client, string page = Dialog)
 		{
 			int mark = client.Trace.Length;
 			client.Call("Close@" + page);
@@ -416,7 +413,7 @@ namespace Sydelia.Tests
 		}
 
 		// Chooses the business in the contract picker and reloads the dialog's page.
-		protected void Choose(ClientProcess client, int business, string page = Dialog)
+		void Choose(ClientProcess client, int business, string page = Dialog)
 		{
 			int mark = client.Trace.Length;
 			client.Call("btnSelect_Click@" + page);
@@ -428,7 +425,7 @@ namespace Sydelia.Tests
 		}
 
 		// Attaches the documents in the document picker and reloads the dialog's page.
-		protected void Attach(ClientProcess client, params int[] documents)
+		void Attach(ClientProcess client, params int[] documents)
 		{
 			int mark = client.Trace.Length;
 			client.Call("btnAdd_Click@" + Dialog);
@@ -440,7 +437,7 @@ namespace Sydelia.Tests
 		}
 
 		// Sends the dialog's step; gives where the trace stood.
-		protected int Submit(ClientProcess client, string index)
+		int Submit(ClientProcess client, string index)
 		{
 			int mark = client.Trace.Length;
 			client.Call("BusinessTreatment@" + Dialog, index);
@@ -448,7 +445,7 @@ namespace Sydelia.Tests
 		}
 
 		// The prompt shown after the mark holds the text; it is closed.
-		protected void Says(ClientProcess client, int mark, string text)
+		void Says(ClientProcess client, int mark, string text)
 		{
 			Assert.True(client.WaitFor("html-SimMessage.html", 60, mark), client.Trace.Substring(mark));
 			Call(client, "html-SimMessage", "OnLoad");
@@ -459,7 +456,7 @@ namespace Sydelia.Tests
 		}
 
 		// Sets elements of the page (id, value, id, value...), as its script does.
-		protected static void Set(ClientProcess client, string page, params string[] values)
+		static void Set(ClientProcess client, string page, params string[] values)
 		{
 			int mark = client.Trace.Length;
 			for (int i = 0; i < values.Length; i += 2)
@@ -468,7 +465,7 @@ namespace Sydelia.Tests
 		}
 
 		// Calls a method of the page whose address holds the text, and waits for its result.
-		protected static string Call(ClientProcess client, string page, string method, params string[] args)
+		static string Call(ClientProcess client, string page, string method, params string[] args)
 		{
 			int mark = client.Trace.Length;
 			client.Call(method + "@" + page, args);
@@ -477,7 +474,7 @@ namespace Sydelia.Tests
 		}
 
 		// The number (M0002) of the business's document of the type, in the client's database.
-		protected static long Document(DbConnection local, int business, int type)
+		static long Document(DbConnection local, int business, int type)
 		{
 			object number = Scalar(local, "SELECT M0002 FROM M00 WHERE M0001 = 'C0001' AND M0022 = ? AND M0005 = ?", business, type);
 			Assert.NotNull(number);
@@ -485,7 +482,7 @@ namespace Sydelia.Tests
 		}
 
 		// The business's step flag in the client's database.
-		protected static string Flag(DbConnection local, int business, int position)
+		static string Flag(DbConnection local, int business, int position)
 		{
 			string flags = (string)Scalar(local, "SELECT M0108 FROM M01 WHERE M0101 = 'C0001' AND M0102 = ?", business);
 			return flags.Substring(position - 1, 1);

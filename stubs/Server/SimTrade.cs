@@ -192,13 +192,16 @@ namespace Sydelia.StandInServer
 					});
 				case 33353:	// 支付运费 -> 33360: String2 the business, String3 the documents; String0 "0" paid, "1" not enough money
 				{
+					bool poor = false;
 					CommonMessage reply = TradeStep(33360, user, message.String2, message.String3, 0, 31, new int[0], delegate(DataRow business)
 					{
-						if (!TradeMoney(user, "RMB", -Math.Round(TradeAmount(business) * TradeRate(business) * 0.03, 2)))
-							throw new ArgumentException("1");
+						poor = !TradeMoney(user, "RMB", -Math.Round(TradeAmount(business) * TradeRate(business) * 0.03, 2));
+						if (poor)
+							throw new InvalidOperationException();
 						TradeSet(business, 31, 31);
 					});
-					reply.String0 = reply.Int0 == 0 ? "0" : reply.String0 == "1" ? "1" : "2";
+					// Its result is String0 alone: "2", refused for another reason.
+					reply.String0 = reply.Int0 == 0 ? "0" : poor ? "1" : "2";
 					return reply;
 				}
 				case 33363:	// 索赔 -> 33364: String2 the business, String3 the documents
