@@ -15,8 +15,8 @@
 //             with the customs clearance and the electronic release (32838, "出口报检"), 15 and 49
 //             certificate issued (32838, "申请证明"), 19 verification form claimed (32833), 20 verification
 //             filing (33331), 21 goods delivered to the port (33333), 22 export declaration (34567),
-//             25 B/L taken (34579), 27 documents presented and 30 proceeds received (33335, 33345; DHL
-//             32852), 31 freight paid (33353), 32 receipts declared on the SAFE platform (32838, with the
+//             25 B/L taken (34579), 27 documents presented (33335, 33345, DHL 32852), 30 proceeds received
+//             (33335, 33345), 31 freight paid (33353), 32 receipts declared on the SAFE platform (32838, with the
 //             notice C0216 1808), 33 tax refunded (34585), 53 invoice asked from the factory (32850)
 //   importer  7 L/C state ('2' issued), 8 L/C issued and 35 documents arrived (33317: the partner, whose
 //             part the stand-in plays, ships and presents at once), 6 verification form claimed (32821),
