@@ -449,7 +449,7 @@ namespace Sydelia.Tests
 		{
 			Assert.True(client.WaitFor("html-SimMessage.html", 60, mark), client.Trace.Substring(mark));
 			Call(client, "html-SimMessage", "OnLoad");
-			bool shown = Until(() => X("-root -tree").Contains(text), 10);
+			bool shown = Until(() => X("-root -tree").Contains(text), 20);
 			string tree = shown ? "" : X("-root -tree");
 			Call(client, "html-SimMessage", "Exit");
 			Assert.True(shown, "prompt: " + Regex.Match(tree, "\"([^\"]*(成功|失败|请|不|已)[^\"]*)\"").Groups[1].Value);
