@@ -20,6 +20,12 @@ namespace Sydelia.Tests
 	{
 		static readonly string[] Tables = { "A04", "A08", "A09", "A10", "A11", "M00", "M01", "M02", "C02", "B04", "R01", "B11", "B02" };
 
+		// How many of the server's rows of the table the sync gives the company C0001 (SyncData.cs).
+		object Synced(string table)
+		{
+			return Scalar(sim.Sync.Db, "SELECT COUNT(*) FROM " + table + " WHERE " + (table == "A04" ? "A0401 = 'C0001' OR A0402 > 2" : table[0] == 'B' ? "1 = 1" : table + "01 = 'C0001'"));
+		}
+
 		ClientProcess LogIn(ClientProcess earlier = null)
 		{
 			ClientProcess client = Start(earlier);
@@ -82,8 +88,7 @@ namespace Sydelia.Tests
 				using (DbConnection local = Local(first))
 				{
 					foreach (string table in Tables)
-						Assert.Equal(Scalar(sim.Sync.Db, "SELECT COUNT(*) FROM " + table + (table[0] == 'B' ? "" : " WHERE " + table + "01 <> 'C0101'")),
-							Scalar(local, "SELECT COUNT(*) FROM " + table));
+						Assert.Equal(Synced(table), Scalar(local, "SELECT COUNT(*) FROM " + table));
 					Assert.Equal("上海明远进出口有限公司", Scalar(local, "SELECT A0438 FROM A04 WHERE A0401 = ?", "C0001"));
 				}
 				first.Process.Kill();
@@ -101,10 +106,10 @@ namespace Sydelia.Tests
 					using (DbConnection local = Local(second))
 					{
 						Assert.Equal("付款通知", Scalar(local, "SELECT C0212 FROM C02 WHERE C0201 = ? AND C0202 = ?", "C0001", 4));
-						Assert.Equal(4L, Scalar(local, "SELECT COUNT(*) FROM C02"));
+						Assert.Equal(Synced("C02"), Scalar(local, "SELECT COUNT(*) FROM C02"));
 						Assert.Equal("上海明远进出口有限公司", Scalar(local, "SELECT A0438 FROM A04 WHERE A0401 = ?", "C0001"));
 						Assert.Equal(0L, Scalar(local, "SELECT COUNT(*) FROM M00 WHERE M0002 = 5"));
-						Assert.Equal(6L, Scalar(local, "SELECT COUNT(*) FROM M00"));
+						Assert.Equal(Synced("M00"), Scalar(local, "SELECT COUNT(*) FROM M00"));
 					}
 				}
 			}
@@ -130,7 +135,7 @@ namespace Sydelia.Tests
 				Assert.DoesNotContain("html-toptoolbar.html", client.Trace);
 				using (DbConnection local = Local(client))
 				{
-					Assert.Equal(15L, Scalar(local, "SELECT COUNT(*) FROM A04"));
+					Assert.Equal(Synced("A04"), Scalar(local, "SELECT COUNT(*) FROM A04"));
 					Assert.Equal(0L, Scalar(local, "SELECT COUNT(*) FROM " + table));
 				}
 			}

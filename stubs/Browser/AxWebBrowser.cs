@@ -14,7 +14,8 @@
 // modally, only by a page of that dialog or of a form opened after it. A line "Method@text<TAB>..." or "@text<TAB>Method<TAB>..."
 // is taken only by a browser whose address holds the text (so a dialog's call does not go to the
 // window under it); the method is the one with as many parameters as the line gives. A line
-// "=<element id><TAB>value" sets an element's value, as typing in its box would. A fetched page also
+// "=<element id><TAB>value" sets an element's value ("[checked]" checks it), as typing in its box
+// would; a page named in the line may also call what its form inherits (Close). A fetched page also
 // offers the window.external methods that its text calls (inherited ones too, e.g. Close) and its
 // links: a button each, and a line naming a link's text follows it.
 using System;
@@ -371,16 +372,23 @@ namespace AxSHDocVw
             string[] name = parts[first].Split('@');
             string page = first == 1 ? parts[0].Substring(1) : name.Length > 1 ? name[1] : null;
             if (page != null && address.IndexOf(page, StringComparison.OrdinalIgnoreCase) < 0) return;
+            // "=<id>" and a value set that element's value ("[checked]" checks it), as typing in its box does.
             if (name[0].StartsWith("="))
             {
                 commands.Dequeue();
-                ((HTMLElementClass)document.getElementById(name[0].Substring(1))).value = parts.Length > first + 1 ? parts[first + 1] : "";
+                HTMLElementClass element = (HTMLElementClass)document.getElementById(name[0].Substring(1));
+                string value = parts.Length > first + 1 ? parts[first + 1] : "";
+                if (value == "[checked]") element.@checked = true;
+                else element.value = value;
                 Trace("result " + name[0] + " done");
                 return;
             }
             int count = parts.Length - 1 - first;
             List<MethodInfo> methods = external == null ? new List<MethodInfo>() : Methods(external);
             MethodInfo method = methods.Find(m => m.Name == name[0] && m.GetParameters().Length == count) ?? methods.Find(m => m.Name == name[0]);
+            // A page named in the command may also call what its window inherits (its form's Close).
+            if (method == null && page != null && external != null)
+                method = Array.Find(external.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance), m => m.Name == name[0] && m.GetParameters().Length == count);
             string link;
             if (method == null && Links().TryGetValue(name[0], out link))
             {
