@@ -57,6 +57,8 @@ namespace Sydelia.Tests
 		[Fact]
 		public void TheServerGivesNewerRowsInTheClientsTypesPagesM00AndReplacesWhatDiffers()
 		{
+			// The documents of syncdata.sql only (the areas' files add later ones).
+			Scalar(sim.Sync.Db, "DELETE FROM M00 WHERE M0017 > ?", "2024-03-04");
 			CommonMessage page = Ask("M00", "", 0);
 			Assert.Equal(0, page.Int0);
 			Assert.Equal(0, page.Int3);
