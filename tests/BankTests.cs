@@ -70,7 +70,7 @@ namespace Sydelia.Tests
 				Request(client, "开户失败，错误号：1", "RequestOpenAccount", "USD");
 
 				Assert.Equal("done", Result(client, "help"));
-				Assert.Contains("/baike/" + Uri.EscapeDataString("开立一般账户常见问题"), Opened(client));
+				Assert.Contains("/baike/开立一般账户常见问题.html", Opened(client));
 
 				Finance(client, "0");
 				Assert.True(Sees("\"62170001000100010001 RMB 1000000 62170001000100010002 USD 50000 62170001000100010003 EUR 0\""));

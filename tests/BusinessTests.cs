@@ -33,6 +33,8 @@ namespace Sydelia.Tests
 				Assert.True(Shows("src=" + http.BaseUrl.TrimEnd('/') + "/ChaXun/ChaXun.aspx?userid="));
 				Assert.Equal("done", On(client, "BusinessCenter.html", "loadBusiness", "1", "0", ""));
 
+				// The new business takes the company's next number.
+				long next = Convert.ToInt64(Scalar(sim.Sync.Db, "SELECT MAX(M0102) FROM M01 WHERE M0101 = 'C0001'")) + 1;
 				int mark = client.Trace.Length;
 				client.Call("@BusinessCenter.html", "btnAdd_Click");
 				Assert.True(client.WaitFor("html-company-AddBusiness.html", 30, mark));
@@ -43,19 +45,19 @@ namespace Sydelia.Tests
 				// The dialog closes, the list's page loads again and shows the new business.
 				Assert.True(client.WaitFor("html-company-BusinessCenter.html", 30, mark));
 				Assert.Equal("done", On(client, "BusinessCenter.html", "OnLoad"));
-				Assert.True(Shows("3 C0101 ABC Trading Inc. 出口 0 2024-03-05 进入"));
+				Assert.True(Shows(next + " C0101 ABC Trading Inc. 出口 0 2024-03-05 进入"));
 				using (DbConnection db = Local(client))
-					Assert.Equal("向美国出口绿茶", Scalar(db, "SELECT M0113 FROM M01 WHERE M0101 = 'C0001' AND M0102 = 3"));
+					Assert.Equal("向美国出口绿茶", Scalar(db, "SELECT M0113 FROM M01 WHERE M0101 = 'C0001' AND M0102 = ?", next));
 				// The partner's side of it, and the mail that opens it in the partner's inbox.
-				Assert.Equal(1L, Scalar(sim.Sync.Db, "SELECT M0107 FROM M01 WHERE M0101 = 'C0101' AND M0102 = 3 AND M0103 = 'C0001'"));
-				Assert.Equal(0L, Scalar(sim.Sync.Db, "SELECT C0215 FROM C02 WHERE C0201 = 'C0101' AND C0203 = 3 AND C0213 = '向美国出口绿茶'"));
+				Assert.Equal(1L, Scalar(sim.Sync.Db, "SELECT M0107 FROM M01 WHERE M0101 = 'C0101' AND M0102 = ? AND M0103 = 'C0001'", next));
+				Assert.Equal(0L, Scalar(sim.Sync.Db, "SELECT C0215 FROM C02 WHERE C0201 = 'C0101' AND C0203 = ? AND C0213 = '向美国出口绿茶'", next));
 
 				mark = client.Trace.Length;
-				client.Call("@BusinessCenter.html", "btnDelete_Click", "C0001", "3");
+				client.Call("@BusinessCenter.html", "btnDelete_Click", "C0001", next.ToString());
 				Confirm();
 				Assert.True(client.WaitFor("result btnDelete_Click done", 30, mark));
 				using (DbConnection db = Local(client))
-					Assert.True(Until(() => Convert.ToInt32(Scalar(db, "SELECT COUNT(*) FROM M01 WHERE M0101 = 'C0001' AND M0102 = 3")) == 0));
+					Assert.True(Until(() => Convert.ToInt32(Scalar(db, "SELECT COUNT(*) FROM M01 WHERE M0101 = 'C0001' AND M0102 = ?", next)) == 0));
 				Assert.True(Shows("\"业务编号 对方编号 对方名称 进出口 阶段 建立日期 第1页，共0页\""));
 
 				// The page's menu goes to the main window's other screens.
@@ -123,6 +125,9 @@ namespace Sydelia.Tests
 		[Fact]
 		public void AMailSavedThenSentIsInThePartnersInboxWhereItIsReadAndDeleted()
 		{
+			// Each side numbers its mails: the draft and the partner's copy take the next numbers.
+			long draft = Convert.ToInt64(Scalar(sim.Sync.Db, "SELECT MAX(C0202) FROM C02 WHERE C0201 = 'C0001'")) + 1;
+			long copy = Convert.ToInt64(Scalar(sim.Sync.Db, "SELECT MAX(C0202) FROM C02 WHERE C0201 = 'C0101'")) + 1;
 			using (ClientProcess client = LogIn("company", "company1"))
 			{
 				OpenBusiness(client, "C0001", "1", "2");
@@ -134,7 +139,7 @@ namespace Sydelia.Tests
 				Assert.Equal("done", On(client, "html-company-sms.html", "Save", "装运安排", "1", "99", "货物将于三月底装运。", "saved"));
 				Prompt(client, mark, "邮件已发送。");
 				using (DbConnection db = Local(client))
-					Assert.Equal(2L, Scalar(db, "SELECT C0215 FROM C02 WHERE C0201 = 'C0001' AND C0202 = 4 AND C0212 = '装运安排'"));
+					Assert.Equal(2L, Scalar(db, "SELECT C0215 FROM C02 WHERE C0201 = 'C0001' AND C0202 = ? AND C0212 = '装运安排'", draft));
 				Assert.Equal("done", On(client, "html-company-sms.html", "UpdateMailList", "3"));
 				Assert.True(Shows("\"状态 标题 发件人 收件人 时间 草稿 装运安排 上海明远进出口有限公司 ABC Trading Inc. "));
 
@@ -143,7 +148,7 @@ namespace Sydelia.Tests
 				Assert.Equal("done", On(client, "html-company-sms.html", "Send", "装运安排", "1", "99", "货物将于三月底装运，请备妥信用证。", "sent"));
 				Prompt(client, mark, "邮件已发送。");
 				using (DbConnection db = Local(client))
-					Assert.Equal(3L, Scalar(db, "SELECT C0215 FROM C02 WHERE C0201 = 'C0001' AND C0202 = 4"));
+					Assert.Equal(3L, Scalar(db, "SELECT C0215 FROM C02 WHERE C0201 = 'C0001' AND C0202 = ?", draft));
 			}
 
 			using (ClientProcess partner = LogIn("partner", "partner1"))
@@ -156,14 +161,14 @@ namespace Sydelia.Tests
 				Assert.True(Shows("货物将于三月底装运，请备妥信用证。"));
 				Assert.True(Until(() => sim.Log.Contains("C0101 34583")));
 				using (DbConnection db = Local(partner))
-					Assert.True(Until(() => Convert.ToInt32(Scalar(db, "SELECT C0215 FROM C02 WHERE C0201 = 'C0101' AND C0202 = 3")) == 1));
-				Assert.Equal(1L, Scalar(sim.Sync.Db, "SELECT C0215 FROM C02 WHERE C0201 = 'C0101' AND C0202 = 3"));
+					Assert.True(Until(() => Convert.ToInt32(Scalar(db, "SELECT C0215 FROM C02 WHERE C0201 = 'C0101' AND C0202 = ?", copy)) == 1));
+				Assert.Equal(1L, Scalar(sim.Sync.Db, "SELECT C0215 FROM C02 WHERE C0201 = 'C0101' AND C0202 = ?", copy));
 
 				int mark = partner.Trace.Length;
-				Assert.Equal("done", On(partner, "html-company-sms.html", "DeleteMail", "3"));
+				Assert.Equal("done", On(partner, "html-company-sms.html", "DeleteMail", copy.ToString()));
 				Prompt(partner, mark, "邮件已发送。");
 				using (DbConnection db = Local(partner))
-					Assert.Equal(1L, Scalar(db, "SELECT C0228 FROM C02 WHERE C0201 = 'C0101' AND C0202 = 3"));
+					Assert.Equal(1L, Scalar(db, "SELECT C0228 FROM C02 WHERE C0201 = 'C0101' AND C0202 = ?", copy));
 				Assert.True(Until(() => Regex.IsMatch(X("-root -tree"), "\"状态 标题 发件人 收件人 时间 已读 发盘 [^\"]*\"")));
 			}
 		}

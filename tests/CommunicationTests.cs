@@ -143,6 +143,7 @@ namespace Sydelia.Tests
 		[Fact]
 		public void AnArbitrationRequestIsConfirmedAndASecondOneRefused()
 		{
+			long ledger = Convert.ToInt64(Scalar(sim.Sync.Db, "SELECT COUNT(*) FROM A09 WHERE A0901 = 'C0001'"));
 			using (ClientProcess client = LogIn("company", "company1"))
 			{
 				int mark = client.Trace.Length;
@@ -157,7 +158,7 @@ namespace Sydelia.Tests
 				{
 					Assert.Equal(1000000 - 1000.0, Convert.ToDouble(Scalar(db, "SELECT A0804 FROM A08 WHERE A0801 = 'C0001' AND A0803 = 'RMB'")));
 					Assert.Equal("仲裁申请已受理", Scalar(db, "SELECT C0212 FROM C02 WHERE C0201 = 'C0001' AND C0203 = 1 AND C0208 = 2"));
-					Assert.Equal(3L, Convert.ToInt64(Scalar(db, "SELECT COUNT(*) FROM A09 WHERE A0901 = 'C0001'")));
+					Assert.Equal(ledger + 1, Convert.ToInt64(Scalar(db, "SELECT COUNT(*) FROM A09 WHERE A0901 = 'C0001'")));
 				}
 				// The other party is told.
 				Assert.Equal(1L, Convert.ToInt64(Scalar(sim.Sync.Db, "SELECT COUNT(*) FROM C02 WHERE C0201 = 'C0101' AND C0212 = '仲裁通知'")));

@@ -177,7 +177,8 @@ namespace Sydelia.Tests
 				using (var db = Local(client))
 				{
 					Assert.Equal("03.gif", Scalar(db, "SELECT A0415 FROM A04 WHERE A0401 = 'C0001'"));
-					Assert.Equal(2L, Convert.ToInt64(Scalar(db, "SELECT COUNT(*) FROM M01 WHERE M0101 = 'C0001' AND M0159 = '03.gif'")));
+					Assert.Equal(Convert.ToInt64(Scalar(sim.Sync.Db, "SELECT COUNT(*) FROM M01 WHERE M0101 = 'C0001'")),
+						Convert.ToInt64(Scalar(db, "SELECT COUNT(*) FROM M01 WHERE M0101 = 'C0001' AND M0159 = '03.gif'")));
 				}
 			}
 		}

@@ -85,6 +85,7 @@ namespace Sydelia.Tests
 			using (ClientProcess client = LogIn("company", "company1"))
 			using (DbConnection local = Local(client))
 			{
+				long ledger = Convert.ToInt64(Server("SELECT COUNT(*) FROM A09 WHERE A0901 = 'C0001'"));
 				Place(client, "09", "03001 绿茶 千克 20000 60");
 				int mark = client.Trace.Length;
 				Assert.Equal("done", Result(client, "Buy", "03001", "10", "绿茶", "千克"));
@@ -92,7 +93,7 @@ namespace Sydelia.Tests
 				// The money falls here (A08 synced), the goods are the server's until the next A11 sync.
 				Assert.Equal(999400.0, Scalar(local, "SELECT A0804 FROM A08 WHERE A0801 = 'C0001' AND A0803 = 'RMB'"));
 				Assert.Equal(999400.0, Scalar(local, "SELECT A0437 FROM A04 WHERE A0401 = 'C0001'"));
-				Assert.Equal(3L, Scalar(local, "SELECT COUNT(*) FROM A09 WHERE A0901 = 'C0001'"));
+				Assert.Equal(ledger + 1, Scalar(local, "SELECT COUNT(*) FROM A09 WHERE A0901 = 'C0001'"));
 				Assert.Equal(10L, Server("SELECT A1104 FROM A11 WHERE A1101 = 'C0001' AND A1102 = '03001' AND A1109 = '国内生产'"));
 				Assert.Equal(19990L, Server("SELECT B0704 FROM B07 WHERE B0701 = 'CN' AND B0702 = '03001'"));
 
@@ -146,7 +147,7 @@ namespace Sydelia.Tests
 				Assert.Equal("done", OnPage(client, "shangpinziliao", "OnPageLoad"));
 				Assert.True(Until(() => X("-root -tree").Contains("\"商品编号 02001 中文名称 数控车床 英文名称 CNC LATHE 海关编码 84581100 规格 CNC 销售单位 台\"")));
 				OnPage(client, "shangpinziliao", "help");
-				Assert.Contains(http.BaseUrl + "baike/" + Uri.EscapeDataString("购买商品常见问题"), Opened(client));
+				Assert.Contains(http.BaseUrl + "baike/购买商品常见问题.html", Opened(client));
 			}
 		}
 
@@ -156,6 +157,7 @@ namespace Sydelia.Tests
 			using (ClientProcess client = LogIn("company", "company1"))
 			using (DbConnection local = Local(client))
 			{
+				long ledger = Convert.ToInt64(Server("SELECT COUNT(*) FROM A09 WHERE A0901 = 'C0001'"));
 				Task(client, "15", "1", "html-Advertising-CompanyInfo.html");
 				Assert.Equal("done", OnPage(client, "CompanyInfo", "OnLoad"));
 				int mark = client.Trace.Length;
@@ -182,7 +184,7 @@ namespace Sydelia.Tests
 				Prompt(client, mark, "市场信息发布成功。");
 				Assert.Equal("03001", Server("SELECT C0308 FROM C03 WHERE C0301 = 'C0001' AND C0304 = '4'"));
 				Assert.Equal(997700.0, Scalar(local, "SELECT A0804 FROM A08 WHERE A0801 = 'C0001' AND A0803 = 'RMB'"));
-				Assert.Equal(4L, Scalar(local, "SELECT COUNT(*) FROM A09 WHERE A0901 = 'C0001'"));
+				Assert.Equal(ledger + 2, Scalar(local, "SELECT COUNT(*) FROM A09 WHERE A0901 = 'C0001'"));
 			}
 		}
 

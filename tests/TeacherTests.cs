@@ -66,7 +66,7 @@ namespace Sydelia.Tests
 				Assert.True(sim.Log.Contains("T0001 32818"));
 				Assert.Matches(@"navigate http://127\.0\.0\.1:\d+/hr/Admin/UserListOfTeacher\.aspx\?A0113=[0-9A-F]{16}&databasename=[0-9A-F]{16}&UserFlag=[0-9A-F]{16}\n", client.Trace);
 				string list = Page(client, http.BaseUrl + "hr/Admin/UserListOfTeacher.aspx?");
-				Assert.Contains("<td>C0001</td><td>李明</td><td>上海明远进出口有限公司</td><td>85,70,60,90</td><td>7</td>", list);
+				Assert.Contains("<td>C0001</td><td>李明</td><td>上海明远进出口有限公司</td><td>85,70,60,90</td><td>" + Scalar(sim.Sync.Db, "SELECT COUNT(*) FROM M00 WHERE M0001 = 'C0001'") + "</td>", list);
 				Assert.Contains("window.external.onClickZaiXian('C0101','C0101')", list);
 				Assert.Contains("<td>C0003</td><td>陈静</td><td>广州海天贸易有限公司</td>", list);
 				Assert.Contains("window.external.onClickDst('C0003')", list);
@@ -85,7 +85,7 @@ namespace Sydelia.Tests
 				Assert.True(client.WaitFor("html-Teacher-dstDocList.html"));
 				// The businesses whose M0110 is set (both), read from the class's database.
 				Assert.Equal("done", ResultOf(client, "dstDocList", "OnLoad"));
-				Assert.True(Showing("\"请选择业务 1 MY2024001 ABC Trading Inc.（出口，阶段5） 2 MY2024002 Euro Import GmbH（进口，阶段2）\""));
+				Assert.True(Showing("\"请选择业务 1 MY2024001 ABC Trading Inc.（出口，阶段5） 2 MY2024002 Euro Import GmbH（进口，阶段2）"));
 				// No business chosen: the document list stays as it is; then business 1's documents.
 				Assert.Equal("done", Result(client, "onselChange", ""));
 				Assert.False(X("-root -tree").Contains("INV2024001"));

@@ -124,6 +124,7 @@ namespace Sydelia.Tests
 		[Fact]
 		public void AnImportBusinessGoesThroughItsStepsFromTheLetterOfCreditToThePaymentVerification()
 		{
+			long lathes = Convert.ToInt64(Scalar(sim.Sync.Db, "SELECT IFNULL(SUM(A1104), 0) FROM A11 WHERE A1101 = 'C0001' AND A1102 = '02001'"));
 			using (ClientProcess client = LogIn("company", "company1"))
 			using (DbConnection local = Local(client))
 			{
@@ -181,7 +182,7 @@ namespace Sydelia.Tests
 				Choose(client, 1302);
 				Attach(client, (int)order);
 				Says(client, Submit(client, "1"), "提货成功");
-				Assert.Equal(1L, Scalar(local, "SELECT A1104 FROM A11 WHERE A1102 = '02001'"));
+				Assert.Equal(lathes + 1, Convert.ToInt64(Scalar(local, "SELECT SUM(A1104) FROM A11 WHERE A1102 = '02001'")));
 				Close(client);
 
 				// The payment verified on the SAFE platform: the business is on its import list; its record,

@@ -5,6 +5,7 @@
 // its partner's (M0101 the partner, M0103 the company); a mail is a C02 row of the sender (C0215 3 sent,
 // 2 a draft) and, once sent, one of the partner (C0215 0 unread), each numbered (C0202) in its owner's
 // rows. Each changed row gets SimServer.Now in its sync column, so that the client's sync brings it.
+// A mail read (ReadMessage 34583) is answered with the message centre's (SimCommunication.cs).
 using System;
 using System.Data;
 using System.Globalization;
@@ -63,16 +64,6 @@ namespace Sydelia.StandInServer
 					reply = new CommonMessage(33298);
 					reply.String1 = Execute("UPDATE C02 SET C0228 = 1, C0220 = @2 WHERE C0201 = @0 AND C0202 = @1 AND C0228 = 0",
 						user, Number(message.String1), Now) > 0 ? message.String1 : "0";
-					return reply;
-
-				case 34583:	// ReadMessage: String1 the mail -> 34584: Int0 0 (it is read now) or 1, String0 why not
-					if (Rows("SELECT C0202 FROM C02 WHERE C0201 = @0 AND C0202 = @1", user, Number(message.String1)).Rows.Count == 0)
-					{
-						reply.Int0 = 1;
-						reply.String0 = "没有找到该邮件。";
-						return reply;
-					}
-					Execute("UPDATE C02 SET C0215 = 1, C0220 = @2 WHERE C0201 = @0 AND C0202 = @1 AND C0215 = 0", user, Number(message.String1), Now);
 					return reply;
 
 				case 32854:	// SaveYuSuan: Int1 the business, String1 <M02> the figures -> 32855: Int0 0, 1 no such business,
