@@ -1,6 +1,7 @@
 -- Rows of the static tables that the client reads (schema in schema.sql). Only the rows its lookups need:
 -- A14 every document type the code names, A15 the step map, B05/B06 the rows of the document checks,
--- X01 every prompt that SimMessageWeb looks up by a literal module and code. B10, X05 and X07 stay empty:
+-- X01 every prompt that SimMessageWeb looks up by a literal module and code, and the findings of the contract's (M07)
+-- and the cargo insurance application's (M58) checks (PublicFunction.GetMsgStr). B10, X05 and X07 stay empty:
 -- nothing calls their lookups (PublicFunction.GetB1004, OperationHelper.GetX05, PublicFunction.GetX07).
 
 -- A14: A1401, A1402 code, A1403 name, A1404 (0 any business, 1 import, 2 export), A1407 pass rate, A1408 order,
@@ -136,4 +137,12 @@ INSERT INTO X01 (X0101, X0102, X0103) VALUES
 ('X15','110','请选择信息类型。'),('X15','111','请选择商品。'),('X15','112','请填写标题。'),('X15','113','请填写内容。'),
 ('X15','114','标题请用英文填写。'),('X15','115','内容请用英文填写。'),
 ('X18','100','单据寄送失败，请稍后重试。'),('X18','102','进口商不能寄送单据。'),('X18','103','按当前结算方式，不能通过快递寄送单据。'),
-('X18','104','已经交单，不能重复寄送。'),('X18','105','尚在备案期内，不能寄送单据。');
+('X18','104','已经交单，不能重复寄送。'),('X18','105','尚在备案期内，不能寄送单据。'),
+('M07','1','合同编号未填写或与其他业务的合同重复。'),('M07','2','本公司名称与公司资料不符。'),('M07','3','本公司地址与公司资料不符。'),
+('M07','4','对方公司名称与业务资料不符。'),('M07','5','签约日期填写有误。'),('M07','6','价格条件填写有误。'),
+('M07','7','支付方式填写有误。'),('M07','8','币别填写有误。'),('M07','9','商品编号不存在。'),('M07','10','商品币别与合同币别不符。'),
+('M07','11','商品总价应为数量乘以单价。'),('M07','12','合同总金额应为各商品总价之和。'),
+('M58','1','投保人名称与公司资料不符。'),('M58','2','保险公司填写有误。'),('M58','3','发票号与商业发票不符。'),
+('M58','4','合同号与合同不符。'),('M58','5','保险金额应为合同金额的110%。'),('M58','6','币别与合同不符。'),
+('M58','7','货物名称与合同不符。'),('M58','8','装运港填写有误。'),('M58','9','目的港填写有误。'),
+('M58','10','投保日期填写有误或早于合同日期。'),('M58','11','请至少选择一种基本险别。');

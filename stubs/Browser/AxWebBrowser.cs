@@ -10,7 +10,9 @@
 // For tests, with BROWSER_STANDIN_TRACE naming a file, each navigation, script and call result is
 // written to that file, and each line put into that file + ".in" ("Method<TAB>arg1<TAB>arg2") is
 // called on the window.external of a shown browser whose page declares that method, as a click
-// on its button would.
+// on its button would ("Method@part": only on a page whose address holds the part); a line
+// "=element<TAB>value" types the value into that element of the first shown page ("=frame/element"
+// into an element of a frame's page; "=element@part" of a page whose address holds the part).
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -296,7 +298,7 @@ namespace AxSHDocVw
         /// Calls the method as the page would have, with the boxes' texts converted to the
         /// parameter types, and keeps the return value or the exception's message to show.
         /// </summary>
-        private void Call(object external, MethodInfo method, string[] texts)
+        private void Call(object external, MethodInfo method, string[] texts, string command = null)
         {
             string result;
             try
@@ -313,7 +315,7 @@ namespace AxSHDocVw
                 result = cause.GetType().Name + ": " + cause.Message;
             }
             results[method.Name + "_result"] = result;
-            Trace("result " + method.Name + " " + result);
+            Trace("result " + (command ?? method.Name) + " " + result);
             Changed();
         }
 
@@ -341,12 +343,28 @@ namespace AxSHDocVw
             if (commands.Count == 0 || !Visible || host == null) return;
             host.GetExternal(out external);
             string[] parts = commands.Peek().Split('\t');
-            MethodInfo method = external == null ? null : external.GetType().GetMethod(parts[0], BindingFlags.DeclaredOnly | BindingFlags.Public | BindingFlags.Instance);
-            if (method == null) return;
-            commands.Dequeue();
+            // "Method@part" goes only to a page whose address holds the part (a dialog's page rather
+            // than the page of the window under it that has a method of the same name).
+            string[] target = parts[0].Split(new char[] { '@' }, 2);
+            if (target.Length > 1 && address.IndexOf(target[1], StringComparison.OrdinalIgnoreCase) < 0) return;
             string[] texts = new string[parts.Length - 1];
             Array.Copy(parts, 1, texts, 0, texts.Length);
-            Call(external, method, texts);
+            if (target[0].StartsWith("="))
+            {
+                // "=element<TAB>value" types the value into a page element (its box on the page panel),
+                // "=frame/element" into an element of a frame's page.
+                commands.Dequeue();
+                string[] path = target[0].Substring(1).Split('/');
+                IHTMLElement element = document.getElementById(path[0]);
+                for (int i = 1; i < path.Length; i++) element = ((DispHTMLDocument)element).getElementById(path[i]);
+                ((HTMLInputElement)element).value = texts.Length > 0 ? texts[0] : "";
+                Trace("result " + parts[0] + " done");
+                return;
+            }
+            MethodInfo method = external == null ? null : external.GetType().GetMethod(target[0], BindingFlags.DeclaredOnly | BindingFlags.Public | BindingFlags.Instance);
+            if (method == null) return;
+            commands.Dequeue();
+            Call(external, method, texts, parts[0]);
         }
 
         private static object Argument(string text, Type type)

@@ -219,7 +219,7 @@ namespace mshtml
         internal HTMLDocumentClass Frame;
         // Set by the page panel without redrawing it.
         internal string Value = "";
-        private bool isChecked;
+        private bool isChecked, isIsland;
         private string html = "";
         private readonly Dictionary<string, object> attributes = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
         private readonly HTMLStyleClass inlineStyle, currentStyle;
@@ -237,8 +237,20 @@ namespace mshtml
         public string value { get { return Value; } set { Value = value ?? ""; Owner.Changed(); } }
         public bool @checked { get { return isChecked; } set { isChecked = value; Owner.Changed(); } }
         public string innerHTML { get { return html; } set { html = value ?? ""; Owner.Changed(); } }
-        // The new markup takes the element's place; it is kept as the element's content.
-        public string outerHTML { get { return html; } set { innerHTML = value; } }
+        // The new markup takes the element's place; it is kept as the element's content. Markup that
+        // is an XML data island (<xml id=...>...</xml>) makes the element that island: its XML, which
+        // IE gives as the attribute "xml" and the page's bound fields edit, is the element's value.
+        public string outerHTML
+        {
+            get { return html; }
+            set
+            {
+                Match island = Regex.Match(value ?? "", @"^\s*<xml\b[^>]*>(.*)</xml>\s*$", RegexOptions.Singleline | RegexOptions.IgnoreCase);
+                isIsland = island.Success;
+                if (isIsland) Value = island.Groups[1].Value;
+                innerHTML = value;
+            }
+        }
         public string innerText
         {
             get { return WebUtility.HtmlDecode(Regex.Replace(html, "<[^>]*>", "")); }
@@ -249,6 +261,7 @@ namespace mshtml
 
         public object getAttribute(string strAttributeName, int lFlags = 0)
         {
+            if (isIsland && string.Equals(strAttributeName, "xml", StringComparison.OrdinalIgnoreCase)) return Value;
             object attribute;
             lock (attributes) return attributes.TryGetValue(strAttributeName, out attribute) ? attribute : null;
         }

@@ -34,6 +34,9 @@ namespace Sydelia.StandInServer
 		public readonly int Port;
 		// The web site's address (HttpServer.BaseUrl): the logon reply's String0 (PIPAPath).
 		public string SiteUrl = "";
+		// The GetIsMatch reply's Int0: 1 when the course is a match (contest), as the command line's
+		// "--match 1" asks; 0 a normal course.
+		public int Match = Array.IndexOf(Environment.GetCommandLineArgs(), "--match") > 0 ? 1 : 0;
 		// What the server did, one line each ("<account id> <message id>" for a message taken); printed too.
 		public readonly ArrayList Log = ArrayList.Synchronized(new ArrayList());
 
@@ -102,7 +105,8 @@ namespace Sydelia.StandInServer
 					}
 					return reply;
 
-				case 33553:	// GetIsMatch -> 33554: Int0 0 (not a match), Int1 how long a contract offer stands, in minutes
+				case 33553:	// GetIsMatch -> 33554: Int0 0 (not a match) or 1 (Match), Int1 how long a contract offer stands, in minutes
+					reply.Int0 = Match;
 					reply.Int1 = 30;
 					return reply;
 

@@ -1,0 +1,273 @@
+using System;
+using System.Data.Common;
+using System.Diagnostics;
+using System.Drawing;
+using System.Text.RegularExpressions;
+using System.Xml;
+using Xunit;
+
+namespace Sydelia.Tests
+{
+	// A business's contract (page 3 of its window), its documents (page 4) and a document's window
+	// (M00) with their checks and seals, reached as a user does: the client started as the launcher
+	// starts it, the company (or its partner, account partner) logged in through the login page, its
+	// business opened from the business centre, against the stand-in servers (stubs/Server,
+	// syncdata-documents.sql: business 3 of C0001 has no contract yet; the partner's business 1 holds
+	// the contract MY2024001 that C0001 sent on 2024-03-01). Needs an X display.
+	public class DocumentsTests : StandInServers
+	{
+		// The contract of business 3 (green tea to the partner) as its seller fills it in.
+		static readonly string[] Contract = {
+			"M0704=ABC Trading Inc.", "M0705=350 FIFTH AVENUE, NEW YORK, NY, USA",
+			"M0707=SHANGHAI MINGYUAN IMP. & EXP. CO., LTD.", "M0708=100 CENTURY AVENUE, PUDONG, SHANGHAI, CHINA",
+			"M0709=17000", "M0712=CIF", "M0713=New York", "M0717=RMB", "M0718=120700", "M0720=1", "M07201=1",
+			"M0722=SHANGHAI", "M0723=NEW YORK", "M0739=USD", "M08/M0803=03001", "M08/M0804=GREEN TEA", "M08/M0805=2000",
+			"M08/M0806=KILOGRAM", "M08/M0807=USD", "M08/M0808=8.5", "M08/M0809=17000" };
+
+		[Fact]
+		public void AContractIsDraftedSavedSealedCalculatedSentAndAcceptedByThePartner()
+		{
+			string number;
+			using (ClientProcess client = OpenBusiness("company", "company1", "C0001", "3", "2", "3"))
+			{
+				string contract = Draft(client);
+				number = Field(contract, "M0701");
+				Assert.Matches(@"^MY\d{7}$", number);
+				// The seller's page shows the draft button; the draft has the number and check digits the server gave.
+				Assert.Contains("script document.all['trButton'].style.display='';", client.Trace);
+				Assert.NotEqual("", Field(contract, "M0740"));
+
+				SaveContract(client, Fill(contract, Contract));
+				Assert.Equal(100.0, Server<double>("SELECT M0013 FROM M00 WHERE M0001 = 'C0001' AND M0022 = 3 AND M0005 = 7"));
+				Assert.Equal(number, Server<string>("SELECT M0004 FROM M00 WHERE M0001 = 'C0001' AND M0022 = 3 AND M0005 = 7"));
+
+				int mark = client.Trace.Length;
+				Result(client, "sell_click");
+				Prompt(client, mark, "合同盖章成功。");
+				Assert.True(client.WaitFor("script DanJu/sellOK_click();", 30, mark));
+				// The page marks the seller's seal in the form (M0742), as the stamped copy has it.
+				SetForm(client, "DanJu/source@HeTongManager", Fill(Form(client), "M0742=1"));
+				Assert.Equal("C05;上海明远进出口有限公司", Server<string>("SELECT M0023 FROM M00 WHERE M0001 = 'C0001' AND M0022 = 3 AND M0005 = 7"));
+
+				mark = client.Trace.Length;
+				Result(client, "HeTongBut_Click", "2");
+				Prompt(client, mark, "合同已发送。");
+				Assert.True(client.WaitFor("navigate ", 30, mark));
+				Assert.True(Logged("C0001 33048") && Logged("C0001 33305"));
+				Assert.Equal(0L, LocalValue(client, "SELECT M0011 FROM M00 WHERE M0001 = 'C0001' AND M0022 = 3 AND M0005 = 7"));
+				// Sent, the contract is read-only: the buttons are hidden; the seal is drawn in the form.
+				mark = client.Trace.Length;
+				Reload(client);
+				Result(client, "pageload");
+				Assert.True(client.WaitFor("script document.all['trButton'].style.display='none';", 30, mark));
+				AssertSeal("DanJu/div1");
+			}
+			// The partner's copy of the business has the contract to accept (with the seller's seal) and a notice.
+			Assert.Equal(1L, Server<long>("SELECT M0011 FROM M00 WHERE M0001 = 'C0101' AND M0022 = 2 AND M0005 = 7 AND M0004 = ?", number));
+			Assert.Equal(1L, Server<long>("SELECT COUNT(*) FROM C02 WHERE C0201 = 'C0101' AND C0203 = 2 AND C0212 = '收到合同'"));
+
+			using (ClientProcess client = OpenBusiness("partner", "partner1", "C0101", "2", "1", "3"))
+			{
+				Result(client, "pageload");
+				AssertSeal("DanJu/div1");
+				int mark = client.Trace.Length;
+				Result(client, "buy_click");
+				Prompt(client, mark, "合同盖章成功。");
+				Assert.True(client.WaitFor("script DanJu/buyOK_click();", 30, mark));
+				SetForm(client, "DanJu/source@HeTongManager", Fill(Form(client), "M0741=1"));
+
+				mark = client.Trace.Length;
+				Result(client, "HeTongBut_Click", "4");
+				Prompt(client, mark, "合同已确认，双方合同关系成立。");
+				Assert.True(client.WaitFor("script showMenu()", 30, mark));
+				Assert.True(Logged("C0101 33048") && Logged("C0101 33315"));
+				Assert.Equal(0L, LocalValue(client, "SELECT M0011 FROM M00 WHERE M0001 = 'C0101' AND M0022 = 2 AND M0005 = 7"));
+			}
+			// Both copies are closed and hold the contract with both seals; the businesses take its fields.
+			Assert.Equal(0L, Server<long>("SELECT COUNT(*) FROM M00 WHERE M0005 = 7 AND M0004 = ? AND M0011 <> 0", number));
+			Assert.Equal("C05;ABC Trading Inc.", Server<string>("SELECT M0024 FROM M00 WHERE M0001 = 'C0001' AND M0022 = 3 AND M0005 = 7"));
+			Assert.Equal(number, Server<string>("SELECT M0110 FROM M01 WHERE M0101 = 'C0001' AND M0102 = 3"));
+			Assert.Equal(17000.0, Server<double>("SELECT M0209 FROM M02 WHERE M0201 = 'C0101' AND M0202 = 2"));
+		}
+
+		[Fact]
+		public void ThePartnerRefusesASentContract()
+		{
+			using (ClientProcess client = OpenBusiness("partner", "partner1", "C0101", "1", "1", "3"))
+			{
+				Result(client, "pageload");
+				int mark = client.Trace.Length;
+				Result(client, "HeTongBut_Click", "3");
+				Prompt(client, mark, "已拒绝该合同。");
+				Assert.True(client.WaitFor("navigate ", 30, mark));
+				Assert.Equal(0L, LocalValue(client, "SELECT M0011 FROM M00 WHERE M0001 = 'C0101' AND M0002 = 1"));
+				// Refused once, the contract cannot be refused again: the client's own rule, no request.
+				mark = client.Trace.Length;
+				client.Call("HeTongBut_Click", "3");
+				Click("OK");
+				Assert.True(client.WaitFor("result HeTongBut_Click done", 30, mark));
+				Assert.Single(sim.Log.ToArray(), line => (string)line == "C0101 33313");
+			}
+			// The seller may change and send its contract again.
+			Assert.Equal(1L, Server<long>("SELECT M0011 FROM M00 WHERE M0001 = 'C0001' AND M0002 = 1"));
+			Assert.Equal(1L, Server<long>("SELECT COUNT(*) FROM C02 WHERE C0201 = 'C0001' AND C0212 = '合同被拒绝'"));
+		}
+
+		[Fact]
+		public void AnOfferPastItsValidityIsRefusedByTheClient()
+		{
+			// In a match the partner has 30 minutes (ContractValidity) from the notice of 2024-03-01.
+			sim.Match = 1;
+			using (ClientProcess client = OpenBusiness("partner", "partner1", "C0101", "1", "1", "3"))
+			{
+				Result(client, "pageload");
+				int mark = client.Trace.Length;
+				client.Call("HeTongBut_Click", "4");
+				Click("OK");
+				Assert.True(client.WaitFor("result HeTongBut_Click done", 30, mark));
+				Assert.False(sim.Log.Contains("C0101 33048") || sim.Log.Contains("C0101 33315"));
+				Assert.Equal(1L, Server<long>("SELECT M0011 FROM M00 WHERE M0001 = 'C0101' AND M0002 = 1"));
+			}
+		}
+
+		// The client opened on a business's window at a page (3 the contract, 4 the documents).
+		ClientProcess OpenBusiness(string user, string password, string company, string business, string side, string page)
+		{
+			ClientProcess client = LogIn(user, password);
+			Result(client, "MenuItemSelect", "switch_business");
+			Result(client, "btnIn_Click", company, business, "", side);
+			Assert.True(client.WaitFor("BusinessManagerMenu"));
+			Result(client, "OnLoad@BusinessManagerMenu");
+			Result(client, "ChangePage@BusinessManagerMenu", page);
+			if (page == "3") Reload(client);
+			else Result(client, "OnLoad@html-DocManager");
+			return client;
+		}
+
+		// What the contract page does when it loads: its toolbar, then its form's page.
+		static void Reload(ClientProcess client)
+		{
+			Result(client, "Onload");
+			Result(client, "LoadPage");
+		}
+
+		// Drafts the business's contract; gives the draft as the form holds it.
+		static string Draft(ClientProcess client)
+		{
+			int mark = client.Trace.Length;
+			Result(client, "HeTongBut_Click", "1");
+			Assert.True(client.WaitFor("navigate ", 30, mark));
+			Reload(client);
+			Result(client, "pageload");
+			return Form(client);
+		}
+
+		// Fills the contract's form and saves it (its number also in the form's field M0701).
+		static void SaveContract(ClientProcess client, string contract)
+		{
+			SetForm(client, "DanJu/source@HeTongManager", contract);
+			SetForm(client, "DanJu/M0701@HeTongManager", Field(contract, "M0701"));
+			int mark = client.Trace.Length;
+			Result(client, "On_click");
+			Prompt(client, mark, "合同保存成功。");
+		}
+
+		// The contract page's form (its XML).
+		static string Form(ClientProcess client)
+		{
+			return Result(client, "GetBytes1@HeTongManager").Substring(2);
+		}
+
+		static void SetForm(ClientProcess client, string element, string value)
+		{
+			Assert.Equal("done", Result(client, "=" + element, value));
+		}
+
+		// Sets fields of a document's XML: "name=value" (a field of M00) or "line/name=value" (of its first line).
+		static string Fill(string xml, params string[] fields)
+		{
+			XmlDocument document = new XmlDocument();
+			document.LoadXml(xml);
+			XmlNode m00 = document.SelectSingleNode("//M00");
+			foreach (string field in fields)
+			{
+				string[] pair = field.Split(new char[] { '=' }, 2);
+				string[] path = pair[0].Split('/');
+				XmlNode parent = m00;
+				if (path.Length > 1)
+				{
+					parent = m00.SelectSingleNode(path[0]);
+					if (parent == null)
+					{
+						// A new line has all its fields (the lines of M07 run to M0817, of M19 to M2010).
+						parent = m00.AppendChild(document.CreateElement(path[0]));
+						for (int i = 1; i <= (path[0] == "M08" ? 17 : 10); i++)
+							parent.AppendChild(document.CreateElement(path[0] + i.ToString("00")));
+					}
+				}
+				string name = path[path.Length - 1];
+				(parent.SelectSingleNode(name) ?? parent.AppendChild(document.CreateElement(name))).InnerText = pair[1];
+			}
+			return document.OuterXml;
+		}
+
+		static string Field(string xml, string name)
+		{
+			XmlDocument document = new XmlDocument();
+			document.LoadXml(xml);
+			XmlNode node = document.SelectSingleNode("//M00/" + name);
+			return node == null ? null : node.InnerText;
+		}
+
+		// Waits for the client's prompt (ShowSimMessageForm, its text from X01), checks its text and closes it.
+		static void Prompt(ClientProcess client, int mark, string text)
+		{
+			Assert.True(client.WaitFor("html-SimMessage.html", 30, mark));
+			Result(client, "OnLoad@html-SimMessage");
+			Assert.True(Until(() => X("-root -tree").Contains("\"" + text + "\""), 10), "prompt " + text);
+			Result(client, "Exit@html-SimMessage");
+		}
+
+		// Clicks a window of the client: a button (WinForms names its X window by its text), or the OK
+		// button of a message box.
+		static void Click(string name)
+		{
+			Match window = null;
+			Assert.True(Until(() => (window = Regex.Match(X("-root -tree"), "(0x[0-9a-f]+) \"" + Regex.Escape(name) + "\"")).Success), "window " + name);
+			Process.Start(new ProcessStartInfo("xdotool", "mousemove --window " + window.Groups[1].Value + " 8 8 click 1") { UseShellExecute = false, RedirectStandardError = true }).WaitForExit();
+		}
+
+		// The seal image that the element shows (an AlphaImageLoader filter): a picture drawn in red.
+		static void AssertSeal(string element)
+		{
+			Match seal = null;
+			Assert.True(Until(() => (seal = Regex.Match(X("-root -tree"), "AlphaImageLoader\\(src='([^']+)'")).Success, 10), "seal in " + element);
+			using (Bitmap image = new Bitmap(seal.Groups[1].Value))
+			{
+				bool red = false;
+				for (int x = 0; x < image.Width && !red; x++)
+					for (int y = 0; y < image.Height && !red; y++)
+					{
+						Color pixel = image.GetPixel(x, y);
+						red = pixel.A > 0 && pixel.R > 150 && pixel.G < 100 && pixel.B < 100;
+					}
+				Assert.True(red, "a red seal in " + seal.Groups[1].Value);
+			}
+		}
+
+		// The first value of a query on the client's database.
+		object LocalValue(ClientProcess client, string sql)
+		{
+			using (DbConnection db = Local(client))
+				return Scalar(db, sql);
+		}
+
+		bool Logged(string line) { return Until(() => sim.Log.Contains(line)); }
+
+		// The first value of a query on the server's rows.
+		T Server<T>(string sql, params object[] values)
+		{
+			return (T)Convert.ChangeType(Scalar(sim.Sync.Db, sql, values), typeof(T));
+		}
+	}
+}
