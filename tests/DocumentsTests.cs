@@ -130,6 +130,82 @@ namespace Sydelia.Tests
 			}
 		}
 
+		[Fact]
+		public void ADocumentIsAddedFromTheListFilledSavedCheckedAndDeleted()
+		{
+			using (ClientProcess client = OpenBusiness("company", "company1", "C0001", "1", "2", "4"))
+			{
+				Assert.True(Until(() => X("-root -tree").Contains("INV2024001")), "the list");
+				string no = AddDocument(client, "58", "M58");
+				Assert.True(client.WaitFor("script chk_Click()"));
+				Result(client, "refWeb", "YY");
+
+				string form = OpenDocument(client, no, "58");
+				SetForm(client, "source@M58.html", Fill(form, "M5801=SHANGHAI MINGYUAN IMP. & EXP. CO., LTD.", "M5836=√"));
+				int mark = client.Trace.Length;
+				Click("保  存");
+				Prompt(client, mark, "单据保存成功。");
+				// Saved with its ticked risk as the stored form has it ("1"), the score of a silent check and the time.
+				Assert.Contains("<M5836>1</M5836>", Server<string>("SELECT CAST(M0018 AS TEXT) FROM M00 WHERE M0001 = 'C0001' AND M0002 = ?", no));
+				double score = Server<double>("SELECT M0013 FROM M00 WHERE M0001 = 'C0001' AND M0002 = ?", no);
+				Assert.InRange(score, 1, 99);
+				Assert.Equal(score, Convert.ToDouble(LocalValue(client, "SELECT M0013 FROM M00 WHERE M0001 = 'C0001' AND M0002 = " + no)), 3);
+
+				// The check shows its findings (the insurer M5802 is not filled in) and is counted.
+				Click("检  查");
+				Assert.True(Until(() => X("-root -tree").Contains("<id>M5802</id>")), "findings");
+				Assert.True(client.WaitFor("script showBall()"));
+				Click("取消检查");
+				Assert.True(client.WaitFor("script hideBall()"));
+				Assert.Equal(1L, Server<long>("SELECT M0016 FROM M00 WHERE M0001 = 'C0001' AND M0002 = ?", no));
+				Click("关  闭");
+				Assert.True(Until(() => !Shown("货物运输保险投保单")));
+
+				mark = client.Trace.Length;
+				Result(client, "DelDoc", no);
+				Assert.True(client.WaitFor("script chk_Click()", 30, mark));
+				Assert.Equal(0L, Server<long>("SELECT COUNT(*) FROM M00 WHERE M0001 = 'C0001' AND M0002 = ?", no));
+				Assert.Equal(0L, LocalValue(client, "SELECT COUNT(*) FROM M00 WHERE M0001 = 'C0001' AND M0002 = " + no));
+			}
+		}
+
+		[Fact]
+		public void AnLCAmendmentIsAcceptedAndAnotherRefusedAndTheServerRefusesWhatTheyMayNot()
+		{
+			using (ClientProcess client = OpenBusiness("company", "company1", "C0001", "3", "2", "4"))
+			{
+				OpenDocument(client, "8", "32");
+				int mark = client.Trace.Length;
+				Click("接  受");
+				Prompt(client, mark, "已接受信用证修改书。");
+				Assert.Equal("Y", Server<string>("SELECT M0014 FROM M00 WHERE M0001 = 'C0001' AND M0002 = 8"));
+				Assert.Equal(0L, LocalValue(client, "SELECT M0011 FROM M00 WHERE M0001 = 'C0001' AND M0002 = 8"));
+				Assert.True(Until(() => !Shown("接  受")), "accept hidden");
+				Click("关  闭");
+
+				OpenDocument(client, "9", "32");
+				mark = client.Trace.Length;
+				Click("拒  绝");
+				Prompt(client, mark, "已拒绝信用证修改书。");
+				Assert.Equal("N", Server<string>("SELECT M0014 FROM M00 WHERE M0001 = 'C0001' AND M0002 = 9"));
+				Click("关  闭");
+
+				// An amendment that has been answered cannot be deleted; a second document of a type cannot be added.
+				mark = client.Trace.Length;
+				Result(client, "DelDoc", "8");
+				Prompt(client, mark, "合同和已提交的单据不能删除。");
+				mark = client.Trace.Length;
+				client.Call("NewDoc");
+				Assert.True(client.WaitFor("html-AddDoc.html", 30, mark));
+				Result(client, "OnLoad@html-AddDoc");
+				Result(client, "Ok@html-AddDoc", "32", "M32");
+				Prompt(client, mark, "这笔业务已有这种单据。");
+				Result(client, "Exit@html-AddDoc");
+				Assert.True(client.WaitFor("result NewDoc done", 30, mark));
+				Assert.Equal(2L, Server<long>("SELECT COUNT(*) FROM M00 WHERE M0001 = 'C0001' AND M0022 = 3 AND M0005 = 32"));
+			}
+		}
+
 		// The client opened on a business's window at a page (3 the contract, 4 the documents).
 		ClientProcess OpenBusiness(string user, string password, string company, string business, string side, string page)
 		{
@@ -142,6 +218,31 @@ namespace Sydelia.Tests
 			if (page == "3") Reload(client);
 			else Result(client, "OnLoad@html-DocManager");
 			return client;
+		}
+
+		// Adds a document of a type to the business from its list (NewDoc, the add dialog); gives its number.
+		string AddDocument(ClientProcess client, string type, string code)
+		{
+			int mark = client.Trace.Length;
+			client.Call("NewDoc");
+			Assert.True(client.WaitFor("html-AddDoc.html", 30, mark));
+			Result(client, "OnLoad@html-AddDoc");
+			Result(client, "Ok@html-AddDoc", type, code);
+			Prompt(client, mark, "单据添加成功。");
+			Result(client, "Exit@html-AddDoc");
+			Assert.True(client.WaitFor("result NewDoc done", 30, mark));
+			return Server<long>("SELECT MAX(M0002) FROM M00 WHERE M0001 = 'C0001' AND M0005 = ?", type).ToString();
+		}
+
+		// Opens a document from the list (its window M00 and its page); gives its form (XML).
+		static string OpenDocument(ClientProcess client, string no, string type)
+		{
+			int mark = client.Trace.Length;
+			Result(client, "UpdateDoc", no, "", type, "1");
+			string page = "M" + type + ".html";
+			Assert.True(client.WaitFor(page, 30, mark));
+			Result(client, "pageload@" + page);
+			return Result(client, "GetBytes1@" + page).Substring(2);
 		}
 
 		// What the contract page does when it loads: its toolbar, then its form's page.
