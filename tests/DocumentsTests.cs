@@ -131,6 +131,121 @@ namespace Sydelia.Tests
 		}
 
 		[Fact]
+		public void DocumentsOfThreeTypesScoreFullWhenRightAndShowAWrongFieldThatCostsItsPoint()
+		{
+			using (ClientProcess client = OpenBusiness("company", "company1", "C0001", "3", "2", "3"))
+			{
+				// The contract (7): its check passes, its score is full; a wrong total is found and costs 1 of 12 points.
+				string contract = Fill(Draft(client), Contract);
+				string number = Field(contract, "M0701");
+				SaveContract(client, contract);
+				Assert.Equal(100.0, Score("M0022 = 3 AND M0005 = 7"));
+				Result(client, "HeTongCheck_Click");
+				Assert.True(Until(() => X("-root -tree").Contains("\"<r><i><type>pass</type>")), "the contract passes");
+				Assert.True(client.WaitFor("script DanJu/showBall()"));
+				SaveContract(client, Fill(contract, "M0709=18000"));
+				Result(client, "HeTongCheck_Click");
+				Assert.True(Until(() => X("-root -tree").Contains("<id>M0709</id><msg>合同总金额应为各商品总价之和。</msg><asw><![CDATA[17000]]>")), "the contract's finding");
+				Assert.Equal(100.0 * 11 / 12, Score("M0022 = 3 AND M0005 = 7"), 3);
+				SaveContract(client, contract);
+
+				Result(client, "ChangePage@BusinessManagerMenu", "4");
+				Result(client, "OnLoad@html-DocManager");
+				string today = DateTime.Now.ToString("yyyy-MM-dd");
+				// The commercial invoice (19), checked against the contract: a wrong contract number costs 1 of 19 points.
+				string no = AddDocument(client, "19", "M19");
+				string invoice = Fill(OpenDocument(client, no, "19"), "M1901=INV2026001",
+					"M1907=SHANGHAI MINGYUAN IMP. & EXP. CO., LTD. 100 CENTURY AVENUE, PUDONG, SHANGHAI, CHINA", "M1908=17000 USD",
+					"M1909=" + today, "M1910=" + number, "M1912=L/C AT SIGHT", "M1913=SHANGHAI TO NEW YORK", "M1914=CIF NEW YORK,AMERICA",
+					"M1917=RMB", "M1918=120700", "M20/M2003=03001", "M20/M2004=N/M", "M20/M2005=绿茶 N/M", "M20/M2006=2000",
+					"M20/M2007=KILOGRAM", "M20/M2008=USD", "M20/M2009=8.5", "M20/M2010=17000");
+				Assert.Equal(100.0, SaveAndCheck(client, no, "M19.html", invoice, null));
+				Assert.Equal(100.0 * 18 / 19, SaveAndCheck(client, no, "M19.html", Fill(invoice, "M1910=MY0000000"), "M1910"), 3);
+				Click("关  闭");
+				Assert.True(Until(() => !Shown("商业发票")));
+
+				// The cargo insurance application (58), checked against the contract, the invoice and the route:
+				// an insured amount other than 110% of the contract's costs 1 of 11 points.
+				no = AddDocument(client, "58", "M58");
+				string application = Fill(OpenDocument(client, no, "58"), "M5801=SHANGHAI MINGYUAN IMP. & EXP. CO., LTD.",
+					"M5802=中国人民保险公司", "M5803=INV2026001", "M5804=" + number, "M5805=18700", "M5806=USD", "M5808=绿茶",
+					"M5809=上海", "M5810=纽约", "M5811=" + today, "M5836=√");
+				Assert.Equal(100.0, SaveAndCheck(client, no, "M58.html", application, null));
+				Assert.Equal(100.0 * 10 / 11, SaveAndCheck(client, no, "M58.html", Fill(application, "M5805=17000"), "M5805"), 3);
+				Click("关  闭");
+			}
+		}
+
+		[Fact]
+		public void TheClientSendsNoContractThatIsUnsealedUnsavedUnderpricedOrAtALoss()
+		{
+			using (ClientProcess client = OpenBusiness("company", "company1", "C0001", "3", "2", "3"))
+			{
+				string contract = Fill(Draft(client), Contract);
+				SaveContract(client, contract);
+				int mark = client.Trace.Length;
+				client.Call("HeTongBut_Click", "2");
+				Prompt(client, mark, "对方尚未填写完点差，暂不能确认合同。");
+				Assert.True(client.WaitFor("result HeTongBut_Click done", 30, mark));
+
+				mark = client.Trace.Length;
+				Result(client, "sell_click");
+				Prompt(client, mark, "合同盖章成功。");
+				contract = Fill(contract, "M0742=1");
+				SetForm(client, "DanJu/source@HeTongManager", Fill(contract, "M0713=Boston"));
+				mark = client.Trace.Length;
+				client.Call("HeTongBut_Click", "2");
+				Prompt(client, mark, "合同尚未保存，请先保存再发送。");
+				Assert.True(client.WaitFor("result HeTongBut_Click done", 30, mark));
+				Assert.False(sim.Log.Contains("C0001 33048"));
+
+				// The server's lowest unit price is 80% of the budget's 8.5 (6.8); its profit ratio must not be below -5%
+				// (the budget's cost is 15000): 2200 at 6.5 is too cheap, 2000 at 7 a loss. Each gets a message box.
+				foreach (string[] offer in new string[][] { new string[] { "2200", "6.5", "14300" }, new string[] { "2000", "7", "14000" } })
+				{
+					SaveContract(client, Fill(contract, "M08/M0805=" + offer[0], "M08/M0808=" + offer[1], "M08/M0809=" + offer[2], "M0709=" + offer[2]));
+					mark = client.Trace.Length;
+					int asked = sim.Log.ToArray().Length;
+					client.Call("HeTongBut_Click", "2");
+					Click("OK");
+					Assert.True(client.WaitFor("result HeTongBut_Click done", 30, mark));
+					Assert.Contains("C0001 33048", sim.Log.GetRange(asked, sim.Log.Count - asked).ToArray());
+				}
+				Assert.False(sim.Log.Contains("C0001 33305"));
+				Assert.Equal(1L, Server<long>("SELECT M0011 FROM M00 WHERE M0001 = 'C0001' AND M0022 = 3 AND M0005 = 7"));
+			}
+		}
+
+		[Fact]
+		public void TheContractCheckFindsEachWrongFieldAndWarnsAfterTooManyFailedChecks()
+		{
+			using (ClientProcess client = OpenBusiness("company", "company1", "C0001", "3", "2", "3"))
+			{
+				string contract = Fill(Draft(client), Contract);
+				// Each case one wrong field: a number that business 2's contract has, the company's name and address
+				// (A04), the partner's name (M01), the date, price term, payment, currency, a line's goods, currency and
+				// total, and the contract's total.
+				string[][] cases = {
+					new string[] { "M0701=MY2024002", "M0701" }, new string[] { "M0707=SHANGHAI TRADING CO.", "M0707" },
+					new string[] { "M0708=1 NANJING ROAD, SHANGHAI", "M0708" }, new string[] { "M0704=XYZ CORP.", "M0704" },
+					new string[] { "M0711=2024-13-45", "M0711" }, new string[] { "M0712=XYZ", "M0712" },
+					new string[] { "M0720=9", "M0720" }, new string[] { "M0739=ABC", "M0739" },
+					new string[] { "M08/M0803=99999", "M0803" }, new string[] { "M08/M0807=EUR", "M0807" },
+					new string[] { "M08/M0809=1000", "M0809" }, new string[] { "M0709=1000", "M0709" } };
+				for (int i = 0; i < cases.Length; i++)
+				{
+					SetForm(client, "DanJu/source@HeTongManager", Fill(contract, cases[i][0]));
+					int mark = client.Trace.Length;
+					client.Call("HeTongCheck_Click");
+					// More than twice A1411 (3) failed checks: the client warns at each further one.
+					if (i >= 6) Prompt(client, mark, "合同检查未通过的次数过多，请仔细核对合同内容。");
+					Assert.True(client.WaitFor("result HeTongCheck_Click done", 30, mark));
+					Assert.True(Until(() => X("-root -tree").Contains("\"<r><i><type>error</type><id>" + cases[i][1] + "</id>"), 10), cases[i][0]);
+				}
+			}
+		}
+
+		[Fact]
 		public void ADocumentIsAddedFromTheListFilledSavedCheckedAndDeleted()
 		{
 			using (ClientProcess client = OpenBusiness("company", "company1", "C0001", "1", "2", "4"))
@@ -243,6 +358,27 @@ namespace Sydelia.Tests
 			Assert.True(client.WaitFor(page, 30, mark));
 			Result(client, "pageload@" + page);
 			return Result(client, "GetBytes1@" + page).Substring(2);
+		}
+
+		// Fills a document's form in its window and saves it, then checks it: it passes, or shows the
+		// finding of the wrong field first; gives the score saved with it (a silent check's).
+		double SaveAndCheck(ClientProcess client, string no, string page, string xml, string finding)
+		{
+			SetForm(client, "source@" + page, xml);
+			int mark = client.Trace.Length;
+			Click("保  存");
+			Prompt(client, mark, "单据保存成功。");
+			Click("检  查");
+			Assert.True(Until(() => X("-root -tree").Contains(finding == null ? "\"<r><i><type>pass</type>" : "\"<r><i><type>error</type><id>" + finding + "</id>")), "check of " + page);
+			Click("取消检查");
+			Assert.True(Until(() => Shown("检  查")));
+			return Score("M0002 = " + no);
+		}
+
+		// The score M0013 that the server holds for a document of C0001.
+		double Score(string where)
+		{
+			return Server<double>("SELECT M0013 FROM M00 WHERE M0001 = 'C0001' AND " + where);
 		}
 
 		// What the contract page does when it loads: its toolbar, then its form's page.
