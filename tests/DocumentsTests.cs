@@ -143,6 +143,8 @@ namespace Sydelia.Tests
 				Result(client, "HeTongCheck_Click");
 				Assert.True(Until(() => X("-root -tree").Contains("\"<r><i><type>pass</type>")), "the contract passes");
 				Assert.True(client.WaitFor("script DanJu/showBall()"));
+				Result(client, "HeTongCancelCheck_Click");
+				Assert.True(client.WaitFor("script DanJu/hideBall()"));
 				SaveContract(client, Fill(contract, "M0709=18000"));
 				Result(client, "HeTongCheck_Click");
 				Assert.True(Until(() => X("-root -tree").Contains("<id>M0709</id><msg>合同总金额应为各商品总价之和。</msg><asw><![CDATA[17000]]>")), "the contract's finding");
@@ -198,6 +200,12 @@ namespace Sydelia.Tests
 				Prompt(client, mark, "合同尚未保存，请先保存再发送。");
 				Assert.True(client.WaitFor("result HeTongBut_Click done", 30, mark));
 				Assert.False(sim.Log.Contains("C0001 33048"));
+				// Nor does it leave the page unsaved unless told to (a Yes/No box: No).
+				mark = client.Trace.Length;
+				client.Call("ChangePage@HeTongManager", "4");
+				Click("No");
+				Assert.True(client.WaitFor("result ChangePage@HeTongManager done", 30, mark));
+				Assert.DoesNotContain("html-DocManager.html", client.Trace.Substring(mark));
 
 				// The server's lowest unit price is 80% of the budget's 8.5 (6.8); its profit ratio must not be below -5%
 				// (the budget's cost is 15000): 2200 at 6.5 is too cheap, 2000 at 7 a loss. Each gets a message box.
@@ -273,6 +281,8 @@ namespace Sydelia.Tests
 				Click("取消检查");
 				Assert.True(client.WaitFor("script hideBall()"));
 				Assert.Equal(1L, Server<long>("SELECT M0016 FROM M00 WHERE M0001 = 'C0001' AND M0002 = ?", no));
+				Result(client, "OpenDoc@M58.html", "M58");
+				Assert.Contains("/baike/M58.html", Opened(client));
 				Click("关  闭");
 				Assert.True(Until(() => !Shown("货物运输保险投保单")));
 
@@ -290,6 +300,8 @@ namespace Sydelia.Tests
 			using (ClientProcess client = OpenBusiness("company", "company1", "C0001", "3", "2", "4"))
 			{
 				OpenDocument(client, "8", "32");
+				// The bank's seal (C06, with its date) is drawn in the document.
+				AssertSeal("div1");
 				int mark = client.Trace.Length;
 				Click("接  受");
 				Prompt(client, mark, "已接受信用证修改书。");
