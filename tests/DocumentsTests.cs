@@ -490,7 +490,9 @@ namespace Sydelia.Tests
 		static void AssertSeal(string element)
 		{
 			Match seal = null;
-			Assert.True(Until(() => (seal = Regex.Match(X("-root -tree"), "AlphaImageLoader\\(src='([^']+)'")).Success, 10), "seal in " + element);
+			// The element's name, then (past its box's unnamed windows) the label that describes it.
+			string described = "\"" + Regex.Escape(element) + "\":[^\\n]*\\n(?:[^\\n]*(?:has no name|child:)[^\\n]*\\n)*[^\\n]*AlphaImageLoader\\(src='([^']+)'";
+			Assert.True(Until(() => (seal = Regex.Match(X("-root -tree"), described)).Success, 10), "seal in " + element);
 			using (Bitmap image = new Bitmap(seal.Groups[1].Value))
 			{
 				bool red = false;

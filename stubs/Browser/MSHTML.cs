@@ -1,7 +1,8 @@
 // Stand-in for mshtml (Microsoft.mshtml, the interop of the Internet Explorer DOM): the interfaces
 // the client names, and one document, window, element and style class behind them. There is no
 // renderer: a document keeps its elements by id, each made when first asked for, and records the
-// scripts run in its window; the browser's page panel shows both (AxSHDocVw.AxWebBrowser).
+// scripts run in its window; the browser's page panel shows both (AxSHDocVw.AxWebBrowser). An element
+// replaced by an XML data island gives the island's XML (its value) as its attribute "xml".
 using System;
 using System.Collections.Generic;
 using System.Net;
