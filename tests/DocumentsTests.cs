@@ -2,6 +2,7 @@ using System;
 using System.Data.Common;
 using System.Diagnostics;
 using System.Drawing;
+using System.Text;
 using System.Text.RegularExpressions;
 using System.Xml;
 using Xunit;
@@ -60,7 +61,7 @@ namespace Sydelia.Tests
 				Reload(client);
 				Result(client, "pageload");
 				Assert.True(client.WaitFor("script document.all['trButton'].style.display='none';", 30, mark));
-				AssertSeal("DanJu/div1");
+				AssertSeal(client, "DanJu/div1");
 			}
 			// The partner's copy of the business has the contract to accept (with the seller's seal) and a notice.
 			Assert.Equal(1L, Server<long>("SELECT M0011 FROM M00 WHERE M0001 = 'C0101' AND M0022 = 2 AND M0005 = 7 AND M0004 = ?", number));
@@ -69,7 +70,7 @@ namespace Sydelia.Tests
 			using (ClientProcess client = OpenBusiness("partner", "partner1", "C0101", "2", "1", "3"))
 			{
 				Result(client, "pageload");
-				AssertSeal("DanJu/div1");
+				AssertSeal(client, "DanJu/div1");
 				int mark = client.Trace.Length;
 				Result(client, "buy_click");
 				Prompt(client, mark, "合同盖章成功。");
@@ -104,7 +105,7 @@ namespace Sydelia.Tests
 				// Refused once, the contract cannot be refused again: the client's own rule, no request.
 				mark = client.Trace.Length;
 				client.Call("HeTongBut_Click", "3");
-				Click("OK");
+				Click(client, "OK");
 				Assert.True(client.WaitFor("result HeTongBut_Click done", 30, mark));
 				Assert.Single(sim.Log.ToArray(), line => (string)line == "C0101 33313");
 			}
@@ -123,7 +124,7 @@ namespace Sydelia.Tests
 				Result(client, "pageload");
 				int mark = client.Trace.Length;
 				client.Call("HeTongBut_Click", "4");
-				Click("OK");
+				Click(client, "OK");
 				Assert.True(client.WaitFor("result HeTongBut_Click done", 30, mark));
 				Assert.False(sim.Log.Contains("C0101 33048") || sim.Log.Contains("C0101 33315"));
 				Assert.Equal(1L, Server<long>("SELECT M0011 FROM M00 WHERE M0001 = 'C0101' AND M0002 = 1"));
@@ -141,13 +142,13 @@ namespace Sydelia.Tests
 				SaveContract(client, contract);
 				Assert.Equal(100.0, Score("M0022 = 3 AND M0005 = 7"));
 				Result(client, "HeTongCheck_Click");
-				Assert.True(Until(() => X("-root -tree").Contains("\"<r><i><type>pass</type>")), "the contract passes");
+				Assert.True(Until(() => Windows(client).Contains("\"<r><i><type>pass</type>")), "the contract passes");
 				Assert.True(client.WaitFor("script DanJu/showBall()"));
 				Result(client, "HeTongCancelCheck_Click");
 				Assert.True(client.WaitFor("script DanJu/hideBall()"));
 				SaveContract(client, Fill(contract, "M0709=18000"));
 				Result(client, "HeTongCheck_Click");
-				Assert.True(Until(() => X("-root -tree").Contains("<id>M0709</id><msg>合同总金额应为各商品总价之和。</msg><asw><![CDATA[17000]]>")), "the contract's finding");
+				Assert.True(Until(() => Windows(client).Contains("<id>M0709</id><msg>合同总金额应为各商品总价之和。</msg><asw><![CDATA[17000]]>")), "the contract's finding");
 				Assert.Equal(100.0 * 11 / 12, Score("M0022 = 3 AND M0005 = 7"), 3);
 				SaveContract(client, contract);
 
@@ -163,8 +164,8 @@ namespace Sydelia.Tests
 					"M20/M2007=KILOGRAM", "M20/M2008=USD", "M20/M2009=8.5", "M20/M2010=17000");
 				Assert.Equal(100.0, SaveAndCheck(client, no, "M19.html", invoice, null));
 				Assert.Equal(100.0 * 18 / 19, SaveAndCheck(client, no, "M19.html", Fill(invoice, "M1910=MY0000000"), "M1910"), 3);
-				Click("关  闭");
-				Assert.True(Until(() => !Shown("商业发票")));
+				Click(client, "关  闭");
+				Assert.True(Until(() => !Windows(client).Contains("\"商业发票\"")));
 
 				// The cargo insurance application (58), checked against the contract, the invoice and the route:
 				// an insured amount other than 110% of the contract's costs 1 of 11 points.
@@ -174,7 +175,7 @@ namespace Sydelia.Tests
 					"M5809=上海", "M5810=纽约", "M5811=" + today, "M5836=√");
 				Assert.Equal(100.0, SaveAndCheck(client, no, "M58.html", application, null));
 				Assert.Equal(100.0 * 10 / 11, SaveAndCheck(client, no, "M58.html", Fill(application, "M5805=17000"), "M5805"), 3);
-				Click("关  闭");
+				Click(client, "关  闭");
 			}
 		}
 
@@ -203,7 +204,7 @@ namespace Sydelia.Tests
 				// Nor does it leave the page unsaved unless told to (a Yes/No box: No).
 				mark = client.Trace.Length;
 				client.Call("ChangePage@HeTongManager", "4");
-				Click("No");
+				Click(client, "No");
 				Assert.True(client.WaitFor("result ChangePage@HeTongManager done", 30, mark));
 				Assert.DoesNotContain("html-DocManager.html", client.Trace.Substring(mark));
 
@@ -215,7 +216,7 @@ namespace Sydelia.Tests
 					mark = client.Trace.Length;
 					int asked = sim.Log.ToArray().Length;
 					client.Call("HeTongBut_Click", "2");
-					Click("OK");
+					Click(client, "OK");
 					Assert.True(client.WaitFor("result HeTongBut_Click done", 30, mark));
 					Assert.Contains("C0001 33048", sim.Log.GetRange(asked, sim.Log.Count - asked).ToArray());
 				}
@@ -248,7 +249,7 @@ namespace Sydelia.Tests
 					// More than twice A1411 (3) failed checks: the client warns at each further one.
 					if (i >= 6) Prompt(client, mark, "合同检查未通过的次数过多，请仔细核对合同内容。");
 					Assert.True(client.WaitFor("result HeTongCheck_Click done", 30, mark));
-					Assert.True(Until(() => X("-root -tree").Contains("\"<r><i><type>error</type><id>" + cases[i][1] + "</id>"), 10), cases[i][0]);
+					Assert.True(Until(() => Windows(client).Contains("\"<r><i><type>error</type><id>" + cases[i][1] + "</id>"), 10), cases[i][0]);
 				}
 			}
 		}
@@ -258,7 +259,7 @@ namespace Sydelia.Tests
 		{
 			using (ClientProcess client = OpenBusiness("company", "company1", "C0001", "1", "2", "4"))
 			{
-				Assert.True(Until(() => X("-root -tree").Contains("INV2024001")), "the list");
+				Assert.True(Until(() => Windows(client).Contains("INV2024001")), "the list");
 				string no = AddDocument(client, "58", "M58");
 				Assert.True(client.WaitFor("script chk_Click()"));
 				Result(client, "refWeb", "YY");
@@ -266,7 +267,7 @@ namespace Sydelia.Tests
 				string form = OpenDocument(client, no, "58");
 				SetForm(client, "source@M58.html", Fill(form, "M5801=SHANGHAI MINGYUAN IMP. & EXP. CO., LTD.", "M5836=√"));
 				int mark = client.Trace.Length;
-				Click("保  存");
+				Click(client, "保  存");
 				Prompt(client, mark, "单据保存成功。");
 				// Saved with its ticked risk as the stored form has it ("1"), the score of a silent check and the time.
 				Assert.Contains("<M5836>1</M5836>", Server<string>("SELECT CAST(M0018 AS TEXT) FROM M00 WHERE M0001 = 'C0001' AND M0002 = ?", no));
@@ -275,16 +276,16 @@ namespace Sydelia.Tests
 				Assert.Equal(score, Convert.ToDouble(LocalValue(client, "SELECT M0013 FROM M00 WHERE M0001 = 'C0001' AND M0002 = " + no)), 3);
 
 				// The check shows its findings (the insurer M5802 is not filled in) and is counted.
-				Click("检  查");
-				Assert.True(Until(() => X("-root -tree").Contains("<id>M5802</id>")), "findings");
+				Click(client, "检  查");
+				Assert.True(Until(() => Windows(client).Contains("<id>M5802</id>")), "findings");
 				Assert.True(client.WaitFor("script showBall()"));
-				Click("取消检查");
+				Click(client, "取消检查");
 				Assert.True(client.WaitFor("script hideBall()"));
 				Assert.Equal(1L, Server<long>("SELECT M0016 FROM M00 WHERE M0001 = 'C0001' AND M0002 = ?", no));
 				Result(client, "OpenDoc@M58.html", "M58");
 				Assert.Contains("/baike/M58.html", Opened(client));
-				Click("关  闭");
-				Assert.True(Until(() => !Shown("货物运输保险投保单")));
+				Click(client, "关  闭");
+				Assert.True(Until(() => !Windows(client).Contains("\"货物运输保险投保单\"")));
 
 				mark = client.Trace.Length;
 				Result(client, "DelDoc", no);
@@ -297,25 +298,32 @@ namespace Sydelia.Tests
 		[Fact]
 		public void AnLCAmendmentIsAcceptedAndAnotherRefusedAndTheServerRefusesWhatTheyMayNot()
 		{
+			// Two amendments of business 3's L/C, as the bank gives them (to be accepted or refused: M0014 'A'),
+			// with the bank's seal (C06, with its date).
+			for (int i = 1; i <= 2; i++)
+				Scalar(sim.Sync.Db, "INSERT INTO M00 (M0001, M0002, M0004, M0005, M0008, M0011, M0012, M0013, M0014, M0016, M0017, M0018,"
+					+ " M0021, M0022, M0023) VALUES ('C0001', ?, ?, 32, '2024-03-04 11:00:00', 1, 0, 0, 'A', 0, '2024-03-04 11:00:00', ?, 'Y', 3, ?)",
+					7 + i, "LCA202400" + i, Encoding.UTF8.GetBytes("<ROOT><M00><M3201>LCA202400" + i + "</M3201></M00></ROOT>"),
+					"C06;中国银行上海市分行;2024-03-04");
 			using (ClientProcess client = OpenBusiness("company", "company1", "C0001", "3", "2", "4"))
 			{
 				OpenDocument(client, "8", "32");
-				// The bank's seal (C06, with its date) is drawn in the document.
-				AssertSeal("div1");
+				// The bank's seal is drawn in the document.
+				AssertSeal(client, "div1");
 				int mark = client.Trace.Length;
-				Click("接  受");
+				Click(client, "接  受");
 				Prompt(client, mark, "已接受信用证修改书。");
 				Assert.Equal("Y", Server<string>("SELECT M0014 FROM M00 WHERE M0001 = 'C0001' AND M0002 = 8"));
 				Assert.Equal(0L, LocalValue(client, "SELECT M0011 FROM M00 WHERE M0001 = 'C0001' AND M0002 = 8"));
-				Assert.True(Until(() => !Shown("接  受")), "accept hidden");
-				Click("关  闭");
+				Assert.True(Until(() => !Viewable(client, "接  受")), "accept hidden");
+				Click(client, "关  闭");
 
 				OpenDocument(client, "9", "32");
 				mark = client.Trace.Length;
-				Click("拒  绝");
+				Click(client, "拒  绝");
 				Prompt(client, mark, "已拒绝信用证修改书。");
 				Assert.Equal("N", Server<string>("SELECT M0014 FROM M00 WHERE M0001 = 'C0001' AND M0002 = 9"));
-				Click("关  闭");
+				Click(client, "关  闭");
 
 				// An amendment that has been answered cannot be deleted; a second document of a type cannot be added.
 				mark = client.Trace.Length;
@@ -378,12 +386,12 @@ namespace Sydelia.Tests
 		{
 			SetForm(client, "source@" + page, xml);
 			int mark = client.Trace.Length;
-			Click("保  存");
+			Click(client, "保  存");
 			Prompt(client, mark, "单据保存成功。");
-			Click("检  查");
-			Assert.True(Until(() => X("-root -tree").Contains(finding == null ? "\"<r><i><type>pass</type>" : "\"<r><i><type>error</type><id>" + finding + "</id>")), "check of " + page);
-			Click("取消检查");
-			Assert.True(Until(() => Shown("检  查")));
+			Click(client, "检  查");
+			Assert.True(Until(() => Windows(client).Contains(finding == null ? "\"<r><i><type>pass</type>" : "\"<r><i><type>error</type><id>" + finding + "</id>")), "check of " + page);
+			Click(client, "取消检查");
+			Assert.True(Until(() => Windows(client).Contains("\"检  查\"")));
 			return Score("M0002 = " + no);
 		}
 
@@ -473,26 +481,56 @@ namespace Sydelia.Tests
 		{
 			Assert.True(client.WaitFor("html-SimMessage.html", 30, mark));
 			Result(client, "OnLoad@html-SimMessage");
-			Assert.True(Until(() => X("-root -tree").Contains("\"" + text + "\""), 10), "prompt " + text);
+			Assert.True(Until(() => Windows(client).Contains("\"" + text + "\""), 10), "prompt " + text);
 			Result(client, "Exit@html-SimMessage");
 		}
 
-		// Clicks a window of the client: a button (WinForms names its X window by its text), or the OK
-		// button of a message box.
-		static void Click(string name)
+		// The X windows of the client, as xwininfo tells of them: those made on its X connection (whose window
+		// ids share the client's part, the bits above the 21 of the id), which shows its own folder in the
+		// address of each page.
+		static string Windows(ClientProcess client)
+		{
+			string tree = X("-root -tree");
+			Match page = Regex.Match(tree, "(0x[0-9a-f]+) \"res://" + Regex.Escape(client.Folder));
+			if (!page.Success) return "";
+			long connection = Convert.ToInt64(page.Groups[1].Value, 16) >> 21;
+			StringBuilder windows = new StringBuilder();
+			foreach (string line in tree.Split('\n'))
+			{
+				Match id = Regex.Match(line, @"^\s*(0x[0-9a-f]+) ");
+				if (id.Success && Convert.ToInt64(id.Groups[1].Value, 16) >> 21 == connection) windows.Append(line).Append('\n');
+			}
+			return windows.ToString();
+		}
+
+		static Match Window(ClientProcess client, string name)
 		{
 			Match window = null;
-			Assert.True(Until(() => (window = Regex.Match(X("-root -tree"), "(0x[0-9a-f]+) \"" + Regex.Escape(name) + "\"")).Success), "window " + name);
-			Process.Start(new ProcessStartInfo("xdotool", "mousemove --window " + window.Groups[1].Value + " 8 8 click 1") { UseShellExecute = false, RedirectStandardError = true }).WaitForExit();
+			Assert.True(Until(() => (window = Regex.Match(Windows(client), "(0x[0-9a-f]+) \"" + Regex.Escape(name) + "\"")).Success), "window " + name);
+			return window;
+		}
+
+		static bool Viewable(ClientProcess client, string name)
+		{
+			return X("-id " + Window(client, name).Groups[1].Value).Contains("IsViewable");
+		}
+
+		// Clicks a window of the client: a button (WinForms names its X window by its text), or the OK
+		// button of a message box; its window is raised first, over the windows of other programs.
+		static void Click(ClientProcess client, string name)
+		{
+			string id = Window(client, name).Groups[1].Value;
+			string top = Regex.Match(X("-root -tree"), @"\n {5}(0x[0-9a-f]+) [^\n]*\n(?:(?! {5}0x)[^\n]*\n)*?\s*" + id + " ").Groups[1].Value;
+			Process.Start(new ProcessStartInfo("xdotool", "windowraise " + top + " mousemove --window " + id + " 8 8 click 1") { UseShellExecute = false, RedirectStandardError = true }).WaitForExit();
 		}
 
 		// The seal image that the element shows (an AlphaImageLoader filter): a picture drawn in red.
-		static void AssertSeal(string element)
+		static void AssertSeal(ClientProcess client, string element)
 		{
 			Match seal = null;
 			// The element's name, then (past its box's unnamed windows) the label that describes it.
 			string described = "\"" + Regex.Escape(element) + "\":[^\\n]*\\n(?:[^\\n]*(?:has no name|child:)[^\\n]*\\n)*[^\\n]*AlphaImageLoader\\(src='([^']+)'";
-			Assert.True(Until(() => (seal = Regex.Match(X("-root -tree"), described)).Success, 10), "seal in " + element);
+			Assert.True(Until(() => (seal = Regex.Match(Windows(client), described)).Success, 10), "seal in " + element);
 			using (Bitmap image = new Bitmap(seal.Groups[1].Value))
 			{
 				bool red = false;

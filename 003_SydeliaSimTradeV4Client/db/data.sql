@@ -38,9 +38,10 @@ FROM (VALUES (1),(2),(3),(4),(5),(6),(7)) s, (VALUES (1),(2),(3),(4),(5),(6)) t,
     (39,'取提货单'),(40,'索赔'),(42,'代理进口'),(44,'进口缴税'),(45,'收单'),(46,'提货'),(48,'付汇核销'),(53,'索要发票'),
     (60,'业务完成')) k ON k.column1 = n.column1;
 
--- B05: routes (B0501 = M01.M0138) of the carriers B0502 (A04 rows with A0402 11 and 12), B0509 the insurer.
+-- B05: routes (B0501 = M01.M0138) of the carriers B0502 (A04 rows with A0402 11 and 12), B0509 the insurer; a
+-- business whose contract is sent has the contract's ports M0722-M0723 as its route (CalContractInfo).
 INSERT INTO B05 (B0501, B0502, B0503, B0504, B0506, B0507, B0509) VALUES
-('R1','ship01','上海','中国','纽约','美国','中国人民保险公司'),
+('R1','ship01','上海','中国','纽约','美国','中国人民保险公司'),('SHANGHAI-NEW YORK','ship01','上海','中国','纽约','美国','中国人民保险公司'),
 ('R2','air01','上海','中国','伦敦','英国','中国平安保险公司');
 
 -- B06: currencies by the contract's currency code M0807.

@@ -1,10 +1,10 @@
 -- The simulation server's rows for contracts and documents (SimDocuments.cs), loaded after syncdata.sql:
 -- the company C0001's business 3, an export of green tea to its partner C0101 with no contract yet (to be
--- drafted), its budget and an L/C amendment to accept or refuse; the partner's copies of C0001's businesses
--- 1 and 3 (a business's two copies have the same start time M0111), the copy of business 1's contract
--- MY2024001 that C0001 has sent (waiting to be accepted or refused since 2024-03-01: the '收到合同' mail),
--- the partner's budget of business 3 and the funds it accepts contracts with; the goods' package units and
--- marks, which the contract's totals (CalContractInfo) and the documents' checks read.
+-- drafted), and its budget; the partner's copies of C0001's businesses 1 and 3 (a business's two copies have
+-- the same start time M0111), the copy of business 1's contract MY2024001 that C0001 has sent (waiting to be
+-- accepted or refused since 2024-03-01: the '收到合同' notice), the partner's budget of business 3 and the
+-- funds it accepts contracts with; the goods' package units and marks, which the contract's totals
+-- (CalContractInfo) and the documents' checks read. No new document of C0001 (the sync's tests count them).
 
 -- M01: C0001's business 3 (route R1: the insurer and the ports of B05).
 INSERT INTO M01 (M0101, M0102, M0103, M0104, M0105, M0106, M0107, M0108, M0109, M0110, M0111, M0112, M0113,
@@ -22,15 +22,10 @@ INSERT INTO M01 (M0101, M0102, M0103, M0104, M0105, M0106, M0107, M0108, M0109, 
  'YNNNNNNNNNNNNNNNNNNNNNNNNNNNNNNNNNNNNNNNNNNNNNNNNNNNNNNNNNNN',1,'','2024-03-04 10:00:00','2024-03-04 10:00:00',
  '从中国进口绿茶','0',0,'R1','0','02.gif');
 
--- M00: two L/C amendments of C0001's business 3 (M0014 'A': to be accepted or refused; M0023 the bank's seal, with
--- its date), and the partner's copy
--- of contract MY2024001 (M0011 1: it may still accept or refuse it; M0023 the seller's seal).
+-- M00: the partner's copy of contract MY2024001 (M0011 1: it may still accept or refuse it; M0023 the seller's
+-- seal).
 INSERT INTO M00 (M0001, M0002, M0004, M0005, M0008, M0011, M0012, M0013, M0014, M0016, M0017, M0018, M0021, M0022,
   M0023) VALUES
-('C0001',8,'LCA2024001',32,'2024-03-04 11:00:00',1,0,0,'A',0,'2024-03-04 11:00:00',
- CAST('<ROOT><M00><M3201>LCA2024001</M3201><M3202>ABC TRADING INC.</M3202><M3203>USD 17000</M3203></M00></ROOT>' AS BLOB),'Y',3,'C06;中国银行上海市分行;2024-03-04'),
-('C0001',9,'LCA2024002',32,'2024-03-04 11:30:00',1,0,0,'A',0,'2024-03-04 11:30:00',
- CAST('<ROOT><M00><M3201>LCA2024002</M3201><M3202>ABC TRADING INC.</M3202><M3203>USD 18000</M3203></M00></ROOT>' AS BLOB),'Y',3,'C06;中国银行上海市分行;2024-03-04'),
 ('C0101',1,'MY2024001',7,'2024-03-01 10:50:00',1,0,0,'A',0,'2024-03-01 10:50:00',
  CAST('<ROOT><M00><M0701>MY2024001</M0701><M0711>2024-03-01</M0711><M08><M0807>USD</M0807><M0808>5.2</M0808></M08></M00></ROOT>' AS BLOB),
  'Y',1,'C05;上海明远进出口有限公司');
