@@ -73,13 +73,17 @@ namespace Sydelia.Tests
 			return client;
 		}
 
-		/// <summary>Calls a page method and waits for its result line (after the trace's current end).</summary>
+		/// <summary>
+		/// Calls a page method ("Method@page": of that page) and waits for its result line (after the
+		/// trace's current end).
+		/// </summary>
 		protected static string Result(ClientProcess client, string method, params string[] args)
 		{
 			int mark = client.Trace.Length;
 			client.Call(method, args);
-			Assert.True(client.WaitFor("result " + method + " ", 30, mark));
-			return Regex.Match(client.Trace.Substring(mark), "result " + method + " (.*)").Groups[1].Value;
+			string name = Regex.Escape(method.Split('@')[0]);
+			Assert.True(client.WaitFor("result " + method.Split('@')[0] + " ", 30, mark));
+			return Regex.Match(client.Trace.Substring(mark), "result " + name + " (.*)").Groups[1].Value;
 		}
 
 		/// <summary>The addresses given to the external browser so far.</summary>

@@ -1,6 +1,7 @@
 -- Rows of the static tables that the client reads (schema in schema.sql). Only the rows its lookups need:
 -- A14 every document type the code names, A15 the step map, B05/B06 the rows of the document checks,
--- X01 every prompt that SimMessageWeb looks up by a literal module and code. B10, X05 and X07 stay empty:
+-- X01 every prompt that SimMessageWeb looks up by a literal module and code, and the findings of the contract's (M07)
+-- and the cargo insurance application's (M58) checks (PublicFunction.GetMsgStr). B10, X05 and X07 stay empty:
 -- nothing calls their lookups (PublicFunction.GetB1004, OperationHelper.GetX05, PublicFunction.GetX07).
 
 -- A14: A1401, A1402 code, A1403 name, A1404 (0 any business, 1 import, 2 export), A1407 pass rate, A1408 order,
@@ -37,9 +38,10 @@ FROM (VALUES (1),(2),(3),(4),(5),(6),(7)) s, (VALUES (1),(2),(3),(4),(5),(6)) t,
     (39,'取提货单'),(40,'索赔'),(42,'代理进口'),(44,'进口缴税'),(45,'收单'),(46,'提货'),(48,'付汇核销'),(53,'索要发票'),
     (60,'业务完成')) k ON k.column1 = n.column1;
 
--- B05: routes (B0501 = M01.M0138) of the carriers B0502 (A04 rows with A0402 11 and 12), B0509 the insurer.
+-- B05: routes (B0501 = M01.M0138) of the carriers B0502 (A04 rows with A0402 11 and 12), B0509 the insurer; a
+-- business whose contract is sent has the contract's ports M0722-M0723 as its route (CalContractInfo).
 INSERT INTO B05 (B0501, B0502, B0503, B0504, B0506, B0507, B0509) VALUES
-('R1','ship01','上海','中国','纽约','美国','中国人民保险公司'),
+('R1','ship01','上海','中国','纽约','美国','中国人民保险公司'),('SHANGHAI-NEW YORK','ship01','上海','中国','纽约','美国','中国人民保险公司'),
 ('R2','air01','上海','中国','伦敦','英国','中国平安保险公司');
 
 -- B06: currencies by the contract's currency code M0807.
@@ -67,7 +69,7 @@ INSERT INTO X01 (X0101, X0102, X0103) VALUES
 ('X1','174','请填写公司传真（5至20个字符）。'),('X1','175','请填写公司邮编（5至10个字符）。'),('X1','176','请用中文填写公司简介，不少于50个字。'),
 ('X1','177','请填写公司章程，不少于100个字。'),('X1','200','合同盖章失败，请稍后重试。'),('X1','201','合同已发送。'),
 ('X1','202','已拒绝该合同。'),('X1','203','合同已确认，双方合同关系成立。'),('X1','204','合同保存成功。'),
-('X1','205','合同内容过多，无法保存。'),('X1','207','合同内容过多，无法保存。'),('X1','208','合同编号已存在，请修改合同编号。'),
+('X1','205','填写合同的时间有误，合同未保存。'),('X1','207','合同内容过多，无法保存。'),('X1','208','合同尚未保存，请先保存再发送。'),
 ('X1','209','合同填写有误，请检查后再发送。'),('X1','212','对方尚未填写完点差，暂不能确认合同。'),('X1','213','合同已发送，不能重复发送。'),
 ('X1','214','请先保存合同。'),('X1','215','合同尚有必填项未填写。'),('X1','216','请先填写完补差再确认合同。'),
 ('X1','217','合同填写有误，请检查后再确认。'),('X1','220','合同尚有必填项未填写。'),('X1','221','合同检查未通过的次数过多，请仔细核对合同内容。'),
@@ -145,3 +147,14 @@ INSERT INTO X01 (X0101, X0102, X0103) VALUES
 ('X6','110','该证明已经申请，不能重复申请。'),('X6','111','该商品不需要申请货物运输条件鉴定。'),
 ('X8','403','进口付汇核销单申领成功。'),('X13','604','提货需附提货单。'),('X13','605','提货成功。'),
 ('X13','606','货物尚未放行，不能提货。'),('X14','110','索要发票成功。'),('X18','101','单据寄送成功。');
+
+-- X01: the findings of the contract's and the insurance application's checks (CheckDocM07, CheckDocM58).
+INSERT INTO X01 (X0101, X0102, X0103) VALUES
+('M07','1','合同编号未填写或与其他业务的合同重复。'),('M07','2','本公司名称与公司资料不符。'),('M07','3','本公司地址与公司资料不符。'),
+('M07','4','对方公司名称与业务资料不符。'),('M07','5','签约日期填写有误。'),('M07','6','价格条件填写有误。'),
+('M07','7','支付方式填写有误。'),('M07','8','币别填写有误。'),('M07','9','商品编号不存在。'),('M07','10','商品币别与合同币别不符。'),
+('M07','11','商品总价应为数量乘以单价。'),('M07','12','合同总金额应为各商品总价之和。'),
+('M58','1','投保人名称与公司资料不符。'),('M58','2','保险公司填写有误。'),('M58','3','发票号与商业发票不符。'),
+('M58','4','合同号与合同不符。'),('M58','5','保险金额应为合同金额的110%。'),('M58','6','币别与合同不符。'),
+('M58','7','货物名称与合同不符。'),('M58','8','装运港填写有误。'),('M58','9','目的港填写有误。'),
+('M58','10','投保日期填写有误或早于合同日期。'),('M58','11','请至少选择一种基本险别。');

@@ -14,8 +14,8 @@
 // modally, only by a page of that dialog or of a form opened after it. A line "Method@text<TAB>..." or "@text<TAB>Method<TAB>..."
 // is taken only by a browser whose address holds the text (so a dialog's call does not go to the
 // window under it); the method is the one with as many parameters as the line gives. A line
-// "=<element id><TAB>value" sets an element's value ("[checked]" checks it), as typing in its box
-// would; a page named in the line may also call what its form inherits (Close). A fetched page also
+// "=<element id><TAB>value" sets an element's value ("[checked]" checks it; "=frame/element" one of a
+// frame's page), as typing in its box would; a page named in the line may also call what its form inherits (Close). A fetched page also
 // offers the window.external methods that its text calls (inherited ones too, e.g. Close) and its
 // links: a button each, and a line naming a link's text follows it.
 using System;
@@ -376,7 +376,11 @@ namespace AxSHDocVw
             if (name[0].StartsWith("="))
             {
                 commands.Dequeue();
-                HTMLElementClass element = (HTMLElementClass)document.getElementById(name[0].Substring(1));
+                // "=frame/element" is an element of a frame's page.
+                string[] path = name[0].Substring(1).Split('/');
+                IHTMLElement found = document.getElementById(path[0]);
+                for (int i = 1; i < path.Length; i++) found = ((DispHTMLDocument)found).getElementById(path[i]);
+                HTMLElementClass element = (HTMLElementClass)found;
                 string value = parts.Length > first + 1 ? parts[first + 1] : "";
                 if (value == "[checked]") element.@checked = true;
                 else element.value = value;

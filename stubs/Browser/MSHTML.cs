@@ -1,7 +1,8 @@
 // Stand-in for mshtml (Microsoft.mshtml, the interop of the Internet Explorer DOM): the interfaces
 // the client names, and one document, window, element and style class behind them. There is no
 // renderer: a document keeps its elements by id, each made when first asked for, and records the
-// scripts run in its window; the browser's page panel shows both (AxSHDocVw.AxWebBrowser).
+// scripts run in its window; the browser's page panel shows both (AxSHDocVw.AxWebBrowser). An element
+// replaced by an XML data island gives the island's XML (its value) as its attribute "xml".
 using System;
 using System.Collections.Generic;
 using System.Net;
@@ -219,7 +220,7 @@ namespace mshtml
         internal HTMLDocumentClass Frame;
         // Set by the page panel without redrawing it.
         internal string Value = "";
-        private bool isChecked;
+        private bool isChecked, isIsland;
         private string html = "";
         private readonly Dictionary<string, object> attributes = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
         private readonly HTMLStyleClass inlineStyle, currentStyle;
@@ -237,8 +238,20 @@ namespace mshtml
         public string value { get { return Value; } set { Value = value ?? ""; Owner.Changed(); } }
         public bool @checked { get { return isChecked; } set { isChecked = value; Owner.Changed(); } }
         public string innerHTML { get { return html; } set { html = value ?? ""; Owner.Changed(); } }
-        // The new markup takes the element's place; it is kept as the element's content.
-        public string outerHTML { get { return html; } set { innerHTML = value; } }
+        // The new markup takes the element's place; it is kept as the element's content. Markup that
+        // is an XML data island (<xml id=...>...</xml>) makes the element that island: its XML, which
+        // IE gives as the attribute "xml" and the page's bound fields edit, is the element's value.
+        public string outerHTML
+        {
+            get { return html; }
+            set
+            {
+                Match island = Regex.Match(value ?? "", @"^\s*<xml\b[^>]*>(.*)</xml>\s*$", RegexOptions.Singleline | RegexOptions.IgnoreCase);
+                isIsland = island.Success;
+                if (isIsland) Value = island.Groups[1].Value;
+                innerHTML = value;
+            }
+        }
         public string innerText
         {
             get { return WebUtility.HtmlDecode(Regex.Replace(html, "<[^>]*>", "")); }
@@ -249,6 +262,7 @@ namespace mshtml
 
         public object getAttribute(string strAttributeName, int lFlags = 0)
         {
+            if (isIsland && string.Equals(strAttributeName, "xml", StringComparison.OrdinalIgnoreCase)) return Value;
             object attribute;
             // An XML data island (<xml id=...>...</xml>) gives its document as its "xml".
             Match island = Regex.Match(html, @"^\s*<xml\b[^>]*>(.*)</xml>\s*$", RegexOptions.Singleline | RegexOptions.IgnoreCase);
