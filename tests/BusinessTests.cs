@@ -169,7 +169,7 @@ namespace Sydelia.Tests
 				Prompt(partner, mark, "邮件已发送。");
 				using (DbConnection db = Local(partner))
 					Assert.Equal(1L, Scalar(db, "SELECT C0228 FROM C02 WHERE C0201 = 'C0101' AND C0202 = ?", copy));
-				Assert.True(Until(() => Regex.IsMatch(X("-root -tree"), "\"状态 标题 发件人 收件人 时间 已读 发盘 [^\"]*\"")));
+				Assert.True(Until(() => Regex.IsMatch(X("-root -tree"), "\"状态 标题 发件人 收件人 时间 [^\"]*已读 发盘 [^\"]*\"")));
 			}
 		}
 

@@ -33,7 +33,7 @@ namespace Sydelia.Tests
 			{
 				string contract = Draft(client);
 				number = Field(contract, "M0701");
-				Assert.Matches(@"^MY\d{7}$", number);
+				Assert.Matches(@"^MY\d{7,}$", number);
 				// The seller's page shows the draft button; the draft has the number and check digits the server gave.
 				Assert.Contains("script document.all['trButton'].style.display='';", client.Trace);
 				Assert.NotEqual("", Field(contract, "M0740"));

@@ -30,10 +30,11 @@ INSERT INTO M00 (M0001, M0002, M0004, M0005, M0008, M0011, M0012, M0013, M0014, 
  CAST('<ROOT><M00><M0701>MY2024001</M0701><M0711>2024-03-01</M0711><M08><M0807>USD</M0807><M0808>5.2</M0808></M08></M00></ROOT>' AS BLOB),
  'Y',1,'C05;上海明远进出口有限公司');
 
--- C02: the partner's notice that contract MY2024001 came (its time starts the offer's validity).
+-- C02: the partner's notice that contract MY2024001 came (its time starts the offer's validity), after its two
+-- mails of business 1 (syncdata-business.sql).
 INSERT INTO C02 (C0201, C0202, C0203, C0204, C0206, C0207, C0208, C0209, C0210, C0210R, C0212, C0213, C0215, C0216,
   C0217, C0220, C0222, C0228) VALUES
-('C0101',1,1,'C0101','John Smith','C0001',1,'上海明远进出口有限公司','2024-03-01 10:50:00','2024-03-01 10:50:00','收到合同',
+('C0101',3,1,'C0101','John Smith','C0001',1,'上海明远进出口有限公司','2024-03-01 10:50:00','2024-03-01 10:50:00','收到合同',
  '合同MY2024001已发送，请确认。',0,3,0,'2024-03-01 10:50:00',0,0);
 
 -- M02: the budgets of C0001's business 3 and of the partner's copy (M0205 the currency, M0207 the unit price,
