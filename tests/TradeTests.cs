@@ -39,6 +39,13 @@ namespace Sydelia.Tests
 				Assert.Equal(0L, Scalar(local, "SELECT M0011 FROM M00 WHERE M0002 = 13007"));
 				Close(client);
 
+				// The export receipt verification form claimed at the SAFE (no documents): the form (28) is issued.
+				Open(client, "05", "0");
+				Choose(client, 1301);
+				Says(client, Submit(client, "0"), "出口收汇核销单申领成功");
+				Document(local, 1301, 28);
+				Close(client);
+
 				// Booking at the shipping company: the shipping order (配舱通知, 16) comes back.
 				Open(client, "11", "0");
 				Choose(client, 1301);
@@ -137,6 +144,14 @@ namespace Sydelia.Tests
 				Says(client, Submit(client, "1"), "开证申请已提交");
 				Assert.Equal("Y", Flag(local, 1302, 8));
 				long credit = Document(local, 1302, 30);
+				Close(client);
+
+				// The import payment verification form claimed at the bank (ContractUI with its behaviour, no
+				// documents): the form (40), made from its schema, is issued to the business.
+				Open(client, "08", "3");
+				Choose(client, 1302);
+				Says(client, Submit(client, "0"), "进口付汇核销单申领成功");
+				Document(local, 1302, 40);
 				Close(client);
 
 				// Paid against the documents, with the L/C: USD 12000 from the USD account.
