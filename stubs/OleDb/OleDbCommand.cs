@@ -2,6 +2,7 @@
 // command's Jet SQL on SQLite. Parameters are bound by position, as OLE DB does: the n-th marker
 // (? or @name) in the text takes the n-th parameter, whatever its name.
 using System.Data.Common;
+using System.Globalization;
 using Mono.Data.Sqlite;
 
 namespace System.Data.OleDb
@@ -76,7 +77,12 @@ namespace System.Data.OleDb
 		{
 			object[] values = new object[_parameters.Count];
 			for (int i = 0; i < values.Length; i++)
+			{
 				values[i] = _parameters[i].BoundValue();
+				// A date is kept as text 'yyyy-MM-dd HH:mm:ss[.fff]' (OleDbConnection.cs), so that dates compare in order.
+				if (values[i] is DateTime)
+					values[i] = ((DateTime)values[i]).ToString(((DateTime)values[i]).Millisecond == 0 ? "yyyy-MM-dd HH:mm:ss" : "yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture);
+			}
 			int markers;
 			SqliteCommand command = new SqliteCommand(JetSql.ToSqlite(CommandText, values, out markers),
 				Connection == null ? null : Connection.Inner);
