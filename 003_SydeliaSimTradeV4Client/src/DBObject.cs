@@ -42,10 +42,6 @@ namespace Sydelia.SimTradeV4.Client
         private static object _syncRoot = new Object();
         private static int MaxWaitingTime = 2000;
         /// <summary>
-        /// The state a successful table sync reports.
-        /// </summary>
-        public static readonly Common.SyncState SyncState_Success = Common.SyncState.Success;
-        /// <summary>
         /// Starts signaled so the first caller gets in without waiting; an AutoResetEvent lets one
         /// waiter through per Set.
         /// </summary>

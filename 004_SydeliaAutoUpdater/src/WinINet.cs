@@ -152,11 +152,6 @@ namespace Sydelia.AutoUpdater
 		// http://msdn.microsoft.com/library/en-us/wininet/wininet/internetconnect.asp
 		public const int INTERNET_SERVICE_HTTP = 3;
 
-		public enum InternetService
-		{
-			INTERNET_SERVICE_HTTP = 3
-		}
-
 		// 从 Microsoft Windows Internet (WinINet) 函数发出的请求 dwFlag 参数标志
 		// http://msdn.microsoft.com/library/en-us/wininet/wininet/wininet_flags.asp
 		public const int INTERNET_FLAG_SECURE = 8388608;

@@ -58,14 +58,14 @@ namespace Sydelia.SimTradeV4.Client.ChatRoom
             else
             {
                 //发送核对人数，心跳检测
-                Sydelia.March.Message.Binary.CommonMessage message = new Sydelia.March.Message.Binary.CommonMessage((int)MessageType.ROOMVERIFYPOPLE);
+                Message.Binary.CommonMessage message = new Message.Binary.CommonMessage((int)MessageType.ROOMVERIFYPOPLE);
                 // Serves as a heartbeat as well as a member-count request; replies arrive as
                 // SETROOMVERIFYPOPLE or CHAT_REPONSE_ROOMVERIFYPOPLE.
                 Common.SessionHelper.Send(session, message);
 
                 if (m_chatUI != null)
                 {
-                    Sydelia.March.Message.Binary.CommonMessage chatMessage = new Sydelia.March.Message.Binary.CommonMessage((int)MessageType.CHAT_REQUEST_CMD);
+                    Message.Binary.CommonMessage chatMessage = new Message.Binary.CommonMessage((int)MessageType.CHAT_REQUEST_CMD);
                     Common.SessionHelper.Send(session, chatMessage);
                 }
             }
@@ -359,7 +359,7 @@ namespace Sydelia.SimTradeV4.Client.ChatRoom
                                 // connect.
                                 this.hasPendingOperation = true;
                                 //重新发送进入聊天室确认消息
-                                Sydelia.March.Message.Binary.CommonMessage pendingMessage = new Sydelia.March.Message.Binary.CommonMessage((int)MessageType.ROOMVERIFYPOPLE);
+                                Message.Binary.CommonMessage pendingMessage = new Message.Binary.CommonMessage((int)MessageType.ROOMVERIFYPOPLE);
                                 Common.SessionHelper.Send(e.Session, pendingMessage);
                             }
                             break;
@@ -421,7 +421,7 @@ namespace Sydelia.SimTradeV4.Client.ChatRoom
             // The send goes out on whatever session is current, which may be null between a close
             // and the next reconnect tick.
             this.hasPendingOperation = true;
-            Sydelia.March.Message.Binary.CommonMessage message = new Sydelia.March.Message.Binary.CommonMessage((int)MessageType.CHAT_REQUEST_ADD);
+            Message.Binary.CommonMessage message = new Message.Binary.CommonMessage((int)MessageType.CHAT_REQUEST_ADD);
             message.String0 = chatInfo.message;
             Common.SessionHelper.Send(session, message);
         }
@@ -458,7 +458,7 @@ namespace Sydelia.SimTradeV4.Client.ChatRoom
         private void LeaveChatRoom()
         {
             //发送退出通知消息
-            Sydelia.March.Message.Binary.CommonMessage pendingMessage = new Sydelia.March.Message.Binary.CommonMessage((int)MessageType.CHATROOMLEAVE);
+            Message.Binary.CommonMessage pendingMessage = new Message.Binary.CommonMessage((int)MessageType.CHATROOMLEAVE);
             pendingMessage.String0 = ApplicationManager.Instance.Account.Username;
             Common.SessionHelper.Send(session, pendingMessage);
         }
@@ -470,7 +470,7 @@ namespace Sydelia.SimTradeV4.Client.ChatRoom
         void ChatUI_LoadCompleted()
         {
             //发送消息到服务器
-            Sydelia.March.Message.Binary.CommonMessage message = new Sydelia.March.Message.Binary.CommonMessage((int)MessageType.ORDERSETROOMLOADRESULT);
+            Message.Binary.CommonMessage message = new Message.Binary.CommonMessage((int)MessageType.ORDERSETROOMLOADRESULT);
             message.String0 = ApplicationManager.Instance.Account.Username;
             Common.SessionHelper.Send(session, message);
         }

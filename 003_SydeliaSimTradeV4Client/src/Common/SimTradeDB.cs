@@ -9,10 +9,6 @@ namespace Sydelia.SimTradeV4.Client.Common
         Fail = 1,
         Timeout = 2,
         Synchronising = 3,
-        // Other names that listeners use for a table synced successfully.
-        Update = Success,
-        Finished = Success,
-        FinishSync = Success,
     }
 
     public delegate void SyncResultEventHandler(object sender, SyncDatabaseEventArgs args);

@@ -1,7 +1,5 @@
-using System;
 using System.Data;
 using System.Data.OleDb;
-using System.Windows.Forms;
 
 using Sydelia.SimTradeV4.Client.UI;
 using Sydelia.SimTradeV4.Client.Utility;
@@ -15,12 +13,9 @@ namespace Sydelia.SimTradeV4.Client.CompanyAdmin
 	public class BusinessManager_MainWebCtrl : WebContainerControl, ISwitchableControl
 	{
 		private AxSHDocVw.AxWebBrowser axWebBrowser1;
-		private System.ComponentModel.Container components = null;
 		private BusinessManagerWeb paraForm;
 		private string selM0101 = "";
 		private string selM0102 = "";
-		private string selM0108 = "";
-		private string selM0107 = "";
 		private bool bLoad = false;
 
 		public BusinessManager_MainWebCtrl(string tM0101, string tM0102, string tM0108, string tM0107, BusinessManagerWeb f)
@@ -28,22 +23,8 @@ namespace Sydelia.SimTradeV4.Client.CompanyAdmin
 			paraForm = f;
 			selM0101 = tM0101;
 			selM0102 = tM0102;
-			selM0108 = tM0108;
-			selM0107 = tM0107;
 			InitializeComponent();
 			InitializeWebControl(this, axWebBrowser1, "html-company-BusinessManager_Main.html");
-		}
-
-		protected override void Dispose(bool disposing)
-		{
-			if (disposing)
-			{
-				if (components != null)
-				{
-					components.Dispose();
-				}
-			}
-			base.Dispose(disposing);
 		}
 
 		private void InitializeComponent()

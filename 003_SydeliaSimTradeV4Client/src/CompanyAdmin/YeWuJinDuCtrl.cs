@@ -1,7 +1,5 @@
-using System;
 using System.Data;
 using System.Data.OleDb;
-using System.Windows.Forms;
 
 using Sydelia.SimTradeV4.Client.UI;
 using Sydelia.SimTradeV4.Client.Utility;
@@ -15,7 +13,6 @@ namespace Sydelia.SimTradeV4.Client.CompanyAdmin
 	public class YeWuJinDuCtrl : WebContainerControl, ISwitchableControl
 	{
 		private AxSHDocVw.AxWebBrowser axWebBrowser1;
-		private System.ComponentModel.Container components = null;
 		private string selM0101 = "";
 		private string selM0102 = "";
 		private bool bLoad = false;
@@ -26,18 +23,6 @@ namespace Sydelia.SimTradeV4.Client.CompanyAdmin
 			selM0102 = tM0102;
 			InitializeComponent();
 			InitializeWebControl(this, axWebBrowser1, "html-company-YeWuJinDu.html");
-		}
-
-		protected override void Dispose(bool disposing)
-		{
-			if (disposing)
-			{
-				if (components != null)
-				{
-					components.Dispose();
-				}
-			}
-			base.Dispose(disposing);
 		}
 
 		private void InitializeComponent()
@@ -72,31 +57,18 @@ namespace Sydelia.SimTradeV4.Client.CompanyAdmin
 			content.innerHTML = XsltReader.Transform(ds.GetXml(), "html-company-YeWuJinDu.xslt");
 		}
 
-		public void ChangePage(string pageNum)
-		{
-			((BusinessManagerWeb)this.ParentForm).ChangePage(pageNum);
-		}
-
 		//业务（M01）、其步骤（A15）和记录（R01）
 		private DataSet GetJinDu()
 		{
-			DataSet ds = new DataSet();
+			DataSet ds = new CompanyLogic().GetM01ByM0102(selM0101.Trim(), selM0102);
+			if (ds.Tables["M01"].Rows.Count == 0)
+			{
+				return ds;
+			}
 			using (OleDbConnection conn = DBObject.GetConnection())
 			{
-				string strSql = "select M0102,M0103,M0104,M0105,M0106,M0107,M0108,M0109 from M01 where M0101=@M0101 and M0102=@M0102";
+				string strSql = "select A1503,A1504,A1505 from A15 where A1501=@A1501 and A1502=@A1502 order by A1505";
 				OleDbDataAdapter da = new OleDbDataAdapter(strSql, conn);
-				da.SelectCommand.Parameters.Add(new OleDbParameter("@M0101", OleDbType.VarChar));
-				da.SelectCommand.Parameters["@M0101"].Value = selM0101.Trim();
-				da.SelectCommand.Parameters.Add(new OleDbParameter("@M0102", OleDbType.Integer));
-				da.SelectCommand.Parameters["@M0102"].Value = int.Parse(selM0102);
-				da.Fill(ds, "M01");
-				if (ds.Tables["M01"].Rows.Count == 0)
-				{
-					return ds;
-				}
-
-				strSql = "select A1503,A1504,A1505 from A15 where A1501=@A1501 and A1502=@A1502 order by A1505";
-				da = new OleDbDataAdapter(strSql, conn);
 				da.SelectCommand.Parameters.Add(new OleDbParameter("@A1501", OleDbType.Integer));
 				da.SelectCommand.Parameters["@A1501"].Value = ds.Tables["M01"].Rows[0]["M0105"];
 				da.SelectCommand.Parameters.Add(new OleDbParameter("@A1502", OleDbType.Integer));

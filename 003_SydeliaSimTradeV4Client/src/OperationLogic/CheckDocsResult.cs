@@ -28,13 +28,5 @@ namespace Sydelia.SimTradeV4.Client.OperationLogic
             }
             set { m_cause = value; }
         }
-
-        /// <summary>
-        /// Names for the values of Result.
-        /// </summary>
-        public class CheckDocsResultDefine
-        {
-            public const CDResult Pass = CDResult.Success;
-        }
     }
 }
