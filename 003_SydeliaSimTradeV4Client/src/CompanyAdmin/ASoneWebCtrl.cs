@@ -899,7 +899,7 @@ namespace Sydelia.SimTradeV4.Client.CompanyAdmin
             return ApplicationManager.Instance.CommonSettings.DocUrlHelp(DocName);
         }
 
-        private static string HtmlText(string value)
+        internal static string HtmlText(string value)
         {
             if (value == null)
                 return "";

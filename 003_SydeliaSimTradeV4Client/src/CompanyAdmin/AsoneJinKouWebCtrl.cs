@@ -19,7 +19,6 @@ namespace Sydelia.SimTradeV4.Client.CompanyAdmin
 		#region 成员变量
 		private CompanyLogic CmpLog = new CompanyLogic();
 		public AxSHDocVw.AxWebBrowser axWebBrowser1;
-		private System.ComponentModel.Container components = null;
 		private string M0102 = "";
 		private string ShenbaoNo = "";
 		private string C0101 = "";
@@ -38,20 +37,6 @@ namespace Sydelia.SimTradeV4.Client.CompanyAdmin
 			this.Money = money;
 			this.docForm.LoadXml("<Root></Root>");
 			InitializeComponent();
-		}
-		#endregion
-
-		#region 析构函数
-		protected override void Dispose( bool disposing )
-		{
-			if( disposing )
-			{
-				if(components != null)
-				{
-					components.Dispose();
-				}
-			}
-			base.Dispose( disposing );
 		}
 		#endregion
 
@@ -120,7 +105,7 @@ namespace Sydelia.SimTradeV4.Client.CompanyAdmin
 			foreach (XmlElement danju in this.docForm.DocumentElement.SelectNodes("danju"))
 			{
 				string m0002 = danju.GetAttribute("id");
-				str = str + "<tr><td>" + HtmlText(danju.SelectSingleNode("danjuName").InnerText) + "</td><td>" + HtmlText(danju.GetAttribute("M0004"))
+				str = str + "<tr><td>" + ASoneWebCtrl.HtmlText(danju.SelectSingleNode("danjuName").InnerText) + "</td><td>" + ASoneWebCtrl.HtmlText(danju.GetAttribute("M0004"))
 					+ "</td><td><label style='cursor:hand;color:blue' onclick='window.external.removeClick(\"" + m0002 + "\");'>删除</label></td></tr>";
 			}
 			((mshtml.IHTMLElement)doc.getElementById("td-DanJu")).innerHTML = "<table border='0' width='100%' cellspacing='0' cellpadding='0' id='tb-DanJu'>" + str + "</table>";
@@ -214,17 +199,5 @@ namespace Sydelia.SimTradeV4.Client.CompanyAdmin
 			}
 		}
 		#endregion
-
-		public string CHelp(string DocName)
-		{
-			return ApplicationManager.Instance.CommonSettings.DocUrlHelp(DocName);
-		}
-
-		private static string HtmlText(string value)
-		{
-			if (value == null)
-				return "";
-			return value.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;").Replace("\"", "&quot;").Replace("'", "&#39;");
-		}
 	}
 }
