@@ -34,10 +34,6 @@ namespace Sydelia.SimTradeV4.Client.DocCheck
 
         public XmlDocument doc = new XmlDocument();
 
-        public CheckDocM07()
-        {
-        }
-
         public CheckDocM07(string M0001, string M0002)
         {
             sM0001 = M0001;

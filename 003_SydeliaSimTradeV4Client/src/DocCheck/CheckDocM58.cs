@@ -37,10 +37,6 @@ namespace Sydelia.SimTradeV4.Client.DocCheck
 
         string M19s = "";
 
-        public CheckDocM58()
-        {
-        }
-
         public CheckDocM58(string M0001, string M0002)
         {
             sM0001 = M0001;
