@@ -172,7 +172,7 @@ namespace Sydelia.SimTradeV4.Client
         {
             // Refreshes only after a successful sync of the A04 user table; other tables and
             // failed syncs leave the cached fields as they are.
-            if (args.TableName == "A04" && args.SyncState == DBObject.SyncState_Success)
+            if (args.TableName == "A04" && args.SyncState == SyncState.Success)
                 RetrieveAccountInfo();
         }
     }

@@ -241,7 +241,7 @@ namespace Sydelia.AutoUpdater
                         throw new Win32Exception(Marshal.GetLastWin32Error(), "InternetOpen failed.");
                     }
 
-                    hConnect = WinINet.InternetConnect(hSession, uri.Host, uri.Port, null, null, (int)WinINet.InternetService.INTERNET_SERVICE_HTTP, 0, IntPtr.Zero);
+                    hConnect = WinINet.InternetConnect(hSession, uri.Host, uri.Port, null, null, WinINet.INTERNET_SERVICE_HTTP, 0, IntPtr.Zero);
                     if (hConnect.Equals(IntPtr.Zero))
                     {
                         throw new Win32Exception(Marshal.GetLastWin32Error(), "InternetConnect failed.");
@@ -562,7 +562,7 @@ namespace Sydelia.AutoUpdater
                         throw new Win32Exception(Marshal.GetLastWin32Error(), "InternetOpen failed.");
                     }
 
-                    hConnect = WinINet.InternetConnect(hSession, uri.Host, uri.Port, null, null, (int)WinINet.InternetService.INTERNET_SERVICE_HTTP, 0, IntPtr.Zero);
+                    hConnect = WinINet.InternetConnect(hSession, uri.Host, uri.Port, null, null, WinINet.INTERNET_SERVICE_HTTP, 0, IntPtr.Zero);
                     if (hConnect.Equals(IntPtr.Zero))
                     {
                         throw new Win32Exception(Marshal.GetLastWin32Error(), "InternetConnect failed.");

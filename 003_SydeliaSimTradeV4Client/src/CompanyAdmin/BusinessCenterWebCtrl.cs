@@ -482,7 +482,7 @@ namespace Sydelia.SimTradeV4.Client.CompanyAdmin
             {
                 // Only a finished sync of M01 refreshes the list, using the current page and
                 // search values.
-                if (args.TableName == "M01" && args.SyncState == SyncState.Finished)
+                if (args.TableName == "M01" && args.SyncState == SyncState.Success)
                 {
                     this.loadBusiness(paraForm.BusinessCenterPageNo, this.searchType, this.searchValue);
                 }

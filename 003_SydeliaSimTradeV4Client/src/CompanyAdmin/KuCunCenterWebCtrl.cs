@@ -172,7 +172,7 @@ namespace Sydelia.SimTradeV4.Client.CompanyAdmin
         {
             try
             {
-                if (args.TableName == "A11" && args.SyncState == Common.SyncState.FinishSync)
+                if (args.TableName == "A11" && args.SyncState == Common.SyncState.Success)
                 {
                     // Only a completed sync of table A11 triggers a reload, and it re-subscribes
                     // idempotently.

@@ -481,7 +481,7 @@ namespace Sydelia.SimTradeV4.Client.Main
         {
             try
             {
-                if (args.TableName == "A04" && args.SyncState == SyncState.Update)
+                if (args.TableName == "A04" && args.SyncState == SyncState.Success)
                 {
                     SetCompanyInfo();
                 }

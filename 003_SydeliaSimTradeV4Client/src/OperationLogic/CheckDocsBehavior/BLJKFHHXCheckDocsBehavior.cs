@@ -17,7 +17,7 @@ namespace Sydelia.SimTradeV4.Client.OperationLogic.CheckDocsBehavior
 		#region ICheckDocsBehavior 成员
 		public override void CheckDocs(IOperationData data, ref OperationResult result)
 		{
-			string m0001=((OperationDataByBLJKFHHX)data).M0001;
+			string m0001=((OperationDataByBLJKFHHX)data).M0101;
 			// When M0127 is 0, the customs declaration payment copy is checked as well. Any other
 			// value checks only the write-off form and the arrival write-off table.
 			DocType[] typeByM0127;

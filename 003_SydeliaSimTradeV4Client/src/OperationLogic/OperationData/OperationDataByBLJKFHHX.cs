@@ -31,11 +31,5 @@ namespace Sydelia.SimTradeV4.Client.OperationLogic.OperationData
             set { a0444 = value; }
         }        
 
-        //M0001 单据所属账号，即 M0101
-        public string M0001
-        {
-            get { return this.M0101; }
-        }
-
     }
 }

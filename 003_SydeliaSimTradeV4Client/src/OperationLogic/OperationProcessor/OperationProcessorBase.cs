@@ -98,7 +98,7 @@ namespace Sydelia.SimTradeV4.Client.OperationLogic.OperationProcessor
             if (bValidateDocs)
             {
                 CheckDocsResult checkResult = CheckDocsMachine.Validate(OperationData.M0101, OperationData.DanJuList);
-                if (checkResult.Result == CheckDocsResult.CheckDocsResultDefine.Pass)
+                if (checkResult.Result == CDResult.Success)
                 {
                     m_result.Result = OTResult.Success;
                 }
