@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Sydelia.March;
+using Message = Sydelia.March.Message;
 
 namespace Sydelia.SimTradeV4.Client.ChatRoom
 {

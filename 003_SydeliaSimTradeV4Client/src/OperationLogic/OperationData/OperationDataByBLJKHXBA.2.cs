@@ -4,7 +4,7 @@ using Sydelia.SimTradeV4.Client.OperationLogic.CheckDoc;
 namespace Sydelia.SimTradeV4.Client.OperationLogic.OperationData
 {
     //办理进口核销备案
-    public class OperationDataByBLJKHXBA :OperationDataBase
+    public partial class OperationDataByBLJKHXBA :OperationDataBase
     {
     }
 

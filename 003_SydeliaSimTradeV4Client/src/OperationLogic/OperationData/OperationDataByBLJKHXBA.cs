@@ -3,7 +3,7 @@ namespace Sydelia.SimTradeV4.Client.OperationLogic.OperationData
     /// <summary>
     /// Data holder for a business record with the two fields M0105 and M0139.
     /// </summary>
-    public class OperationDataByBLJKHXBA : OperationDataBase
+    public partial class OperationDataByBLJKHXBA : OperationDataBase
     {
 
         private int m0105;

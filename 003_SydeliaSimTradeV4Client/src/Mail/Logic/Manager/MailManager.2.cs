@@ -8,6 +8,5 @@ namespace Sydelia.SimTradeV4.Client.Mail.Logic.Manager
     /// Passes the OperationResult from a sync to the handler.
     /// </summary>
     public delegate void SyncMessageListTableDelegate(OperationResult result);
-    public delegate void ReadmessageDelegate(OperationResult result);
     public delegate void UIEventHandler();
 }
