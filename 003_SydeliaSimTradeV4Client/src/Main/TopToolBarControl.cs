@@ -1,5 +1,4 @@
 using System;
-using System.Windows.Forms;
 
 using Sydelia.SimTradeV4.Client.UI;
 
