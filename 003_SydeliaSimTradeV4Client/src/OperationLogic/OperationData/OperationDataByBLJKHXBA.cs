@@ -1,9 +1,10 @@
 namespace Sydelia.SimTradeV4.Client.OperationLogic.OperationData
 {
+    //办理进口核销备案
     /// <summary>
     /// Data holder for a business record with the two fields M0105 and M0139.
     /// </summary>
-    public partial class OperationDataByBLJKHXBA : OperationDataBase
+    public class OperationDataByBLJKHXBA : OperationDataBase
     {
 
         private int m0105;

@@ -1185,6 +1185,10 @@ namespace Sydelia.SimTradeV4.Client.Mail.Logic.Manager
         #endregion
     }
 
+    /// <summary>
+    /// Passes the OperationResult from a sync to the handler.
+    /// </summary>
+    public delegate void SyncMessageListTableDelegate(OperationResult result);
     //ReadmessageDelegate
     public delegate void ReadmessageDelegate(OperationResult result);
 }
