@@ -264,9 +264,6 @@ namespace mshtml
         {
             if (isIsland && string.Equals(strAttributeName, "xml", StringComparison.OrdinalIgnoreCase)) return Value;
             object attribute;
-            // An XML data island (<xml id=...>...</xml>) gives its document as its "xml".
-            Match island = Regex.Match(html, @"^\s*<xml\b[^>]*>(.*)</xml>\s*$", RegexOptions.Singleline | RegexOptions.IgnoreCase);
-            if (island.Success && string.Equals(strAttributeName, "xml", StringComparison.OrdinalIgnoreCase)) return island.Groups[1].Value;
             lock (attributes) return attributes.TryGetValue(strAttributeName, out attribute) ? attribute : null;
         }
 
