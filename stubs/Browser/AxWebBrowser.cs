@@ -350,7 +350,7 @@ namespace AxSHDocVw
                     stream.Seek(commandsRead, SeekOrigin.Begin);
                     string text = new StreamReader(stream).ReadToEnd();
                     int end = text.LastIndexOf('\n') + 1;
-                    commandsRead += System.Text.Encoding.UTF8.GetByteCount(text.Substring(0, end));
+                    commandsRead += Encoding.UTF8.GetByteCount(text.Substring(0, end));
                     foreach (string line in text.Substring(0, end).Split(new char[] { '\n' }, StringSplitOptions.RemoveEmptyEntries)) commands.Enqueue(line);
                 }
             object external = null;
