@@ -17,13 +17,10 @@
 #define WM_CAP_DRIVER_CONNECT (WM_USER + 10)
 #define WM_CAP_DRIVER_DISCONNECT (WM_USER + 11)
 #define WM_CAP_FILE_SAVEDIBA (WM_USER + 25)
-#define WM_CAP_GET_VIDEOFORMAT (WM_USER + 44)
 #define WM_CAP_SET_VIDEOFORMAT (WM_USER + 45)
 #define WM_CAP_SET_PREVIEW (WM_USER + 50)
-#define WM_CAP_SET_OVERLAY (WM_USER + 51)
 #define WM_CAP_SET_PREVIEWRATE (WM_USER + 52)
 #define WM_CAP_SET_SCALE (WM_USER + 53)
-#define WM_CAP_GRAB_FRAME (WM_USER + 60)
 #define WM_CAP_GRAB_FRAME_NOSTOP (WM_USER + 61)
 
 /* The grey of the plain frame. */
@@ -166,11 +163,6 @@ int StandInWindowProc(void *handle, unsigned int message, intptr_t wParam, intpt
         *result = window->connected;
         window->connected = window->grabbed = 0;
         break;
-    case WM_CAP_GET_VIDEOFORMAT:
-        if (lParam && (size_t)wParam >= sizeof window->format)
-            memcpy((void *)lParam, &window->format, sizeof window->format);
-        *result = window->connected ? (intptr_t)sizeof window->format : 0;
-        break;
     case WM_CAP_SET_VIDEOFORMAT:
     {
         const BITMAPINFOHEADER *format = (const BITMAPINFOHEADER *)lParam;
@@ -183,12 +175,10 @@ int StandInWindowProc(void *handle, unsigned int message, intptr_t wParam, intpt
         break;
     }
     case WM_CAP_SET_PREVIEW:
-    case WM_CAP_SET_OVERLAY:
     case WM_CAP_SET_PREVIEWRATE:
     case WM_CAP_SET_SCALE:
         *result = window->connected;
         break;
-    case WM_CAP_GRAB_FRAME:
     case WM_CAP_GRAB_FRAME_NOSTOP:
         window->grabbed = window->connected;
         *result = window->grabbed;
