@@ -93,7 +93,8 @@ namespace Sydelia.StandInServer
 					Execute("INSERT INTO A10 (A1001, A1002, A1003, A1004, A1006, A1007, A1011, A1016, A1017) VALUES (@0, @1, @2, @3, @4, @5, 'B', @6, @1)",
 						user, serial, loan.SelectSingleNode("/A10/A1003").InnerText, loan.SelectSingleNode("/A10/A1004").InnerText, money,
 						loan.SelectSingleNode("/A10/A1007").InnerText, Now);
-					Pay(user, into, money, "贷款 " + serial);
+					Pay(user, into["A0802"], money, (string)into["A0803"], "贷款 " + serial);
+					Record(user);
 					return reply;
 
 				case 32817:	// RequestHuanDai: Int0 the loan (A1017), String0 its A1001
@@ -106,35 +107,12 @@ namespace Sydelia.StandInServer
 					else
 					{
 						Execute("UPDATE A10 SET A1011 = 'H', A1016 = @2 WHERE A1001 = @0 AND A1017 = @1", user, message.Int0, Now);
-						Pay(user, from, -Convert.ToDouble(open.Rows[0][0]), "还贷 " + message.Int0);
+						Pay(user, from["A0802"], -Convert.ToDouble(open.Rows[0][0]), (string)from["A0803"], "还贷 " + message.Int0);
+						Record(user);
 					}
 					return reply;
 			}
 			return null;
-		}
-
-		// The company's first account (A08) in its own currency (A0425), or null.
-		private DataRow CompanyAccount(string user)
-		{
-			DataTable rows = Rows("SELECT A0802, A0803, A0804 FROM A08 WHERE A0801 = @0 AND A0803 = (SELECT A0425 FROM A04 WHERE A0401 = @0) ORDER BY A0802", user);
-			return rows.Rows.Count > 0 ? rows.Rows[0] : null;
-		}
-
-		// Adds the money (taken when negative) to the account, with its cash-flow row (A09) and a record.
-		private void Pay(string user, DataRow account, double money, string summary)
-		{
-			string now = Now;
-			Execute("UPDATE A08 SET A0804 = A0804 + @2, A0806R = @3 WHERE A0801 = @0 AND A0802 = @1", user, account["A0802"], money, now);
-			Execute("INSERT INTO A09 (A0901, A0902, A0902R, A0903, A0904, A0905, A0906, A0915) "
-				+ "SELECT @0, IFNULL(MAX(A0902), 0) + 1, @1, @2, @3, @4, @5, @1 FROM A09 WHERE A0901 = @0",
-				user, now, account["A0802"], account["A0803"], money, summary);
-			Record(user);
-		}
-
-		// A record (R01) of the account's change.
-		private void Record(string user)
-		{
-			Execute("INSERT INTO R01 (R0101, R0102, R0110) SELECT @0, IFNULL(MAX(R0102), 0) + 1, @1 FROM R01 WHERE R0101 = @0", user, Now);
 		}
 	}
 }

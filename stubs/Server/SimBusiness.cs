@@ -9,7 +9,6 @@
 using System;
 using System.Data;
 using System.Globalization;
-using System.Net;
 using System.Text;
 using System.Xml;
 using Sydelia.March;
@@ -44,8 +43,8 @@ namespace Sydelia.StandInServer
 
 				case 33351:	// DeleteM01 (MSG_UPDATE_M01): String1 the business -> 33352: String1 "0", "1" its contract is signed
 							// (stage 5 on), "2" no such business
-					DataTable business = Rows("SELECT M0109 FROM M01 WHERE M0101 = @0 AND M0102 = @1", user, Number(message.String1));
-					reply.String1 = business.Rows.Count == 0 ? "2" : Convert.ToInt32(business.Rows[0]["M0109"]) >= 5 ? "1" : "0";
+					DataRow business = Business(user, message.String1);
+					reply.String1 = business == null ? "2" : Convert.ToInt32(business["M0109"]) >= 5 ? "1" : "0";
 					if (reply.String1 == "0")
 					{
 						Execute("DELETE FROM M01 WHERE M0101 = @0 AND M0102 = @1", user, Number(message.String1));
@@ -90,21 +89,20 @@ namespace Sydelia.StandInServer
 				if (parts[0] == "no")
 					number = value.Trim();
 				else if (parts[0] == "userid" || parts[0] == "databasename")
-					hidden += string.Format("<input type=\"hidden\" name=\"{0}\" value=\"{1}\"/>", parts[0], WebUtility.HtmlEncode(value));
+					hidden += string.Format("<input type=\"hidden\" name=\"{0}\" value=\"{1}\"/>", parts[0], Html(value));
 			}
 			StringBuilder html = new StringBuilder();
 			html.AppendFormat("<html><head><meta charset=\"utf-8\"/><title>{0}</title></head><body><form method=\"get\">{1}{2} ",
 				english ? "L/C Query" : "信用证查询", hidden, english ? "L/C No." : "信用证号");
 			html.AppendFormat("<input type=\"text\" name=\"no\" value=\"{0}\"/><input type=\"submit\" value=\"{1}\"/></form>",
-				WebUtility.HtmlEncode(number), english ? "Query" : "查询");
+				Html(number), english ? "Query" : "查询");
 			if (number != "")
 			{
 				DataTable credits = Rows("SELECT M0004, M0001, M0022, M0008 FROM M00 WHERE M0005 = 30 AND M0004 = @0", number);
 				if (credits.Rows.Count == 0)
 					html.Append(english ? "<p>No such L/C.</p>" : "<p>没有找到该信用证。</p>");
 				foreach (DataRow credit in credits.Rows)
-					html.AppendFormat("<p>{0} {1} {2} {3}</p>", WebUtility.HtmlEncode(credit["M0004"].ToString()),
-						WebUtility.HtmlEncode(credit["M0001"].ToString()), credit["M0022"], credit["M0008"]);
+					html.AppendFormat("<p>{0} {1} {2} {3}</p>", Html(credit["M0004"]), Html(credit["M0001"]), credit["M0022"], credit["M0008"]);
 			}
 			html.Append("</body></html>");
 			contentType = "text/html; charset=utf-8";
@@ -149,12 +147,12 @@ namespace Sydelia.StandInServer
 		private string SaveMail(string user, XmlElement fields, bool send)
 		{
 			int number = Number(Field(fields, "C0203")), id = Number(Field(fields, "C0202"));
-			DataTable business = Rows("SELECT M0103, M0104 FROM M01 WHERE M0101 = @0 AND M0102 = @1", user, number);
-			if (business.Rows.Count == 0)
+			DataRow business = Business(user, number);
+			if (business == null)
 				return "-1";
-			string partner = business.Rows[0]["M0103"].ToString();
-			DataTable own = Rows("SELECT A0438 FROM A04 WHERE A0401 = @0", user);
-			object[] values = { user, 0, number, partner, business.Rows[0]["M0104"], user, own.Rows.Count > 0 ? own.Rows[0]["A0438"] : user, Now,
+			string partner = business["M0103"].ToString();
+			DataRow own = Company(user);
+			object[] values = { user, 0, number, partner, business["M0104"], user, own != null ? own["A0438"] : user, Now,
 				Field(fields, "C0212"), Field(fields, "C0213"), send ? 3 : 2, Number(Field(fields, "C0216")), Number(Field(fields, "C0217")),
 				Number(Field(fields, "C0222")) };
 			if (id != 0 && Rows("SELECT C0202 FROM C02 WHERE C0201 = @0 AND C0202 = @1 AND C0215 = 2 AND C0228 = 0", user, id).Rows.Count == 0)
@@ -180,8 +178,8 @@ namespace Sydelia.StandInServer
 		// business's M02 row, made if there is none.
 		private CommonMessage SaveBudget(string user, int number, string figures, CommonMessage reply)
 		{
-			DataTable business = Rows("SELECT M0109 FROM M01 WHERE M0101 = @0 AND M0102 = @1", user, number);
-			reply.Int0 = business.Rows.Count == 0 ? 1 : Convert.ToInt32(business.Rows[0]["M0109"]) >= 5 ? 2 : 0;
+			DataRow business = Business(user, number);
+			reply.Int0 = business == null ? 1 : Convert.ToInt32(business["M0109"]) >= 5 ? 2 : 0;
 			if (reply.Int0 != 0)
 				return reply;
 			XmlDocument budget = new XmlDocument();
@@ -227,12 +225,6 @@ namespace Sydelia.StandInServer
 		{
 			XmlNode field = fields.SelectSingleNode(name);
 			return field == null ? "" : field.InnerText.Trim();
-		}
-
-		private static int Number(string text)
-		{
-			int number;
-			return int.TryParse((text ?? "").Trim(), out number) ? number : 0;
 		}
 
 		private static DataRow Find(DataTable companies, string id)

@@ -89,11 +89,7 @@ namespace Sydelia.StandInServer
 				case 34583:	// ReadMessage -> 34584
 				{
 					CommonMessage reply = new CommonMessage(34584);
-					int read = 0;
-					int number;
-					if (int.TryParse(message.String1, NumberStyles.Integer, CultureInfo.InvariantCulture, out number))
-						read = Execute("UPDATE C02 SET C0215 = 1, C0220 = @0 WHERE C0201 = @1 AND C0202 = @2 AND C0228 = 0", Now, id, number);
-					if (read == 0)
+					if (Execute("UPDATE C02 SET C0215 = 1, C0220 = @0 WHERE C0201 = @1 AND C0202 = @2 AND C0228 = 0", Now, id, Number(message.String1)) == 0)
 					{
 						reply.Int0 = 1;
 						reply.String0 = "该信息不存在。";
@@ -135,8 +131,8 @@ namespace Sydelia.StandInServer
 				member = new ChatMember();
 				member.Session = session;
 				member.Id = id;
-				DataTable company = Rows("SELECT A0438 FROM A04 WHERE A0401 = @0", id);
-				member.Entry = id + ":" + (company.Rows.Count > 0 ? Convert.ToString(company.Rows[0][0]) : Accounts.Find("id", id).GetAttribute("name"));
+				DataRow company = Company(id);
+				member.Entry = id + ":" + (company != null ? Convert.ToString(company["A0438"]) : Accounts.Find("id", id).GetAttribute("name"));
 				chatSessions[session] = member;
 				session.Closed += delegate
 				{
@@ -260,59 +256,46 @@ namespace Sydelia.StandInServer
 		private CommonMessage AnswerArbitration(CommonMessage message, string id)
 		{
 			CommonMessage reply = new CommonMessage(32883);
-			int business;
-			DataTable rows = int.TryParse(message.String0, NumberStyles.Integer, CultureInfo.InvariantCulture, out business)
-				? Rows("SELECT M0103, M0104 FROM M01 WHERE M0101 = @0 AND M0102 = @1", id, business) : new DataTable();
-			DataTable company = Rows("SELECT A0425, A0438 FROM A04 WHERE A0401 = @0", id);
-			if (rows.Rows.Count == 0)
+			DataRow business = Business(id, message.String0);
+			DataRow company = Company(id);
+			if (business == null)
 			{
 				reply.Int0 = 1;
 				reply.String0 = "没有这笔业务，不能申请仲裁。";
 				return reply;
 			}
-			string party = Convert.ToString(rows.Rows[0]["M0103"]);
+			string party = Convert.ToString(business["M0103"]);
 			if (!string.Equals(party, message.String1, StringComparison.OrdinalIgnoreCase))
 			{
 				reply.Int0 = 2;
 				reply.String0 = "被申请人不是这笔业务的交易对象，不能申请仲裁。";
 				return reply;
 			}
-			if (Rows("SELECT 1 FROM C02 WHERE C0201 = @0 AND C0203 = @1 AND C0212 = @2", id, business, "仲裁申请已受理").Rows.Count > 0)
+			if (Rows("SELECT 1 FROM C02 WHERE C0201 = @0 AND C0203 = @1 AND C0212 = @2", id, business["M0102"], "仲裁申请已受理").Rows.Count > 0)
 			{
 				reply.Int0 = 3;
 				reply.String0 = "这笔业务已申请过仲裁，请等待仲裁结果。";
 				return reply;
 			}
-			string currency = company.Rows.Count > 0 ? Convert.ToString(company.Rows[0]["A0425"]) : "";
-			DataTable accounts = Rows("SELECT A0802, A0804 FROM A08 WHERE A0801 = @0 AND A0803 = @1 ORDER BY A0802", id, currency);
-			if (accounts.Rows.Count == 0 || Convert.ToDouble(accounts.Rows[0]["A0804"]) < ArbitrationFee)
+			string currency = company != null ? Convert.ToString(company["A0425"]) : "";
+			DataRow account = CompanyAccount(id);
+			if (account == null || Convert.ToDouble(account["A0804"]) < ArbitrationFee)
 			{
 				reply.Int0 = 4;
 				reply.String0 = string.Format("账户余额不足，不能支付仲裁费 {0} {1}。", ArbitrationFee, currency);
 				return reply;
 			}
 
-			string now = Now;
-			Execute("UPDATE A08 SET A0804 = A0804 - @0, A0806R = @1 WHERE A0801 = @2 AND A0802 = @3 AND A0803 = @4",
-				ArbitrationFee, now, id, accounts.Rows[0]["A0802"], currency);
-			Execute("INSERT INTO A09 (A0901, A0902, A0902R, A0915) SELECT @0, IFNULL(MAX(A0902), 0) + 1, @1, @1 FROM A09 WHERE A0901 = @0", id, now);
-			Execute("INSERT INTO R01 (R0101, R0102, R0110) SELECT @0, IFNULL(MAX(R0102), 0) + 1, @1 FROM R01 WHERE R0101 = @0", id, now);
-			string companyName = company.Rows.Count > 0 ? Convert.ToString(company.Rows[0]["A0438"]) : id;
-			Notify(id, companyName, business, "仲裁申请已受理", string.Format(
-				"您对业务 {0}（{1}）的仲裁申请已受理，已从账户 {2} 收取仲裁费 {3} {4}。", business, rows.Rows[0]["M0104"], accounts.Rows[0]["A0802"], ArbitrationFee, currency), now);
-			DataTable other = Rows("SELECT A0438 FROM A04 WHERE A0401 = @0", party);
-			if (other.Rows.Count > 0)
-				Notify(party, Convert.ToString(other.Rows[0][0]), 0, "仲裁通知", string.Format("{0}（{1}）已就双方的业务申请仲裁。", companyName, id), now);
-			Write(string.Format("arbitration {0}: business {1} against {2}", id, business, party));
+			Pay(id, account["A0802"], -ArbitrationFee);
+			Record(id);
+			string companyName = company != null ? Convert.ToString(company["A0438"]) : id;
+			Notify(id, business["M0102"], companyName, "", 2, "仲裁委员会", 0, "仲裁申请已受理", string.Format(
+				"您对业务 {0}（{1}）的仲裁申请已受理，已从账户 {2} 收取仲裁费 {3} {4}。", business["M0102"], business["M0104"], account["A0802"], ArbitrationFee, currency));
+			DataRow other = Company(party);
+			if (other != null)
+				Notify(party, 0, Convert.ToString(other["A0438"]), "", 2, "仲裁委员会", 0, "仲裁通知", string.Format("{0}（{1}）已就双方的业务申请仲裁。", companyName, id));
+			Write(string.Format("arbitration {0}: business {1} against {2}", id, business["M0102"], party));
 			return reply;
-		}
-
-		// A system message (C02, C0208 2) to the account from the arbitration commission.
-		private void Notify(string to, string toName, int business, string title, string text, string now)
-		{
-			Execute("INSERT INTO C02 (C0201, C0202, C0203, C0204, C0206, C0207, C0208, C0209, C0210, C0210R, C0212, C0213, C0215, C0216, C0217, C0220, C0222, C0228) " +
-				"SELECT @0, IFNULL(MAX(C0202), 0) + 1, @1, @0, @2, '', 2, @6, @3, @3, @4, @5, 0, 0, 0, @3, 0, 0 FROM C02 WHERE C0201 = @0",
-				to, business, toName, now, title, text, "仲裁委员会");
 		}
 
 		// A page of this area (SimServer.Page), or null.

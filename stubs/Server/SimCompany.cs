@@ -17,7 +17,6 @@
 // encoded by the client and not decoded here: the picture is the company's that logged in last.
 using System;
 using System.Data;
-using System.Security;
 using System.Text;
 using System.Xml;
 using Sydelia.March;
@@ -51,11 +50,11 @@ namespace Sydelia.StandInServer
 					string error = message.String1 != null && message.String1 != "" ? StoreRegistration(user, message.String1) : "0";
 					if (error == "0")
 					{
-						DataTable company = Rows("SELECT A0445, A0407, A0438, A0426 FROM A04 WHERE A0401 = @0", user);
-						error = company.Rows.Count == 0 ? "没有找到公司的注册信息。"
-							: Convert.ToString(company.Rows[0]["A0445"]) == "1" ? "公司已完成注册，不能重复提交。"
-							: Convert.ToString(company.Rows[0]["A0407"]) == "" || Convert.ToString(company.Rows[0]["A0438"]) == ""
-								|| Convert.ToString(company.Rows[0]["A0426"]) == "" ? "公司信息不完整，不能完成注册。" : "0";
+						DataRow company = Company(user);
+						error = company == null ? "没有找到公司的注册信息。"
+							: Convert.ToString(company["A0445"]) == "1" ? "公司已完成注册，不能重复提交。"
+							: Convert.ToString(company["A0407"]) == "" || Convert.ToString(company["A0438"]) == ""
+								|| Convert.ToString(company["A0426"]) == "" ? "公司信息不完整，不能完成注册。" : "0";
 					}
 					if (error != "0")
 					{
@@ -90,7 +89,7 @@ namespace Sydelia.StandInServer
 			{
 				return "公司信息的格式有误，没有保存。";
 			}
-			if (Rows("SELECT A0401 FROM A04 WHERE A0401 = @0", user).Rows.Count == 0)
+			if (Company(user) == null)
 				Execute("INSERT INTO A04 (A0401, A0402, A0415, A0418, A0445, A0440) VALUES (@0, 2, '01.gif', @0, 0, @1)", user, Now);
 			foreach (string field in RegistrationFields)
 			{
@@ -136,10 +135,10 @@ namespace Sydelia.StandInServer
 			}
 			else
 			{
-				DataTable company = Rows("SELECT A0415 FROM A04 WHERE A0401 = @0", user);
-				page.Append("<p>当前头像：" + SecurityElement.Escape(company.Rows.Count > 0 ? Convert.ToString(company.Rows[0][0]) : "") + "</p>\n<p>选择新的头像：</p>\n");
+				DataRow company = Company(user);
+				page.Append("<p>当前头像：" + Html(company != null ? company["A0415"] : "") + "</p>\n<p>选择新的头像：</p>\n");
 				foreach (string photo in Photos)
-					page.Append("<a href=\"UserPhoto.aspx?" + SecurityElement.Escape(userQuery) + "&amp;photo=" + photo + "\">" + photo + "</a>\n");
+					page.Append("<a href=\"UserPhoto.aspx?" + Html(userQuery) + "&amp;photo=" + photo + "\">" + photo + "</a>\n");
 			}
 			page.Append("<input type=\"button\" value=\"关闭\" onclick=\"window.external.Close()\"/>\n</body></html>\n");
 			return Encoding.UTF8.GetBytes(page.ToString());

@@ -51,23 +51,21 @@ namespace Sydelia.StandInServer
 				case 33303:	// QiCaoHeTong: String1 the business, String3 the contract's XML
 				{
 					reply.String0 = user;
-					if (Rows("SELECT 1 FROM M01 WHERE M0101 = @0 AND M0102 = @1", user, DocNumber(message.String1)).Rows.Count == 0)
+					if (Business(user, message.String1) == null)
 						return DocRefused(reply, "没有这笔业务。");
-					if (Rows("SELECT 1 FROM M00 WHERE M0001 = @0 AND M0022 = @1 AND M0005 = 7", user, DocNumber(message.String1)).Rows.Count > 0)
+					if (DocContract(user, message.String1) != null)
 						return DocRefused(reply, "这笔业务已有合同。");
 					XmlDocument contract = DocXml(message.String3);
 					if (contract == null)
 						return DocRefused(reply, "合同的内容有误。");
-					int no = DocNextNo(user);
+					int no = NextDocument(user);
 					Random random = new Random();
 					DocSetField(contract, "M0701", string.Format("MY{0}{1:000}", DateTime.Now.Year, no), false);
 					DocSetField(contract, "M0711", DateTime.Now.ToString("yyyy-MM-dd"), false);
 					foreach (string check in new string[] { "M0730", "M0731", "M0732", "M0733", "M0740" })
 						DocSetField(contract, check, random.Next(1000, 10000).ToString(), false);
 					string number = DocField(contract, "M0701");
-					Execute("INSERT INTO M00 (M0001, M0002, M0004, M0005, M0008, M0011, M0012, M0013, M0014, M0016, M0017, M0018, M0021, M0022)"
-						+ " VALUES (@0, @1, @2, 7, @3, 1, 0, 0, 'A', 0, @3, @4, 'Y', @5)",
-						user, no, number, Now, Encoding.UTF8.GetBytes(contract.OuterXml), DocNumber(message.String1));
+					Issue(user, message.String1, 7, number, 1, Encoding.UTF8.GetBytes(contract.OuterXml));
 					Write(string.Format("{0} drafted contract {1} ({2}) of business {3}", user, number, no, message.String1));
 					reply.String1 = "0";
 					reply.String2 = no.ToString();
@@ -102,7 +100,7 @@ namespace Sydelia.StandInServer
 				case 33305:	// SendHeTong: String1 the business, String2 its M01 fields
 				{
 					reply = new CommonMessage(33312);
-					DataRow business = DocBusiness(user, message.String1);
+					DataRow business = Business(user, message.String1);
 					DataRow contract = DocContract(user, message.String1);
 					if (business == null || contract == null)
 						return DocRefused(reply, "这笔业务还没有合同。");
@@ -116,9 +114,7 @@ namespace Sydelia.StandInServer
 					Execute("UPDATE M00 SET M0011 = 0, M0017 = @0 WHERE M0001 = @1 AND M0002 = @2", Now, user, contract["M0002"]);
 					DataRow partnerContract = DocContract(partner, copy["M0102"].ToString());
 					if (partnerContract == null)
-						Execute("INSERT INTO M00 (M0001, M0002, M0004, M0005, M0008, M0011, M0012, M0013, M0014, M0016, M0017, M0018, M0021, M0022, M0023)"
-							+ " VALUES (@0, @1, @2, 7, @3, 1, 0, 0, 'A', 0, @3, @4, 'Y', @5, @6)",
-							partner, DocNextNo(partner), contract["M0004"], Now, contract["M0018"], copy["M0102"], contract["M0023"]);
+						Issue(partner, copy["M0102"], 7, contract["M0004"], 1, contract["M0018"], seal: contract["M0023"]);
 					else
 						Execute("UPDATE M00 SET M0004 = @0, M0008 = @1, M0011 = 1, M0017 = @1, M0018 = @2, M0023 = @3, M0024 = NULL WHERE M0001 = @4 AND M0002 = @5",
 							contract["M0004"], Now, contract["M0018"], contract["M0023"], partner, partnerContract["M0002"]);
@@ -132,7 +128,7 @@ namespace Sydelia.StandInServer
 				case 33315:	// AcceptHeTong: String1 the business, String2 its M01 fields, String3 the contract's XML
 				{
 					reply = new CommonMessage(message.Id + 1);
-					DataRow business = DocBusiness(user, message.String1);
+					DataRow business = Business(user, message.String1);
 					DataRow contract = DocContract(user, message.String1);
 					if (business == null || contract == null)
 						return DocRefused(reply, "这笔业务还没有合同。");
@@ -164,7 +160,7 @@ namespace Sydelia.StandInServer
 						DocSetBusinessFields(user, message.String1, message.String2);
 						DocSetBusinessFields(partner, copy["M0102"].ToString(), message.String2);
 						Execute("UPDATE M02 SET M0209 = @0, M0203 = @1 WHERE (M0201 = @2 AND M0202 = @3) OR (M0201 = @4 AND M0202 = @5)",
-							amount, Now, user, DocNumber(message.String1), partner, copy["M0102"]);
+							amount, Now, user, Number(message.String1), partner, copy["M0102"]);
 						DocNotify(partner, copy["M0102"], user, "合同已确认", string.Format("合同{0}已被对方确认。", contract["M0004"]));
 					}
 					Write(string.Format("{0} {1} contract {2} of {3}", user, message.Id == 33313 ? "refused" : "accepted", contract["M0004"], partner));
@@ -201,8 +197,8 @@ namespace Sydelia.StandInServer
 						return DocRefused(reply, "不能在这份合同上盖章。");
 					bool seller = message.String2 == "2";
 					DocSetField(contract, seller ? "M0742" : "M0741", "1", true);
-					DataTable company = Rows("SELECT A0407 FROM A04 WHERE A0401 = @0", user);
-					string seal = "C05;" + (company.Rows.Count > 0 ? company.Rows[0][0].ToString() : user);
+					DataRow company = Company(user);
+					string seal = "C05;" + (company != null ? company["A0407"].ToString() : user);
 					byte[] xml = Encoding.UTF8.GetBytes(contract.OuterXml);
 					Execute("UPDATE M00 SET M0018 = @0, " + (seller ? "M0023" : "M0024") + " = @1, M0017 = @2 WHERE M0001 = @3 AND M0002 = @4",
 						xml, seal, Now, user, document["M0002"]);
@@ -212,14 +208,14 @@ namespace Sydelia.StandInServer
 				}
 
 				case 33555:	// CheckDoc: String1 M0002, Int0 the check count
-					if (Execute("UPDATE M00 SET M0016 = @0, M0017 = @1 WHERE M0001 = @2 AND M0002 = @3", message.Int0, Now, user, DocNumber(message.String1)) == 0)
+					if (Execute("UPDATE M00 SET M0016 = @0, M0017 = @1 WHERE M0001 = @2 AND M0002 = @3", message.Int0, Now, user, Number(message.String1)) == 0)
 						return DocRefused(reply, "没有这份单据。");
 					return reply;
 
 				case 34561:	// AcceptM32: String1 M0002, String2 the business
 				case 34563:	// RefusalM32
 					if (Execute("UPDATE M00 SET M0014 = @0, M0011 = 0, M0017 = @1 WHERE M0001 = @2 AND M0002 = @3 AND M0005 = 32 AND M0014 = 'A'",
-						message.Id == 34561 ? "Y" : "N", Now, user, DocNumber(message.String1)) == 0)
+						message.Id == 34561 ? "Y" : "N", Now, user, Number(message.String1)) == 0)
 					{
 						reply.Int0 = 1;
 						reply.String0 = "这份信用证修改书已经处理。";
@@ -242,17 +238,14 @@ namespace Sydelia.StandInServer
 
 				case 33544:	// AddDoc: String1 the business, String2 the type A1401, String3 the XML
 				{
-					if (Rows("SELECT 1 FROM M01 WHERE M0101 = @0 AND M0102 = @1", user, DocNumber(message.String1)).Rows.Count == 0
-						|| Rows("SELECT 1 FROM M00 WHERE M0001 = @0 AND M0022 = @1 AND M0005 = @2", user, DocNumber(message.String1), DocNumber(message.String2)).Rows.Count > 0)
+					if (Business(user, message.String1) == null
+						|| Rows("SELECT 1 FROM M00 WHERE M0001 = @0 AND M0022 = @1 AND M0005 = @2", user, Number(message.String1), Number(message.String2)).Rows.Count > 0)
 					{
 						reply.Int0 = 1;
 						reply.String0 = "这笔业务已有这种单据。";
 						return reply;
 					}
-					int no = DocNextNo(user);
-					Execute("INSERT INTO M00 (M0001, M0002, M0004, M0005, M0008, M0011, M0012, M0013, M0016, M0017, M0018, M0021, M0022)"
-						+ " VALUES (@0, @1, '', @2, @3, 1, 0, 0, 0, @3, @4, 'Y', @5)",
-						user, no, DocNumber(message.String2), Now, Encoding.UTF8.GetBytes(message.String3 ?? ""), DocNumber(message.String1));
+					int no = Issue(user, message.String1, Number(message.String2), "", 1, Encoding.UTF8.GetBytes(message.String3 ?? ""), amendment: null);
 					Write(string.Format("{0} added document {1} of type {2} to business {3}", user, no, message.String2, message.String1));
 					return reply;
 				}
@@ -269,12 +262,6 @@ namespace Sydelia.StandInServer
 			return reply;
 		}
 
-		private static int DocNumber(object text)
-		{
-			int number;
-			return int.TryParse(Convert.ToString(text, CultureInfo.InvariantCulture), NumberStyles.Integer, CultureInfo.InvariantCulture, out number) ? number : -1;
-		}
-
 		private static double DocValue(object value)
 		{
 			XmlNode node = value as XmlNode;
@@ -288,28 +275,16 @@ namespace Sydelia.StandInServer
 			return value is DBNull ? 0 : Convert.ToDouble(value, CultureInfo.InvariantCulture);
 		}
 
-		// The next document number M0002 of the account.
-		private int DocNextNo(string user)
-		{
-			return Convert.ToInt32(Rows("SELECT IFNULL(MAX(M0002), 0) + 1 FROM M00 WHERE M0001 = @0", user).Rows[0][0]);
-		}
-
 		private DataRow DocRow(string user, string no)
 		{
-			DataTable rows = Rows("SELECT * FROM M00 WHERE M0001 = @0 AND M0002 = @1", user, DocNumber(no));
-			return rows.Rows.Count > 0 ? rows.Rows[0] : null;
-		}
-
-		private DataRow DocBusiness(string user, string no)
-		{
-			DataTable rows = Rows("SELECT * FROM M01 WHERE M0101 = @0 AND M0102 = @1", user, DocNumber(no));
+			DataTable rows = Rows("SELECT * FROM M00 WHERE M0001 = @0 AND M0002 = @1", user, Number(no));
 			return rows.Rows.Count > 0 ? rows.Rows[0] : null;
 		}
 
 		// The contract (type 7) of a business.
 		private DataRow DocContract(string user, string business)
 		{
-			DataTable rows = Rows("SELECT * FROM M00 WHERE M0001 = @0 AND M0022 = @1 AND M0005 = 7", user, DocNumber(business));
+			DataTable rows = Rows("SELECT * FROM M00 WHERE M0001 = @0 AND M0022 = @1 AND M0005 = 7", user, Number(business));
 			return rows.Rows.Count > 0 ? rows.Rows[0] : null;
 		}
 
@@ -334,22 +309,18 @@ namespace Sydelia.StandInServer
 					if (column == null || field.Name == "M0101" || field.Name == "M0102")
 						continue;
 					if (column.DataType == typeof(string))
-						Execute("UPDATE M01 SET " + field.Name + " = @0 WHERE M0101 = @1 AND M0102 = @2", field.InnerText, user, DocNumber(business));
+						Execute("UPDATE M01 SET " + field.Name + " = @0 WHERE M0101 = @1 AND M0102 = @2", field.InnerText, user, Number(business));
 					else if (double.TryParse(field.InnerText, NumberStyles.Float, CultureInfo.InvariantCulture, out number))
-						Execute("UPDATE M01 SET " + field.Name + " = @0 WHERE M0101 = @1 AND M0102 = @2", number, user, DocNumber(business));
+						Execute("UPDATE M01 SET " + field.Name + " = @0 WHERE M0101 = @1 AND M0102 = @2", number, user, Number(business));
 				}
-			Execute("UPDATE M01 SET M0112 = @0 WHERE M0101 = @1 AND M0102 = @2", Now, user, DocNumber(business));
+			Execute("UPDATE M01 SET M0112 = @0 WHERE M0101 = @1 AND M0102 = @2", Now, user, Number(business));
 		}
 
 		// A notice (C02) to an account about one of its businesses.
 		private void DocNotify(string user, object business, string from, string title, string text)
 		{
-			DataTable names = Rows("SELECT (SELECT A0439 FROM A04 WHERE A0401 = @0), (SELECT A0407 FROM A04 WHERE A0401 = @1),"
-				+ " (SELECT IFNULL(MAX(C0202), 0) + 1 FROM C02 WHERE C0201 = @0)", user, from);
-			string now = Now;
-			Execute("INSERT INTO C02 (C0201, C0202, C0203, C0204, C0206, C0207, C0208, C0209, C0210, C0210R, C0212, C0213, C0215, C0216,"
-				+ " C0217, C0220, C0222, C0228) VALUES (@0, @1, @2, @0, @3, @4, 1, @5, @6, @6, @7, @8, 0, 3, 0, @6, 0, 0)",
-				user, names.Rows[0][2], business, names.Rows[0][0], from, names.Rows[0][1], now, title, text);
+			DataTable names = Rows("SELECT (SELECT A0439 FROM A04 WHERE A0401 = @0), (SELECT A0407 FROM A04 WHERE A0401 = @1)", user, from);
+			Notify(user, business, names.Rows[0][0], from, 1, names.Rows[0][1], 3, title, text);
 		}
 
 		private static XmlDocument DocXml(string text)

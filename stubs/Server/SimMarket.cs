@@ -101,7 +101,7 @@ namespace Sydelia.StandInServer
 					return 1;
 				Execute("UPDATE B07 SET B0710 = B0710 - @2 WHERE B0701 = @0 AND B0702 = @1", MarketCompany(company, "A0426"), order[0], count);
 			}
-			MarketPay(company, money, amount);
+			MarketPay(company, amount);
 			Write(string.Format(CultureInfo.InvariantCulture, "{0} {1} {2} x {3} at {4}: {5} {6}", company, buy ? "bought" : "sold", order[0], count, message.String0, amount, money));
 			return 0;
 		}
@@ -134,27 +134,26 @@ namespace Sydelia.StandInServer
 			Execute("INSERT INTO C03 (C0301, C0302, C0303, C0304, C0305, C0306, C0307, C0308, C0309)"
 				+ " VALUES (@0, (SELECT IFNULL(MAX(C0302), 0) + 1 FROM C03 WHERE C0301 = @0), @1, @2, @3, @4, @5, @6, @7)",
 				company, message.String0, kind, AdvertField(advert, "C0305"), AdvertField(advert, "C0306"), AdvertField(advert, "C0307"), AdvertField(advert, "B0401"), Now);
-			MarketPay(company, money, -amount);
+			MarketPay(company, -amount);
 			Write(string.Format(CultureInfo.InvariantCulture, "{0} advert {1} at {2}: {3} {4}", company, kind, message.String0, -amount, money));
 			return "0";
 		}
 
-		// Moves the amount (negative: paid) into the company's account in its money, with a ledger entry and a record.
-		private void MarketPay(string company, string money, double amount)
+		// Moves the amount (negative: paid) into the company's first account in its money, with a ledger entry, its
+		// funds (A0437) and a record.
+		private void MarketPay(string company, double amount)
 		{
-			string now = Now;
-			Execute("UPDATE A08 SET A0804 = A0804 + @2, A0806R = @3 WHERE A0801 = @0 AND A0803 = @1"
-				+ " AND A0802 = (SELECT MIN(A0802) FROM A08 WHERE A0801 = @0 AND A0803 = @1)", company, money, amount, now);
-			Execute("INSERT INTO A09 (A0901, A0902, A0902R, A0915) VALUES (@0, (SELECT IFNULL(MAX(A0902), 0) + 1 FROM A09 WHERE A0901 = @0), @1, @1)", company, now);
-			Execute("UPDATE A04 SET A0437 = A0437 + @1, A0440 = @2 WHERE A0401 = @0", company, amount, now);
-			Execute("INSERT INTO R01 (R0101, R0102, R0110) VALUES (@0, (SELECT IFNULL(MAX(R0102), 0) + 1 FROM R01 WHERE R0101 = @0), @1)", company, now);
+			DataRow account = CompanyAccount(company);
+			Pay(company, account != null ? account["A0802"] : null, amount);
+			Execute("UPDATE A04 SET A0437 = A0437 + @1, A0440 = @2 WHERE A0401 = @0", company, amount, Now);
+			Record(company);
 		}
 
-		// A column of the company's row (A04).
+		// A column of the company's row (A04), as text.
 		private string MarketCompany(string company, string column)
 		{
-			DataTable row = Rows("SELECT " + column + " FROM A04 WHERE A0401 = @0", company);
-			return row.Rows.Count == 0 ? "" : Convert.ToString(row.Rows[0][0]);
+			DataRow row = Company(company);
+			return row == null ? "" : Convert.ToString(row[column]);
 		}
 
 		private static string AdvertField(XmlDocument document, string name)

@@ -175,6 +175,86 @@ namespace Sydelia.StandInServer
 			return command;
 		}
 
+		// The whole number that a request's field (or a value) holds, or 0 when it holds none.
+		private static int Number(object text)
+		{
+			int number;
+			return int.TryParse(Convert.ToString(text, CultureInfo.InvariantCulture).Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture, out number) ? number : 0;
+		}
+
+		// A value as the text of a web page.
+		private static string Html(object value)
+		{
+			return WebUtility.HtmlEncode(Convert.ToString(value));
+		}
+
+		// The account's company row (A04), or null.
+		private DataRow Company(string id)
+		{
+			DataTable rows = Rows("SELECT * FROM A04 WHERE A0401 = @0", id);
+			return rows.Rows.Count > 0 ? rows.Rows[0] : null;
+		}
+
+		// The account's business (M01) of that number, or null.
+		private DataRow Business(string user, object number)
+		{
+			DataTable rows = Rows("SELECT * FROM M01 WHERE M0101 = @0 AND M0102 = @1", user, Number(number));
+			return rows.Rows.Count > 0 ? rows.Rows[0] : null;
+		}
+
+		// The company's first account (A08) in its own currency (A0425), or null.
+		private DataRow CompanyAccount(string user)
+		{
+			DataTable rows = Rows("SELECT A0802, A0803, A0804 FROM A08 WHERE A0801 = @0 AND A0803 = (SELECT A0425 FROM A04 WHERE A0401 = @0) ORDER BY A0802", user);
+			return rows.Rows.Count > 0 ? rows.Rows[0] : null;
+		}
+
+		// Adds the money (taken when negative) to the account's A08 row of that number, with its cash-flow
+		// row (A09); only a payment with a summary (the bank's) writes that row's account, currency, money
+		// and summary.
+		private void Pay(string user, object number, double money, string currency = null, string summary = null)
+		{
+			string now = Now;
+			Execute("UPDATE A08 SET A0804 = A0804 + @2, A0806R = @3 WHERE A0801 = @0 AND A0802 = @1", user, number, money, now);
+			Execute("INSERT INTO A09 (A0901, A0902, A0902R, A0903, A0904, A0905, A0906, A0915) "
+				+ "SELECT @0, IFNULL(MAX(A0902), 0) + 1, @1, @2, @3, @4, @5, @1 FROM A09 WHERE A0901 = @0",
+				user, now, summary == null ? null : number, currency, summary == null ? (object)null : money, summary);
+		}
+
+		// A record (R01) of the account's change.
+		private void Record(string user)
+		{
+			Execute("INSERT INTO R01 (R0101, R0102, R0110) SELECT @0, IFNULL(MAX(R0102), 0) + 1, @1 FROM R01 WHERE R0101 = @0", user, Now);
+		}
+
+		// The next document number (M0002) of the account.
+		private int NextDocument(string user)
+		{
+			return Convert.ToInt32(Rows("SELECT IFNULL(MAX(M0002), 0) + 1 FROM M00 WHERE M0001 = @0", user).Rows[0][0]);
+		}
+
+		// Puts a document (M00) of the type, with its number M0004 and XML, into the account's business, not
+		// yet timed, scored or checked: state M0011 0 issued (or sent), 1 the account's own to fill in; name
+		// M0007, amendment state M0014, seal M0023. Gives its M0002, the account's next.
+		private int Issue(string user, object business, int type, object number, int state, object xml, string name = null, string amendment = "A", object seal = null)
+		{
+			int no = NextDocument(user);
+			Execute("INSERT INTO M00 (M0001, M0002, M0004, M0005, M0007, M0008, M0011, M0012, M0013, M0014, M0016, M0017, M0018, M0021, M0022, M0023)"
+				+ " VALUES (@0, @1, @2, @3, @4, @5, @6, 0, 0, @7, 0, @5, @8, 'Y', @9, @10)",
+				user, no, number, type, name, Now, state, amendment, xml, Number(business), seal);
+			return no;
+		}
+
+		// A notice (C02, unread) to the account about its business (0 none), from the sender (C0207; its name
+		// C0209) of the kind C0208 (1 a company or institution, 2 the system), of the type C0216.
+		private void Notify(string to, object business, object toName, string from, int kind, object fromName, int type, string title, string text)
+		{
+			string now = Now;
+			Execute("INSERT INTO C02 (C0201, C0202, C0203, C0204, C0206, C0207, C0208, C0209, C0210, C0210R, C0212, C0213, C0215, C0216, C0217, C0220, C0222, C0228) "
+				+ "SELECT @0, IFNULL(MAX(C0202), 0) + 1, @1, @0, @2, @3, @4, @5, @6, @6, @7, @8, 0, @9, 0, @6, 0, 0 FROM C02 WHERE C0201 = @0",
+				to, business, toName, from, kind, fromName, now, title, text, type);
+		}
+
 		public string Control(string command)
 		{
 			ArrayList closing = new ArrayList(command == "stop" ? sessions : mains);

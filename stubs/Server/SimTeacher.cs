@@ -162,11 +162,6 @@ namespace Sydelia.StandInServer
 			return string.Format("<a href=\"#\" onclick=\"window.external.{0}({1})\">{2}</a>", method, string.Join(",", arguments).Replace("&", "&amp;").Replace("\"", "&quot;"), text);
 		}
 
-		private static string Html(object value)
-		{
-			return Convert.ToString(value).Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;").Replace("\"", "&quot;");
-		}
-
 		// A value of the query ("" when it is not there).
 		private static string Query(string query, string name)
 		{

@@ -126,7 +126,7 @@ namespace Sydelia.StandInServer
 					}
 					TradeMoney(user, currency, -amount, message.String3);
 					TradeMoney(user, "RMB", Math.Round(amount * TradeRate(currency), 2));
-					TradeRecord(user);
+					Record(user);
 					reply.String0 = "0";
 					return reply;
 				}
@@ -216,7 +216,7 @@ namespace Sydelia.StandInServer
 				case 32825:	// CheckProduct -> 32832: Int0 the business, String0 the user; 0, its goods may be inspected
 				{
 					CommonMessage reply = new CommonMessage(32832);
-					reply.Int0 = TradeBusiness(user, message.Int0.ToString()) == null ? 1 : 0;
+					reply.Int0 = Business(user, message.Int0) == null ? 1 : 0;
 					return reply;
 				}
 				case 32838:	// OperationClearUpByClient -> 32839 (also ASoneWebCtrl's CA_InsertM01)
@@ -224,7 +224,7 @@ namespace Sydelia.StandInServer
 				case 32840:	// TiHuoByHaiGuan -> 32841: Int0 the business; 1, the goods are not released
 				{
 					CommonMessage reply = new CommonMessage(32841);
-					DataRow business = TradeBusiness(user, message.Int0.ToString());
+					DataRow business = Business(user, message.Int0);
 					if (business == null)
 						reply.Int0 = 4;
 					else if (!TradeFlag(business, 45))
@@ -243,7 +243,7 @@ namespace Sydelia.StandInServer
 				case 32848:	// BLJKHXBABySAFE -> 32849: Int0 the business
 				{
 					CommonMessage reply = new CommonMessage(32849);
-					DataRow business = TradeBusiness(user, message.Int0.ToString());
+					DataRow business = Business(user, message.Int0);
 					if (business == null || Convert.ToInt32(business["M0107"]) != 1 || TradeFlag(business, 47) || !TradeFlag(business, 8))
 						reply.Int0 = 1;
 					else
@@ -253,7 +253,7 @@ namespace Sydelia.StandInServer
 				case 32850:	// SuoYaoFaPiao -> 32851: Int0 the business, String1 the user
 				{
 					CommonMessage reply = new CommonMessage(32851);
-					DataRow business = TradeBusiness(user, message.Int0.ToString());
+					DataRow business = Business(user, message.Int0);
 					if (business == null || TradeFlag(business, 53) || !TradeFlag(business, 21))
 						reply.Int0 = 1;
 					else
@@ -266,7 +266,7 @@ namespace Sydelia.StandInServer
 				case 32852:	// DHL -> 32853: Int0 the business, String2 the documents; 1, the mailing failed
 				{
 					CommonMessage reply = new CommonMessage(32853);
-					DataRow business = TradeBusiness(user, message.Int0.ToString());
+					DataRow business = Business(user, message.Int0);
 					if (business == null || TradeFlag(business, 27) || TradeDocuments(user, business, message.String2, new int[0]) != null
 						|| !TradeMoney(user, "RMB", -100))
 						reply.Int0 = 1;
@@ -284,7 +284,7 @@ namespace Sydelia.StandInServer
 		// account has not enough money ("803"-like codes are the step's own).
 		private CommonMessage TradeBank(CommonMessage message, int replyId, string user, int role, int flag, int[] required, Func<DataRow, string> work)
 		{
-			DataRow business = TradeBusiness(user, message.String3);
+			DataRow business = Business(user, message.String3);
 			string refusal = business == null ? "没有找到该业务。"
 				: role != 0 && Convert.ToInt32(business["M0107"]) != role ? "该业务不能办理此步骤。"
 				: TradeFlag(business, flag) ? "该步骤已经办理，不能重复办理。"
@@ -294,7 +294,7 @@ namespace Sydelia.StandInServer
 			string code = work(business);
 			if (code == null)
 				return TradeRefused(33033, "账户余额不足，办理失败。");
-			TradeRecord(user);
+			Record(user);
 			CommonMessage reply = new CommonMessage(replyId);
 			reply.String0 = code;
 			return reply;
@@ -304,7 +304,7 @@ namespace Sydelia.StandInServer
 		private CommonMessage TradeStep(int replyId, string user, string m0102, string documents, int role, int flag, int[] required, Action<DataRow> work)
 		{
 			CommonMessage reply = new CommonMessage(replyId);
-			DataRow business = TradeBusiness(user, m0102);
+			DataRow business = Business(user, m0102);
 			reply.String0 = business == null ? "没有找到该业务。"
 				: role != 0 && Convert.ToInt32(business["M0107"]) != role ? "该业务不能办理此步骤。"
 				: TradeFlag(business, flag) ? "该步骤已经办理，不能重复办理。"
@@ -314,7 +314,7 @@ namespace Sydelia.StandInServer
 				try
 				{
 					work(business);
-					TradeRecord(user);
+					Record(user);
 					return reply;
 				}
 				catch (Exception refused)
@@ -333,7 +333,7 @@ namespace Sydelia.StandInServer
 		{
 			CommonMessage reply = new CommonMessage(32839);
 			string[] fields = (message.String0 ?? "").Split('&');
-			DataRow business = TradeBusiness(user, message.Int0.ToString());
+			DataRow business = Business(user, message.Int0);
 			string refusal = business == null || fields.Length < 7 ? "没有找到该业务。"
 				: message.Int1 < 1 || message.Int1 > 60 || TradeFlag(business, message.Int1) ? "该步骤已经办理，不能重复办理。"
 				: TradeDocuments(user, business, fields[4].Replace("*#amp#*", "&"), new int[0]);
@@ -353,9 +353,7 @@ namespace Sydelia.StandInServer
 					break;
 				case "办理出口收汇核销":
 					TradeSet(business, message.Int1, message.Int1);
-					Execute("INSERT INTO C02 (C0201, C0202, C0203, C0204, C0206, C0207, C0208, C0209, C0210, C0210R, C0212, C0213, C0215, C0216, C0217, C0220, C0222, C0228) "
-						+ "VALUES (@0, (SELECT IFNULL(MAX(C0202), 0) + 1 FROM C02 WHERE C0201 = @0), @1, @0, '', @2, 1, '国家外汇管理局', @3, @3, '国际收支网上申报审核通过', "
-						+ "'您的国际收支网上申报已审核通过，可以办理出口退税。', 0, 1808, 0, @3, 0, 0)", user, business["M0102"], fields[0], Now);
+					Notify(user, business["M0102"], "", fields[0], 1, "国家外汇管理局", 1808, "国际收支网上申报审核通过", "您的国际收支网上申报已审核通过，可以办理出口退税。");
 					break;
 				default:
 					TradeSet(business, message.Int1, message.Int1);
@@ -366,7 +364,7 @@ namespace Sydelia.StandInServer
 				string[] parts = state.Split(',');
 				Execute("UPDATE M00 SET M0011 = @0, M0017 = @1 WHERE M0001 = @2 AND M0022 = @3 AND M0005 = @4", int.Parse(parts[1]), Now, user, business["M0102"], int.Parse(parts[0]));
 			}
-			TradeRecord(user);
+			Record(user);
 			return reply;
 		}
 
@@ -374,7 +372,7 @@ namespace Sydelia.StandInServer
 		private CommonMessage TradeForm(int replyId, string user, CommonMessage message, int role, int flag, int type, string name, string prefix)
 		{
 			CommonMessage reply = new CommonMessage(replyId);
-			DataRow business = TradeBusiness(user, message.String1);
+			DataRow business = Business(user, message.String1);
 			if (business == null || Convert.ToInt32(business["M0107"]) != role || TradeFlag(business, flag))
 			{
 				reply.Int0 = 1;
@@ -382,7 +380,7 @@ namespace Sydelia.StandInServer
 			}
 			TradeSet(business, flag, flag);
 			TradeIssue(user, business, type, name, prefix, message.String2);
-			TradeRecord(user);
+			Record(user);
 			return reply;
 		}
 
@@ -392,16 +390,6 @@ namespace Sydelia.StandInServer
 			reply.Int0 = 1;
 			reply.String1 = text;
 			return reply;
-		}
-
-		// The account's business, or null.
-		private DataRow TradeBusiness(string user, string m0102)
-		{
-			int no;
-			if (m0102 == null || !int.TryParse(m0102.Trim(), out no))
-				return null;
-			DataTable rows = Rows("SELECT * FROM M01 WHERE M0101 = @0 AND M0102 = @1", user, no);
-			return rows.Rows.Count > 0 ? rows.Rows[0] : null;
 		}
 
 		private static bool TradeFlag(DataRow business, int position)
@@ -451,15 +439,7 @@ namespace Sydelia.StandInServer
 		// Issues a document of the business, sent (M0011 0): its number is the prefix and the business.
 		private void TradeIssue(string user, DataRow business, int type, string name, string prefix, string xml = null)
 		{
-			Execute("INSERT INTO M00 (M0001, M0002, M0004, M0005, M0007, M0008, M0011, M0012, M0013, M0014, M0016, M0017, M0018, M0021, M0022) "
-				+ "VALUES (@0, (SELECT IFNULL(MAX(M0002), 0) + 1 FROM M00 WHERE M0001 = @0), @1, @2, @3, @4, 0, 0, 0, 'A', 0, @4, @5, 'Y', @6)",
-				user, prefix + business["M0102"], type, name, Now, Encoding.UTF8.GetBytes(string.IsNullOrEmpty(xml) ? "<ROOT><M00/></ROOT>" : xml), business["M0102"]);
-		}
-
-		// A record of the step done.
-		private void TradeRecord(string user)
-		{
-			Execute("INSERT INTO R01 (R0101, R0102, R0110) VALUES (@0, (SELECT IFNULL(MAX(R0102), 0) + 1 FROM R01 WHERE R0101 = @0), @1)", user, Now);
+			Issue(user, business["M0102"], type, prefix + business["M0102"], 0, Encoding.UTF8.GetBytes(string.IsNullOrEmpty(xml) ? "<ROOT><M00/></ROOT>" : xml), name);
 		}
 
 		// Puts the amount into (or, negative, takes it from) the account's account in that currency (or
@@ -470,8 +450,7 @@ namespace Sydelia.StandInServer
 				: Rows("SELECT A0802, A0804 FROM A08 WHERE A0801 = @0 AND A0803 = @1 ORDER BY A0804 DESC", user, currency);
 			if (accounts.Rows.Count == 0 || Convert.ToDouble(accounts.Rows[0]["A0804"]) + amount < -0.005)
 				return false;
-			Execute("UPDATE A08 SET A0804 = A0804 + @0, A0806R = @1 WHERE A0801 = @2 AND A0802 = @3", amount, Now, user, accounts.Rows[0]["A0802"]);
-			Execute("INSERT INTO A09 (A0901, A0902, A0902R, A0915) VALUES (@0, (SELECT IFNULL(MAX(A0902), 0) + 1 FROM A09 WHERE A0901 = @0), @1, @1)", user, Now);
+			Pay(user, accounts.Rows[0]["A0802"], amount);
 			return true;
 		}
 
