@@ -33,7 +33,8 @@ namespace Sydelia.StandInServer
 		// The pictures the picture page offers (UserUrl/photo/NN.gif).
 		private static readonly string[] Photos = { "01.gif", "02.gif", "03.gif", "04.gif", "05.gif", "06.gif", "07.gif", "08.gif" };
 
-		// The reply to a message of this area, or null when it is not one of its own.
+		// The reply to a message of this area (NoReply for one that has none), or null when it is not one
+		// of its own.
 		private CommonMessage AnswerCompany(ISession session, CommonMessage message, XmlElement account)
 		{
 			string user = account.GetAttribute("id");
@@ -71,7 +72,7 @@ namespace Sydelia.StandInServer
 
 				case 34595:	// RecordErrLog: no reply
 					Write(user + " prompt " + message.String1 + "/" + message.String2);
-					return null;
+					return NoReply;
 			}
 			return null;
 		}

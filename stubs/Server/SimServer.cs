@@ -40,6 +40,8 @@ namespace Sydelia.StandInServer
 		public int Match = Array.IndexOf(Environment.GetCommandLineArgs(), "--match") > 0 ? 1 : 0;
 		// What the server did, one line each ("<account id> <message id>" for a message taken); printed too.
 		public readonly ArrayList Log = ArrayList.Synchronized(new ArrayList());
+		// What an area's AnswerXxx gives for a message of its own that has no reply (34595).
+		private static readonly CommonMessage NoReply = new CommonMessage(0);
 
 		public SimServer(int port, Accounts accounts)
 		{
@@ -123,7 +125,7 @@ namespace Sydelia.StandInServer
 				?? AnswerTeacher(session, message, account) ?? AnswerCommunication(session, message, account);
 			if (reply == null)
 				Write("no answer for " + message.Id);
-			return reply;
+			return reply != NoReply ? reply : null;
 		}
 
 		// The web page at the path (the query as given, still escaped), or null for none: the remote
