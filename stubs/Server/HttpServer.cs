@@ -162,7 +162,7 @@ namespace Sydelia.StandInServer
 			}
 
 			// The simulation's web pages that the client's forms host (SimServer.Page).
-			byte[] page = Sim != null ? Sim.Page(method, path, query, body, ref contentType) : null;
+			byte[] page = Sim != null ? Sim.Page(method, path, query, ref contentType) : null;
 			if (page != null)
 				return page;
 

@@ -75,7 +75,7 @@ namespace Sydelia.StandInServer
 		// A page of this area (SimServer.Page), or null: the L/C query page, which finds the L/C (an M00
 		// document of type 30) of the number that its form sends (no); its other arguments are encoded
 		// and not read here.
-		private byte[] PageBusiness(string method, string path, string query, byte[] body, ref string contentType)
+		private byte[] PageBusiness(string method, string path, string query, ref string contentType)
 		{
 			string page = path.ToLowerInvariant();
 			if (method != "GET" || (page != "/chaxun/chaxun.aspx" && page != "/chaxun/chaxun_en.aspx"))

@@ -299,7 +299,7 @@ namespace Sydelia.StandInServer
 		}
 
 		// A page of this area (SimServer.Page), or null.
-		private byte[] PageCommunication(string method, string path, string query, byte[] body, ref string contentType)
+		private byte[] PageCommunication(string method, string path, string query, ref string contentType)
 		{
 			if (method == "GET" && path.Equals("/ChaXun/Arbitration.aspx", StringComparison.OrdinalIgnoreCase))
 			{

@@ -104,7 +104,7 @@ namespace Sydelia.StandInServer
 		}
 
 		// A page of this area (SimServer.Page), or null.
-		private byte[] PageCompany(string method, string path, string query, byte[] body, ref string contentType)
+		private byte[] PageCompany(string method, string path, string query, ref string contentType)
 		{
 			if (method != "GET" || !path.Equals("/Company/14/UserPhoto.aspx", StringComparison.OrdinalIgnoreCase))
 				return null;

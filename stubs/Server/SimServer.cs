@@ -130,10 +130,10 @@ namespace Sydelia.StandInServer
 
 		// The web page at the path (the query as given, still escaped), or null for none: the remote
 		// pages that the client's forms host (HttpServer.Route).
-		public byte[] Page(string method, string path, string query, byte[] body, ref string contentType)
+		public byte[] Page(string method, string path, string query, ref string contentType)
 		{
-			return PageCompany(method, path, query, body, ref contentType) ?? PageBusiness(method, path, query, body, ref contentType)
-				?? PageTeacher(method, path, query, body, ref contentType) ?? PageCommunication(method, path, query, body, ref contentType);
+			return PageCompany(method, path, query, ref contentType) ?? PageBusiness(method, path, query, ref contentType)
+				?? PageTeacher(method, path, query, ref contentType) ?? PageCommunication(method, path, query, ref contentType);
 		}
 
 		// The time that a changed row gets in its sync column, newer than every row the client holds.

@@ -98,7 +98,7 @@ namespace Sydelia.StandInServer
 		}
 
 		// A page of this area (SimServer.Page), or null.
-		private byte[] PageTeacher(string method, string path, string query, byte[] body, ref string contentType)
+		private byte[] PageTeacher(string method, string path, string query, ref string contentType)
 		{
 			if (method != "GET")
 				return null;
