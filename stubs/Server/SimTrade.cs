@@ -117,7 +117,7 @@ namespace Sydelia.StandInServer
 					double amount;
 					DataTable from = Rows("SELECT A0803, A0804 FROM A08 WHERE A0801 = @0 AND A0802 = @1 AND A0803 <> 'RMB'", user, message.String3);
 					if (from.Rows.Count == 0 || !double.TryParse(message.String2, NumberStyles.Float, CultureInfo.InvariantCulture, out amount) || amount <= 0)
-						return TradeRefused(33033, "没有这个外汇账户，或结汇金额有误。");
+						return TradeRefused("没有这个外汇账户，或结汇金额有误。");
 					string currency = (string)from.Rows[0]["A0803"];
 					if (amount > Convert.ToDouble(from.Rows[0]["A0804"]) + 0.005)
 					{
@@ -290,10 +290,10 @@ namespace Sydelia.StandInServer
 				: TradeFlag(business, flag) ? "该步骤已经办理，不能重复办理。"
 				: TradeDocuments(user, business, message.String2 ?? "", required);
 			if (refusal != null)
-				return TradeRefused(33033, refusal);
+				return TradeRefused(refusal);
 			string code = work(business);
 			if (code == null)
-				return TradeRefused(33033, "账户余额不足，办理失败。");
+				return TradeRefused("账户余额不足，办理失败。");
 			Record(user);
 			CommonMessage reply = new CommonMessage(replyId);
 			reply.String0 = code;
@@ -384,9 +384,10 @@ namespace Sydelia.StandInServer
 			return reply;
 		}
 
-		private static CommonMessage TradeRefused(int id, string text)
+		// AdminErr (33033): String1 the text.
+		private static CommonMessage TradeRefused(string text)
 		{
-			CommonMessage reply = new CommonMessage(id);
+			CommonMessage reply = new CommonMessage(33033);
 			reply.Int0 = 1;
 			reply.String1 = text;
 			return reply;
