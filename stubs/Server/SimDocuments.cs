@@ -84,9 +84,7 @@ namespace Sydelia.StandInServer
 						reply.String1 = "没有找到这份合同的业务预算。";
 						return reply;
 					}
-					double amount = 0;
-					foreach (XmlNode line in contract.SelectNodes("//M00/M08"))
-						amount += DocValue(line.SelectSingleNode("M0805")) * DocValue(line.SelectSingleNode("M0808"));
+					double amount = DocAmount(contract);
 					DataRow budget = rows.Rows[0];
 					double income = Convert.ToInt32(budget["M0107"]) == 2 ? amount : DocDouble(budget["M0232"]);
 					double cost = Convert.ToInt32(budget["M0107"]) == 2 ? DocDouble(budget["M0238"]) : amount;
@@ -151,9 +149,7 @@ namespace Sydelia.StandInServer
 						if (signed == null)
 							return DocRefused(reply, "合同的内容有误。");
 						byte[] xml = Encoding.UTF8.GetBytes(signed.OuterXml);
-						double amount = 0;
-						foreach (XmlNode line in signed.SelectNodes("//M00/M08"))
-							amount += DocValue(line.SelectSingleNode("M0805")) * DocValue(line.SelectSingleNode("M0808"));
+						double amount = DocAmount(signed);
 						Execute("UPDATE M00 SET M0011 = 0, M0017 = @0, M0018 = @1 WHERE M0001 = @2 AND M0002 = @3", Now, xml, user, contract["M0002"]);
 						Execute("UPDATE M00 SET M0011 = 0, M0017 = @0, M0018 = @1, M0024 = @2 WHERE M0001 = @3 AND M0002 = @4",
 							Now, xml, contract["M0024"], partner, sent["M0002"]);
@@ -268,6 +264,15 @@ namespace Sydelia.StandInServer
 			string text = node != null ? node.InnerText : Convert.ToString(value, CultureInfo.InvariantCulture);
 			double number;
 			return double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out number) ? number : 0;
+		}
+
+		// A contract's amount: the sum of its lines' quantity M0805 x unit price M0808.
+		private static double DocAmount(XmlDocument contract)
+		{
+			double amount = 0;
+			foreach (XmlNode line in contract.SelectNodes("//M00/M08"))
+				amount += DocValue(line.SelectSingleNode("M0805")) * DocValue(line.SelectSingleNode("M0808"));
+			return amount;
 		}
 
 		private static double DocDouble(object value)
