@@ -2,7 +2,7 @@
 // body <r><i>user</i><p>password</p><l>line</l></r>, checked against the accounts (Accounts.cs).
 // The reply is an <r>: c 0, then where the client goes on: h/p the simulation server, i the
 // account id, s/hrs/ass/bks/jb the web sites (here all on this site), t the start time, y the
-// account type, hs/ps the audio (media) server (AudioServer.cs, started with the first login). A
+// account type, hs/ps the audio (media) server (AudioServer.cs, started if it is not yet). A
 // failure is <r><c>code</c></r>, which the client shows as "no such account or wrong password" with
 // the code: 2 no such user, 3 wrong password.
 using System;

@@ -20,8 +20,9 @@
 //     in the company's currency, A0425) paid from its account (A08, a ledger entry A09, R01), a notice (C02)
 //     to the company and to the other party; or Int0 1..4 and String0 the refusal: no such business, not
 //     that business's party, already asked, not enough money.
-//   The photos taken by the camera come to the audio server (AudioServer.cs), which is started with the
-//   first login (Audio; AudioPort is its port, 0 for any free port).
+//   The photos taken by the camera come to the audio server (AudioServer.cs), which is started when it is
+//   first asked for (Audio: by Program at its start, else by the first login; AudioPort is its port, 0 for
+//   any free port).
 // Web pages: ChaXun/Arbitration.aspx (the arbitration request form; its query's values are encoded, and
 // the page does not need them) and media/<name> (what Media holds).
 using System;
@@ -41,7 +42,7 @@ namespace Sydelia.StandInServer
 
 		// The recordings and photos that have come in, by name.
 		public readonly Hashtable Media = Hashtable.Synchronized(new Hashtable());
-		// The audio server's port, before the first login starts it (0: any free port).
+		// The audio server's port, before Audio starts it (0: any free port).
 		public int AudioPort;
 		private AudioServer audio;
 

@@ -2,9 +2,10 @@
 // sessions on 127.0.0.1 and answers each message in Answer(), one case per message id. A session
 // logs in first: 34305 makes it a main session (LoginManager, ReconnectForm), 34309 a sub-session
 // (one per business action); both are checked against the accounts (Accounts.cs), and the account
-// is kept for the session's later messages. To answer more messages (the data sync 32856 -> 32857,
-// the requests of §2.5), add their cases to Answer(). The server never closes a session first,
-// except when told to by Control() (GET /sim/<command>, HttpServer.Route):
+// is kept for the session's later messages. Answer() takes the logons, GetIsMatch, the data sync
+// (32856 -> 32857, SyncData.cs) and the keep-alive, and hands each other message to the areas'
+// AnswerXxx (Sim<Area>.cs) in turn; the helpers they share follow Execute(). The server never closes
+// a session first, except when told to by Control() (GET /sim/<command>, HttpServer.Route):
 //   drop       closes the main sessions (the client's reconnect window takes over)
 //   push/<id>  sends a message with that id (e.g. 34450) on each main session; fields may follow,
 //              push/<id>/<field>=<value>/... (e.g. push/36864/Int0=1/String0=text: Int0..3, String0..3)
