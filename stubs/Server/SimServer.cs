@@ -16,6 +16,7 @@ using System.Data;
 using System.Data.Common;
 using System.Globalization;
 using System.Net;
+using System.Security;
 using System.Xml;
 using Sydelia.March;
 using Sydelia.March.Message.Binary;
@@ -188,7 +189,7 @@ namespace Sydelia.StandInServer
 		// A value as the text of a web page.
 		private static string Html(object value)
 		{
-			return WebUtility.HtmlEncode(Convert.ToString(value));
+			return SecurityElement.Escape(Convert.ToString(value));
 		}
 
 		// The account's company row (A04), or null.
