@@ -17,7 +17,6 @@
 // encoded by the client and not decoded here: the picture is the company's that logged in last.
 using System;
 using System.Data;
-using System.Security;
 using System.Text;
 using System.Xml;
 using Sydelia.March;
@@ -34,7 +33,8 @@ namespace Sydelia.StandInServer
 		// The pictures the picture page offers (UserUrl/photo/NN.gif).
 		private static readonly string[] Photos = { "01.gif", "02.gif", "03.gif", "04.gif", "05.gif", "06.gif", "07.gif", "08.gif" };
 
-		// The reply to a message of this area, or null when it is not one of its own.
+		// The reply to a message of this area (NoReply for one that has none), or null when it is not one
+		// of its own.
 		private CommonMessage AnswerCompany(ISession session, CommonMessage message, XmlElement account)
 		{
 			string user = account.GetAttribute("id");
@@ -51,11 +51,11 @@ namespace Sydelia.StandInServer
 					string error = message.String1 != null && message.String1 != "" ? StoreRegistration(user, message.String1) : "0";
 					if (error == "0")
 					{
-						DataTable company = Rows("SELECT A0445, A0407, A0438, A0426 FROM A04 WHERE A0401 = @0", user);
-						error = company.Rows.Count == 0 ? "没有找到公司的注册信息。"
-							: Convert.ToString(company.Rows[0]["A0445"]) == "1" ? "公司已完成注册，不能重复提交。"
-							: Convert.ToString(company.Rows[0]["A0407"]) == "" || Convert.ToString(company.Rows[0]["A0438"]) == ""
-								|| Convert.ToString(company.Rows[0]["A0426"]) == "" ? "公司信息不完整，不能完成注册。" : "0";
+						DataRow company = Company(user);
+						error = company == null ? "没有找到公司的注册信息。"
+							: Convert.ToString(company["A0445"]) == "1" ? "公司已完成注册，不能重复提交。"
+							: Convert.ToString(company["A0407"]) == "" || Convert.ToString(company["A0438"]) == ""
+								|| Convert.ToString(company["A0426"]) == "" ? "公司信息不完整，不能完成注册。" : "0";
 					}
 					if (error != "0")
 					{
@@ -72,7 +72,7 @@ namespace Sydelia.StandInServer
 
 				case 34595:	// RecordErrLog: no reply
 					Write(user + " prompt " + message.String1 + "/" + message.String2);
-					return null;
+					return NoReply;
 			}
 			return null;
 		}
@@ -90,7 +90,7 @@ namespace Sydelia.StandInServer
 			{
 				return "公司信息的格式有误，没有保存。";
 			}
-			if (Rows("SELECT A0401 FROM A04 WHERE A0401 = @0", user).Rows.Count == 0)
+			if (Company(user) == null)
 				Execute("INSERT INTO A04 (A0401, A0402, A0415, A0418, A0445, A0440) VALUES (@0, 2, '01.gif', @0, 0, @1)", user, Now);
 			foreach (string field in RegistrationFields)
 			{
@@ -104,7 +104,7 @@ namespace Sydelia.StandInServer
 		}
 
 		// A page of this area (SimServer.Page), or null.
-		private byte[] PageCompany(string method, string path, string query, byte[] body, ref string contentType)
+		private byte[] PageCompany(string method, string path, string query, ref string contentType)
 		{
 			if (method != "GET" || !path.Equals("/Company/14/UserPhoto.aspx", StringComparison.OrdinalIgnoreCase))
 				return null;
@@ -136,10 +136,10 @@ namespace Sydelia.StandInServer
 			}
 			else
 			{
-				DataTable company = Rows("SELECT A0415 FROM A04 WHERE A0401 = @0", user);
-				page.Append("<p>当前头像：" + SecurityElement.Escape(company.Rows.Count > 0 ? Convert.ToString(company.Rows[0][0]) : "") + "</p>\n<p>选择新的头像：</p>\n");
+				DataRow company = Company(user);
+				page.Append("<p>当前头像：" + Html(company != null ? company["A0415"] : "") + "</p>\n<p>选择新的头像：</p>\n");
 				foreach (string photo in Photos)
-					page.Append("<a href=\"UserPhoto.aspx?" + SecurityElement.Escape(userQuery) + "&amp;photo=" + photo + "\">" + photo + "</a>\n");
+					page.Append("<a href=\"UserPhoto.aspx?" + Html(userQuery) + "&amp;photo=" + photo + "\">" + photo + "</a>\n");
 			}
 			page.Append("<input type=\"button\" value=\"关闭\" onclick=\"window.external.Close()\"/>\n</body></html>\n");
 			return Encoding.UTF8.GetBytes(page.ToString());

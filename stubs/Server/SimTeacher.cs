@@ -98,7 +98,7 @@ namespace Sydelia.StandInServer
 		}
 
 		// A page of this area (SimServer.Page), or null.
-		private byte[] PageTeacher(string method, string path, string query, byte[] body, ref string contentType)
+		private byte[] PageTeacher(string method, string path, string query, ref string contentType)
 		{
 			if (method != "GET")
 				return null;
@@ -160,11 +160,6 @@ namespace Sydelia.StandInServer
 		{
 			string[] arguments = Array.ConvertAll(values, value => "'" + Convert.ToString(value).Replace("\\", "\\\\").Replace("'", "\\'") + "'");
 			return string.Format("<a href=\"#\" onclick=\"window.external.{0}({1})\">{2}</a>", method, string.Join(",", arguments).Replace("&", "&amp;").Replace("\"", "&quot;"), text);
-		}
-
-		private static string Html(object value)
-		{
-			return Convert.ToString(value).Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;").Replace("\"", "&quot;");
 		}
 
 		// A value of the query ("" when it is not there).
