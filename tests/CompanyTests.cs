@@ -1,8 +1,5 @@
 using System;
-using System.Diagnostics;
-using System.IO;
 using System.Text.RegularExpressions;
-using System.Threading;
 using System.Xml;
 using Sydelia.StandInServer;
 using Xunit;
@@ -34,45 +31,6 @@ namespace Sydelia.Tests
 			return page.OuterXml;
 		}
 
-		// Calls a method of the page whose address holds the text and waits for its result.
-		static string On(ClientProcess client, string page, string method, params string[] args)
-		{
-			int mark = client.Trace.Length;
-			client.Call(method + "@" + page, args);
-			Assert.True(client.WaitFor("result " + method + " ", 30, mark));
-			return Regex.Match(client.Trace.Substring(mark), "result " + method + " (.*)").Groups[1].Value;
-		}
-
-		// Waits for the simulation prompt opened after the mark, loads it and gives its text from the page panel.
-		static void Prompt(ClientProcess client, int mark, string text)
-		{
-			Assert.True(client.WaitFor("html-SimMessage.html", 30, mark));
-			Assert.Equal("done", On(client, "SimMessage", "OnLoad"));
-			Assert.True(Until(() => X("-root -tree").Contains(text), 10), text);
-			On(client, "SimMessage", "Exit");
-			Assert.True(Until(() => !X("-root -tree").Contains(text), 10));
-		}
-
-		// Answers the client's question box ("提示") with its default button, Yes.
-		static void AnswerYes()
-		{
-			Match box = null;
-			for (int i = 0; i < 100 && (box == null || !box.Success); i++, Thread.Sleep(200))
-				box = Regex.Match(X("-root -tree"), "(0x[0-9a-f]+) \"提示\"");
-			Assert.True(box.Success);
-			Process.Start(new ProcessStartInfo("xdotool", "key --window " + box.Groups[1].Value + " Return") { UseShellExecute = false, RedirectStandardError = true }).WaitForExit();
-		}
-
-		// Sets a setting in the client's configuration file, which it reads at each use.
-		static void Setting(ClientProcess client, string key, string value)
-		{
-			string config = Path.Combine(client.Folder, "SYRANORClient.exe.config");
-			XmlDocument settings = new XmlDocument();
-			settings.Load(config);
-			((XmlElement)settings.SelectSingleNode("//appSettings/add[@key='" + key + "']")).SetAttribute("value", value);
-			settings.Save(config);
-		}
-
 		[Fact]
 		public void TheScoreAndHelpLinksOpenTheirPages()
 		{
@@ -80,22 +38,22 @@ namespace Sydelia.Tests
 			using (ClientProcess client = LogIn("company", "company1"))
 			{
 				Result(client, "MenuItemSelect", "switch_home");
-				Assert.Equal("done", On(client, "html-home", "MenuItemSelect", "fenshu"));
-				Assert.Equal("done", On(client, "html-home", "ShowScore", "3"));
+				Assert.Equal("done", Result(client, "MenuItemSelect@html-home", "fenshu"));
+				Assert.Equal("done", Result(client, "ShowScore@html-home", "3"));
 				string site = Regex.Escape(http.BaseUrl);
 				Assert.True(Until(() => Regex.IsMatch(Opened(client), "^" + site + "hr/Doc/ZiLiao.aspx\\?UserId=([0-9A-F]+)\n" + site + "hr/Doc/ZiLiao.aspx\\?UserId=\\1&index=3\n$")), Opened(client));
 
 				// The public edition: XJobs is the jobs site.
-				Assert.Equal("done", On(client, "html-home", "XinRenCaiClick"));
+				Assert.Equal("done", Result(client, "XinRenCaiClick@html-home"));
 				Assert.True(Until(() => Opened(client).EndsWith("\n" + http.BaseUrl + "jobs\n")));
 				// The enterprise edition: XJobs is the picture window, and the to-do list offers the certificate's help page.
 				Setting(client, "IsInternet", "");
-				Assert.Equal("done", On(client, "html-home", "XinRenCaiClick"));
+				Assert.Equal("done", Result(client, "XinRenCaiClick@html-home"));
 				Assert.True(Until(() => Shown("鑫人才")));
 				int mark = client.Trace.Length;
-				On(client, "html-home", "ShowToDoList");
+				Result(client, "ShowToDoList@html-home");
 				Assert.Contains("onclick=\\'javascript:window.external.ZhengshuClick();\\'", client.Trace.Substring(mark));
-				Assert.Equal("done", On(client, "html-home", "ZhengshuClick"));
+				Assert.Equal("done", Result(client, "ZhengshuClick@html-home"));
 				Assert.True(Until(() => Opened(client).EndsWith("\n" + http.BaseUrl + "baike/如何申请POCIB证书.html\n")));
 			}
 		}
@@ -112,37 +70,32 @@ namespace Sydelia.Tests
 				int mark = client.Trace.Length;
 				client.Call("MenuItemSelect@html-home", "jibenziliao");
 				Assert.True(client.WaitFor("html-company-RegCompany.html", 30, mark));
-				Assert.Equal("done", On(client, "RegCompany", "OnLoad"));
-				Assert.True(Until(() => X("-root -tree").Contains("上海明远进出口有限公司"), 10));
+				Assert.Equal("done", Result(client, "OnLoad@RegCompany"));
+				Assert.True(Showing("上海明远进出口有限公司", 10));
 
 				// A full-width letter in the English name: the client's own message, nothing sent.
 				mark = client.Trace.Length;
 				client.Call("RegComplete@RegCompany", Fields("A0408", "SHANGHAI MINGYUAN IMPORT ＡＮＤ EXPORT"));
-				AnswerYes();
+				AnswerYes(client);
 				Prompt(client, mark, "公司全称（英）不能含有全角字符！");
 				Assert.True(client.WaitFor("result RegComplete done", 30, mark));
 				Assert.DoesNotContain(sim.Log.ToArray(), line => line.ToString().Contains("33319"));
 
 				mark = client.Trace.Length;
 				client.Call("RegComplete@RegCompany", Fields());
-				AnswerYes();
+				AnswerYes(client);
 				// The registration is stored; the A04 sync closes the dialog, and the home page's call returns.
 				Assert.True(client.WaitFor("result MenuItemSelect done", 60, mark));
 				Assert.Contains("C0001 registered", sim.Log.ToArray());
-				using (var db = Local(client))
-				{
-					Assert.Equal(1L, Convert.ToInt64(Scalar(db, "SELECT A0445 FROM A04 WHERE A0401 = 'C0001'")));
-					Assert.Equal("一组", Scalar(db, "SELECT A0412 FROM A04 WHERE A0401 = 'C0001'"));
-				}
+				Assert.Equal(1L, Convert.ToInt64(LocalValue(client, "SELECT A0445 FROM A04 WHERE A0401 = 'C0001'")));
+				Assert.Equal("一组", LocalValue(client, "SELECT A0412 FROM A04 WHERE A0401 = 'C0001'"));
 				Assert.True(client.WaitFor("script SetCompanyInfo('明远进出口', 'CN'", 30, mark));
 				mark = client.Trace.Length;
-				On(client, "html-home", "ShowToDoList");
+				Result(client, "ShowToDoList@html-home");
 				Assert.DoesNotContain("请先注册您的公司", client.Trace.Substring(mark));
 
 				Result(client, "MenuItemSelect", "switch_citymap");
-				mark = client.Trace.Length;
-				client.Call("CallTask", "08", "1", "0");
-				Assert.True(client.WaitFor("html-bank-openaccount.htm", 30, mark));
+				mark = Task(client, "08", "0", "html-bank-openaccount.htm");
 				client.Call("Exit");
 				Assert.True(client.WaitFor("result CallTask done", 30, mark));
 			}
@@ -158,8 +111,8 @@ namespace Sydelia.Tests
 				int mark = client.Trace.Length;
 				client.Call("MenuItemSelect@html-home", "jibenziliao");
 				Assert.True(client.WaitFor("html-company-RegCompany.html", 30, mark));
-				On(client, "RegCompany", "OnLoad");
-				Assert.True(Until(() => X("-root -tree").Contains("/user/photo/01.gif"), 10));
+				Result(client, "OnLoad@RegCompany");
+				Assert.True(Showing("/user/photo/01.gif", 10));
 
 				// The picture page on the web site, hosted with the dialog as window.external.
 				mark = client.Trace.Length;
@@ -168,18 +121,15 @@ namespace Sydelia.Tests
 				Assert.Contains("当前头像：01.gif", client.Trace.Substring(mark));
 				client.Call("03.gif@UserPhoto");
 				Assert.True(client.WaitFor("头像已保存：03.gif", 30, mark));
-				On(client, "UserPhoto", "Close");
+				Result(client, "Close@UserPhoto");
 				// After the A04, M01 sync the registration page is loaded again and shows the new picture.
 				Assert.True(client.WaitFor("result Img_Click done", 30, mark));
 				Assert.Contains("html-company-RegCompany.html", client.Trace.Substring(client.Trace.LastIndexOf("navigate ")));
-				On(client, "RegCompany", "OnLoad");
-				Assert.True(Until(() => X("-root -tree").Contains("/user/photo/03.gif"), 10));
-				using (var db = Local(client))
-				{
-					Assert.Equal("03.gif", Scalar(db, "SELECT A0415 FROM A04 WHERE A0401 = 'C0001'"));
-					Assert.Equal(Convert.ToInt64(Scalar(sim.Sync.Db, "SELECT COUNT(*) FROM M01 WHERE M0101 = 'C0001'")),
-						Convert.ToInt64(Scalar(db, "SELECT COUNT(*) FROM M01 WHERE M0101 = 'C0001' AND M0159 = '03.gif'")));
-				}
+				Result(client, "OnLoad@RegCompany");
+				Assert.True(Showing("/user/photo/03.gif", 10));
+				Assert.Equal("03.gif", LocalValue(client, "SELECT A0415 FROM A04 WHERE A0401 = 'C0001'"));
+				Assert.Equal(Convert.ToInt64(Server("SELECT COUNT(*) FROM M01 WHERE M0101 = 'C0001'")),
+					Convert.ToInt64(LocalValue(client, "SELECT COUNT(*) FROM M01 WHERE M0101 = 'C0001' AND M0159 = '03.gif'")));
 			}
 		}
 
@@ -194,8 +144,8 @@ namespace Sydelia.Tests
 				int mark = client.Trace.Length;
 				client.Call("MenuItemSelect@html-home", "jibenziliao");
 				Assert.True(client.WaitFor("html-company-CompanyInfo.html", 30, mark));
-				On(client, "CompanyInfo", "OnLoad");
-				Assert.True(Until(() => X("-root -tree").Contains("上海明远进出口贸易有限公司"), 10));
+				Result(client, "OnLoad@CompanyInfo");
+				Assert.True(Showing("上海明远进出口贸易有限公司", 10));
 
 				// Registered: the client refuses to complete it again.
 				mark = client.Trace.Length;
@@ -210,23 +160,19 @@ namespace Sydelia.Tests
 				Assert.True(client.WaitFor("当前头像：01.gif", 30, mark));
 				client.Call("05.gif@UserPhoto");
 				Assert.True(client.WaitFor("头像已保存：05.gif", 30, mark));
-				On(client, "UserPhoto", "Close");
+				Result(client, "Close@UserPhoto");
 				Assert.True(client.WaitFor("result Img_Click done", 30, mark));
-				On(client, "CompanyInfo", "OnLoad");
+				Result(client, "OnLoad@CompanyInfo");
 
 				// Meanwhile the teacher has registered it again: the server's error, in the client's prompt.
 				SetCompany("A0445", 1);
-				mark = client.Trace.Length;
-				client.Call("RegComplete@CompanyInfo");
-				Prompt(client, mark, "公司已完成注册，不能重复提交。");
-				Assert.True(client.WaitFor("result RegComplete done", 30, mark));
+				Refused(client, "公司已完成注册，不能重复提交。", "RegComplete@CompanyInfo");
 
 				// Sent back once more, the company completes it: 33319, then the A04, M01 sync.
 				SetCompany("A0445", 0);
 				client.Call("RegComplete@CompanyInfo");
-				Assert.True(Until(() => sim.Log.Contains("C0001 registered")));
-				using (var db = Local(client))
-					Assert.True(Until(() => Convert.ToInt32(Scalar(db, "SELECT A0445 FROM A04 WHERE A0401 = 'C0001'")) == 1));
+				Assert.True(Logged("C0001 registered"));
+				Assert.True(Until(() => Convert.ToInt32(LocalValue(client, "SELECT A0445 FROM A04 WHERE A0401 = 'C0001'")) == 1));
 			}
 		}
 
@@ -243,14 +189,14 @@ namespace Sydelia.Tests
 				mark = client.Trace.Length;
 				client.Call("RegCompany@CompanyInfo");
 				Assert.True(client.WaitFor("html-SimMessage.html", 30, mark));
-				Assert.Equal("done", On(client, "SimMessage", "OnLoad"));
-				Assert.True(Until(() => X("-root -tree").Contains("公司已完成注册。"), 10));
-				Assert.True(Until(() => sim.Log.Contains("C0001 prompt X1/161")));
-				Assert.Equal("done", On(client, "SimMessage", "HelpMe"));
+				Assert.Equal("done", Result(client, "OnLoad@SimMessage"));
+				Assert.True(Showing("公司已完成注册。", 10));
+				Assert.True(Logged("C0001 prompt X1/161"));
+				Assert.Equal("done", Result(client, "HelpMe@SimMessage"));
 				Assert.True(Until(() => Opened(client) == http.BaseUrl + "baike/pocib常见问题.html\n"));
-				On(client, "SimMessage", "Exit");
+				Result(client, "Exit@SimMessage");
 				Assert.True(client.WaitFor("result RegCompany done", 30, mark));
-				On(client, "CompanyInfo", "Exit");
+				Result(client, "Exit@CompanyInfo");
 
 				// An alert of the city map (an institution it does not know); its copy button.
 				Result(client, "MenuItemSelect", "switch_citymap");
@@ -273,11 +219,8 @@ namespace Sydelia.Tests
 				Assert.True(client.WaitFor("html-company-RegCompany.html", 30, mark));
 
 				// No country chosen: the prompt X1/105, and nothing is sent.
-				mark = client.Trace.Length;
-				client.Call("RegCompany@RegCompany", Fields("A0426", "SL"));
-				Prompt(client, mark, "请选择适用法律。");
-				Assert.True(client.WaitFor("result RegCompany done", 30, mark));
-				Assert.Equal("= 请选择国家！", On(client, "RegCompany", "CheckInfo"));
+				Refused(client, "请选择适用法律。", "RegCompany@RegCompany", Fields("A0426", "SL"));
+				Assert.Equal("= 请选择国家！", Result(client, "CheckInfo@RegCompany"));
 				Assert.DoesNotContain(sim.Log.ToArray(), line => line.ToString().Contains("33046"));
 
 				// Saving an incomplete page stores it and tells what is missing for the registration.
@@ -285,12 +228,11 @@ namespace Sydelia.Tests
 				client.Call("RegCompany@RegCompany", Fields("A0424", "Too short."));
 				Prompt(client, mark, "保存成功！ 公司介绍（英）不能少于100个字母！");
 				Assert.Equal("Too short.", sim.Rows("SELECT A0424 FROM A04 WHERE A0401 = 'C0001'").Rows[0][0]);
-				using (var db = Local(client))
-					Assert.Equal("Too short.", Scalar(db, "SELECT A0424 FROM A04 WHERE A0401 = 'C0001'"));
+				Assert.Equal("Too short.", LocalValue(client, "SELECT A0424 FROM A04 WHERE A0401 = 'C0001'"));
 
-				Assert.Equal("= False", On(client, "RegCompany", "HasQuanJiao", "ＡＢＣ"));
-				Assert.Equal("= True", On(client, "RegCompany", "HasQuanJiao", "ABC"));
-				Assert.Equal("= True", On(client, "RegCompany", "HasChineseCharacter", "ab中"));
+				Assert.Equal("= False", Result(client, "HasQuanJiao@RegCompany", "ＡＢＣ"));
+				Assert.Equal("= True", Result(client, "HasQuanJiao@RegCompany", "ABC"));
+				Assert.Equal("= True", Result(client, "HasChineseCharacter@RegCompany", "ab中"));
 			}
 		}
 	}
