@@ -1,8 +1,5 @@
-using System;
-using System.Diagnostics;
 using System.IO;
 using System.Text.RegularExpressions;
-using System.Threading;
 using Xunit;
 
 namespace Sydelia.Tests
@@ -15,25 +12,6 @@ namespace Sydelia.Tests
 	// same methods. Needs an X display.
 	public class TeacherTests : StandInServers
 	{
-		/// <summary>Logs the teacher in; gives the client once its list page has come from the HR site.</summary>
-		ClientProcess LogInTeacher()
-		{
-			ClientProcess client = Start();
-			client.Call("StartLogin", "teacher", "teacher1", "0", "");
-			Assert.True(client.WaitFor("html-Teacher-dstList.html", 90));
-			Assert.True(client.WaitFor("page " + http.BaseUrl + "hr/Admin/UserListOfTeacher.aspx?", 60));
-			return client;
-		}
-
-		/// <summary>Calls a method of the page whose address holds the text, and gives its result (StandInServers.Result).</summary>
-		static string ResultOf(ClientProcess client, string page, string method, params string[] args)
-		{
-			int mark = client.Trace.Length;
-			client.Call(method + "@" + page, args);
-			Assert.True(client.WaitFor("result " + method + " ", 30, mark));
-			return Regex.Match(client.Trace.Substring(mark), "result " + method + " (.*)").Groups[1].Value;
-		}
-
 		/// <summary>The text of the page that the browser got from the address (its start), once it has come.</summary>
 		static string Page(ClientProcess client, string address, int from = 0)
 		{
@@ -41,50 +19,38 @@ namespace Sydelia.Tests
 			return Regex.Match(client.Trace.Substring(from), "page " + Regex.Escape(address) + ".*").Value;
 		}
 
-		/// <summary>Waits until the X display's windows show the text (a page panel's element or label).</summary>
-		static bool Showing(string text)
-		{
-			return Until(() => X("-root -tree").Contains(text), 20);
-		}
-
-		/// <summary>Clicks a window's button as a user would, at its place in the window.</summary>
-		static void Click(string title, int x, int y)
-		{
-			string window = Regex.Match(X("-name \"" + title + "\""), "Window id: (0x[0-9a-f]+)").Groups[1].Value;
-			Assert.NotEqual("", window);
-			Process.Start(new ProcessStartInfo("xdotool", "mousemove --window " + window + " " + x + " " + y + " click 1") { UseShellExecute = false }).WaitForExit();
-		}
-
 		[Fact]
 		public void TheTeacherSeesTheStudentsOfTheClassFromTheServersRows()
 		{
-			Scalar(sim.Sync.Db, "INSERT INTO A04 (A0401, A0402, A0418, A0438, A0439, A0440, A0447) VALUES (?, 2, ?, ?, ?, ?, ?)",
+			Server("INSERT INTO A04 (A0401, A0402, A0418, A0438, A0439, A0440, A0447) VALUES (?, 2, ?, ?, ?, ?, ?)",
 				"C0003", "C0003", "广州海天贸易有限公司", "陈静", "2024-03-01 09:00:00", "70,60,50,40");
-			using (ClientProcess client = LogInTeacher())
+			using (ClientProcess client = Start())
 			{
+				LogInTeacher(client);
 				// 34309 -> 32818 -> 32819 gives the class's database; the list page's query is encoded (nothing of it plain).
 				Assert.True(sim.Log.Contains("T0001 32818"));
 				Assert.Matches(@"navigate http://127\.0\.0\.1:\d+/hr/Admin/UserListOfTeacher\.aspx\?A0113=[0-9A-F]{16}&databasename=[0-9A-F]{16}&UserFlag=[0-9A-F]{16}\n", client.Trace);
 				string list = Page(client, http.BaseUrl + "hr/Admin/UserListOfTeacher.aspx?");
-				Assert.Contains("<td>C0001</td><td>李明</td><td>上海明远进出口有限公司</td><td>85,70,60,90</td><td>" + Scalar(sim.Sync.Db, "SELECT COUNT(*) FROM M00 WHERE M0001 = 'C0001'") + "</td>", list);
+				Assert.Contains("<td>C0001</td><td>李明</td><td>上海明远进出口有限公司</td><td>85,70,60,90</td><td>" + Server("SELECT COUNT(*) FROM M00 WHERE M0001 = 'C0001'") + "</td>", list);
 				Assert.Contains("window.external.onClickZaiXian('C0101','C0101')", list);
 				Assert.Contains("<td>C0003</td><td>陈静</td><td>广州海天贸易有限公司</td>", list);
 				Assert.Contains("window.external.onClickDst('C0003')", list);
 				Assert.Contains("window.external.onClickDiaoCha('7')", list);
 				// The window's keep-alive goes on the main session as the company's does.
-				Assert.True(Until(() => sim.Log.Contains("T0001 34448")));
+				Assert.True(Logged("T0001 34448"));
 			}
 		}
 
 		[Fact]
 		public void AStudentsDocumentsAreListedAndOneOpensInTheViewerWithItsSealsAndItsCheck()
 		{
-			using (ClientProcess client = LogInTeacher())
+			using (ClientProcess client = Start())
 			{
+				LogInTeacher(client);
 				client.Call("onClickDst", "C0001");
 				Assert.True(client.WaitFor("html-Teacher-dstDocList.html"));
 				// The businesses whose M0110 is set (both), read from the class's database.
-				Assert.Equal("done", ResultOf(client, "dstDocList", "OnLoad"));
+				Assert.Equal("done", Result(client, "OnLoad@dstDocList"));
 				Assert.True(Showing("\"请选择业务 1 MY2024001 ABC Trading Inc.（出口，阶段5） 2 MY2024002 Euro Import GmbH（进口，阶段2）"));
 				// No business chosen: the document list stays as it is; then business 1's documents.
 				Assert.Equal("done", Result(client, "onselChange", ""));
@@ -99,7 +65,7 @@ namespace Sydelia.Tests
 				// The contract, sent: its page and the two parties' seals, drawn from M0023 and M0024.
 				Assert.Equal("done", Result(client, "UpdateDoc", "1", "MY2024001", "7", "0"));
 				Assert.Contains("Sydelia.UIResource.Certificate.dll/M07.html", client.Trace.Substring(mark));
-				Assert.Equal("done", ResultOf(client, "M07", "pageload"));
+				Assert.Equal("done", Result(client, "pageload@M07"));
 				string seals = @"AlphaImageLoader\(src='([^']+)',sizingMethod='image'\)";
 				Assert.True(Until(() => Regex.Matches(X("-root -tree"), seals).Count == 2, 20));
 				Match seal = Regex.Match(X("-root -tree"), seals);
@@ -108,12 +74,12 @@ namespace Sydelia.Tests
 				// The invoice, not sent: the check (the student's M00 check) lists what is wrong, and hides it again.
 				mark = client.Trace.Length;
 				Assert.Equal("done", Result(client, "UpdateDoc", "3", "INV2024001", "19", "1"));
-				Assert.Equal("done", ResultOf(client, "M19", "pageload"));
+				Assert.Equal("done", Result(client, "pageload@M19"));
 				Assert.True(Until(() => Shown("商业发票")));
-				Click("商业发票", 205, 553);
+				Click(client, "检查");
 				Assert.True(client.WaitFor("script showBall_tea()", 20, mark));
 				Assert.True(Showing("<r><i><type>error</type>"));
-				Click("商业发票", 205, 553);
+				Click(client, "取消检查");
 				Assert.True(client.WaitFor("script hideBall()", 20, mark));
 			}
 		}
@@ -121,17 +87,12 @@ namespace Sydelia.Tests
 		[Fact]
 		public void ADocumentThatIsNotInTheClassesDatabaseIsRefused()
 		{
-			using (ClientProcess client = LogInTeacher())
+			using (ClientProcess client = Start())
 			{
+				LogInTeacher(client);
 				client.Call("onClickDst", "C0001");
 				Assert.True(client.WaitFor("html-Teacher-dstDocList.html"));
-				int mark = client.Trace.Length;
-				client.Call("UpdateDoc", "99", "INV2024099", "19", "1");
-				Assert.True(client.WaitFor("html-SimMessage.html", 30, mark));
-				Assert.Equal("done", ResultOf(client, "html-SimMessage", "OnLoad"));
-				Assert.True(Showing("无此单据记录！"));
-				client.Call("Exit@html-SimMessage");
-				Assert.True(client.WaitFor("result UpdateDoc done", 30, mark));
+				Refused(client, "无此单据记录！", "UpdateDoc", "99", "INV2024099", "19", "1");
 				Assert.False(Shown("商业发票"));
 			}
 		}
@@ -139,8 +100,9 @@ namespace Sydelia.Tests
 		[Fact]
 		public void TheQuestionnaireAndAStudentsScoresOpenForTheChosenStudent()
 		{
-			using (ClientProcess client = LogInTeacher())
+			using (ClientProcess client = Start())
 			{
+				LogInTeacher(client);
 				int mark = client.Trace.Length;
 				client.Call("onClickDiaoCha", "7");
 				// Its own sub-session asks for the connection string; the page is on the host that the reply names.
@@ -163,11 +125,12 @@ namespace Sydelia.Tests
 		[Fact]
 		public void TheTeacherActsAsAStudentAndSeesThatCompanysInformation()
 		{
-			using (ClientProcess client = LogInTeacher())
+			using (ClientProcess client = Start())
 			{
+				LogInTeacher(client);
 				Assert.Equal("done", Result(client, "onClickZaiXian", "C0101", "C0101"));
 				Assert.True(client.WaitFor("html-company-CompanyInfo.html"));
-				Assert.Equal("done", ResultOf(client, "html-company-CompanyInfo", "OnLoad"));
+				Assert.Equal("done", Result(client, "OnLoad@html-company-CompanyInfo"));
 				Assert.True(Showing("ABC Trading Inc."));
 				Assert.True(Showing("350 FIFTH AVENUE, NEW YORK, NY, USA"));
 			}
@@ -180,12 +143,9 @@ namespace Sydelia.Tests
 			using (ClientProcess client = Start())
 			{
 				client.Call("StartLogin", "teacher", "teacher1", "0", "");
-				int mark = 0;
 				Assert.True(client.WaitFor("html-SimMessage.html", 90));
-				Assert.Equal("done", ResultOf(client, "html-SimMessage", "OnLoad"));
-				Assert.True(Showing("您的账户还没有班级，不能查看学生。"));
-				mark = client.Trace.Length;
-				client.Call("Exit@html-SimMessage");
+				int mark = client.Trace.Length;
+				Prompt(client, 0, "您的账户还没有班级，不能查看学生。");
 				// The client then ends with its own message.
 				Assert.Contains("由于网络原因您的操作没有成功，请检查您的网络环境后登录系统重新操作!", Alert(client, mark));
 				Assert.True(client.Process.WaitForExit(30000));
