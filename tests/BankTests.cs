@@ -1,5 +1,3 @@
-using System;
-using System.Data.Common;
 using Xunit;
 
 namespace Sydelia.Tests
@@ -16,34 +14,17 @@ namespace Sydelia.Tests
 		{
 			ClientProcess client = LogIn("company", "company1");
 			Result(client, "MenuItemSelect", "switch_citymap");
-			int mark = client.Trace.Length;
-			client.Call("CallTask", "08", "1", task);
-			Assert.True(client.WaitFor(page, 30, mark));
+			Task(client, "08", task, page);
 			Assert.Equal("done", Result(client, load));
 			return client;
 		}
 
-		/// <summary>Whether a window's text (a label of a page panel) shows, in quotes as xwininfo gives it.</summary>
-		static bool Sees(string text)
-		{
-			return Until(() => X("-root -tree").Contains(text), 15);
-		}
-
-		/// <summary>Waits for the client's message window after the mark, checks its text and closes it.</summary>
-		static void Message(ClientProcess client, int mark, string text)
-		{
-			Assert.True(client.WaitFor("html-SimMessage.html", 30, mark));
-			Assert.Equal("done", Result(client, "OnLoad"));
-			Assert.True(Sees("\"" + text + "\""), text);
-			Assert.Equal("done", Result(client, "Exit"));
-		}
-
-		/// <summary>Calls a bank page's request; its reply comes as a message.</summary>
+		/// <summary>Calls a bank page's request; its reply comes as a message (the whole of its text).</summary>
 		static void Request(ClientProcess client, string text, string method, params string[] args)
 		{
 			int mark = client.Trace.Length;
 			client.Call(method, args);
-			Message(client, mark, text);
+			Prompt(client, mark, "\"" + text + "\"");
 		}
 
 		/// <summary>Closes the bank's window and shows the finance view with a tab (0 accounts, 1 cash flow, 2 loans).</summary>
@@ -61,11 +42,10 @@ namespace Sydelia.Tests
 			using (ClientProcess client = Bank("0", "html-bank-openaccount.htm", "OnOpenAccountLoad"))
 			{
 				// The currencies the company holds no account in (it has RMB and USD).
-				Assert.True(Sees("\"AUD 澳大利亚元 CAD 加拿大元 EUR 欧元 GBP 英镑 HKD 港币 JPY 日元\""));
+				Assert.True(Showing("\"AUD 澳大利亚元 CAD 加拿大元 EUR 欧元 GBP 英镑 HKD 港币 JPY 日元\""));
 				Request(client, "开户成功", "RequestOpenAccount", "EUR");
-				Assert.True(Sees("\"AUD 澳大利亚元 CAD 加拿大元 GBP 英镑 HKD 港币 JPY 日元\""));
-				using (DbConnection local = Local(client))
-					Assert.Equal(0.0, Scalar(local, "SELECT A0804 FROM A08 WHERE A0803 = ?", "EUR"));
+				Assert.True(Showing("\"AUD 澳大利亚元 CAD 加拿大元 GBP 英镑 HKD 港币 JPY 日元\""));
+				Assert.Equal(0.0, LocalValue(client, "SELECT A0804 FROM A08 WHERE A0803 = ?", "EUR"));
 				// A second account in a currency it holds: the server's error number.
 				Request(client, "开户失败，错误号：1", "RequestOpenAccount", "USD");
 
@@ -73,7 +53,7 @@ namespace Sydelia.Tests
 				Assert.Contains("/baike/开立一般账户常见问题.html", Opened(client));
 
 				Finance(client, "0");
-				Assert.True(Sees("\"62170001000100010001 RMB 1000000 62170001000100010002 USD 50000 62170001000100010003 EUR 0\""));
+				Assert.True(Showing("\"62170001000100010001 RMB 1000000 62170001000100010002 USD 50000 62170001000100010003 EUR 0\""));
 			}
 		}
 
@@ -96,38 +76,38 @@ namespace Sydelia.Tests
 				Request(client, "贷款申请成功。", "RequestDaiKuan", "50000", "伍万元整", "周转资金", "done");
 				Assert.Contains("script done()", client.Trace);
 				Finance(client, "2");
-				Assert.True(Sees("\"C0001 1 I08 周转资金 50000 伍万元整 B "));
+				Assert.True(Showing("\"C0001 1 I08 周转资金 50000 伍万元整 B "));
 			}
 			// The loan's money and its cash-flow row come with the next sync of A08 and A09: the next login's.
 			using (ClientProcess client = LogIn("company", "company1"))
 			{
 				Result(client, "MenuItemSelect", "switch_finance");
 				Assert.Equal("done", Result(client, "OnLoad"));
-				Assert.True(Sees(" 62170001000100010001 RMB 50000 贷款 1 "));
+				Assert.True(Showing(" 62170001000100010001 RMB 50000 贷款 1 "));
 				Assert.Equal("done", Result(client, "LoadOperation", "0", "1"));
-				Assert.True(Sees("\"62170001000100010001 RMB 1050000 62170001000100010002 USD 50000\""));
+				Assert.True(Showing("\"62170001000100010001 RMB 1050000 62170001000100010002 USD 50000\""));
 			}
 		}
 
 		[Fact]
 		public void TheLoanRepaidIsShownClosedWithItsMoneyGone()
 		{
-			Scalar(sim.Sync.Db, "INSERT INTO A10 (A1001, A1002, A1003, A1004, A1006, A1007, A1011, A1016, A1017) VALUES (?, ?, ?, ?, ?, ?, ?, ?, ?)",
+			Server("INSERT INTO A10 (A1001, A1002, A1003, A1004, A1006, A1007, A1011, A1016, A1017) VALUES (?, ?, ?, ?, ?, ?, ?, ?, ?)",
 				"C0001", 1, "I08", "周转资金", 50000, "伍万元整", "B", "2024-03-04 10:00:00", 1);
 			using (ClientProcess client = Bank("2", "html-bank-huandai.htm", "OnHuanDaiLoad"))
 			{
-				Assert.True(Sees("\"C0001 1 I08 周转资金 50000 伍万元整 B "));
+				Assert.True(Showing("\"C0001 1 I08 周转资金 50000 伍万元整 B "));
 				Request(client, "还贷成功。", "RequestHuanDai", "C0001", "1");
 				// The list of open loans is empty now; the same loan again is refused.
 				Assert.True(Until(() => !X("-root -tree").Contains("\"C0001 1 I08 ")));
 				Request(client, "还贷失败，请稍后重试。", "RequestHuanDai", "C0001", "1");
 
 				Finance(client, "2");
-				Assert.True(Sees("\"C0001 1 I08 周转资金 50000 伍万元整 H "));
+				Assert.True(Showing("\"C0001 1 I08 周转资金 50000 伍万元整 H "));
 				Assert.Equal("done", Result(client, "LoadOperation", "0", "1"));
-				Assert.True(Sees("\"62170001000100010001 RMB 950000 62170001000100010002 USD 50000\""));
+				Assert.True(Showing("\"62170001000100010001 RMB 950000 62170001000100010002 USD 50000\""));
 				Assert.Equal("done", Result(client, "LoadOperation", "1", "1"));
-				Assert.True(Sees(" 62170001000100010001 RMB -50000 还贷 1 "));
+				Assert.True(Showing(" 62170001000100010001 RMB -50000 还贷 1 "));
 			}
 		}
 
@@ -144,26 +124,26 @@ namespace Sydelia.Tests
 				Assert.Contains("script setLeftInfo('','RMB 1000000.00','RMB 0.10')", shown);
 				Assert.Contains("script setPageToolbar('1','2')", shown);
 				Assert.Contains("script addsortbutton('A0902')", shown);
-				Assert.True(Sees("\"C0001 18 "));
+				Assert.True(Showing("\"C0001 18 "));
 
 				mark = client.Trace.Length;
 				Assert.Equal("done", Result(client, "LoadOperation", "1", "3"));
 				Assert.Contains("script setPageToolbar('2','2')", client.Trace.Substring(mark));
-				Assert.True(Sees("\"C0001 2 "));
+				Assert.True(Showing("\"C0001 2 "));
 				// Sorted by amount, on the first page then the last.
 				Assert.Equal("done", Result(client, "Sort", "A0905", "ASC"));
-				Assert.True(Sees("\"C0001 10 "));
+				Assert.True(Showing("\"C0001 10 "));
 				Assert.Equal("done", Result(client, "Sort", "A0905", "DESC"));
-				Assert.True(Sees("\"C0001 1 "));
+				Assert.True(Showing("\"C0001 1 "));
 				mark = client.Trace.Length;
 				Assert.Equal("done", Result(client, "LoadOperationByDirect", "4"));
 				Assert.Contains("script setPageToolbar('2','2')", client.Trace.Substring(mark));
-				Assert.True(Sees("\"C0001 3 "));
+				Assert.True(Showing("\"C0001 3 "));
 
 				mark = client.Trace.Length;
 				Assert.Equal("done", Result(client, "LoadOperation", "0", "1"));
 				Assert.Contains("script hiddentoolbar()", client.Trace.Substring(mark));
-				Assert.True(Sees("\"62170001000100010001 RMB 1000000 62170001000100010002 USD 50000\""));
+				Assert.True(Showing("\"62170001000100010001 RMB 1000000 62170001000100010002 USD 50000\""));
 				mark = client.Trace.Length;
 				Assert.Equal("done", Result(client, "LoadOperation", "2", "1"));
 				Assert.Contains("script addsortbutton('A1006')", client.Trace.Substring(mark));
