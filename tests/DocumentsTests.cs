@@ -1,6 +1,4 @@
 using System;
-using System.Data.Common;
-using System.Diagnostics;
 using System.Drawing;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -44,15 +42,15 @@ namespace Sydelia.Tests
 
 				int mark = client.Trace.Length;
 				Result(client, "sell_click");
-				Prompt(client, mark, "合同盖章成功。");
+				Prompt(client, mark, "\"合同盖章成功。\"");
 				Assert.True(client.WaitFor("script DanJu/sellOK_click();", 30, mark));
 				// The page marks the seller's seal in the form (M0742), as the stamped copy has it.
-				SetForm(client, "DanJu/source@HeTongManager", Fill(Form(client), "M0742=1"));
+				Set(client, "HeTongManager", "DanJu/source", Fill(Form(client), "M0742=1"));
 				Assert.Equal("C05;上海明远进出口有限公司", Server<string>("SELECT M0023 FROM M00 WHERE M0001 = 'C0001' AND M0022 = 3 AND M0005 = 7"));
 
 				mark = client.Trace.Length;
 				Result(client, "HeTongBut_Click", "2");
-				Prompt(client, mark, "合同已发送。");
+				Prompt(client, mark, "\"合同已发送。\"");
 				Assert.True(client.WaitFor("navigate ", 30, mark));
 				Assert.True(Logged("C0001 33048") && Logged("C0001 33305"));
 				Assert.Equal(0L, LocalValue(client, "SELECT M0011 FROM M00 WHERE M0001 = 'C0001' AND M0022 = 3 AND M0005 = 7"));
@@ -73,13 +71,13 @@ namespace Sydelia.Tests
 				AssertSeal(client, "DanJu/div1");
 				int mark = client.Trace.Length;
 				Result(client, "buy_click");
-				Prompt(client, mark, "合同盖章成功。");
+				Prompt(client, mark, "\"合同盖章成功。\"");
 				Assert.True(client.WaitFor("script DanJu/buyOK_click();", 30, mark));
-				SetForm(client, "DanJu/source@HeTongManager", Fill(Form(client), "M0741=1"));
+				Set(client, "HeTongManager", "DanJu/source", Fill(Form(client), "M0741=1"));
 
 				mark = client.Trace.Length;
 				Result(client, "HeTongBut_Click", "4");
-				Prompt(client, mark, "合同已确认，双方合同关系成立。");
+				Prompt(client, mark, "\"合同已确认，双方合同关系成立。\"");
 				Assert.True(client.WaitFor("script showMenu()", 30, mark));
 				Assert.True(Logged("C0101 33048") && Logged("C0101 33315"));
 				Assert.Equal(0L, LocalValue(client, "SELECT M0011 FROM M00 WHERE M0001 = 'C0101' AND M0022 = 2 AND M0005 = 7"));
@@ -99,7 +97,7 @@ namespace Sydelia.Tests
 				Result(client, "pageload");
 				int mark = client.Trace.Length;
 				Result(client, "HeTongBut_Click", "3");
-				Prompt(client, mark, "已拒绝该合同。");
+				Prompt(client, mark, "\"已拒绝该合同。\"");
 				Assert.True(client.WaitFor("navigate ", 30, mark));
 				Assert.Equal(0L, LocalValue(client, "SELECT M0011 FROM M00 WHERE M0001 = 'C0101' AND M0002 = 1"));
 				// Refused once, the contract cannot be refused again: the client's own rule, no request.
@@ -186,20 +184,14 @@ namespace Sydelia.Tests
 			{
 				string contract = Fill(Draft(client), Contract);
 				SaveContract(client, contract);
-				int mark = client.Trace.Length;
-				client.Call("HeTongBut_Click", "2");
-				Prompt(client, mark, "对方尚未填写完点差，暂不能确认合同。");
-				Assert.True(client.WaitFor("result HeTongBut_Click done", 30, mark));
+				Refused(client, "\"对方尚未填写完点差，暂不能确认合同。\"", "HeTongBut_Click", "2");
 
-				mark = client.Trace.Length;
+				int mark = client.Trace.Length;
 				Result(client, "sell_click");
-				Prompt(client, mark, "合同盖章成功。");
+				Prompt(client, mark, "\"合同盖章成功。\"");
 				contract = Fill(contract, "M0742=1");
-				SetForm(client, "DanJu/source@HeTongManager", Fill(contract, "M0713=Boston"));
-				mark = client.Trace.Length;
-				client.Call("HeTongBut_Click", "2");
-				Prompt(client, mark, "合同尚未保存，请先保存再发送。");
-				Assert.True(client.WaitFor("result HeTongBut_Click done", 30, mark));
+				Set(client, "HeTongManager", "DanJu/source", Fill(contract, "M0713=Boston"));
+				Refused(client, "\"合同尚未保存，请先保存再发送。\"", "HeTongBut_Click", "2");
 				Assert.False(sim.Log.Contains("C0001 33048"));
 				// Nor does it leave the page unsaved unless told to (a Yes/No box: No).
 				mark = client.Trace.Length;
@@ -243,11 +235,11 @@ namespace Sydelia.Tests
 					new string[] { "M08/M0809=1000", "M0809" }, new string[] { "M0709=1000", "M0709" } };
 				for (int i = 0; i < cases.Length; i++)
 				{
-					SetForm(client, "DanJu/source@HeTongManager", Fill(contract, cases[i][0]));
+					Set(client, "HeTongManager", "DanJu/source", Fill(contract, cases[i][0]));
 					int mark = client.Trace.Length;
 					client.Call("HeTongCheck_Click");
 					// More than twice A1411 (3) failed checks: the client warns at each further one.
-					if (i >= 6) Prompt(client, mark, "合同检查未通过的次数过多，请仔细核对合同内容。");
+					if (i >= 6) Prompt(client, mark, "\"合同检查未通过的次数过多，请仔细核对合同内容。\"");
 					Assert.True(client.WaitFor("result HeTongCheck_Click done", 30, mark));
 					Assert.True(Until(() => Windows(client).Contains("\"<r><i><type>error</type><id>" + cases[i][1] + "</id>"), 10), cases[i][0]);
 				}
@@ -265,10 +257,10 @@ namespace Sydelia.Tests
 				Result(client, "refWeb", "YY");
 
 				string form = OpenDocument(client, no, "58");
-				SetForm(client, "source@M58.html", Fill(form, "M5801=SHANGHAI MINGYUAN IMP. & EXP. CO., LTD.", "M5836=√"));
+				Set(client, "M58.html", "source", Fill(form, "M5801=SHANGHAI MINGYUAN IMP. & EXP. CO., LTD.", "M5836=√"));
 				int mark = client.Trace.Length;
 				Click(client, "保  存");
-				Prompt(client, mark, "单据保存成功。");
+				Prompt(client, mark, "\"单据保存成功。\"");
 				// Saved with its ticked risk as the stored form has it ("1"), the score of a silent check and the time.
 				Assert.Contains("<M5836>1</M5836>", Server<string>("SELECT CAST(M0018 AS TEXT) FROM M00 WHERE M0001 = 'C0001' AND M0002 = ?", no));
 				double score = Server<double>("SELECT M0013 FROM M00 WHERE M0001 = 'C0001' AND M0002 = ?", no);
@@ -301,7 +293,7 @@ namespace Sydelia.Tests
 			// Two amendments of business 3's L/C, as the bank gives them (to be accepted or refused: M0014 'A'),
 			// with the bank's seal (C06, with its date).
 			for (int i = 1; i <= 2; i++)
-				Scalar(sim.Sync.Db, "INSERT INTO M00 (M0001, M0002, M0004, M0005, M0008, M0011, M0012, M0013, M0014, M0016, M0017, M0018,"
+				Server("INSERT INTO M00 (M0001, M0002, M0004, M0005, M0008, M0011, M0012, M0013, M0014, M0016, M0017, M0018,"
 					+ " M0021, M0022, M0023) VALUES ('C0001', ?, ?, 32, '2024-03-04 11:00:00', 1, 0, 0, 'A', 0, '2024-03-04 11:00:00', ?, 'Y', 3, ?)",
 					7 + i, "LCA202400" + i, Encoding.UTF8.GetBytes("<ROOT><M00><M3201>LCA202400" + i + "</M3201></M00></ROOT>"),
 					"C06;中国银行上海市分行;2024-03-04");
@@ -312,7 +304,7 @@ namespace Sydelia.Tests
 				AssertSeal(client, "div1");
 				int mark = client.Trace.Length;
 				Click(client, "接  受");
-				Prompt(client, mark, "已接受信用证修改书。");
+				Prompt(client, mark, "\"已接受信用证修改书。\"");
 				Assert.Equal("Y", Server<string>("SELECT M0014 FROM M00 WHERE M0001 = 'C0001' AND M0002 = 8"));
 				Assert.Equal(0L, LocalValue(client, "SELECT M0011 FROM M00 WHERE M0001 = 'C0001' AND M0002 = 8"));
 				Assert.True(Until(() => !Viewable(client, "接  受")), "accept hidden");
@@ -321,20 +313,20 @@ namespace Sydelia.Tests
 				OpenDocument(client, "9", "32");
 				mark = client.Trace.Length;
 				Click(client, "拒  绝");
-				Prompt(client, mark, "已拒绝信用证修改书。");
+				Prompt(client, mark, "\"已拒绝信用证修改书。\"");
 				Assert.Equal("N", Server<string>("SELECT M0014 FROM M00 WHERE M0001 = 'C0001' AND M0002 = 9"));
 				Click(client, "关  闭");
 
 				// An amendment that has been answered cannot be deleted; a second document of a type cannot be added.
 				mark = client.Trace.Length;
 				Result(client, "DelDoc", "8");
-				Prompt(client, mark, "合同和已提交的单据不能删除。");
+				Prompt(client, mark, "\"合同和已提交的单据不能删除。\"");
 				mark = client.Trace.Length;
 				client.Call("NewDoc");
 				Assert.True(client.WaitFor("html-AddDoc.html", 30, mark));
 				Result(client, "OnLoad@html-AddDoc");
 				Result(client, "Ok@html-AddDoc", "32", "M32");
-				Prompt(client, mark, "这笔业务已有这种单据。");
+				Prompt(client, mark, "\"这笔业务已有这种单据。\"");
 				Result(client, "Exit@html-AddDoc");
 				Assert.True(client.WaitFor("result NewDoc done", 30, mark));
 				Assert.Equal(2L, Server<long>("SELECT COUNT(*) FROM M00 WHERE M0001 = 'C0001' AND M0022 = 3 AND M0005 = 32"));
@@ -345,10 +337,7 @@ namespace Sydelia.Tests
 		ClientProcess OpenBusiness(string user, string password, string company, string business, string side, string page)
 		{
 			ClientProcess client = LogIn(user, password);
-			Result(client, "MenuItemSelect", "switch_business");
-			Result(client, "btnIn_Click", company, business, "", side);
-			Assert.True(client.WaitFor("BusinessManagerMenu"));
-			Result(client, "OnLoad@BusinessManagerMenu");
+			OpenBusiness(client, company, business, side);
 			Result(client, "ChangePage@BusinessManagerMenu", page);
 			if (page == "3") Reload(client);
 			else Result(client, "OnLoad@html-DocManager");
@@ -363,7 +352,7 @@ namespace Sydelia.Tests
 			Assert.True(client.WaitFor("html-AddDoc.html", 30, mark));
 			Result(client, "OnLoad@html-AddDoc");
 			Result(client, "Ok@html-AddDoc", type, code);
-			Prompt(client, mark, "单据添加成功。");
+			Prompt(client, mark, "\"单据添加成功。\"");
 			Result(client, "Exit@html-AddDoc");
 			Assert.True(client.WaitFor("result NewDoc done", 30, mark));
 			return Server<long>("SELECT MAX(M0002) FROM M00 WHERE M0001 = 'C0001' AND M0005 = ?", type).ToString();
@@ -384,10 +373,10 @@ namespace Sydelia.Tests
 		// finding of the wrong field first; gives the score saved with it (a silent check's).
 		double SaveAndCheck(ClientProcess client, string no, string page, string xml, string finding)
 		{
-			SetForm(client, "source@" + page, xml);
+			Set(client, page, "source", xml);
 			int mark = client.Trace.Length;
 			Click(client, "保  存");
-			Prompt(client, mark, "单据保存成功。");
+			Prompt(client, mark, "\"单据保存成功。\"");
 			Click(client, "检  查");
 			Assert.True(Until(() => Windows(client).Contains(finding == null ? "\"<r><i><type>pass</type>" : "\"<r><i><type>error</type><id>" + finding + "</id>")), "check of " + page);
 			Click(client, "取消检查");
@@ -422,22 +411,16 @@ namespace Sydelia.Tests
 		// Fills the contract's form and saves it (its number also in the form's field M0701).
 		static void SaveContract(ClientProcess client, string contract)
 		{
-			SetForm(client, "DanJu/source@HeTongManager", contract);
-			SetForm(client, "DanJu/M0701@HeTongManager", Field(contract, "M0701"));
+			Set(client, "HeTongManager", "DanJu/source", contract, "DanJu/M0701", Field(contract, "M0701"));
 			int mark = client.Trace.Length;
 			Result(client, "On_click");
-			Prompt(client, mark, "合同保存成功。");
+			Prompt(client, mark, "\"合同保存成功。\"");
 		}
 
 		// The contract page's form (its XML).
 		static string Form(ClientProcess client)
 		{
 			return Result(client, "GetBytes1@HeTongManager").Substring(2);
-		}
-
-		static void SetForm(ClientProcess client, string element, string value)
-		{
-			Assert.Equal("done", Result(client, "=" + element, value));
 		}
 
 		// Sets fields of a document's XML: "name=value" (a field of M00) or "line/name=value" (of its first line).
@@ -476,52 +459,9 @@ namespace Sydelia.Tests
 			return node == null ? null : node.InnerText;
 		}
 
-		// Waits for the client's prompt (ShowSimMessageForm, its text from X01), checks its text and closes it.
-		static void Prompt(ClientProcess client, int mark, string text)
-		{
-			Assert.True(client.WaitFor("html-SimMessage.html", 30, mark));
-			Result(client, "OnLoad@html-SimMessage");
-			Assert.True(Until(() => Windows(client).Contains("\"" + text + "\""), 10), "prompt " + text);
-			Result(client, "Exit@html-SimMessage");
-		}
-
-		// The X windows of the client, as xwininfo tells of them: those made on its X connection (whose window
-		// ids share the client's part, the bits above the 21 of the id), which shows its own folder in the
-		// address of each page.
-		static string Windows(ClientProcess client)
-		{
-			string tree = X("-root -tree");
-			Match page = Regex.Match(tree, "(0x[0-9a-f]+) \"res://" + Regex.Escape(client.Folder));
-			if (!page.Success) return "";
-			long connection = Convert.ToInt64(page.Groups[1].Value, 16) >> 21;
-			StringBuilder windows = new StringBuilder();
-			foreach (string line in tree.Split('\n'))
-			{
-				Match id = Regex.Match(line, @"^\s*(0x[0-9a-f]+) ");
-				if (id.Success && Convert.ToInt64(id.Groups[1].Value, 16) >> 21 == connection) windows.Append(line).Append('\n');
-			}
-			return windows.ToString();
-		}
-
-		static Match Window(ClientProcess client, string name)
-		{
-			Match window = null;
-			Assert.True(Until(() => (window = Regex.Match(Windows(client), "(0x[0-9a-f]+) \"" + Regex.Escape(name) + "\"")).Success), "window " + name);
-			return window;
-		}
-
 		static bool Viewable(ClientProcess client, string name)
 		{
 			return X("-id " + Window(client, name).Groups[1].Value).Contains("IsViewable");
-		}
-
-		// Clicks a window of the client: a button (WinForms names its X window by its text), or the OK
-		// button of a message box; its window is raised first, over the windows of other programs.
-		static void Click(ClientProcess client, string name)
-		{
-			string id = Window(client, name).Groups[1].Value;
-			string top = Regex.Match(X("-root -tree"), @"\n {5}(0x[0-9a-f]+) [^\n]*\n(?:(?! {5}0x)[^\n]*\n)*?\s*" + id + " ").Groups[1].Value;
-			Process.Start(new ProcessStartInfo("xdotool", "windowraise " + top + " mousemove --window " + id + " 8 8 click 1") { UseShellExecute = false, RedirectStandardError = true }).WaitForExit();
 		}
 
 		// The seal image that the element shows (an AlphaImageLoader filter): a picture drawn in red.
@@ -544,19 +484,5 @@ namespace Sydelia.Tests
 			}
 		}
 
-		// The first value of a query on the client's database.
-		object LocalValue(ClientProcess client, string sql)
-		{
-			using (DbConnection db = Local(client))
-				return Scalar(db, sql);
-		}
-
-		bool Logged(string line) { return Until(() => sim.Log.Contains(line)); }
-
-		// The first value of a query on the server's rows.
-		T Server<T>(string sql, params object[] values)
-		{
-			return (T)Convert.ChangeType(Scalar(sim.Sync.Db, sql, values), typeof(T));
-		}
 	}
 }
