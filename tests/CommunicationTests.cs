@@ -1,6 +1,4 @@
 using System;
-using System.Data.Common;
-using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Linq;
@@ -30,7 +28,7 @@ namespace Sydelia.Tests
 					Assert.Contains("script showChatRoomUI()", client.Trace);
 				}
 				// Each chat session confirms it is in the room with its heartbeat (every 3 s).
-				Assert.True(Until(() => sim.Log.Contains("chat C0101 in the room, 2 in all")));
+				Assert.True(Logged("chat C0101 in the room, 2 in all"));
 				// Both are in the online list, in the order they came.
 				Assert.True(Until(() => Regex.IsMatch(company.Trace, @"script insertChater\('(C0001:上海明远进出口有限公司;C0101:ABC Trading Inc\.|C0101:ABC Trading Inc\.;C0001:上海明远进出口有限公司)','1'\)")));
 
@@ -68,24 +66,23 @@ namespace Sydelia.Tests
 				Assert.True(client.WaitFor("html-main-MessageList.html", 30, mark));
 				Assert.Equal("done", Result(client, "OnLoad"));
 				// 18 unread system messages, 16 a page, newest first.
-				Assert.True(Until(() => X("-root -tree").Contains("系统信息 第1页，共2页")));
+				Assert.True(Showing("系统信息 第1页，共2页"));
 				Assert.Contains("118 期中成绩公布 系统", X("-root -tree"));
 				Assert.Equal("done", Result(client, "PageChange", "2"));
-				Assert.True(Until(() => X("-root -tree").Contains("第2页，共2页")));
+				Assert.True(Showing("第2页，共2页"));
 				Assert.Contains("102 公司注册提醒 系统", X("-root -tree"));
 
 				Assert.Equal("done", Result(client, "MessageTypeChange", "1", "YN"));
-				Assert.True(Until(() => X("-root -tree").Contains("119 实训满意度调查 教师")));
+				Assert.True(Showing("119 实训满意度调查 教师"));
 
 				// Reading it: the server marks it read, the sync of C02 comes later; the client marks its own row.
 				int before = client.Trace.Length;
 				client.Call("ReadMessageInfo", "119");
 				Assert.True(client.WaitFor("html-main-MessageInfo.html", 30, before));
-				Assert.Equal(1L, Convert.ToInt64(Scalar(sim.Sync.Db, "SELECT C0215 FROM C02 WHERE C0201 = 'C0101' AND C0202 = 119")));
-				using (DbConnection db = Local(client))
-					Assert.True(Until(() => Convert.ToInt64(Scalar(db, "SELECT C0215 FROM C02 WHERE C0201 = 'C0101' AND C0202 = 119")) == 1));
+				Assert.Equal(1L, Convert.ToInt64(Server("SELECT C0215 FROM C02 WHERE C0201 = 'C0101' AND C0202 = 119")));
+				Assert.True(Until(() => Convert.ToInt64(LocalValue(client, "SELECT C0215 FROM C02 WHERE C0201 = 'C0101' AND C0202 = 119")) == 1));
 				Assert.Equal("done", Result(client, "OnLoad"));
-				Assert.True(Until(() => X("-root -tree").Contains("实训满意度调查 发信人：教师")));
+				Assert.True(Showing("实训满意度调查 发信人：教师"));
 				Assert.Equal("done", Result(client, "StartSurvey", "7"));
 				Assert.Matches(Regex.Escape(http.BaseUrl) + "ask/Survey.aspx\\?id=[^\\s]+", Opened(client));
 			}
@@ -104,12 +101,12 @@ namespace Sydelia.Tests
 					Assert.StartsWith("pushed to 1", sim.Control("push/36864/Int0=1/String0=我是上海明远进出口有限公司的李明。/String1=请先打开视频。"));
 					Assert.True(Until(() => Shown("声音采集")));
 					Assert.True(Until(() => Shown("请先打开视频。")));
-					Click("打开视频");
+					Click(client, "打开视频");
 					Assert.True(Until(() => Shown("视频组件启动成功！请开始录音。")));
-					Click("开始录音");
+					Click(client, "开始录音");
 					// The question "现在将对您的身份进行验证…": Return answers it with its default button, Yes.
 					Assert.True(Until(() => Regex.Matches(X("-root -tree"), "\"声音采集\"").Count == 2));
-					Answer("声音采集", "Return");
+					AnswerYes(client, "声音采集");
 					Assert.True(Until(() => Shown("正在录音")));
 					Assert.True(Until(() => sim.Media.ContainsKey("C0001-voice.wav"), 60));
 					// 20 seconds of 8 kHz 16-bit sound, and the photos at the start and the end, one above the other.
@@ -125,7 +122,7 @@ namespace Sydelia.Tests
 
 					Assert.StartsWith("pushed to 1", sim.Control("push/36867"));
 					Assert.True(Until(() => Shown("视频组件启动成功！")));
-					Click("拍照");
+					Click(client, "拍照");
 					Assert.True(Until(() => Shown("上传照片成功，请关闭窗口。")));
 					using (Bitmap photo = new Bitmap(new MemoryStream((byte[])sim.Media["C0001-photo.bmp"])))
 					{
@@ -143,7 +140,7 @@ namespace Sydelia.Tests
 		[Fact]
 		public void AnArbitrationRequestIsConfirmedAndASecondOneRefused()
 		{
-			long ledger = Convert.ToInt64(Scalar(sim.Sync.Db, "SELECT COUNT(*) FROM A09 WHERE A0901 = 'C0001'"));
+			long ledger = Convert.ToInt64(Server("SELECT COUNT(*) FROM A09 WHERE A0901 = 'C0001'"));
 			using (ClientProcess client = LogIn("company", "company1"))
 			{
 				int mark = client.Trace.Length;
@@ -154,14 +151,11 @@ namespace Sydelia.Tests
 				Prompt(client, mark, "仲裁请求提交成功！");
 				Assert.True(client.WaitFor("result MenuItemSelect done", 30, mark));
 				// The fee is paid from the company's RMB account, and the tables are synced before the prompt.
-				using (DbConnection db = Local(client))
-				{
-					Assert.Equal(1000000 - 1000.0, Convert.ToDouble(Scalar(db, "SELECT A0804 FROM A08 WHERE A0801 = 'C0001' AND A0803 = 'RMB'")));
-					Assert.Equal("仲裁申请已受理", Scalar(db, "SELECT C0212 FROM C02 WHERE C0201 = 'C0001' AND C0203 = 1 AND C0208 = 2"));
-					Assert.Equal(ledger + 1, Convert.ToInt64(Scalar(db, "SELECT COUNT(*) FROM A09 WHERE A0901 = 'C0001'")));
-				}
+				Assert.Equal(1000000 - 1000.0, Convert.ToDouble(LocalValue(client, "SELECT A0804 FROM A08 WHERE A0801 = 'C0001' AND A0803 = 'RMB'")));
+				Assert.Equal("仲裁申请已受理", LocalValue(client, "SELECT C0212 FROM C02 WHERE C0201 = 'C0001' AND C0203 = 1 AND C0208 = 2"));
+				Assert.Equal(ledger + 1, Convert.ToInt64(LocalValue(client, "SELECT COUNT(*) FROM A09 WHERE A0901 = 'C0001'")));
 				// The other party is told.
-				Assert.Equal(1L, Convert.ToInt64(Scalar(sim.Sync.Db, "SELECT COUNT(*) FROM C02 WHERE C0201 = 'C0101' AND C0212 = '仲裁通知'")));
+				Assert.Equal(1L, Convert.ToInt64(Server("SELECT COUNT(*) FROM C02 WHERE C0201 = 'C0101' AND C0212 = '仲裁通知'")));
 
 				// The server refuses a second request for the same business: its text is shown.
 				mark = client.Trace.Length;
@@ -182,35 +176,31 @@ namespace Sydelia.Tests
 				client.Call("MenuItemSelect", "message");
 				Assert.True(client.WaitFor("html-main-MessageList.html", 30, mark));
 				Assert.Equal("done", Result(client, "OnLoad"));
-				Assert.True(Until(() => X("-root -tree").Contains("系统信息 第1页，共2页")));
+				Assert.True(Showing("系统信息 第1页，共2页"));
 
 				// The other messages (neither system messages nor questionnaires): the unread mail.
 				Assert.Equal("done", Result(client, "MessageTypeChange", "2", "YN"));
-				Assert.True(Until(() => X("-root -tree").Contains("其他信息 第1页，共1页")));
+				Assert.True(Showing("其他信息 第1页，共1页"));
 				Assert.Contains("\"120 报价确认 上海明远进出口有限公司 ", X("-root -tree"));
 				// No system message has been read yet.
 				Assert.Equal("done", Result(client, "MessageTypeChange", "0", "NY"));
-				Assert.True(Until(() => X("-root -tree").Contains("系统信息 第0页，共0页")));
+				Assert.True(Showing("系统信息 第0页，共0页"));
 				Assert.Equal("done", Result(client, "MessageTypeChange", "0", "YN"));
-				Assert.True(Until(() => X("-root -tree").Contains("\"118 期中成绩公布 ")));
+				Assert.True(Showing("\"118 期中成绩公布 "));
 
 				// A message that the server no longer has: its refusal is shown, the message stays unread.
-				Scalar(sim.Sync.Db, "UPDATE C02 SET C0228 = 1 WHERE C0201 = 'C0101' AND C0202 = 117");
-				mark = client.Trace.Length;
-				client.Call("ReadMessageInfo", "117");
-				Prompt(client, mark, "该信息不存在。");
-				Assert.True(client.WaitFor("result ReadMessageInfo done", 30, mark));
-				using (DbConnection db = Local(client))
-					Assert.Equal(0L, Convert.ToInt64(Scalar(db, "SELECT C0215 FROM C02 WHERE C0201 = 'C0101' AND C0202 = 117")));
+				Server("UPDATE C02 SET C0228 = 1 WHERE C0201 = 'C0101' AND C0202 = 117");
+				Refused(client, "该信息不存在。", "ReadMessageInfo", "117");
+				Assert.Equal(0L, Convert.ToInt64(LocalValue(client, "SELECT C0215 FROM C02 WHERE C0201 = 'C0101' AND C0202 = 117")));
 
 				// A message read leaves the list of unread ones, and opens.
 				mark = client.Trace.Length;
 				client.Call("ReadMessageInfo", "118");
 				Assert.True(client.WaitFor("html-main-MessageInfo.html", 30, mark));
-				Assert.True(Until(() => X("-root -tree").Contains("\"117 实训进度通报 ")));
+				Assert.True(Showing("\"117 实训进度通报 "));
 				Assert.DoesNotContain("\"118 期中成绩公布 ", X("-root -tree"));
 				Assert.Equal("done", Result(client, "OnLoad"));
-				Assert.True(Until(() => X("-root -tree").Contains("期中成绩公布：请登录后查看详细说明。")));
+				Assert.True(Showing("期中成绩公布：请登录后查看详细说明。"));
 			}
 		}
 
@@ -223,56 +213,20 @@ namespace Sydelia.Tests
 				sim.Control("push/36864/Int0=1/String0=请朗读。/String1=请先打开视频。");
 				Assert.True(Until(() => Shown("请先打开视频。")));
 				// The record button stays disabled until the camera is open: no question comes.
-				Click("开始录音");
+				Click(client, "开始录音");
 				Thread.Sleep(2000);
 				Assert.Single(Regex.Matches(X("-root -tree"), "\"声音采集\"").Cast<Match>());
-				Click("打开视频");
+				Click(client, "打开视频");
 				Assert.True(Until(() => Shown("视频组件启动成功！请开始录音。")));
-				Click("开始录音");
+				Click(client, "开始录音");
 				Assert.True(Until(() => Regex.Matches(X("-root -tree"), "\"声音采集\"").Count == 2));
-				Answer("声音采集", "Return");
+				AnswerYes(client, "声音采集");
 				Assert.True(Until(() => Shown("正在录音")));
 				// The DirectX stand-in hears silence: the 20 seconds do not run, nothing is sent.
 				Thread.Sleep(4000);
 				Assert.True(Shown("20"));
 				Assert.Empty(sim.Media.Keys.Cast<string>());
 			}
-		}
-
-		/// <summary>Waits for the prompt window (html-SimMessage.html) after the mark to show the text; closes it.</summary>
-		private static void Prompt(ClientProcess client, int mark, string text)
-		{
-			Assert.True(client.WaitFor("html-SimMessage.html", 30, mark));
-			Assert.Equal("done", Result(client, "OnLoad"));
-			Assert.True(Until(() => X("-root -tree").Contains(text)));
-			client.Call("Exit");
-		}
-
-		/// <summary>The X window of the display that has the name (a window, or a control's text), or null.</summary>
-		private static string Window(string name)
-		{
-			Match window = Regex.Match(X("-root -tree"), "(0x[0-9a-f]+) \"" + Regex.Escape(name) + "\"");
-			return window.Success ? window.Groups[1].Value : null;
-		}
-
-		/// <summary>Clicks the control (a button) whose text is given.</summary>
-		private static void Click(string text)
-		{
-			string window = null;
-			Assert.True(Until(() => (window = Window(text)) != null));
-			XDoTool("mousemove --window " + window + " 5 5 click 1");
-		}
-
-		/// <summary>Presses a key in the newest window of that name (a message box).</summary>
-		private static void Answer(string name, string key)
-		{
-			MatchCollection windows = Regex.Matches(X("-root -tree"), "(0x[0-9a-f]+) \"" + Regex.Escape(name) + "\"");
-			XDoTool("key --window " + windows[windows.Count - 1].Groups[1].Value + " " + key);
-		}
-
-		private static void XDoTool(string arguments)
-		{
-			Process.Start(new ProcessStartInfo("xdotool", arguments) { UseShellExecute = false, RedirectStandardError = true }).WaitForExit();
 		}
 	}
 }
