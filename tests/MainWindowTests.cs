@@ -1,11 +1,5 @@
 using System;
-using System.Data.Common;
-using System.Diagnostics;
-using System.IO;
 using System.Text.RegularExpressions;
-using System.Threading;
-using System.Xml;
-using Sydelia.StandInServer;
 using Xunit;
 
 namespace Sydelia.Tests
@@ -34,19 +28,16 @@ namespace Sydelia.Tests
 				}
 				Assert.Contains("script setLeftInfo('", client.Trace);
 				// The main window's keep-alive.
-				Assert.True(SpinWait.SpinUntil(() => sim.Log.Contains("C0001 34448"), 30000));
+				Assert.True(Logged("C0001 34448"));
 
 				Assert.Equal("done", Result(client, "MenuItemSelect", "switch_trade"));
 				Assert.Contains(http.BaseUrl.TrimEnd('/') + "/company/14/index.aspx?databasename=", Opened(client));
 
 				client.Call("MenuItemSelect", "exit");
-				Match box = null;
-				for (int i = 0; i < 100 && (box == null || !box.Success); i++, Thread.Sleep(200))
-					box = Regex.Match(X("-root -tree"), "(0x[0-9a-f]+) \"提示\"");
-				Assert.True(box.Success);
+				Assert.True(Until(() => Windows(client).Contains("\"提示\"")));
 				Assert.False(client.Process.HasExited);
 				// Return answers the question with its default button, Yes.
-				Process.Start(new ProcessStartInfo("xdotool", "key --window " + box.Groups[1].Value + " Return") { UseShellExecute = false, RedirectStandardError = true }).WaitForExit();
+				AnswerYes(client);
 				Assert.True(client.Process.WaitForExit(20000));
 			}
 		}
@@ -64,7 +55,7 @@ namespace Sydelia.Tests
 				Assert.Contains("script ShowToDoList('<span>1.", client.Trace);
 				// The simulated date starts at the login's start time (the server's now) and ticks each second.
 				string date = @"script SetDateTime\('\d" + DateTime.Now.ToString("yyyyMMdd") + @"(\d{6})'\)";
-				Assert.True(SpinWait.SpinUntil(() => Regex.Matches(client.Trace, date).Count >= 3, 10000));
+				Assert.True(Until(() => Regex.Matches(client.Trace, date).Count >= 3, 10));
 				MatchCollection ticks = Regex.Matches(client.Trace, date);
 				Assert.NotEqual(ticks[0].Groups[1].Value, ticks[2].Groups[1].Value);
 			}
@@ -87,9 +78,7 @@ namespace Sydelia.Tests
 				Assert.Contains("/company/08/I08/index.aspx?databasename=", Opened(client));
 
 				// Bank task 0 opens the account dialog (table of notes/jobs.md §2.1); its Exit closes it.
-				int mark = client.Trace.Length;
-				client.Call("CallTask", "08", "1", "0");
-				Assert.True(client.WaitFor("html-bank-openaccount.htm", 30, mark));
+				int mark = Task(client, "08", "0", "html-bank-openaccount.htm");
 				client.Call("Exit");
 				Assert.True(client.WaitFor("result CallTask done", 30, mark));
 				mark = client.Trace.Length;
@@ -106,14 +95,8 @@ namespace Sydelia.Tests
 			using (ClientProcess client = LogIn("company", "company1"))
 			{
 				Result(client, "MenuItemSelect", "switch_citymap");
-				int mark = client.Trace.Length;
-				client.Call("CallTask", "08", "1", "0");
-				Assert.True(client.WaitFor("html-SimMessage.html", 30, mark));
-				Assert.Equal("done", Result(client, "OnLoad"));
 				// The prompt (X01 X1/100) is the page panel's text of the element "content".
-				Assert.True(SpinWait.SpinUntil(() => X("-root -tree").Contains("公司尚未注册"), 10000));
-				client.Call("Exit");
-				Assert.True(client.WaitFor("result CallTask done", 30, mark));
+				Refused(client, "公司尚未注册", "CallTask", "08", "1", "0");
 				Assert.DoesNotContain("html-bank-openaccount.htm", client.Trace);
 			}
 		}
