@@ -1,10 +1,6 @@
 using System;
-using System.Diagnostics;
-using System.IO;
 using System.Runtime.InteropServices;
 using System.Text.RegularExpressions;
-using System.Threading;
-using System.Windows.Forms;
 using Sydelia.StandInServer;
 using Xunit;
 
@@ -16,8 +12,6 @@ namespace Sydelia.Tests
 	public class LoginTests : StandInServers
 	{
 		readonly Proxy proxy = new Proxy(0);
-
-		bool Logged(string line) { return Until(() => sim.Log.Contains(line)); }
 
 		[DllImport("libX11.so.6")] static extern IntPtr XOpenDisplay(IntPtr name);
 		[DllImport("libX11.so.6")] static extern IntPtr XInternAtom(IntPtr display, string name, bool onlyIfExists);
@@ -42,19 +36,12 @@ namespace Sydelia.Tests
 			XCloseDisplay(display);
 		}
 
-		void LogInAsTeacher(ClientProcess client)
-		{
-			client.Call("StartLogin", "teacher", "teacher1", "2", "");
-			Assert.True(client.WaitFor("html-Teacher-dstList.html"));
-			Assert.True(client.WaitFor("/hr/Admin/UserListOfTeacher.aspx?"));
-		}
-
 		[Fact]
 		public void TheTeacherLogsInAndStaysConnected()
 		{
 			using (ClientProcess client = Start())
 			{
-				LogInAsTeacher(client);
+				LogInTeacher(client, "2");
 				Assert.True(Shown("POCIB"));
 				// The keep-alive thread sends at once, then every 30 s.
 				Assert.True(Logged("T0001 34448"));
@@ -94,7 +81,7 @@ namespace Sydelia.Tests
 					Assert.Contains(cases[i, 2], Alert(client, mark));
 				}
 				Assert.True(sim.Log.Contains("C0002 34305"));
-				LogInAsTeacher(client);
+				LogInTeacher(client, "2");
 			}
 		}
 
@@ -105,7 +92,7 @@ namespace Sydelia.Tests
 			try
 			{
 				first.Call("SaveProxySettings", "1", "127.0.0.1", proxy.Port.ToString(), "", "");
-				LogInAsTeacher(first);
+				LogInTeacher(first, "2");
 				int socks = proxy.Tunnels;
 				Assert.True(socks > 0);
 				first.Process.Kill();
@@ -114,9 +101,9 @@ namespace Sydelia.Tests
 				using (ClientProcess again = Start(first))
 				{
 					Assert.Contains("loadProxySettings('1', '127.0.0.1', '" + proxy.Port + "', '', '')", again.Trace);
-					Assert.True(Until(() => X("-root -tree").Contains("\"teacher teacher1 2\"")));
+					Assert.True(Showing("\"teacher teacher1 2\""));
 					again.Call("SaveProxySettings", "2", "127.0.0.1", proxy.Port.ToString(), "", "");
-					LogInAsTeacher(again);
+					LogInTeacher(again, "2");
 					Assert.True(proxy.Tunnels > socks);
 				}
 			}
@@ -131,7 +118,7 @@ namespace Sydelia.Tests
 		{
 			using (ClientProcess client = Start())
 			{
-				LogInAsTeacher(client);
+				LogInTeacher(client, "2");
 				int mark = client.Trace.Length;
 				Assert.Equal("closed 1", sim.Control("drop"));
 				Assert.True(client.WaitFor("html-reconnect.html", 30, mark));
@@ -165,7 +152,7 @@ namespace Sydelia.Tests
 			}
 			using (ClientProcess client = Start())
 			{
-				LogInAsTeacher(client);
+				LogInTeacher(client, "2");
 				Assert.True(Until(() => Shown("POCIB")));
 				CloseWindow("POCIB");
 				Assert.True(client.Process.WaitForExit(20000));
