@@ -1,14 +1,9 @@
 using System;
 using System.Data;
-using System.Data.Common;
-using System.Diagnostics;
 using System.IO;
 using System.Runtime.InteropServices;
 using System.Runtime.Serialization.Formatters.Binary;
-using System.Threading;
-using System.Windows.Forms;
 using Sydelia.March.Message.Binary;
-using Sydelia.StandInServer;
 using Xunit;
 
 namespace Sydelia.Tests
@@ -23,14 +18,7 @@ namespace Sydelia.Tests
 		// How many of the server's rows of the table the sync gives the company C0001 (SyncData.cs).
 		object Synced(string table)
 		{
-			return Scalar(sim.Sync.Db, "SELECT COUNT(*) FROM " + table + " WHERE " + (table == "A04" ? "A0401 = 'C0001' OR A0402 > 2" : table[0] == 'B' ? "1 = 1" : table + "01 = 'C0001'"));
-		}
-
-		ClientProcess LogIn(ClientProcess earlier = null)
-		{
-			ClientProcess client = Start(earlier);
-			client.Call("StartLogin", "company", "company1", "0", "");
-			return client;
+			return Server("SELECT COUNT(*) FROM " + table + " WHERE " + (table == "A04" ? "A0401 = 'C0001' OR A0402 > 2" : table[0] == 'B' ? "1 = 1" : table + "01 = 'C0001'"));
 		}
 
 		[DllImport("libz.so.1")]
@@ -58,7 +46,7 @@ namespace Sydelia.Tests
 		public void TheServerGivesNewerRowsInTheClientsTypesPagesM00AndReplacesWhatDiffers()
 		{
 			// The documents of syncdata.sql only (the areas' files add later ones).
-			Scalar(sim.Sync.Db, "DELETE FROM M00 WHERE M0017 > ?", "2024-03-04");
+			Server("DELETE FROM M00 WHERE M0017 > ?", "2024-03-04");
 			CommonMessage page = Ask("M00", "", 0);
 			Assert.Equal(0, page.Int0);
 			Assert.Equal(0, page.Int3);
@@ -84,35 +72,27 @@ namespace Sydelia.Tests
 		[Fact]
 		public void ACompanyLoginSyncsTheTablesThenOpensTheMainWindowAndTheNextLoginTakesOnlyNewerRows()
 		{
-			using (ClientProcess first = LogIn())
+			using (ClientProcess first = LogIn("company", "company1"))
 			{
-				Assert.True(first.WaitFor("html-toptoolbar.html", 90));
-				using (DbConnection local = Local(first))
-				{
-					foreach (string table in Tables)
-						Assert.Equal(Synced(table), Scalar(local, "SELECT COUNT(*) FROM " + table));
-					Assert.Equal("上海明远进出口有限公司", Scalar(local, "SELECT A0438 FROM A04 WHERE A0401 = ?", "C0001"));
-				}
+				foreach (string table in Tables)
+					Assert.Equal(Synced(table), LocalValue(first, "SELECT COUNT(*) FROM " + table));
+				Assert.Equal("上海明远进出口有限公司", LocalValue(first, "SELECT A0438 FROM A04 WHERE A0401 = ?", "C0001"));
 				first.Process.Kill();
 				first.Process.WaitForExit();
 
 				// A new mail, and a change to the company that keeps its sync time: only the mail is newer.
 				// A deleted document: the client's documents are replaced.
-				Scalar(sim.Sync.Db, "INSERT INTO C02 (C0201, C0202, C0203, C0212, C0215, C0220, C0228) VALUES (?, ?, ?, ?, ?, ?, ?)",
+				Server("INSERT INTO C02 (C0201, C0202, C0203, C0212, C0215, C0220, C0228) VALUES (?, ?, ?, ?, ?, ?, ?)",
 					"C0001", 4, 1, "付款通知", 0, "2024-03-04 08:00:00", 0);
-				Scalar(sim.Sync.Db, "UPDATE A04 SET A0438 = ? WHERE A0401 = ?", "改名公司", "C0001");
-				Scalar(sim.Sync.Db, "DELETE FROM M00 WHERE M0001 = ? AND M0002 = ?", "C0001", 5);
-				using (ClientProcess second = LogIn(first))
+				Server("UPDATE A04 SET A0438 = ? WHERE A0401 = ?", "改名公司", "C0001");
+				Server("DELETE FROM M00 WHERE M0001 = ? AND M0002 = ?", "C0001", 5);
+				using (ClientProcess second = LogIn("company", "company1", first))
 				{
-					Assert.True(second.WaitFor("html-toptoolbar.html", 90));
-					using (DbConnection local = Local(second))
-					{
-						Assert.Equal("付款通知", Scalar(local, "SELECT C0212 FROM C02 WHERE C0201 = ? AND C0202 = ?", "C0001", 4));
-						Assert.Equal(Synced("C02"), Scalar(local, "SELECT COUNT(*) FROM C02"));
-						Assert.Equal("上海明远进出口有限公司", Scalar(local, "SELECT A0438 FROM A04 WHERE A0401 = ?", "C0001"));
-						Assert.Equal(0L, Scalar(local, "SELECT COUNT(*) FROM M00 WHERE M0002 = 5"));
-						Assert.Equal(Synced("M00"), Scalar(local, "SELECT COUNT(*) FROM M00"));
-					}
+					Assert.Equal("付款通知", LocalValue(second, "SELECT C0212 FROM C02 WHERE C0201 = ? AND C0202 = ?", "C0001", 4));
+					Assert.Equal(Synced("C02"), LocalValue(second, "SELECT COUNT(*) FROM C02"));
+					Assert.Equal("上海明远进出口有限公司", LocalValue(second, "SELECT A0438 FROM A04 WHERE A0401 = ?", "C0001"));
+					Assert.Equal(0L, LocalValue(second, "SELECT COUNT(*) FROM M00 WHERE M0002 = 5"));
+					Assert.Equal(Synced("M00"), LocalValue(second, "SELECT COUNT(*) FROM M00"));
 				}
 			}
 		}
@@ -126,20 +106,18 @@ namespace Sydelia.Tests
 				sim.Sync.MuteTable = table;
 			else
 				sim.Sync.FailTable = table;
-			using (ClientProcess client = LogIn())
+			using (ClientProcess client = Start())
 			{
+				client.Call("StartLogin", "company", "company1", "0", "");
 				// The sync window waits for the table's answer (60 s at most), then gives up.
 				if (mute)
-					Assert.True(SpinWait.SpinUntil(() => Shown("数据同步"), 30000));
+					Assert.True(Until(() => Shown("数据同步")));
 				Assert.Contains("由于网络原因您的操作没有成功，请检查您的网络环境后登录系统重新操作!", Alert(client, 0, 90));
 				// Closing the message window ends the client.
 				Assert.True(client.Process.WaitForExit(20000));
 				Assert.DoesNotContain("html-toptoolbar.html", client.Trace);
-				using (DbConnection local = Local(client))
-				{
-					Assert.Equal(Synced("A04"), Scalar(local, "SELECT COUNT(*) FROM A04"));
-					Assert.Equal(0L, Scalar(local, "SELECT COUNT(*) FROM " + table));
-				}
+				Assert.Equal(Synced("A04"), LocalValue(client, "SELECT COUNT(*) FROM A04"));
+				Assert.Equal(0L, LocalValue(client, "SELECT COUNT(*) FROM " + table));
 			}
 		}
 	}
