@@ -80,12 +80,9 @@ namespace Sydelia.Tests
 				client.Call("StartLogin", "company", "company1", "0", "");
 				Assert.Contains("由于网络原因", Alert(client, mark, 90));
 				Assert.True(client.Process.WaitForExit(20000));
-				using (System.Data.Common.DbConnection local = Local(client))
-				{
-					Assert.Equal(0L, Scalar(local, "SELECT COUNT(*) FROM X02 WHERE X0206 LIKE '%0x00000003%'"));
-					Assert.Equal(1L, Scalar(local, "SELECT COUNT(*) FROM X02 WHERE X0205 = 2 AND X0206 LIKE '%更新数据失败%'"));
-					Assert.Equal(0L, Scalar(local, "SELECT COUNT(*) FROM X02 WHERE X0205 > 4 OR X0205 < 1"));
-				}
+				Assert.Equal(0L, LocalValue(client, "SELECT COUNT(*) FROM X02 WHERE X0206 LIKE '%0x00000003%'"));
+				Assert.Equal(1L, LocalValue(client, "SELECT COUNT(*) FROM X02 WHERE X0205 = 2 AND X0206 LIKE '%更新数据失败%'"));
+				Assert.Equal(0L, LocalValue(client, "SELECT COUNT(*) FROM X02 WHERE X0205 > 4 OR X0205 < 1"));
 			}
 		}
 	}
