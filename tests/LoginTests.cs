@@ -56,7 +56,7 @@ namespace Sydelia.Tests
 			{
 				// The page panel's address label is a window of the login window: shown while that is.
 				string login = Regex.Match(client.Trace, @"navigate (\S*html-login\.html)").Groups[1].Value;
-				Assert.True(Shown(login));
+				Assert.True(Until(() => Shown(login)));
 				client.Call("StartLogin", "company", "company1", "0", "");
 				Assert.True(Until(() => Shown("数据同步")));
 				Assert.True(Until(() => !Shown(login)));
