@@ -26,8 +26,10 @@ namespace Sydelia.Tests
 					Assert.True(client.WaitFor("html-chatroom-index.html"));
 					Assert.Equal("done", Result(client, "OnLoad"));
 					Assert.Contains("script showChatRoomUI()", client.Trace);
+					// Each chat session confirms it is in the room with its heartbeat (every 3 s): the company's
+					// first, then the partner comes.
+					if (client == company) Assert.True(Logged("chat C0001 in the room, 1 in all"));
 				}
-				// Each chat session confirms it is in the room with its heartbeat (every 3 s).
 				Assert.True(Logged("chat C0101 in the room, 2 in all"));
 				// Both are in the online list, in the order they came.
 				Assert.True(Until(() => Regex.IsMatch(company.Trace, @"script insertChater\('(C0001:上海明远进出口有限公司;C0101:ABC Trading Inc\.|C0101:ABC Trading Inc\.;C0001:上海明远进出口有限公司)','1'\)")));
