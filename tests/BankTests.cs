@@ -2,7 +2,7 @@ using Xunit;
 
 namespace Sydelia.Tests
 {
-	// The bank's jobs (notes/jobs.md J21-J24): an account opened, a loan taken and repaid through the city map's
+	// The bank's jobs (../shared/notes/jobs.md J21-J24): an account opened, a loan taken and repaid through the city map's
 	// bank (BankOperationForm), and the finance view (BankFinance), reached as a user does: the client started
 	// as the launcher starts it, the company logged in, the stand-in simulation server (stubs/Server/SimBank.cs)
 	// answering from its rows and changing them. What a page shows is read off the page panel's labels (the

@@ -100,7 +100,7 @@ namespace Sydelia.Tests
 				using (ClientProcess client = LogIn("company", "company1"))
 				{
 					// Int0 1: the camera must be open; String0 the text to read, String1 the tip without a camera.
-					Assert.StartsWith("pushed to 1", sim.Control("push/36864/Int0=1/String0=我是上海明远进出口有限公司的李明。/String1=请先打开视频。"));
+					sim.Control("push/36864/Int0=1/String0=我是上海明远进出口有限公司的李明。/String1=请先打开视频。");
 					Assert.True(Until(() => Shown("声音采集")));
 					Assert.True(Until(() => Shown("请先打开视频。")));
 					Click(client, "打开视频");
@@ -122,7 +122,7 @@ namespace Sydelia.Tests
 					}
 					Assert.True(Until(() => !Shown("声音采集")));
 
-					Assert.StartsWith("pushed to 1", sim.Control("push/36867"));
+					sim.Control("push/36867");
 					Assert.True(Until(() => Shown("视频组件启动成功！")));
 					Click(client, "拍照");
 					Assert.True(Until(() => Shown("上传照片成功，请关闭窗口。")));

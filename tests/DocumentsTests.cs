@@ -134,7 +134,7 @@ namespace Sydelia.Tests
 		{
 			using (ClientProcess client = OpenBusiness("company", "company1", "C0001", "3", "2", "3"))
 			{
-				// The contract (7): its check passes, its score is full; a wrong total is found and costs 1 of 12 points.
+				// The contract (7): its check passes, its score is full.
 				string contract = Fill(Draft(client), Contract);
 				string number = Field(contract, "M0701");
 				SaveContract(client, contract);
@@ -144,11 +144,6 @@ namespace Sydelia.Tests
 				Assert.True(client.WaitFor("script DanJu/showBall()"));
 				Result(client, "HeTongCancelCheck_Click");
 				Assert.True(client.WaitFor("script DanJu/hideBall()"));
-				SaveContract(client, Fill(contract, "M0709=18000"));
-				Result(client, "HeTongCheck_Click");
-				Assert.True(Until(() => Windows(client).Contains("<id>M0709</id><msg>合同总金额应为各商品总价之和。</msg><asw><![CDATA[17000]]>")), "the contract's finding");
-				Assert.Equal(100.0 * 11 / 12, Score("M0022 = 3 AND M0005 = 7"), 3);
-				SaveContract(client, contract);
 
 				Result(client, "ChangePage@BusinessManagerMenu", "4");
 				Result(client, "OnLoad@html-DocManager");

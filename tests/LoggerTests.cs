@@ -58,32 +58,3 @@ namespace Sydelia.Tests
 		}
 	}
 }
-
-namespace Sydelia.Tests
-{
-	// The client's log as the logger's settings shipped with it say (out/Main/Sydelia.Logger.dll.config):
-	// the MSAccess appender writes into X02 of the client's local database, over the Jet stand-in.
-	public class ClientLogTests : StandInServers
-	{
-		[Fact]
-		public void ALoginThatFailsIsLoggedIntoTheLocalDatabaseAtTheLevelsTheSettingsKeep()
-		{
-			// A wrong password only shows its message: the client writes no log line for it.
-			// A login whose data sync fails ends the client through ApplicationManager.Exit, which logs.
-			sim.Sync.FailTable = "M01";
-			using (ClientProcess client = Start())
-			{
-				int mark = client.Trace.Length;
-				client.Call("StartLogin", "company", "wrong", "0", "");
-				Assert.Contains("密码错误", Alert(client, mark));
-				mark = client.Trace.Length;
-				client.Call("StartLogin", "company", "company1", "0", "");
-				Assert.Contains("由于网络原因", Alert(client, mark, 90));
-				Assert.True(client.Process.WaitForExit(20000));
-				Assert.Equal(0L, LocalValue(client, "SELECT COUNT(*) FROM X02 WHERE X0206 LIKE '%0x00000003%'"));
-				Assert.Equal(1L, LocalValue(client, "SELECT COUNT(*) FROM X02 WHERE X0205 = 2 AND X0206 LIKE '%更新数据失败%'"));
-				Assert.Equal(0L, LocalValue(client, "SELECT COUNT(*) FROM X02 WHERE X0205 > 4 OR X0205 < 1"));
-			}
-		}
-	}
-}

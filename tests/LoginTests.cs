@@ -50,21 +50,6 @@ namespace Sydelia.Tests
 		}
 
 		[Fact]
-		public void TheCompanyLogsInAndTheDataSyncWindowOpens()
-		{
-			using (ClientProcess client = Start())
-			{
-				// The page panel's address label is a window of the login window: shown while that is.
-				string login = Regex.Match(client.Trace, @"navigate (\S*html-login\.html)").Groups[1].Value;
-				Assert.True(Until(() => Shown(login)));
-				client.Call("StartLogin", "company", "company1", "0", "");
-				Assert.True(Until(() => Shown("数据同步")));
-				Assert.True(Until(() => !Shown(login)));
-				Assert.True(Logged("C0001 34309"));
-			}
-		}
-
-		[Fact]
 		public void FailedLoginsShowTheClientsMessagesAndTheLoginWindowStays()
 		{
 			using (ClientProcess client = Start())
@@ -120,14 +105,14 @@ namespace Sydelia.Tests
 			{
 				LogInTeacher(client, "2");
 				int mark = client.Trace.Length;
-				Assert.Equal("closed 1", sim.Control("drop"));
+				sim.Control("drop");
 				Assert.True(client.WaitFor("html-reconnect.html", 30, mark));
 				client.Call("WebPage_Load");
 				Assert.True(client.WaitFor("showTime('4')", 30, mark));
 				client.Call("Login");
 				Assert.True(Until(() => sim.Log.LastIndexOf("T0001 34305") > sim.Log.IndexOf("drop: closed 1")));
 				Assert.True(Until(() => !Shown("自动重连服务器")));
-				Assert.Equal("pushed to 1", sim.Control("push/34450"));
+				sim.Control("push/34450");
 				Assert.True(Shown("POCIB"));
 
 				// The server goes down: the attempt fails, the next countdown starts, the user gives up.

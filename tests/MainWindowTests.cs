@@ -77,7 +77,7 @@ namespace Sydelia.Tests
 				Assert.Equal("done", Result(client, "CallWebsite", "08", "1"));
 				Assert.Contains("/company/08/I08/index.aspx?databasename=", Opened(client));
 
-				// Bank task 0 opens the account dialog (table of notes/jobs.md §2.1); its Exit closes it.
+				// Bank task 0 opens the account dialog (table of ../shared/notes/jobs.md §2.1); its Exit closes it.
 				int mark = Task(client, "08", "0", "html-bank-openaccount.htm");
 				client.Call("Exit");
 				Assert.True(client.WaitFor("result CallTask done", 30, mark));

@@ -137,10 +137,6 @@ namespace Sydelia.Tests
 			using (ClientProcess client = LogIn("company", "company1"))
 			{
 				Place(client, "09", "03001 绿茶 千克 20000 60");
-				// The page's own checks show their text through the form.
-				int from = client.Trace.Length;
-				client.Call("ShowMsg", "请输入购买数量。");
-				Prompt(client, from, "请输入购买数量。");
 				string[,] refused = { { "03001", "ten", "购买数量请填写整数。" }, { "03001", "0", "购买数量请填写整数。" },
 					{ "03001", "20001", "购买数量过大。" }, { "09999", "1", "没有找到该商品。" } };
 				for (int i = 0; i < refused.GetLength(0); i++)

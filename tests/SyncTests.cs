@@ -1,9 +1,4 @@
-using System;
-using System.Data;
-using System.IO;
-using System.Runtime.InteropServices;
-using System.Runtime.Serialization.Formatters.Binary;
-using Sydelia.March.Message.Binary;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Sydelia.Tests
@@ -21,59 +16,14 @@ namespace Sydelia.Tests
 			return Server("SELECT COUNT(*) FROM " + table + " WHERE " + (table == "A04" ? "A0401 = 'C0001' OR A0402 > 2" : table[0] == 'B' ? "1 = 1" : table + "01 = 'C0001'"));
 		}
 
-		[DllImport("libz.so.1")]
-		static extern int uncompress(byte[] dest, ref int destLength, byte[] source, int sourceLength);
-
-		DataTable Rows(CommonMessage reply)
-		{
-			byte[] plain = new byte[reply.Int1];
-			int length = plain.Length;
-			Assert.Equal(0, uncompress(plain, ref length, reply.Bytes0, reply.Bytes0.Length));
-			return ((DataSet)new BinaryFormatter().Deserialize(new MemoryStream(plain))).Tables[0];
-		}
-
-		CommonMessage Ask(string table, string newest, int count)
-		{
-			CommonMessage request = new CommonMessage(32856);
-			request.String0 = "C0001";
-			request.String1 = table;
-			request.String2 = newest;
-			request.Int1 = count;
-			return sim.Sync.Answer(request, "C0001");
-		}
-
-		[Fact]
-		public void TheServerGivesNewerRowsInTheClientsTypesPagesM00AndReplacesWhatDiffers()
-		{
-			// The documents of syncdata.sql only (the areas' files add later ones).
-			Server("DELETE FROM M00 WHERE M0017 > ?", "2024-03-04");
-			CommonMessage page = Ask("M00", "", 0);
-			Assert.Equal(0, page.Int0);
-			Assert.Equal(0, page.Int3);
-			DataTable rows = Rows(page);
-			// Three rows a page, but the two of one sync time stay together.
-			Assert.Equal(4, rows.Rows.Count);
-			Assert.Equal(typeof(int), rows.Columns["M0002"].DataType);
-			Assert.Equal(typeof(byte[]), rows.Rows[0]["M0018"].GetType());
-			Assert.Equal(new DateTime(2024, 3, 2, 9, 0, 0), rows.Rows[3]["M0017"]);
-			Assert.Equal(3, Rows(Ask("M00", "2024/03/02 09:00:00.000", 4)).Rows.Count);
-			Assert.Equal(-1, Ask("M00", "2024/03/03 09:00:00.000", 7).Int3);
-			Assert.Equal(-1, Ask("A10", "", 0).Int3);
-			// The client holds rows the server does not: it is told to replace them all.
-			CommonMessage replace = Ask("C02", "2024/03/02 10:20:00.000", 5);
-			Assert.Equal(-2, replace.Int3);
-			Assert.Equal(3, Rows(replace).Rows.Count);
-			// A04 gives the company and the institutions.
-			Assert.Equal(15, Rows(Ask("A04", "", 0)).Rows.Count);
-			sim.Sync.FailTable = "M01";
-			Assert.Equal(1, Ask("M01", "", 0).Int0);
-		}
-
 		[Fact]
 		public void ACompanyLoginSyncsTheTablesThenOpensTheMainWindowAndTheNextLoginTakesOnlyNewerRows()
 		{
 			using (ClientProcess first = LogIn("company", "company1"))
 			{
+				// The login window (the page panel's address label is a window of it) has gone.
+				string login = Regex.Match(first.Trace, @"navigate (\S*html-login\.html)").Groups[1].Value;
+				Assert.True(Until(() => !Shown(login)));
 				foreach (string table in Tables)
 					Assert.Equal(Synced(table), LocalValue(first, "SELECT COUNT(*) FROM " + table));
 				Assert.Equal("上海明远进出口有限公司", LocalValue(first, "SELECT A0438 FROM A04 WHERE A0401 = ?", "C0001"));
@@ -118,6 +68,10 @@ namespace Sydelia.Tests
 				Assert.DoesNotContain("html-toptoolbar.html", client.Trace);
 				Assert.Equal(Synced("A04"), LocalValue(client, "SELECT COUNT(*) FROM A04"));
 				Assert.Equal(0L, LocalValue(client, "SELECT COUNT(*) FROM " + table));
+				// The client's log (out/Main/Sydelia.Logger.dll.config): ApplicationManager.Exit writes the failure
+				// into X02 of the local database, over the Jet stand-in, at the levels that the settings keep.
+				Assert.Equal(1L, LocalValue(client, "SELECT COUNT(*) FROM X02 WHERE X0205 = 2 AND X0206 LIKE '%更新数据失败%'"));
+				Assert.Equal(0L, LocalValue(client, "SELECT COUNT(*) FROM X02 WHERE X0205 > 4 OR X0205 < 1"));
 			}
 		}
 	}

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Sydelia.Tests
 {
-	// The teacher's window (notes/jobs.md J34): the students' list, a student's documents and scores,
+	// The teacher's window (../shared/notes/jobs.md J34): the students' list, a student's documents and scores,
 	// the questionnaire and acting as a student, reached as a teacher does: the client started as the
 	// launcher starts it, the teacher logged in through the login page, the class's database (the 32819
 	// connection string) and the HR site's pages from the stand-in servers (stubs/Server/SimTeacher.cs).

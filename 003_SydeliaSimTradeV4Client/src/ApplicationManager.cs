@@ -18,7 +18,7 @@ namespace Sydelia.SimTradeV4.Client
 
 		private object sessionLock = new object();
 		/// <summary>
-		/// 主会话。Null before login and while the connection is lost.
+		/// 主会话。登录之前以及连接断开期间为 null。
 		/// </summary>
 		private ISession session;
 
@@ -28,20 +28,19 @@ namespace Sydelia.SimTradeV4.Client
 		private Form mainForm;
 
 		/// <summary>
-		/// Raised on the session's thread once a session has become the main session.
+		/// 会话成为主会话后，在该会话的线程上引发。
 		/// </summary>
 		public event EventHandler Started;
 		/// <summary>
-		/// Raised on the session's thread when the main session is lost (closed, or an exception
-		/// after which it is no longer started).
+		/// 主会话丢失（已关闭，或发生异常后不再运行）时，在该会话的线程上引发。
 		/// </summary>
 		public event EventHandler Stopped;
 		/// <summary>
-		/// Fatal errors handed to Exit; MainApplicationContext shows them and ends the program.
+		/// 交给 Exit 的致命错误；MainApplicationContext 显示它们并结束程序。
 		/// </summary>
 		public event ExceptionEventHandler ExceptionCaught;
 		/// <summary>
-		/// Every message the main session receives, with the session as sender.
+		/// 主会话收到的每条消息，sender 为该会话。
 		/// </summary>
 		public event SessionEventHandler MessageReceived;
 
@@ -96,8 +95,7 @@ namespace Sydelia.SimTradeV4.Client
 		{
 			lock (this.sessionLock)
 			{
-				// Setting the same session again must not subscribe twice, so the handlers are
-				// always removed from the current one first.
+				// 再次设置同一个会话时不能重复订阅，所以总是先从当前会话上移除事件处理程序。
 				this.Detach(this.session);
 				this.session = session;
 				this.Attach(session);
@@ -253,8 +251,7 @@ namespace Sydelia.SimTradeV4.Client
 		{
 			LogManager.Instance.Write(LogLevel.ERROR, e.Cause);
 
-			// A handler's exception also arrives here while the session goes on; only a session
-			// that has stopped is lost.
+			// 会话继续运行时，事件处理程序的异常也会到达这里；只有已停止的会话才算丢失。
 			ISession lost = sender as ISession;
 			if (lost != null && !lost.IsStarted)
 			{
@@ -263,8 +260,8 @@ namespace Sydelia.SimTradeV4.Client
 		}
 
 		/// <summary>
-		/// Drops the lost session and raises Stopped once for it. Stopped is raised outside the lock:
-		/// its handler waits for the reconnect dialog, which calls Start from another thread.
+		/// 丢弃丢失的会话，并为它引发一次 Stopped。Stopped 在锁外引发：其处理程序等待重连对话框，
+		/// 而该对话框会从另一个线程调用 Start。
 		/// </summary>
 		private void SessionLost(ISession lost)
 		{

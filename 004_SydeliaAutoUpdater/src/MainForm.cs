@@ -59,7 +59,7 @@ namespace Sydelia.AutoUpdater
             this.InvalidateProgress();
         }
 
-        // The updater reports from its own thread; the progress is redrawn on the form's thread.
+        // 更新程序在它自己的线程上报告进度；进度条在窗体的线程上重绘。
         private void InvalidateProgress()
         {
             if (this.InvokeRequired)
@@ -136,7 +136,7 @@ namespace Sydelia.AutoUpdater
 
         private void Updater_UpdateError(object sender, UpdateErrorEventArgs e)
         {
-            // The updater reports from its own thread; the error window opens on the form's thread.
+            // 更新程序在它自己的线程上报告错误；错误窗口在窗体的线程上打开。
             if (this.InvokeRequired)
             {
                 this.Invoke(new Updater.UpdateErrorEventHandler(Updater_UpdateError), new object[] { sender, e });
@@ -210,7 +210,7 @@ namespace Sydelia.AutoUpdater
         private delegate void ExitEventHandler(int exitCode);
         private void Exit(int exitCode)
         {
-            // Restart and RunApplication come from the updater's thread; the forms close on their own thread.
+            // Restart 和 RunApplication 来自更新程序的线程；窗体在它们自己的线程上关闭。
             if (this.InvokeRequired)
             {
                 this.Invoke(new ExitEventHandler(Exit), new object[] { exitCode });
@@ -425,8 +425,8 @@ namespace Sydelia.AutoUpdater
             }
             else
             {
-                // Posted, so the update check starts once Load is over and the form's thread is known
-                // to Invoke (on Mono, Invoke from the updater's thread would otherwise run in place).
+                // 投递执行：Load 结束、窗体线程已为 Invoke 所知之后才开始检查更新
+                // （否则在 Mono 上，从更新程序的线程调用 Invoke 会就地执行）。
                 this.BeginInvoke(new MethodInvoker(this.ShowMainForm));
             }
         }

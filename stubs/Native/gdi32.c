@@ -1,5 +1,5 @@
 /*
- * Stands in for gdi32.dll: the two calls of the client (003) listed in notes/gaps.md §6.
+ * Stands in for gdi32.dll: the two calls of the client (003) listed in ../shared/notes/gaps.md §6.
  * Mapped by <dllmap dll="i:gdi32.dll" target="libgdi32.so" /> (Mono's own config maps gdi32.dll
  * to libgdiplus, which has neither call).
  */

@@ -1,5 +1,5 @@
 /*
- * Stands in for user32.dll: the calls of the client (003) listed in notes/gaps.md §6 and the
+ * Stands in for user32.dll: the calls of the client (003) listed in ../shared/notes/gaps.md §6 and the
  * launcher's (004) SendMessage. Windows Forms under Mono has no Win32 windows to act on, so each
  * call does nothing and answers as Windows does when nothing happens; but the windows of the other
  * stand-ins (the capture windows of avicap32.c, recoreder/VideoCapturer.cs) get their messages. Mapped

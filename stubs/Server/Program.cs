@@ -35,6 +35,7 @@ namespace Sydelia.StandInServer
 			http.Sim = new SimServer(int.Parse((string)options["--sim"]), new Accounts(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "accounts.xml")));
 			http.Sim.SiteUrl = http.BaseUrl;
 			http.Sim.AudioPort = int.Parse((string)options["--audio"]);
+			http.Sim.Match = (string)options["--match"] == "1" ? 1 : 0;
 			http.Start();
 			Proxy proxy = new Proxy(int.Parse((string)options["--proxy"]));
 			Console.WriteLine("http://127.0.0.1:{0}/ serves {1}", http.Port, options["--data"]);

@@ -10,7 +10,6 @@
 //                   account in its currency (A0425), a cash-flow row (A09); 1 when it has no such account
 //   32817 -> 32818  the open loan Int0 repaid from that account (closed: A1011 'H'), a cash-flow row;
 //                   1 when it is not open or the balance is short
-// Each change also leaves a record (R01).
 using System;
 using System.Data;
 using System.Globalization;
@@ -53,7 +52,6 @@ namespace Sydelia.StandInServer
 						string number = highest is string ? (string)highest : user + "0000";
 						number = number.Substring(0, number.Length - 4) + (int.Parse(number.Substring(number.Length - 4)) + 1).ToString("0000");
 						Execute("INSERT INTO A08 (A0801, A0802, A0803, A0804, A0806R) VALUES (@0, @1, @2, 0, @3)", user, number, message.String1, Now);
-						Record(user);
 					}
 					return reply;
 
@@ -93,8 +91,7 @@ namespace Sydelia.StandInServer
 					Execute("INSERT INTO A10 (A1001, A1002, A1003, A1004, A1006, A1007, A1011, A1016, A1017) VALUES (@0, @1, @2, @3, @4, @5, 'B', @6, @1)",
 						user, serial, loan.SelectSingleNode("/A10/A1003").InnerText, loan.SelectSingleNode("/A10/A1004").InnerText, money,
 						loan.SelectSingleNode("/A10/A1007").InnerText, Now);
-					Pay(user, into["A0802"], money, (string)into["A0803"], "贷款 " + serial);
-					Record(user);
+					Pay(user, into["A0802"], money, "贷款 " + serial);
 					return reply;
 
 				case 32817:	// RequestHuanDai: Int0 the loan (A1017), String0 its A1001
@@ -107,8 +104,7 @@ namespace Sydelia.StandInServer
 					else
 					{
 						Execute("UPDATE A10 SET A1011 = 'H', A1016 = @2 WHERE A1001 = @0 AND A1017 = @1", user, message.Int0, Now);
-						Pay(user, from["A0802"], -Convert.ToDouble(open.Rows[0][0]), (string)from["A0803"], "还贷 " + message.Int0);
-						Record(user);
+						Pay(user, from["A0802"], -Convert.ToDouble(open.Rows[0][0]), "还贷 " + message.Int0);
 					}
 					return reply;
 			}

@@ -1,8 +1,8 @@
 // Stand-in for the simulation server's answers to the business centre (BusinessCenterWebCtrl,
 // AddBusinessWeb), the businesses' mail (MailClientUI, MailManager) and budgets (YuSuanWebCrtl); the L/C
 // query page ChaXun/ChaXun.aspx. A part of SimServer (SimServer.cs), which hands it each message of a
-// logged-in session. A business has the same number (M0102) on both sides: the company's M01 row and
-// its partner's (M0101 the partner, M0103 the company); a mail is a C02 row of the sender (C0215 3 sent,
+// logged-in session. A business stands on both sides with the same start time (M0111): the company's M01
+// row and its partner's (M0101 the partner, M0103 the company); a mail is a C02 row of the sender (C0215 3 sent,
 // 2 a draft) and, once sent, one of the partner (C0215 0 unread), each numbered (C0202) in its owner's
 // rows. Each changed row gets SimServer.Now in its sync column, so that the client's sync brings it.
 // A mail read (ReadMessage 34583) is answered with the message centre's (SimCommunication.cs).
@@ -164,10 +164,12 @@ namespace Sydelia.StandInServer
 				+ "C0217, C0220, C0222, C0228) VALUES (@0, @1, @2, @3, @4, @5, 1, @6, @7, @7, @8, @9, @10, @11, @12, @7, @13, 0)";
 			Execute(insert, values);
 			int mail = (int)values[1];
-			if (send && Rows("SELECT M0102 FROM M01 WHERE M0101 = @0 AND M0102 = @1 AND M0103 = @2", partner, number, user).Rows.Count > 0)
+			DataRow copy = DocPartnerBusiness(business);
+			if (send && copy != null)
 			{
 				values[0] = partner;
 				values[1] = NextMail(partner);
+				values[2] = copy["M0102"];
 				values[10] = 0;
 				Execute(insert, values);
 			}

@@ -287,8 +287,8 @@ namespace Sydelia.StandInServer
 				return reply;
 			}
 
-			Pay(id, account["A0802"], -ArbitrationFee);
-			Record(id);
+			Pay(id, account["A0802"], -ArbitrationFee, "仲裁费 " + business["M0102"]);
+			Record(id, business["M0102"]);
 			string companyName = company != null ? Convert.ToString(company["A0438"]) : id;
 			Notify(id, business["M0102"], companyName, "", 2, "仲裁委员会", 0, "仲裁申请已受理", string.Format(
 				"您对业务 {0}（{1}）的仲裁申请已受理，已从账户 {2} 收取仲裁费 {3} {4}。", business["M0102"], business["M0104"], account["A0802"], ArbitrationFee, currency));

@@ -4,7 +4,7 @@
 // session. Its rows (syncdata-market.sql): B07 the goods, stock and prices of each country's factories
 // and market, C03 the adverts placed, X05 the advertising company's fees. A purchase or sale moves the
 // goods (A11, B07) and the money (A08 in the company's money A0425, a ledger entry in A09, its funds
-// A0437 in A04) and keeps a record (R01); an advert is kept in C03 and paid the same way.
+// A0437 in A04); an advert is kept in C03 and paid the same way.
 //   34336 GetGoodsList  Int0 1: String0 a country, the factories' goods; Int0 0: String0 the company,
 //                       the goods its country's market takes -> 34337 String0 the DataSet XML (B07 rows)
 //   34338 BuyGoods      String0 the factory, String1 the company, String2 "goods,count,price"; Int0 1
@@ -101,7 +101,7 @@ namespace Sydelia.StandInServer
 					return 1;
 				Execute("UPDATE B07 SET B0710 = B0710 - @2 WHERE B0701 = @0 AND B0702 = @1", MarketCompany(company, "A0426"), order[0], count);
 			}
-			MarketPay(company, amount);
+			MarketPay(company, amount, (buy ? "购买 " : "销售 ") + order[0] + " x " + count);
 			Write(string.Format(CultureInfo.InvariantCulture, "{0} {1} {2} x {3} at {4}: {5} {6}", company, buy ? "bought" : "sold", order[0], count, message.String0, amount, money));
 			return 0;
 		}
@@ -121,7 +121,7 @@ namespace Sydelia.StandInServer
 				return "广告内容有误。";
 			}
 			string kind = AdvertField(advert, "C0304");
-			DataTable fee = Rows("SELECT X0504 FROM X05 WHERE X0501 = '15' AND X0502 = @0", kind);
+			DataTable fee = Rows("SELECT X0504, X0508 FROM X05 WHERE X0501 = '15' AND X0502 = @0", kind);
 			if (fee.Rows.Count == 0)
 				return "没有这种广告：" + kind;
 			double amount = Convert.ToDouble(fee.Rows[0][0]);
@@ -134,19 +134,18 @@ namespace Sydelia.StandInServer
 			Execute("INSERT INTO C03 (C0301, C0302, C0303, C0304, C0305, C0306, C0307, C0308, C0309)"
 				+ " VALUES (@0, (SELECT IFNULL(MAX(C0302), 0) + 1 FROM C03 WHERE C0301 = @0), @1, @2, @3, @4, @5, @6, @7)",
 				company, message.String0, kind, AdvertField(advert, "C0305"), AdvertField(advert, "C0306"), AdvertField(advert, "C0307"), AdvertField(advert, "B0401"), Now);
-			MarketPay(company, -amount);
+			MarketPay(company, -amount, (string)fee.Rows[0]["X0508"]);
 			Write(string.Format(CultureInfo.InvariantCulture, "{0} advert {1} at {2}: {3} {4}", company, kind, message.String0, -amount, money));
 			return "0";
 		}
 
-		// Moves the amount (negative: paid) into the company's first account in its money, with a ledger entry, its
-		// funds (A0437) and a record.
-		private void MarketPay(string company, double amount)
+		// Moves the amount (negative: paid) into the company's first account in its money, with a ledger entry of
+		// that summary, and its funds (A0437).
+		private void MarketPay(string company, double amount, string summary)
 		{
 			DataRow account = CompanyAccount(company);
-			Pay(company, account != null ? account["A0802"] : null, amount);
+			Pay(company, account != null ? account["A0802"] : null, amount, summary);
 			Execute("UPDATE A04 SET A0437 = A0437 + @1, A0440 = @2 WHERE A0401 = @0", company, amount, Now);
-			Record(company);
 		}
 
 		// A column of the company's row (A04), as text.

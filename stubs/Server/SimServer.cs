@@ -1,4 +1,4 @@
-// Stand-in for the simulation server (notes/protocol-db.md §2): takes the client's Sydelia.March
+// Stand-in for the simulation server (../shared/notes/protocol-db.md §2): takes the client's Sydelia.March
 // sessions on 127.0.0.1 and answers each message in Answer(), one case per message id. A session
 // logs in first: 34305 makes it a main session (LoginManager, ReconnectForm), 34309 a sub-session
 // (one per business action); both are checked against the accounts (Accounts.cs), and the account
@@ -39,7 +39,7 @@ namespace Sydelia.StandInServer
 		public string SiteUrl = "";
 		// The GetIsMatch reply's Int0: 1 when the course is a match (contest), as the command line's
 		// "--match 1" asks; 0 a normal course.
-		public int Match = Array.IndexOf(Environment.GetCommandLineArgs(), "--match") > 0 ? 1 : 0;
+		public int Match;
 		// What the server did, one line each ("<account id> <message id>" for a message taken); printed too.
 		public readonly ArrayList Log = ArrayList.Synchronized(new ArrayList());
 		// What an area's AnswerXxx gives for a message of its own that has no reply (34595).
@@ -214,21 +214,22 @@ namespace Sydelia.StandInServer
 		}
 
 		// Adds the money (taken when negative) to the account's A08 row of that number, with its cash-flow
-		// row (A09); only a payment with a summary (the bank's) writes that row's account, currency, money
-		// and summary.
-		private void Pay(string user, object number, double money, string currency = null, string summary = null)
+		// row (A09): that account, its currency, the money and the summary of what it was.
+		private void Pay(string user, object number, double money, string summary)
 		{
 			string now = Now;
 			Execute("UPDATE A08 SET A0804 = A0804 + @2, A0806R = @3 WHERE A0801 = @0 AND A0802 = @1", user, number, money, now);
 			Execute("INSERT INTO A09 (A0901, A0902, A0902R, A0903, A0904, A0905, A0906, A0915) "
-				+ "SELECT @0, IFNULL(MAX(A0902), 0) + 1, @1, @2, @3, @4, @5, @1 FROM A09 WHERE A0901 = @0",
-				user, now, summary == null ? null : number, currency, summary == null ? (object)null : money, summary);
+				+ "SELECT @0, IFNULL(MAX(A0902), 0) + 1, @1, @2, (SELECT A0803 FROM A08 WHERE A0801 = @0 AND A0802 = @2), @3, @4, @1 FROM A09 WHERE A0901 = @0",
+				user, now, number, money, summary);
 		}
 
-		// A record (R01) of the account's change.
-		private void Record(string user)
+		// The record (R01) of the account's business (R0102 its M0102): the time of its latest step, which
+		// the business's progress page (YeWuJinDuCtrl) shows.
+		private void Record(string user, object business)
 		{
-			Execute("INSERT INTO R01 (R0101, R0102, R0110) SELECT @0, IFNULL(MAX(R0102), 0) + 1, @1 FROM R01 WHERE R0101 = @0", user, Now);
+			if (Execute("UPDATE R01 SET R0110 = @2 WHERE R0101 = @0 AND R0102 = @1", user, Number(business), Now) == 0)
+				Execute("INSERT INTO R01 (R0101, R0102, R0110) VALUES (@0, @1, @2)", user, Number(business), Now);
 		}
 
 		// The next document number (M0002) of the account.

@@ -8,7 +8,7 @@
 // document of that business (M00); otherwise the step is refused with a text that the client shows.
 // A step that goes through sets its flags in M0108 (position n = step n, as the client's A15 map has
 // it), moves the stage M0109 on, issues the documents that the institution hands out (M00, sent:
-// M0011 0), moves money (A08, with a ledger entry in A09), keeps a record (R01) and, where it says so,
+// M0011 0), moves money (A08, with a ledger entry in A09), keeps the business's record (R01) and, where it says so,
 // stock (A11) or a notice (C02); each changed row gets the sync time Now, so the client's sync that
 // follows brings it back. The flags (and which request sets them):
 //   exporter  10 L/C received (33321), 11 and 24 ship booked (34565), 12, 13 and 29 export inspection
@@ -64,7 +64,7 @@ namespace Sydelia.StandInServer
 					return TradeBank(message, 33330, user, 0, 17, new int[] { 58 }, delegate(DataRow business)
 					{
 						double premium = Math.Round(TradeAmount(business) * 1.1 * 0.003 * TradeRate(business), 2);
-						if (!TradeMoney(user, "RMB", -premium))
+						if (!TradeMoney(user, "RMB", -premium, "保险费 " + business["M0102"]))
 							return null;
 						TradeSet(business, 17, 17);
 						TradeIssue(user, business, 54, "海运货物保险单", "IP-");
@@ -90,14 +90,14 @@ namespace Sydelia.StandInServer
 					return TradeBank(message, message.Id + 1, user, 2, 27, new int[] { 30 }, delegate(DataRow business)
 					{
 						// The bank pays against the documents (the L/C): the amount comes into the account.
-						TradeMoney(user, (string)business["M0137"], TradeAmount(business));
+						TradeMoney(user, (string)business["M0137"], TradeAmount(business), "收汇 " + business["M0102"]);
 						TradeSet(business, 27, 27, 30);
 						return "0";
 					});
 				case 33337:	// 付款 -> 33344: "804" paid, "803" not enough money
 					return TradeBank(message, 33344, user, 1, 36, new int[0], delegate(DataRow business)
 					{
-						if (!TradeMoney(user, (string)business["M0137"], -TradeAmount(business)))
+						if (!TradeMoney(user, (string)business["M0137"], -TradeAmount(business), "付款 " + business["M0102"]))
 							return "803";
 						TradeSet(business, 36, 36);
 						return "804";
@@ -124,9 +124,8 @@ namespace Sydelia.StandInServer
 						reply.String0 = "1";
 						return reply;
 					}
-					TradeMoney(user, currency, -amount, message.String3);
-					TradeMoney(user, "RMB", Math.Round(amount * TradeRate(currency), 2));
-					Record(user);
+					TradeMoney(user, currency, -amount, "结汇", message.String3);
+					TradeMoney(user, "RMB", Math.Round(amount * TradeRate(currency), 2), "结汇");
 					reply.String0 = "0";
 					return reply;
 				}
@@ -156,7 +155,7 @@ namespace Sydelia.StandInServer
 					{
 						if (!TradeFlag(business, 32))
 							throw new InvalidOperationException("国际收支网上申报尚未办理，不能退税。");
-						TradeMoney(user, "RMB", Math.Round(TradeAmount(business) * TradeRate(business) * 0.13, 2));
+						TradeMoney(user, "RMB", Math.Round(TradeAmount(business) * TradeRate(business) * 0.13, 2), "出口退税 " + business["M0102"]);
 						TradeSet(business, 33, 33);
 					});
 				case 34577:	// 进口缴税 -> 34578 (the client sends no documents)
@@ -164,7 +163,7 @@ namespace Sydelia.StandInServer
 					{
 						if (!TradeFlag(business, 43))
 							throw new InvalidOperationException("尚未办理进口报关，不能缴税。");
-						if (!TradeMoney(user, "RMB", -Math.Round(TradeAmount(business) * TradeRate(business) * 0.05, 2)))
+						if (!TradeMoney(user, "RMB", -Math.Round(TradeAmount(business) * TradeRate(business) * 0.05, 2), "进口税款 " + business["M0102"]))
 							throw new InvalidOperationException("账户余额不足，缴税失败。");
 						TradeSet(business, 45, 44, 45);
 					});
@@ -195,7 +194,7 @@ namespace Sydelia.StandInServer
 					bool poor = false;
 					CommonMessage reply = TradeStep(33360, user, message.String2, message.String3, 0, 31, new int[0], delegate(DataRow business)
 					{
-						poor = !TradeMoney(user, "RMB", -Math.Round(TradeAmount(business) * TradeRate(business) * 0.03, 2));
+						poor = !TradeMoney(user, "RMB", -Math.Round(TradeAmount(business) * TradeRate(business) * 0.03, 2), "运费 " + business["M0102"]);
 						if (poor)
 							throw new InvalidOperationException();
 						TradeSet(business, 31, 31);
@@ -268,7 +267,7 @@ namespace Sydelia.StandInServer
 					CommonMessage reply = new CommonMessage(32853);
 					DataRow business = Business(user, message.Int0);
 					if (business == null || TradeFlag(business, 27) || TradeDocuments(user, business, message.String2, new int[0]) != null
-						|| !TradeMoney(user, "RMB", -100))
+						|| !TradeMoney(user, "RMB", -100, "DHL 邮费 " + business["M0102"]))
 						reply.Int0 = 1;
 					else
 						TradeSet(business, 27, 27);
@@ -294,7 +293,7 @@ namespace Sydelia.StandInServer
 			string code = work(business);
 			if (code == null)
 				return TradeRefused("账户余额不足，办理失败。");
-			Record(user);
+			Record(user, business["M0102"]);
 			CommonMessage reply = new CommonMessage(replyId);
 			reply.String0 = code;
 			return reply;
@@ -314,7 +313,7 @@ namespace Sydelia.StandInServer
 				try
 				{
 					work(business);
-					Record(user);
+					Record(user, business["M0102"]);
 					return reply;
 				}
 				catch (Exception refused)
@@ -364,7 +363,7 @@ namespace Sydelia.StandInServer
 				string[] parts = state.Split(',');
 				Execute("UPDATE M00 SET M0011 = @0, M0017 = @1 WHERE M0001 = @2 AND M0022 = @3 AND M0005 = @4", int.Parse(parts[1]), Now, user, business["M0102"], int.Parse(parts[0]));
 			}
-			Record(user);
+			Record(user, business["M0102"]);
 			return reply;
 		}
 
@@ -380,7 +379,7 @@ namespace Sydelia.StandInServer
 			}
 			TradeSet(business, flag, flag);
 			TradeIssue(user, business, type, name, prefix, message.String2);
-			Record(user);
+			Record(user, business["M0102"]);
 			return reply;
 		}
 
@@ -444,14 +443,14 @@ namespace Sydelia.StandInServer
 		}
 
 		// Puts the amount into (or, negative, takes it from) the account's account in that currency (or
-		// the one given), with its ledger entry; false, and nothing moved, when it holds too little.
-		private bool TradeMoney(string user, string currency, double amount, string number = null)
+		// the one given), with its ledger entry and its summary; false, and nothing moved, when it holds too little.
+		private bool TradeMoney(string user, string currency, double amount, string summary, string number = null)
 		{
 			DataTable accounts = number != null ? Rows("SELECT A0802, A0804 FROM A08 WHERE A0801 = @0 AND A0802 = @1", user, number)
 				: Rows("SELECT A0802, A0804 FROM A08 WHERE A0801 = @0 AND A0803 = @1 ORDER BY A0804 DESC", user, currency);
 			if (accounts.Rows.Count == 0 || Convert.ToDouble(accounts.Rows[0]["A0804"]) + amount < -0.005)
 				return false;
-			Pay(user, accounts.Rows[0]["A0802"], amount);
+			Pay(user, accounts.Rows[0]["A0802"], amount, summary);
 			return true;
 		}
 

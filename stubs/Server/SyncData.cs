@@ -1,4 +1,4 @@
-// Stand-in for the simulation server's data sync (notes/protocol-db.md §3; the client's side is
+// Stand-in for the simulation server's data sync (../shared/notes/protocol-db.md §3; the client's side is
 // Common/SyncDatabase.cs): SimServer hands each SyncDatabase request (32856) to Answer(). Request:
 // String1 the table, String2 the newest sync time of the client's rows ("" for none), Int1 how many
 // rows of the table the client holds for the account. Reply 32857:

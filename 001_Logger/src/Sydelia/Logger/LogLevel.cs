@@ -20,7 +20,7 @@ namespace Sydelia.Logger
 		DEBUG = 5,
 		/// <summary>所有日志级别</summary>
 		ALL = 99,
-		// Names the client writes with, each standing for the level above that it means.
+		// 客户端写日志时所用的名称，各自代表上面对应的级别。
 		Fatal = FATAL,
 		High = FATAL,
 		System = FATAL,
