@@ -164,8 +164,8 @@ namespace Sydelia.StandInServer
 				+ "C0217, C0220, C0222, C0228) VALUES (@0, @1, @2, @3, @4, @5, 1, @6, @7, @7, @8, @9, @10, @11, @12, @7, @13, 0)";
 			Execute(insert, values);
 			int mail = (int)values[1];
-			DataRow copy = DocPartnerBusiness(business);
-			if (send && copy != null)
+			DataRow copy = send ? DocPartnerBusiness(business) : null;
+			if (copy != null)
 			{
 				values[0] = partner;
 				values[1] = NextMail(partner);

@@ -228,8 +228,9 @@ namespace Sydelia.StandInServer
 		// the business's progress page (YeWuJinDuCtrl) shows.
 		private void Record(string user, object business)
 		{
-			if (Execute("UPDATE R01 SET R0110 = @2 WHERE R0101 = @0 AND R0102 = @1", user, Number(business), Now) == 0)
-				Execute("INSERT INTO R01 (R0101, R0102, R0110) VALUES (@0, @1, @2)", user, Number(business), Now);
+			string now = Now;
+			if (Execute("UPDATE R01 SET R0110 = @2 WHERE R0101 = @0 AND R0102 = @1", user, Number(business), now) == 0)
+				Execute("INSERT INTO R01 (R0101, R0102, R0110) VALUES (@0, @1, @2)", user, Number(business), now);
 		}
 
 		// The next document number (M0002) of the account.
