@@ -71,13 +71,12 @@ namespace Sydelia.Logger.Appender
 						 };
 					}
 					
-					// Null strings are assigned as plain null, which SqlClient rejects; such items
-					// fail and then disable the appender.
-					cacheParameters[0].Value = logItem.Owner;
+					// Null strings are sent as DBNull.Value, because SqlClient rejects a plain null.
+					cacheParameters[0].Value = (object)logItem.Owner ?? DBNull.Value;
 					cacheParameters[1].Value = logItem.BizId;
-					cacheParameters[2].Value = logItem.ModuleName;
+					cacheParameters[2].Value = (object)logItem.ModuleName ?? DBNull.Value;
 					cacheParameters[3].Value = (int)logItem.Level;
-					cacheParameters[4].Value = logItem.Message;
+					cacheParameters[4].Value = (object)logItem.Message ?? DBNull.Value;
 					cacheParameters[5].Value = logItem.Timestamp;
 					
 					string sql = string.Format( "INSERT INTO X02(X0202, X0203, X0204, X0205, X0206, X0208) " +
