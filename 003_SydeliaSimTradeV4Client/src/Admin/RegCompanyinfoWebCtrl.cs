@@ -838,14 +838,15 @@ namespace Sydelia.SimTradeV4.Client.Admin
                     }
                     return;
                 }
-                // sessionState is not reset here, so the Close below reaches Session_Closed_Async
-                // with it still false.
+                // sessionState is reset here, so the Close below is not treated as a lost
+                // connection.
                 case (int)OperationCodes.Failure :
                 {
                     SimMessageWeb.ShowSimMessageWebForm(
                         message.String1.Trim(), 
                         (int)RetMSGTimerInfoMation.TIME_MANUAL
                         );   
+                    this.sessionState = true;
                     this.session.Close();
                     ControlWebBrowser(this.axWebBrowser1, true);
                     return;
