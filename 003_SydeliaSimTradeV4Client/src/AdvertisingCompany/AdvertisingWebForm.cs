@@ -291,6 +291,14 @@ namespace Sydelia.SimTradeV4.Client.AdvertisingCompany
 
 							session.Send(cmsg);
 						}
+						else
+						{
+							SimMessageWeb.ShowSimMessageWebForm("登录失败！", SimTradeV4MessageBoxButtons.OK);
+							this.ControlWebBrowser(this.axWebBrowser1, true);
+							sessionState = true;
+							session.Close();
+							this.Close();
+						}
 						break;
 					case 34594:
 					{
