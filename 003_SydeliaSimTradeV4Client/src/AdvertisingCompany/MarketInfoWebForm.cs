@@ -286,6 +286,13 @@ namespace Sydelia.SimTradeV4.Client.AdvertisingCompany
 							request.String2 = this.getXML();
 							this.session.Send(request);
 						}
+						else
+						{
+							SimMessage.SimMessageWeb.ShowSimMessageWebForm("登录失败！", 0);
+							this.ControlWebBrowser(axWebBrowser1, true);
+							this.sessionState = true;
+							this.session.Close();
+						}
 						break;
 					case 34594:
 						// String0 "0" means success. The local tables A04, A08 and A09 are then
