@@ -595,8 +595,8 @@ namespace Sydelia.SimTradeV4.Client.Bank
                         session.Close();
                         break;
                     }
-                    // Both branches show the same message; only the success branch syncs the local
-                    // tables.
+                    // Only the success branch syncs the local tables and shows the success message;
+                    // any other status is shown as returned by the server.
                     case 0x8252:
                     {
                         string str10 = commonMessage.String0;
@@ -615,7 +615,7 @@ namespace Sydelia.SimTradeV4.Client.Bank
                         }
                         else
                         {
-                            SimMessageWeb.ShowSimMessageWebForm("X8", "1004", 0x63);
+                            SimMessageWeb.ShowSimMessageWebForm(str10, 1);
                             ControlWebBrowser(axWebBrowser1, true);
                         }
                         sessionState = true;
