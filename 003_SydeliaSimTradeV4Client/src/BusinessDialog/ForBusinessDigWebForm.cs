@@ -1258,8 +1258,26 @@ namespace Sydelia.SimTradeV4.Client.BusinessDialog
 					}
 				}
 			}
-			// This step starts the session without per-document CheckDocM validation and without
-			// rebuilding C0107.
+			// This step starts the session without per-document CheckDocM validation.
+			System.Xml.XmlNodeList danjunodelist=root.SelectNodes("danju");
+			C0107="";
+			for(int i=0;i<danjunodelist.Count;i++)
+			{
+				System.Xml.XmlElement danju=(System.Xml.XmlElement)danjunodelist[i];
+				string m00id=danju.GetAttribute("id");
+				string doccode=danju.GetAttribute("M0005");
+				string seqno=danju.GetAttribute("M0004");
+
+				//组合C0107
+				if(C0107.Equals(""))
+				{
+					C0107=doccode+ "," + m00id+ "," + seqno;
+				}
+				else
+				{
+					C0107=C0107+ ";" + doccode+ "," + m00id+ "," + seqno;
+				}
+			}
 			sessionState=false;
 			this.ControlWebBrowser(axWebBrowser1,false);
 			session.Start();
