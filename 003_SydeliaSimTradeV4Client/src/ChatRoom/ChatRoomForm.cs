@@ -551,7 +551,7 @@ namespace Sydelia.SimTradeV4.Client.ChatRoom
 	
 			mshtml.HTMLDocument htmlDocument = (mshtml.HTMLDocument)this.ChatInfoWebBrowser.Document;
 
-			if (xml != null)
+			if (htmlDocument != null)
 			{
 				mshtml.IHTMLElement textMsg = htmlDocument.getElementById("temptextmessage");
 				if(textMsg != null)
