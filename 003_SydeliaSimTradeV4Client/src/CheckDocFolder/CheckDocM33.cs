@@ -266,15 +266,12 @@ namespace Sydelia.SimTradeV4.Client.CheckDocFolder
                             //检查日期差距合法性
                             string C0112 = M3010;
 
-                            // Assumes M3010 is in the compact yyyyMMdd form. A shorter value makes
-                            // Substring throw, which fails the whole document through the outer
-                            // catch.
-                            sCompareStr = string.Format("{0}-{1}-{2}", C0112.Substring(0, 4), C0112.Substring(4, 2), C0112.Substring(6, 2));
-
+                            // M3010 is read by JudgeFunction, in yyyyMMdd or a separated form, as the
+                            // M3308 and M3314 checks read it.
                             if (JudgeFunction.StrIsDate(C0112))
                             {
                                 DateTime dt_3313 = System.Convert.ToDateTime(M3313);
-                                DateTime dt_2012 = System.Convert.ToDateTime(sCompareStr);
+                                DateTime dt_2012 = JudgeFunction.StrToDateTime(C0112);
 
                                 System.TimeSpan span = dt_3313.Subtract(dt_2012);
                                 string s_tmp = span.Days.ToString();
