@@ -31,8 +31,8 @@ namespace Sydelia.SimTradeV4.Client.CheckDocFolder
         /// </summary>
         double ScoresAll = 19.0;
         /// <summary>
-        /// Running points left after deductions. It is a field, not a local, so a second CheckDocX
-        /// call on the same instance starts from the previous total.
+        /// Running points left after deductions. It is a field, not a local, and CheckDocX resets
+        /// it to ScoresAll at the start of each call.
         /// </summary>
         double ScoresDst = 19.0;
         double Scores = 0;
@@ -59,6 +59,7 @@ namespace Sydelia.SimTradeV4.Client.CheckDocFolder
             // Similarity ratio from StringAnalyser. 1 means a full match, and lower values cost
             // only the missing part of one point.
             double iScoresDst = 1.0;
+            ScoresDst = ScoresAll;
 
             string sMsg = "";
             string sAllXml = "";
@@ -74,13 +75,6 @@ namespace Sydelia.SimTradeV4.Client.CheckDocFolder
 
             DataSet dsB03 = pubFun.GetBusinessData(sM0001, sB0401);
 
-            // The buyer's company record, looked up through column M0133 of the business row. This
-            // throws if the business has no row, before the try block starts.
-            DataSet dsBuyCompia = pubFun.GetCompanyInfo(dsB03.Tables[0].Rows[0]["M0133"].ToString());
-
-            //主合同
-            docM07.LoadXml(pubFun.GetContractInfo(sM0001, sB0401));
-            
             // The error report is built as "<r>" followed by one "<i>" entry per failed field and
             // a final pass or nopass entry.
             StringBuilder Sbe = new StringBuilder();
@@ -91,6 +85,13 @@ namespace Sydelia.SimTradeV4.Client.CheckDocFolder
 
             try
             {
+                // The buyer's company record, looked up through column M0133 of the business row. This
+                // throws if the business has no row, and the catch marks the document as failed.
+                DataSet dsBuyCompia = pubFun.GetCompanyInfo(dsB03.Tables[0].Rows[0]["M0133"].ToString());
+
+                //主合同
+                docM07.LoadXml(pubFun.GetContractInfo(sM0001, sB0401));
+
                 // An empty argument means the stored document is checked; otherwise the caller's
                 // XML is checked as given.
                 if (AnXML == "")
