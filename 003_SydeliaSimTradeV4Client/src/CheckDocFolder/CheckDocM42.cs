@@ -160,6 +160,7 @@ namespace Sydelia.SimTradeV4.Client.CheckDocFolder
                 }
                 else
                 {
+                    this.ImportantField = false;
                     this.ScoresDst--;
                     ErrorMsg = MyPF.GetMsgStr("M42", "4");
                     MyRe.Append(MyPF.SetXmlNode("M4209", ErrorMsg, M0710Str));
