@@ -237,7 +237,7 @@ namespace Sydelia.SimTradeV4.Client.CheckDocFolder
                 string M0739 = PF.GetXmlNode(docM07, "M0739");
                 str = M0739;
                 result = JudgeFunction.StringAnalyser(str.Trim(), M7614.Trim());
-                if (result > 1)
+                if (result < 1)
                 {
                     ScoresDst -= 1;
                     AScript = PF.GetMsgStr("M76", "9");
