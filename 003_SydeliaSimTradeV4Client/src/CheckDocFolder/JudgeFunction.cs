@@ -296,8 +296,9 @@ namespace Sydelia.SimTradeV4.Client.CheckDocFolder
                             nSameStrnum++;
                         nAllStrnum++;
                     }
-                    // Str_2 is not cleared after a flush, so a letter run that directly follows a
-                    // digit run, as in "100kg", appends to it and forms the single token "100kg".
+                    // Str_2 is cleared after a flush, so a letter run that directly follows a
+                    // digit run, as in "100kg", forms its own token "kg".
+                    Str_2 = "";
                     Str_2 += Str_1.Substring( 0 , 1 ).ToString();
                     Str_1 = Str_1.Substring( 1 , Str_1.Length - 1 );
                     // 39 is the apostrophe and 45 is the hyphen, so "don't" and "x-ray" stay
@@ -330,6 +331,7 @@ namespace Sydelia.SimTradeV4.Client.CheckDocFolder
                             nSameStrnum++;
                         nAllStrnum++;
                     }
+                    Str_2 = "";
                     Str_2 += Str_1.Substring( 0 , 1 ).ToString();
                     Str_1 = Str_1.Substring( 1 , Str_1.Length - 1 );
                     // 46 is the dot, so "12.50" stays one numeric token.
