@@ -808,9 +808,12 @@ namespace Sydelia.SimTradeV4.Client.Common
 											}
 										}
 
-										syncTask.RetrySyncTimes = 0;
+										else
+										{
+											syncTask.RetrySyncTimes = 0;
+										}
 
-										if (! _isContinueSyncing)
+										if (! _isContinueSyncing && syncTask.SyncSuccess)
 										{
 											tableNameQueue.Dequeue();
 										}
