@@ -56,8 +56,8 @@ namespace Sydelia.SimTradeV4.Client.Common
         // 以异步同步指定的表。
         public void Async(params string[] tableName)
         {
-            // Handlers are added on each call and removed only when every id succeeds, so a failed
-            // or timed-out call leaves its handlers attached to the shared SyncDatabase.
+            // Handlers are added on each call and removed when every id succeeds or one fails, so a
+            // timed-out call leaves its handlers attached to the shared SyncDatabase.
             SyncDatabase.Instance.SyncResult += new SyncResultEventHandler(AsyncDatabase_SyncResult);
             SyncDatabase.Instance.SyncTimeOut += new SyncTimeOutEventHandler(AsyncDatabase_SyncTimeOut);
 
@@ -75,8 +75,7 @@ namespace Sydelia.SimTradeV4.Client.Common
         /// <returns>布尔值，指定对所有指定的表同步是否成功。 出现超时也返回true。</returns>
         public bool Sync(params string[] tableName)
         {
-            // These handlers are never detached, so every later Sync call on this instance finds
-            // earlier handlers still attached.
+            // These handlers are detached by CancelEvent when the call finishes.
             SyncDatabase.Instance.SyncResult += new SyncResultEventHandler(SyncDatabase_SyncResult);
             SyncDatabase.Instance.SyncTimeOut += new SyncTimeOutEventHandler(SyncDatabase_SyncTimeOut);
 
@@ -122,8 +121,10 @@ namespace Sydelia.SimTradeV4.Client.Common
                     else
                     {
                         LogManager.Instance.Write(LogLevel.WarningLvl, string.Format("异步同步失败的表名：{0}", args.TableName));
-                        // One failed table leaves its id in the list, so the success flag cannot
-                        // become true again for this batch.
+                        // One failed table ends this batch, so the success flag stays false.
+                        SyncDatabase.Instance.SyncResult -= new SyncResultEventHandler(AsyncDatabase_SyncResult);
+                        SyncDatabase.Instance.SyncTimeOut -= new SyncTimeOutEventHandler(AsyncDatabase_SyncTimeOut);
+                        transIdArrayList.Clear();
                         m_bSyncSuccess = false;
                     }
                 }
@@ -201,11 +202,13 @@ namespace Sydelia.SimTradeV4.Client.Common
         }
 
         /// <summary>
-        /// The handlers call this on every finish path, but it has no body, so nothing is detached.
+        /// The handlers call this on every finish path to detach them and drop pending ids.
         /// </summary>
         private void CancelEvent()
         {
-
+            SyncDatabase.Instance.SyncResult -= new SyncResultEventHandler(SyncDatabase_SyncResult);
+            SyncDatabase.Instance.SyncTimeOut -= new SyncTimeOutEventHandler(SyncDatabase_SyncTimeOut);
+            transIdArrayList.Clear();
         }
 
         #endregion
