@@ -328,7 +328,7 @@ namespace Sydelia.SimTradeV4.Client
 			}
 			set
 			{
-                ConfigManager.Instance.SetValue("IEPath", value);
+                ConfigManager.Instance.SetValue("IEPatch", value);
 				this._IEPath = value;
 			}
 		}
