@@ -386,6 +386,7 @@ namespace Sydelia.SimTradeV4.Client.CompanyAdmin
 				
 				if (this.dsM01List.Tables[0].Rows.Count >0)
 				{
+					int k =0;
 					for (int i =0; i<iLength ; i++)
 					{
 						string m0102 = this.dsM01List.Tables[0].Rows[i]["M0102"].ToString();
@@ -438,11 +439,11 @@ namespace Sydelia.SimTradeV4.Client.CompanyAdmin
 						j ++;
 							l ++;
 							// Row key: first 6 chars of A0404, "00", its last 2 chars, "01", the
-							// yyMMdd date, "N00" and the row index. Example: A0404 "1234567890"
+							// yyMMdd date, "N00" and the row index plus k. Example: A0404 "1234567890"
 							// with date 240315 and index 3 gives "12345600900124031 5N003" without
 							// the space. A0404 must hold at least 6 chars, or Substring throws and
 							// the catch shows the error text in place of the list.
-							string strLocalKey1 = this.A0404.Substring(0,6) + "00" + this.A0404.Substring(this.A0404.Length-2,2) + "01"+m0111+ "N00" + i;
+							string strLocalKey1 = this.A0404.Substring(0,6) + "00" + this.A0404.Substring(this.A0404.Length-2,2) + "01"+m0111+ "N00" + (i + k);
 							string dpA048 ="";
 							dpA048 = this.CmpLog.GetA0408(this.A0401, m0102,m0107);
 							// GetA0408 text is cut to 20 characters plus "..." before escaping, so
@@ -462,11 +463,10 @@ namespace Sydelia.SimTradeV4.Client.CompanyAdmin
 								}
 								if(bLog1)
 								{
-									// Bumping the loop index here gives the second split row its
-									// own key suffix. It also makes the for loop skip the next
-									// DataSet row, so the row after a split pair is never listed.
-									i ++;
-									strLocalKey1 = this.A0404.Substring(0,6) + "00" + this.A0404.Substring(this.A0404.Length-2,2) + "01"+m0111+ "N00" + i;
+									// Bumping the key offset here gives the second split row its
+									// own key suffix without skipping the next DataSet row.
+									k ++;
+									strLocalKey1 = this.A0404.Substring(0,6) + "00" + this.A0404.Substring(this.A0404.Length-2,2) + "01"+m0111+ "N00" + (i + k);
 									str = str + "<tr><td align='center' class='td-left-right-bottom' width='40'>" + l + "</td><td align='center' class='td-right-bottom' width='149'><label style='cursor:hand;color:blue' onclick='isUrl(\""+m0102+"\",\""+strLocalKey1+"\",\""+string102103cc+"\");'>"+strLocalKey1+"</label></td><td align='center' class='td-right-bottom' width='116'>"+m0110+"</td><td align='center' class='td-right-bottom' width='106'>"+a0438+"</td><td align='center' class='td-right-bottom' width='208'>"+dpA048+"</td><td align='center' class='td-right-bottom' width='83'>"+m0137+"</td><td align='center' class='td-right-bottom' width='108'>"+string102103cc+"</td><td width='17'>&nbsp;　</td></tr>";
 								}
 
@@ -770,6 +770,7 @@ namespace Sydelia.SimTradeV4.Client.CompanyAdmin
 				
 				if (this.dsM01List.Tables[0].Rows.Count >0)
 				{
+					int k =0;
 					for (int i =0; i<iLength ; i++)
 					{
 						string m0108 = this.dsM01List.Tables[0].Rows[i]["M0108"].ToString();
@@ -808,7 +809,7 @@ namespace Sydelia.SimTradeV4.Client.CompanyAdmin
 						if(bLog)//未退货
 						{
 							j ++;
-							string strLocalKey1 = this.A0404.Substring(0,6) + "00" + this.A0404.Substring(this.A0404.Length-2,2) + "01"+m0111+ "N00" + i;
+							string strLocalKey1 = this.A0404.Substring(0,6) + "00" + this.A0404.Substring(this.A0404.Length-2,2) + "01"+m0111+ "N00" + (i + k);
 
 							if(m0105 !="7")
 							{
@@ -822,11 +823,10 @@ namespace Sydelia.SimTradeV4.Client.CompanyAdmin
 								}
 								if(bLog1)
 								{
-									// Same index bump as the registration list. The second split
-									// row gets the next key suffix, and the following DataSet row
-									// is skipped.
-									i ++;
-									strLocalKey1 = this.A0404.Substring(0,6) + "00" + this.A0404.Substring(this.A0404.Length-2,2) + "01"+m0111+ "N00" + i;
+									// Same key offset bump as the registration list. The second split
+									// row gets the next key suffix.
+									k ++;
+									strLocalKey1 = this.A0404.Substring(0,6) + "00" + this.A0404.Substring(this.A0404.Length-2,2) + "01"+m0111+ "N00" + (i + k);
 									str = str + "<tr><td align='center' class='td-left-right-bottom' width='40'><input type='radio' name ='rd' id='"+m0102+"&"+strLocalKey1+"&"+string102103cc+"' onclick='AddIput(this.id)'></td><td align='center' class='td-right-bottom' width='179'>"+strLocalKey1+"</td><td align='center' class='td-right-bottom' width='114'>"+m0110+"</td><td align='center' class='td-right-bottom' width='82'>是</td><td align='center' class='td-right-bottom' width='65'>"+m0137+"</td><td align='center' class='td-right-bottom' width='155'>"+string102103cc+"</td><td align='center' class='td-right-bottom' width='82'>"+m0158+"</td><td align='center' class='td-right-bottom' width='73'>否</td><td width='17'>&nbsp;　</td></tr>";
 								}
 							}
