@@ -137,7 +137,15 @@ namespace Sydelia.SimTradeV4.Client.CompanyAdmin
 			searchValue = svalue;
             // Invoke runs the reload on the UI thread and waits for it to finish, so the flag is
             // cleared only after the page has been rebuilt.
-            this.Invoke(new NoneParamDelegate(this._InternalLoadBusiness));
+            try
+            {
+                this.Invoke(new NoneParamDelegate(this._InternalLoadBusiness));
+            }
+            catch
+            {
+                _isRefreshingPage = false;
+                throw;
+            }
 
             _isRefreshingPage = false;
 		}
@@ -229,7 +237,7 @@ namespace Sydelia.SimTradeV4.Client.CompanyAdmin
 
                     // Single quotes are escaped so a business name cannot end the JavaScript
                     // string literal early.
-                    document.parentWindow.execScript("addSelect('" + ds01.Tables[0].Rows[i]["M0104"].ToString().Replace("'", "\\'") + "');", "javascript");
+                    document.parentWindow.execScript("addSelect('" + ds01.Tables[0].Rows[i]["M0104"].ToString().Replace("\\", "\\\\").Replace("'", "\\'").Replace("\r", "\\r").Replace("\n", "\\n") + "');", "javascript");
                     #endregion 业务下拉列表框
                 }
                 // Reselects the current search type in jumpMenu; replaceAllSelectControls is
@@ -405,11 +413,13 @@ namespace Sydelia.SimTradeV4.Client.CompanyAdmin
 
                         ControlWebBrowser(this.axWebBrowser1, true);
                         break;
-                    // The browser stays disabled on this path.
+                    // The browser is enabled again on this path as well.
                     case (int)MessageId.CommonNack:
                         Sydelia.SimTradeV4.Client.SimMessage.SimMessageWeb.ShowSimMessageWebForm(message.String1.Trim(), 0);
                         sessionState = true;
                         session.Close();
+
+                        ControlWebBrowser(this.axWebBrowser1, true);
                         break;
                     default:
                         // Int0 equal to 0 means the login succeeded. flagEvent "1" then sends the
