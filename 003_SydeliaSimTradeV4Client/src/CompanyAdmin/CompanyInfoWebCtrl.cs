@@ -449,9 +449,11 @@ namespace Sydelia.SimTradeV4.Client.CompanyAdmin {
                         String ret = m.String1;
                         String retextid = m.String0;
                         // A "0" result re-syncs A04 and M01. The page is re-enabled only if that
-                        // sync succeeds, and the session is not closed here.
+                        // sync succeeds, and the session is closed here.
                         if (ret == "0")
                         {
+                            this.sessionState = true;
+                            this.session.Close();
                             SyncTablesHelper sync = new SyncTablesHelper();
                             if (sync.Sync(new String[] { "A04", "M01" }))
                             {
@@ -475,10 +477,14 @@ namespace Sydelia.SimTradeV4.Client.CompanyAdmin {
                         this.session.Close();
                         break;
                     case 34310:
-                        // A non-zero Int0 on the login reply stops here, leaving the page disabled
-                        // and the session open.
+                        // A non-zero Int0 on the login reply stops here, closing the session and
+                        // re-enabling the page.
                         if (m.Int0 != 0)
                         {
+                            Sydelia.SimTradeV4.Client.SimMessage.SimMessageWeb.ShowSimMessageWebForm("登录失败！");
+                            this.sessionState = true;
+                            this.session.Close();
+                            ControlWebBrowser(axWebBrowser1, true);// 解开mstclass
                             break;
                         }
                         // Only a pending submission (flagEvent "1") sends 33319. Any other state
