@@ -183,6 +183,11 @@ namespace Sydelia.SimTradeV4.Client.CompanyAdmin
 							req.String1 = this.selM0002;
 							this.session.Send(req);
 						}
+						else
+						{
+							this.session.Close();
+							this.ControlWebBrowser(this.axWebBrowser1, true);
+						}
 						break;
 					case DelAuditResponseId:
 						if (res.Int0 == 0)
