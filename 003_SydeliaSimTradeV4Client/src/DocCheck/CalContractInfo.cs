@@ -216,6 +216,7 @@ namespace Sydelia.SimTradeV4.Client.DocCheck
                 //基本计量单位
                 string sMeasuerS = "";
                 string sMeasuerC = "";
+                bool bMixedPackUnit = false;
 
 
                 XmlNode root = doc.DocumentElement;
@@ -262,8 +263,9 @@ namespace Sydelia.SimTradeV4.Client.DocCheck
                             sContractPackUnitS = myPackingInfo[9];
                             sMeasuerS = myPackingInfo[4];
                         }
-                        else if (myPackingInfo[9].Trim().ToLower() != sContractPackUnitS.Trim().ToLower())
+                        else if (bMixedPackUnit || myPackingInfo[9].Trim().ToLower() != sContractPackUnitS.Trim().ToLower())
                         {
+                            bMixedPackUnit = true;
                             sMeasuerS = dContractQuantity > 1 ? "packages" : "package";
                         }
                         else
