@@ -160,8 +160,8 @@ namespace Sydelia.SimTradeV4.Client.DocCheck
                 //出境关别	(M0509)
 
                 sVal = publicFun.GetXmlNode(doc, "M0509").Trim();
-                // The exit customs is taken from the trade-country row (ds002Trade), while origin
-                // and trade country below come from the start-country row.
+                // The exit customs and the origin below are taken from the M0130 row (ds002Trade);
+                // the final destination and the trade country from the M0131 row (ds002Start).
                 string sCustoms = ds002Trade.Tables[0].Rows[0]["B0222"].ToString().Trim();
                 sCodeVal = sCustoms;
                 // Unlike StrEquals, this is a contains-style check, so extra text around the
@@ -370,7 +370,7 @@ namespace Sydelia.SimTradeV4.Client.DocCheck
 
                 sVal = publicFun.GetXmlNode(doc, "M0522").Trim();
                 string sStartCountry = ds002Start.Tables[0].Rows[0]["B0202"].ToString().Trim();
-                sCodeVal = sStartCountry;
+                sCodeVal = ds002Trade.Tables[0].Rows[0]["B0202"].ToString().Trim();
                 if (!CheckDocFolder.JudgeFunction.StrExistsStr(sVal, sCodeVal))
                 {
                     ScoresDst--;
@@ -381,9 +381,7 @@ namespace Sydelia.SimTradeV4.Client.DocCheck
 
 
                 sVal = publicFun.GetXmlNode(doc, "M0540").Trim();
-                // sCodeVal still holds the start country from the origin check, so the final
-                // destination is graded against that country. Reordering these blocks would change
-                // what is expected here.
+                sCodeVal = sStartCountry;
                 if (!CheckDocFolder.JudgeFunction.StrExistsStr(sVal, sCodeVal))
                 {
                     ScoresDst--;
@@ -393,7 +391,7 @@ namespace Sydelia.SimTradeV4.Client.DocCheck
                 //贸易国(地区)	(M0523)
 
                 sVal = publicFun.GetXmlNode(doc, "M0523");
-                sTemp = ds002Start.Tables[0].Rows[0]["B0222"].ToString().Trim();
+                sTemp = sStartCountry;
                 sCodeVal = sTemp;
                 if (!CheckDocFolder.JudgeFunction.StrExistsStr(sVal, sCodeVal))
                 {
@@ -745,8 +743,8 @@ namespace Sydelia.SimTradeV4.Client.DocCheck
                         }
                         //最终目的国 M0608
                         sVal = item.SelectSingleNode("M0608").InnerText.Trim();
-                        // The line destination is graded against the header start country, while
-                        // the line origin above uses the trade-country row.
+                        // The line origin above is graded as the header origin, the line
+                        // destination as the header final destination.
                         sCodeVal = sStartCountry;
                         if (!CheckDocFolder.JudgeFunction.StrExistsStr(sVal, sCodeVal))
                         {
