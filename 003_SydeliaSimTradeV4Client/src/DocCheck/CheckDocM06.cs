@@ -536,7 +536,7 @@ namespace Sydelia.SimTradeV4.Client.DocCheck
                 double OtherCharge = JudgeFunction.StrToDouble(s4_3);
                 string s13_3 = PF.GetXmlNode(doc, "M0629").Trim(); //保费币制
                 // The insurance checks are skipped for terms 2 and 5. The insurance flag check
-                // further down only tests for term 2.
+                // further down tests for the same terms.
                 if (s21_2 != "2" && s21_2 != "5") //成交方式不等于CIF；不验证
                 {
                     if (OtherCharge > 0) //外方私下定价情况下为0
@@ -596,7 +596,7 @@ namespace Sydelia.SimTradeV4.Client.DocCheck
 
                 //8.4.1、保费标记 与通关无纸化报关单M0615 
                 string s14_3 = PF.GetXmlNode(doc, "M0662").Trim();
-                if (s21_2 != "2") //成交方式不等于CIF
+                if (s21_2 != "2" && s21_2 != "5") //成交方式不等于CIF
                 {
                     if (OtherCharge > 0) //外方私下定价情况下为0
                     {
