@@ -19,8 +19,8 @@ namespace Sydelia.SimTradeV4.Client.DocCheck
 		string sM0002 = "0";
 		double Degree = 50;
 		/// <summary>
-		/// There are 21 checks, and each failure decrements ScoresDst. CheckDocX never resets these
-		/// counters, so they belong to the instance.
+		/// There are 21 checks, and each failure decrements ScoresDst. CheckDocX resets these
+		/// counters at the start of each call.
 		/// </summary>
 		double ScoresAll = 21;
 		double ScoresDst = 21;
@@ -60,6 +60,9 @@ namespace Sydelia.SimTradeV4.Client.DocCheck
 			reStr[0] = "0";
 			reStr[1] = "";
 			reStr[2] = "" + "0";
+
+			ScoresAll = 21;
+			ScoresDst = 21;
 
 			// A null resolver keeps LoadXml from fetching external DTDs or entities.
 			doc.XmlResolver = null;
@@ -150,12 +153,11 @@ namespace Sydelia.SimTradeV4.Client.DocCheck
 				//字段4-投保人名称
 				string str4001 = F.GetXmlB0406Str(docM07);
 				string str4002 = F.GetXmlNode(doc, "M5410").Trim();
-				// Spaces are stripped from the submitted name only, while the expected name is
-				// just trimmed.
+				// Spaces are stripped from both names before they are compared.
 				str4002 = str4002.Replace(" ","");
 
 				v = str4001;
-				if(!JudgeFunction.StrEquals(v.Trim(), str4002.Trim()))
+				if(!JudgeFunction.StrEquals(v.Replace(" ","").Trim(), str4002.Trim()))
 				{
 					ScoresDst--;
 					AMessage = F.GetMsgStr("M54", "4");
