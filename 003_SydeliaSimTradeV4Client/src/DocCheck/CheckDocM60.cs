@@ -105,10 +105,10 @@ namespace Sydelia.SimTradeV4.Client.DocCheck
                     descriptionInput = descriptionInput.Replace("（", "(");
                     descriptionInput = descriptionInput.Replace("）", ")");
                     // This pass trims the spaces around each "(", so "10 ( TEN )" and "10(TEN )"
-                    // compare alike. If there is no "(" at all, yarnStr stays empty.
+                    // compare alike. If there is no "(" at all, yarnStr is the trimmed input.
                     string[] yarn1 = descriptionInput.Split('(');
                     string yarnStr = "";
-                    if (yarn1.Length > 1)
+                    if (yarn1.Length > 0)
                     {
                         for (int j = 0; j < yarn1.Length; j++)
                         {
@@ -123,11 +123,11 @@ namespace Sydelia.SimTradeV4.Client.DocCheck
                         }
                     }
 
-                    // This pass trims the spaces around each ")". It only works on the result of
-                    // the first pass, so with no "(" in the input the compared text is empty.
+                    // This pass trims the spaces around each ")". It works on the result of
+                    // the first pass; with no ")" the compared text is that result trimmed.
                     string[] yarn2 = yarnStr.Split(')');
                     string yarnStr2 = "";
-                    if (yarn2.Length > 1)
+                    if (yarn2.Length > 0)
                     {
                         for (int j = 0; j < yarn2.Length; j++)
                         {
