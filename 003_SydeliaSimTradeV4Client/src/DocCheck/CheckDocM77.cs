@@ -23,8 +23,8 @@ namespace Sydelia.SimTradeV4.Client.DocCheck
         /// that does not apply to the business type takes 1 from both, so it does not change the
         /// ratio.
         /// </summary>
-        private double ScoresAll = 11.0 ;// 总得分
-        private double ScoresDst = 11.0 ;// 实际所得分
+        private double ScoresAll = 12.0 ;// 总得分
+        private double ScoresDst = 12.0 ;// 实际所得分
         /// <summary>
         /// These totals are instance state that CheckDocX never resets, so a second call on the
         /// same object starts from the already reduced values. Use one instance per check.
@@ -338,8 +338,8 @@ namespace Sydelia.SimTradeV4.Client.DocCheck
                 #endregion
                 #endregion
                 // Score is the share of applicable checks passed. Example: 2 mismatches and 1
-                // skipped check give ScoresAll 10 and ScoresDst 8, so the score is 8 / 10 * 100 =
-                // 80.
+                // skipped check give ScoresAll 11 and ScoresDst 9, so the score is 9 / 11 * 100,
+                // about 81.8.
                 Scores = ScoresDst / ScoresAll * 100;
                 // 只有0表验证通过,1表验证不通过
                 if (Scores < this.Degree)
