@@ -267,7 +267,7 @@ namespace Sydelia.SimTradeV4.Client.DocCheck
                 if (KHIDx != "")
                 {
                     DataSet dsHank = PF.GetCompanyInfo(KHIDx);
-                    string BankID = dsHank.Tables[0].Rows[0]["A0429"].ToString();
+                    string BankID = dsHank.Tables[0].Rows.Count > 0 ? dsHank.Tables[0].Rows[0]["A0429"].ToString() : "";
                     string BankNameX = PF.GetXmlNode(doc, "M8928").Trim();
                     if (BankID != "")
                     {
