@@ -53,6 +53,8 @@ namespace Sydelia.SimTradeV4.Client.DocCheck
 		{
 			#region 初始化
 			double PrintValue=1.0;
+			ScoresAll=36;
+			ScoresDst=36;
 			string Msgstr="";
 			string XMLstr="";
 			string Valuestr="";
