@@ -251,7 +251,7 @@ namespace Sydelia.SimTradeV4.Client.ListViewEx
 
             if (datas != null)
             {
-                ItemData data = datas[drawArgs.ColumnIndex];
+                ItemData data = drawArgs.ColumnIndex < datas.Length ? datas[drawArgs.ColumnIndex] : null;
 
                 if (data != null && data.ItemImage != null)
                 {
@@ -285,8 +285,9 @@ namespace Sydelia.SimTradeV4.Client.ListViewEx
             //Copy memGraphics to graphics
             drawArgs.Graphics.DrawImage(memBitmap , drawArgs.Bounds.Left , drawArgs.Bounds.Top );
 
-            // The bitmap itself is not disposed here.
+            // The bitmap is disposed together with its graphics.
             memGraphics.Dispose();
+            memBitmap.Dispose();
 
 
 
