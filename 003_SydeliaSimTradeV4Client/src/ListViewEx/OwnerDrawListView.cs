@@ -308,9 +308,9 @@ namespace Sydelia.SimTradeV4.Client.ListViewEx
 
                         Graphics g = Graphics.FromHdc(m.WParam);
                         UpdateBounds();
-                        // The brush is recreated only when the client bounds change, so a
-                        // BackColor change alone does not refresh it.
-                        if (oldBounds != ClientRectangle)
+                        // The brush is recreated only when the client bounds change or the handle
+                        // was destroyed, so a BackColor change alone does not refresh it.
+                        if (oldBounds != ClientRectangle || bkBrush == null)
                         {
                             oldBounds = ClientRectangle;
                             bkBrush = new SolidBrush(BackColor);
@@ -380,6 +380,7 @@ namespace Sydelia.SimTradeV4.Client.ListViewEx
                    if (bkBrush != null)
                    {
                        bkBrush.Dispose();
+                       bkBrush = null;
                    }
                    break;
                 // WM_NOTIFY received by the list view itself comes from its header control, e.g.
