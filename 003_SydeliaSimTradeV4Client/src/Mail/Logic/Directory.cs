@@ -279,6 +279,7 @@ namespace Sydelia.SimTradeV4.Client.Mail.Logic
                 // which AddMail catches and reports as false.
                 mailXML = value;
                 mailXmlDoc.LoadXml(mailXML);
+                mailDatas.Clear();
 
                 XmlNodeList nodeList = mailXmlDoc.SelectNodes("//Mail");
                 for (int i = 0; i < nodeList.Count; i++)
