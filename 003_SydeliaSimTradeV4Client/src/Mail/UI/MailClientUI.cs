@@ -235,6 +235,7 @@ namespace Sydelia.SimTradeV4.Client.Mail.UI
 
             // The delete request waits for the session's account check before it is sent; its
             // reply is the same 33298 case as save.
+            this.curMailState = MailState.Normal;
             this.tempMessage = new CommonMessage(33299);
             this.tempMessage.String0 = ApplicationManager.Instance.Account.Username;
             this.tempMessage.String1 = c0202;
@@ -512,12 +513,11 @@ namespace Sydelia.SimTradeV4.Client.Mail.UI
                         SessionHelper.Stop(e.Session);
 
                         // String1 of a 33296/33298 reply is the mail id on success, or a code of
-                        // 0, -1 or -2 on failure; it overwrites saveC0202, so a later Save edits
-                        // the stored mail instead of creating a new one.
-                        this.saveC0202 = msg.String1;
+                        // 0, -1 or -2 on failure; on success it overwrites saveC0202, so a later
+                        // Save edits the stored mail instead of creating a new one.
                         // delete的时候不用处理content
 
-                        switch (this.saveC0202)
+                        switch (msg.String1)
                         {
                             case "0":
                                 SimMessageWeb.ShowSimMessageWebForm("发送邮件失败，请重新发送！", 1);
@@ -529,6 +529,7 @@ namespace Sydelia.SimTradeV4.Client.Mail.UI
                                 SimMessageWeb.ShowSimMessageWebForm("业务笔数已达上限，无法建立新业务和发送邮件！", 1);
                                 break;
                             default:
+                                this.saveC0202 = msg.String1;
                                 SyncTablesHelper sync = new SyncTablesHelper();
                                 // The mail table and both case tables are pulled into the local
                                 // store before the list is redrawn; if this fails the list is left
