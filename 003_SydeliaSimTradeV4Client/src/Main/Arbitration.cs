@@ -181,7 +181,7 @@ namespace Sydelia.SimTradeV4.Client.Main
                 switch (message.Id)
                 {
                     // A validation reply with Int0 = 0 means the account is valid. Any other value
-                    // is ignored and the session is left open.
+                    // shows a login failure and closes the session and the form.
                     case (int)MessageID.ValidateAccountResponse :
 
                         if (message.Int0 == 0)
@@ -191,6 +191,14 @@ namespace Sydelia.SimTradeV4.Client.Main
                             cm.String1 = M0103;
 
                             session.Send(cm);
+                        }
+                        else
+                        {
+                            Sydelia.SimTradeV4.Client.SimMessage.SimMessageWeb.ShowSimMessageWebForm("登录失败！",0);
+                            this.sessionState = true;
+                            this.session.Close();
+                            ControlWebBrowser(this.axWebBrowser1, true);
+                            this.Close();
                         }
                         break;
                         //如果查询成功，需要把相关的码表都刷新等
