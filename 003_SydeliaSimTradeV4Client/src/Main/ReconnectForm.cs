@@ -292,8 +292,7 @@ namespace Sydelia.SimTradeV4.Client.Main
                         // Closing then only unhooks this form's handlers.
                         ApplicationManager.Instance.Start(e.Session);
 
-                        this.DialogResult = DialogResult.OK;
-                        this.Close();
+                        Invoke(new NonParamMethodDelegate(CloseWithOk));
                     }
                     else
                     {
@@ -302,6 +301,12 @@ namespace Sydelia.SimTradeV4.Client.Main
 
                     break;
             }
+        }
+
+        private void CloseWithOk()
+        {
+            this.DialogResult = DialogResult.OK;
+            this.Close();
         }
 
         #endregion
