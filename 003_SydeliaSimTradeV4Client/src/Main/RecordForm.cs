@@ -448,6 +448,8 @@ namespace Sydelia.SimTradeV4.Client.Main
                     // exists.
                     if (soundRecord == null)
                     {
+                        _recordTime = 20;
+                        label1.Text = _recordTime.ToString();
                         soundRecord = new SoundRecord();
                         soundRecord.StartRecord();
                         soundRecord.VolumeChanged += new VolumeChangedDelegate(soundRecord_VolumnChanged);
@@ -519,7 +521,7 @@ namespace Sydelia.SimTradeV4.Client.Main
             // Reports the failure with the message "connecting to the audio server failed", then
             // gives up by closing the form.
             SessionHelper.ProcessException(new Exception("连接音频服务器失败", e.Cause.InnerException));
-            this.Close();
+            this.BeginInvoke(new MethodInvoker(this.Close));
         }
 
         private void RecordForm_Load(object sender, System.EventArgs e)
