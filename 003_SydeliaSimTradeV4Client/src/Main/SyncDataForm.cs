@@ -158,7 +158,7 @@ namespace Sydelia.SimTradeV4.Client.Main
                 {
                     // Success for the last table, index count-1, closes the form with Yes. The bar
                     // never has to reach the end by counting.
-                    if (tableNameListIndex == SyncDatabase.Instance.GetTablesCount() - 1)
+                    if (tableNameListIndex == SyncDatabase.Instance.GetTablesCount() - 1 && _lastSyncTableTransId != args.TransId)
                     {
                         _lastSyncTableTransId = Int32.MinValue;
                         DialogResult = DialogResult.Yes;
