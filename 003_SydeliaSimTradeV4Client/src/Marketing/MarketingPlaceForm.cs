@@ -200,7 +200,7 @@ namespace Sydelia.SimTradeV4.Client.Marketing
 			// The payload is "id,count,price". Case 6 splits it on commas, so none of the three
 			// values may contain a comma.
 			buyMessage.String2 = string.Format("{0},{1},{2}",
-				goodsId,goodsCountNum,price);
+				goodsId,long.Parse(goodsCount),price);
 
 			sessionBuy = SessionFactory.CreateSession(ApplicationManager.Instance.Connectivity);
 			sessionBuy.Closed += new SessionEventHandler(SessionClosedBuy);
@@ -279,7 +279,7 @@ namespace Sydelia.SimTradeV4.Client.Marketing
 			buyMessage.String0 = this.marketId;
 			buyMessage.String1 = ApplicationManager.Instance.Account.Username;
 			buyMessage.String2 = string.Format("{0},{1},{2}",
-				goodsId,goodsCountNum,price);
+				goodsId,long.Parse(goodsCount),price);
 
 			sessionBuy = SessionFactory.CreateSession(ApplicationManager.Instance.Connectivity);
 			sessionBuy.Closed += new SessionEventHandler(SessionClosedBuy);
