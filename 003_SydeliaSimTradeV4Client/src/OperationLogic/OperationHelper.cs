@@ -608,7 +608,7 @@ namespace Sydelia.SimTradeV4.Client.OperationLogic
         public static string Encode(string str, string key)
         {
             //取加密码密钥,palin由字母和数字组成        
-            LogManager.Instance.Write(LogLevel.INFORMATION, string.Format("mytrade编码字符串str:{0}", str));
+            LogManager.Instance.Write(LogLevel.INFORMATION, string.Format("mytrade编码字符串长度:{0}", str == null ? 0 : str.Length));
             DESCryptoServiceProvider descsp = new DESCryptoServiceProvider();
             descsp.Key = Encoding.ASCII.GetBytes(key.Substring(0, 8));
             descsp.IV = Encoding.ASCII.GetBytes(key.Substring(0, 8));
