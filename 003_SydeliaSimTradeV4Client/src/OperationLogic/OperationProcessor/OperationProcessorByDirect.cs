@@ -171,6 +171,10 @@ namespace Sydelia.SimTradeV4.Client.OperationLogic.OperationProcessor
                         hasPendingOperation = true;
                         e.Session.Send(tempMessage);
                     }
+                    else
+                    {
+                        StopNet(e.Session);
+                    }
                 }
                 else
                 {
