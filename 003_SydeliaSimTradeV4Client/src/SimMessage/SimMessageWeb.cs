@@ -114,6 +114,7 @@ namespace Sydelia.SimTradeV4.Client.SimMessage
             // Both slots start as "" so callers can always index [0] and [1], even when no row is
             // found or the query throws.
             string[] messagestr = new string[2] { "", "" };
+            bool cacheable = true;
 
             DataSet ds = new DataSet();
 
@@ -148,9 +149,10 @@ namespace Sydelia.SimTradeV4.Client.SimMessage
             }
             catch (Exception ex)
             {
-                // A failed query leaves the exception text as the message, and the finally block
-                // caches it, so the same key keeps showing that text until the process restarts.
+                // A failed query leaves the exception text as the message; it is not cached, so the
+                // next lookup for the same key queries the database again.
                 messagestr[0] = ex.ToString();
+                cacheable = false;
             }
             finally
             {
@@ -158,7 +160,7 @@ namespace Sydelia.SimTradeV4.Client.SimMessage
                 {
                     // The first result stored wins; a second thread that raced the query does not
                     // overwrite the cached array, but it still returns its own copy.
-                    if (!messageCache.ContainsKey(key))
+                    if (cacheable && !messageCache.ContainsKey(key))
                         messageCache[key] = messagestr;
                 }
             }
