@@ -111,10 +111,11 @@ namespace Sydelia.SimTradeV4.Client.Utility
         //引发事件操作
         private void OnElapsed()
         {
-            // at is read twice here. If a handler is removed on another thread between the check
-            // and the call, the call can fail.
-            if (at != null)
-                at();
+            // at is read once into a local, so removing a handler on another thread between the
+            // check and the call does not make the call fail.
+            ElapsedDelegate handler = at;
+            if (handler != null)
+                handler();
         }
 
 		/// <summary>
