@@ -315,13 +315,13 @@ namespace digitaltest
                 index = str.IndexOf('.');
                 if (index > 0)
                 {
-                    // The whole part is parsed as float, which keeps only about seven significant
-                    // digits, so large amounts can be rounded before spelling.
-                    db = float.Parse(str.Substring(0, index));
+                    // The whole part is parsed as double so large amounts keep their digits
+                    // before spelling.
+                    db = double.Parse(str.Substring(0, index));
                 }
                 else
                 {
-                    db = float.Parse(str);
+                    db = double.Parse(str);
                 }
 
                 d = Csaynumeric(db) + unt1;
@@ -490,7 +490,7 @@ namespace digitaltest
             {
                 if ((yi != 0 && wan == 0) || (yi == 0 && wan == 0 && string.Compare(s1, "") != 0))
                 {
-                    s = string.Format("{0}零{1}{2}", s, c_a[qian], c_b[2]);
+                    s = string.Format("零{0}{1}", c_a[qian], c_b[2]);
                 }
 
                 else
@@ -506,7 +506,7 @@ namespace digitaltest
             {
                 if ((yi != 0 || wan != 0) && qian == 0 || ((yi == 0 && wan == 0 && qian == 0) && string.Compare(s1, "") != 0))
                 {
-                    s = string.Format("{0}零{1}{2}", s, c_a[bai], c_b[3]);
+                    s = string.Format("零{0}{1}", c_a[bai], c_b[3]);
                 }
 
                 else
