@@ -320,11 +320,12 @@ namespace recoreder
         /// </summary>
 		private void AudioDataArrivedThread()
 		{
-			while( this._notificationEvent != null )
+			AutoResetEvent notificationEvent;
+			while( (notificationEvent = this._notificationEvent) != null )
 			{
 				// WaitOne(-1) blocks indefinitely; the loop ends only after StopRecord sets the
 				// event and clears the field.
-				_notificationEvent.WaitOne( -1,true);
+				notificationEvent.WaitOne( -1,true);
 				RecordCapturedData();				
 			}
 		}
