@@ -126,6 +126,12 @@ namespace Sydelia.AutoUpdater
                                     }
                                     break;
                                 }
+                            default:
+                                {
+                                    if (statusCode < 200 || statusCode >= 300)
+                                        throw new Win32Exception(statusCode, "HTTP request failed with status " + statusCode + ".");
+                                    break;
+                                }
                         }
                     }
                 } while (retry);
