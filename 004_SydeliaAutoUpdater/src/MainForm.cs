@@ -477,6 +477,8 @@ namespace Sydelia.AutoUpdater
             graphics.DrawString(this.progressText, this.Font, Brushes.White, new PointF(20, 31));
 
             e.Graphics.DrawImage(bitmap, 0, 0);
+            graphics.Dispose();
+            bitmap.Dispose();
         }
 
         private void UpdateManifestServerForm_Closed(object sender, EventArgs e)
