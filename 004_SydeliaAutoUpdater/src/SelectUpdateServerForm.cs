@@ -389,6 +389,8 @@ namespace Sydelia.AutoUpdater
             // Copies the item area from the same position in the buffer to the same position on
             // screen.
             e.Graphics.DrawImage(DoubleBuffer, e.Bounds.Left, e.Bounds.Top, e.Bounds, GraphicsUnit.Pixel);
+            graphics.Dispose();
+            DoubleBuffer.Dispose();
         }
 
         private void listBoxServers_MouseMove(object sender, MouseEventArgs e)
