@@ -55,8 +55,7 @@ namespace Sydelia.AutoUpdater
 
 		// HttpOpenRequest 函数
 		// http://msdn.microsoft.com/library/en-us/wininet/wininet/httpopenrequest.asp
-        [DllImport("wininet.dll", SetLastError = true, CharSet = CharSet.Auto)]
-        public static extern IntPtr HttpOpenRequest(
+        public static IntPtr HttpOpenRequest(
             IntPtr hConnect,
             string lpszVerb,
             string lpszObjectName,
@@ -64,6 +63,21 @@ namespace Sydelia.AutoUpdater
             string lpszReferer,
             IntPtr lplpszAcceptTypes,
             long dwFlags,
+            IntPtr dwContext
+            )
+        {
+            return HttpOpenRequestNative(hConnect, lpszVerb, lpszObjectName, lpszVersion, lpszReferer, lplpszAcceptTypes, unchecked((uint)dwFlags), dwContext);
+        }
+
+        [DllImport("wininet.dll", EntryPoint = "HttpOpenRequest", SetLastError = true, CharSet = CharSet.Auto)]
+        private static extern IntPtr HttpOpenRequestNative(
+            IntPtr hConnect,
+            string lpszVerb,
+            string lpszObjectName,
+            string lpszVersion,
+            string lpszReferer,
+            IntPtr lplpszAcceptTypes,
+            uint dwFlags,
             IntPtr dwContext
             );
 
