@@ -305,14 +305,21 @@ namespace Sydelia.SimTradeV4.Client.OperationLogic.OperationProcessor
                         }
                         break;
                     case (int)(MessageId.VerifyAccountReply):
-                        // A failed login sends nothing and does not signal, so StartNet waits
-                        // until it times out.
+                        // A failed login fails the operation and ends the wait of StartNet.
                         if (message.Int0 == 0)
                         {	//登录账户成功
                             // Marks a request as outstanding, so a close before StopNet is treated
                             // as a failure.
                             hasPendingOperation = true;
                             e.Session.Send(tempMessage);
+                        }
+                        else
+                        {
+                            m_result.Result = OTResult.Fail;
+                            m_result.Cause.Title = null;
+                            m_result.Cause.Content = "办理业务失败，请重新办理。";
+                            m_result.Cause.Grade = 0;
+                            StopNet(e.Session);
                         }
                         break;
                     default:
