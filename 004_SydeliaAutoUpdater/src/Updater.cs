@@ -301,6 +301,10 @@ namespace Sydelia.AutoUpdater
                                             throw new Win32Exception(result, "InternetErrorDlg failed.");
                                     }
                                 }
+                            default:
+                                if (statusCode < 200 || statusCode >= 300)
+                                    throw new Win32Exception(statusCode, "HTTP request failed with status " + statusCode + ".");
+                                break;
                         }
                         break;
                     }
@@ -622,6 +626,10 @@ namespace Sydelia.AutoUpdater
                                             throw new Win32Exception(result, "InternetErrorDlg failed.");
                                     }
                                 }
+                            default:
+                                if (statusCode < 200 || statusCode >= 300)
+                                    throw new Win32Exception(statusCode, "HTTP request failed with status " + statusCode + ".");
+                                break;
                         }
                         break;
                     }
