@@ -117,12 +117,12 @@ namespace Sydelia.SimTradeV4.Client.Bank
 
             DataSet fields = this.companyLogic.GetM01OfUser_02(userName, "3");
 
-            // Values are escaped for backslash and single quote before being placed inside
-            // single-quoted JavaScript strings.
+            // Values are escaped for backslash and single quote (business names also for line
+            // breaks) before being placed inside single-quoted JavaScript strings.
             for (int i = 0; i < fields.Tables[0].Rows.Count; i++)
             {
                 ((DispHTMLDocument)doc).parentWindow.execScript(
-                    "addSelect('" + fields.Tables[0].Rows[i]["M0104"].ToString().Replace("\\", "\\\\").Replace("'", "\\'") + "');", "javascript");
+                    "addSelect('" + fields.Tables[0].Rows[i]["M0104"].ToString().Replace("\\", "\\\\").Replace("'", "\\'").Replace("\r", "\\r").Replace("\n", "\\n") + "');", "javascript");
             }
             ((DispHTMLDocument)doc).parentWindow.execScript("for(var i=0;i<jumpMenu.options.length;i++)" +
                 "{if(jumpMenu.options[i].value=='" + this.searchType.Replace("\\", "\\\\").Replace("'", "\\'") + "'){" +
