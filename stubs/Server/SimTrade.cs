@@ -158,7 +158,7 @@ namespace Sydelia.StandInServer
 						TradeMoney(user, "RMB", Math.Round(TradeAmount(business) * TradeRate(business) * 0.13, 2), "出口退税 " + business["M0102"]);
 						TradeSet(business, 33, 33);
 					});
-				case 34577:	// 进口缴税 -> 34578 (the client sends no documents)
+				case 34577:	// 进口缴税 -> 34578
 					return TradeStep(34578, user, message.String3, message.String2, 1, 44, new int[0], delegate(DataRow business)
 					{
 						if (!TradeFlag(business, 43))
