@@ -33,8 +33,9 @@ namespace Sydelia.SimTradeV4.Client.Seal
 			format.Alignment = StringAlignment.Center;
 			format.LineAlignment = StringAlignment.Center;
 			format.FormatFlags = StringFormatFlags.NoWrap | StringFormatFlags.NoClip;
-            // Tries sizes 2 to 99 and keeps the first that overflows the box, so the drawn text is
-            // one step larger than fits. If none overflows, the size stays 20.
+            // Tries sizes 2 to 99 and keeps the first that overflows the box when measured in
+            // points. The path below takes that size in pixels, so the drawn text fits. If none
+            // overflows, the size stays 20.
             for (int i = 2; i < 100; i++)
             {
                 using (Font font = new Font(this.fontName, i))
