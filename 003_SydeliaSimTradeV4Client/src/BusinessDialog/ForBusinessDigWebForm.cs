@@ -232,8 +232,8 @@ namespace Sydelia.SimTradeV4.Client.BusinessDialog
 				switch(m.Id)
 				{
 					case 34310:
-						// Int0 of 0 means the login succeeded. Otherwise nothing is sent, and the
-						// session stays open with the browser disabled.
+						// Int0 of 0 means the login succeeded. Otherwise a failure message is shown,
+						// the browser is re-enabled and the session is closed.
 						if (m.Int0==0)
 						{
 							switch (BusinessType)
@@ -312,6 +312,13 @@ namespace Sydelia.SimTradeV4.Client.BusinessDialog
 									session.Send(C080603);
 									break;
 							}
+						}
+						else
+						{
+							Sydelia.SimTradeV4.Client.SimMessage.SimMessageWeb.ShowSimMessageWebForm("登录失败！",0);
+							this.ControlWebBrowser(axWebBrowser1,true);
+							sessionState=true;
+							session.Close();
 						}
 						break;
 					case 34568:

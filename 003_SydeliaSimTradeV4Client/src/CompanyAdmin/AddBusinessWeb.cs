@@ -294,8 +294,8 @@ namespace Sydelia.SimTradeV4.Client.CompanyAdmin
                         break;
                     case 34310:
                         // Int0 0 means the login reply succeeded; only then does the lookup go
-                        // out, and it is the same 33283 request for both flows. Other values are
-                        // ignored.
+                        // out, and it is the same 33283 request for both flows. Any other value
+                        // ends the request like 33033 does.
                         switch (request.Int0)
                         {
                             
@@ -314,6 +314,13 @@ namespace Sydelia.SimTradeV4.Client.CompanyAdmin
                                     requestEvent.String1 = ApplicationManager.Instance.Account.Username;
                                     session.Send(requestEvent);
                                 }
+                                break;
+                            default:
+                                SimMessage.SimMessageWeb.ShowSimMessageWebForm("登录失败！", 0);
+                                flagEvent = "0";
+                                sessionState = true;
+                                session.Close();
+                                this.ControlWebBrowser(this.axWebBrowser1,true);
                                 break;
                         }
                         break;

@@ -208,7 +208,7 @@ namespace Sydelia.SimTradeV4.Client.CompanyAdmin
 					case 34310:
 					
 						// Int0 of 0 means the login succeeded; only then is the document request
-						// sent.
+						// sent. Otherwise the session is closed and the page re-enabled.
 						if(commonMessage.Int0 == 0)
 						{
 
@@ -234,6 +234,13 @@ namespace Sydelia.SimTradeV4.Client.CompanyAdmin
 
 							this.session.Send(PZ_message);
 
+						}
+						else
+						{
+							SimMessageWeb.ShowSimMessageWebForm("登录失败！", 0);
+							sessionState = true;
+							this.session.Close();
+							ControlWebBrowser(axWebBrowser1,true);
 						}
 						break;
 					case 33545:

@@ -423,7 +423,8 @@ namespace Sydelia.SimTradeV4.Client.CompanyAdmin
                         break;
                     default:
                         // Int0 equal to 0 means the login succeeded. flagEvent "1" then sends the
-                        // pending delete for the stored business numbers.
+                        // pending delete for the stored business numbers. A refused login closes
+                        // the session and enables the browser again.
                         if (message.Id == (int)MessageId.LoginAck && message.Int0 == 0)
                         {
                             switch (this.flagEvent)
@@ -435,6 +436,14 @@ namespace Sydelia.SimTradeV4.Client.CompanyAdmin
                                     session.Send(Cmessage);
                                     break;
                             }
+                        }
+                        else if (message.Id == (int)MessageId.LoginAck)
+                        {
+                            Sydelia.SimTradeV4.Client.SimMessage.SimMessageWeb.ShowSimMessageWebForm("登录失败！", 0);
+                            sessionState = true;
+                            session.Close();
+
+                            ControlWebBrowser(this.axWebBrowser1, true);
                         }
                         break;
                 }

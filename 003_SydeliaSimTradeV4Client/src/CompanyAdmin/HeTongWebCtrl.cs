@@ -434,6 +434,13 @@ namespace Sydelia.SimTradeV4.Client.CompanyAdmin
                                     break;
                             }
                         }
+                        else
+                        {
+                            SimMessageWeb.ShowSimMessageWebForm("登录失败！", 0);
+                            sessionState = true;
+                            this.session.Close();
+                            ControlWebBrowser(this.axWebBrowser1, true);
+                        }
                         break;
                     case 33540:
                         //合同保存
