@@ -68,12 +68,6 @@ namespace Sydelia.SimTradeV4.Client.CheckDocFolder
 
             DataSet dsB03 = pubFun.GetBusinessData(sM0001, sB0401);
 
-            DataSet dsBuyCompia = pubFun.GetCompanyInfo(dsB03.Tables[0].Rows[0]["M0133"].ToString());
-
-            //主合同
-            docM07.LoadXml(pubFun.GetContractInfo(sM0001, sB0401));
-
-
             //获得信用证
             XmlDocument M30Doc = new XmlDocument();
             // The letter of credit XML for this business. An empty string skips every check and
@@ -84,6 +78,11 @@ namespace Sydelia.SimTradeV4.Client.CheckDocFolder
             string[] Rel = new string[3] { "0", "", "0" };
             try
             {
+                DataSet dsBuyCompia = pubFun.GetCompanyInfo(dsB03.Tables[0].Rows[0]["M0133"].ToString());
+
+                //主合同
+                docM07.LoadXml(pubFun.GetContractInfo(sM0001, sB0401));
+
                 if (AnXML == "")
                 {
                     ds = Pz_ope.LoadDoc(sM0001, sM0002);

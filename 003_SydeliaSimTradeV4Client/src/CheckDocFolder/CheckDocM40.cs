@@ -50,10 +50,6 @@ namespace Sydelia.SimTradeV4.Client.CheckDocFolder
             //根据更名批号，读取公司的原信息
             string sB0010 = pf.GetBusinessNo(sM0001,sM0002);
             DataSet dsM04 = pf.GetBusinessData(sM0001, sB0010);
-            //公司原信息
-            DataSet dsOldCompany = pf.GetCompanyInfo(dsM04.Tables[0].Rows[0]["M0133"].ToString());
-            //读取公司原合同
-            docM07.LoadXml(pf.GetContractInfo(sM0001, sB0010));
 
             //初始化XML节点
             StringBuilder ProblemBuilder = new StringBuilder();
@@ -65,6 +61,10 @@ namespace Sydelia.SimTradeV4.Client.CheckDocFolder
             string[] retStr = new string[3]{"0","","0"};
             try
             {
+                //公司原信息
+                DataSet dsOldCompany = pf.GetCompanyInfo(dsM04.Tables[0].Rows[0]["M0133"].ToString());
+                //读取公司原合同
+                docM07.LoadXml(pf.GetContractInfo(sM0001, sB0010));
                 if (AnXML == "")
                 {
                     //从数据库读取XML   

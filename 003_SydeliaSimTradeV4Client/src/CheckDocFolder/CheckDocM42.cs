@@ -64,15 +64,6 @@ namespace Sydelia.SimTradeV4.Client.CheckDocFolder
             Degree = MyPF.GetDocPassRate("42");
             string BusinessNo = MyPF.GetBusinessNo(this.sM0001, this.sM0002);
             DataSet DS_M15 = MyPF.GetBusinessData(this.sM0001, BusinessNo);
-
-            // M0132 and M0133 give the seller and buyer company ids. An empty business result
-            // throws here, before the try block, so the exception goes to the caller and no result
-            // array comes back.
-            DataSet DS_CompanyInfoS = MyPF.GetCompanyInfo(DS_M15.Tables[0].Rows[0]["M0132"].ToString());
-            DataSet DS_CompanyInfoB = MyPF.GetCompanyInfo(DS_M15.Tables[0].Rows[0]["M0133"].ToString());
-
-            docM07.XmlResolver = null;
-            docM07.LoadXml(MyPF.GetContractInfo(this.sM0001, BusinessNo));
             
             System.Xml.XmlDocument docM30 = new System.Xml.XmlDocument();
             docM30.XmlResolver = null;
@@ -83,6 +74,14 @@ namespace Sydelia.SimTradeV4.Client.CheckDocFolder
             string[] result = new string[] { "0", "", "0" };
             try
             {
+                // M0132 and M0133 give the seller and buyer company ids. An empty business result
+                // throws here, and the catch records a fail.
+                DataSet DS_CompanyInfoS = MyPF.GetCompanyInfo(DS_M15.Tables[0].Rows[0]["M0132"].ToString());
+                DataSet DS_CompanyInfoB = MyPF.GetCompanyInfo(DS_M15.Tables[0].Rows[0]["M0133"].ToString());
+
+                docM07.XmlResolver = null;
+                docM07.LoadXml(MyPF.GetContractInfo(this.sM0001, BusinessNo));
+
                 // An empty argument means the saved document is read back from storage instead.
                 if (AnXML == "")
                 {

@@ -88,14 +88,6 @@ namespace Sydelia.SimTradeV4.Client.CheckDocFolder
             string M0004 = PF.GetBusinessNo(sM0001, sM0002);//业务序号
             DataSet dsBus = PF.GetBusinessData(sM0001, M0004);
 
-            // Carrier and counterparty company records are looked up by the IDs stored in the
-            // first business row. Every field check below reads row 0 of these tables, so a
-            // missing row throws before or during grading.
-            DataSet dsShip = PF.GetCompanyInfo(dsBus.Tables[0].Rows[0]["M0132"].ToString());//承运企业
-
-            DataSet dsOthCmp = PF.GetCompanyInfo(dsBus.Tables[0].Rows[0]["M0133"].ToString());//其它对方企业
-
-            docM07.LoadXml(PF.GetContractInfo(sM0001, M0004));
             XmlDocument docM30 = new XmlDocument();
             PF.GetM30(sM0001, M0004);
 
@@ -111,6 +103,15 @@ namespace Sydelia.SimTradeV4.Client.CheckDocFolder
 
             try
             {
+                // Carrier and counterparty company records are looked up by the IDs stored in the
+                // first business row. Every field check below reads row 0 of these tables, so a
+                // missing row throws into the catch and fails the document.
+                DataSet dsShip = PF.GetCompanyInfo(dsBus.Tables[0].Rows[0]["M0132"].ToString());//承运企业
+
+                DataSet dsOthCmp = PF.GetCompanyInfo(dsBus.Tables[0].Rows[0]["M0133"].ToString());//其它对方企业
+
+                docM07.LoadXml(PF.GetContractInfo(sM0001, M0004));
+
                 // An empty AnXML means "grade the document last saved for this operator". Any
                 // other value is graded directly as the document XML.
                 if (AnXML == "")

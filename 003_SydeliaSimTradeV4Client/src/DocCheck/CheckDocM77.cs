@@ -26,8 +26,8 @@ namespace Sydelia.SimTradeV4.Client.DocCheck
         private double ScoresAll = 12.0 ;// 总得分
         private double ScoresDst = 12.0 ;// 实际所得分
         /// <summary>
-        /// These totals are instance state that CheckDocX never resets, so a second call on the
-        /// same object starts from the already reduced values. Use one instance per check.
+        /// These totals are instance state that CheckDocX resets to 12 at the start of each call,
+        /// so a second call on the same object starts from the full values.
         /// </summary>
         double Scores = 0.0;//计算每份单据得分
 		public CheckDocM77()
@@ -52,6 +52,8 @@ namespace Sydelia.SimTradeV4.Client.DocCheck
             Retn[0] = "0";// 0表验证通过,1表验证不通过
             Retn[1] = "";// 验证不通过返回的验单记录xml
             Retn[2] = "0";// 记录该单据实际得分
+            this.ScoresAll = 12.0;
+            this.ScoresDst = 12.0;
 
             string docXML = "";// 当前单据XML
             string sNewValue = "";// 输出值
@@ -60,30 +62,29 @@ namespace Sydelia.SimTradeV4.Client.DocCheck
             System.Text.StringBuilder StrData = new System.Text.StringBuilder();
             StrData.Append("<r>");
 
-            // These lookups run before the try, so a missing business, contract or company row
-            // throws to the caller instead of producing a failed record.
             PublicFunction pf = new PublicFunction();
-            // 获取业务编号
-            string sM0003 = pf.GetBusinessNo(sM0001, sM0002);
-            // 获取单据的通过标准得分
-            this.Degree = pf.GetDocPassRate("77");
-            // 获取业务信息
-            DataSet dsM01 = pf.GetBusinessData(sM0001, sM0003);
-            // 业务类型
-            string M0105 = dsM01.Tables[0].Rows[0]["M0105"].ToString().Trim();
-            // 单位名称
-            DataSet dsOper = pf.GetCompanyInfo(this.sM0001);
-            // 获取业务合同xml
-            this.docM07.LoadXml(pf.GetContractInfo(this.sM0001, sM0003));
-            // 受让方机构 
-            DataSet dsj_org_id = pf.GetCompanyInfo(dsM01.Tables[0].Rows[0]["M0132"].ToString());
-            // 转让方机构
-            DataSet dsz_org_id = pf.GetCompanyInfo(dsM01.Tables[0].Rows[0]["M0133"].ToString());
             
             // Any exception from here on marks the document as failed. Retn[2] then keeps its
             // initial "0" and no score is reported.
             try
             {
+                // 获取业务编号
+                string sM0003 = pf.GetBusinessNo(sM0001, sM0002);
+                // 获取单据的通过标准得分
+                this.Degree = pf.GetDocPassRate("77");
+                // 获取业务信息
+                DataSet dsM01 = pf.GetBusinessData(sM0001, sM0003);
+                // 业务类型
+                string M0105 = dsM01.Tables[0].Rows[0]["M0105"].ToString().Trim();
+                // 单位名称
+                DataSet dsOper = pf.GetCompanyInfo(this.sM0001);
+                // 获取业务合同xml
+                this.docM07.LoadXml(pf.GetContractInfo(this.sM0001, sM0003));
+                // 受让方机构 
+                DataSet dsj_org_id = pf.GetCompanyInfo(dsM01.Tables[0].Rows[0]["M0132"].ToString());
+                // 转让方机构
+                DataSet dsz_org_id = pf.GetCompanyInfo(dsM01.Tables[0].Rows[0]["M0133"].ToString());
+
                 // 获取当前单据xml
                 if (AnXML == "") 
                 {

@@ -24,8 +24,7 @@ namespace Sydelia.SimTradeV4.Client.DocCheck
 		private double Degree = 50.0;
 		/// <summary>
 		/// ScoresAll is the number of scored points; ScoresDst starts equal and loses a point for
-		/// each fault. Both are fields, so a second CheckDocX on the same instance keeps the
-		/// earlier deductions.
+		/// each fault. Both are fields, and CheckDocX resets them to 30 at the start of each call.
 		/// </summary>
 		private double ScoresAll = 30.0;
 		private double ScoresDst = 30.0;
@@ -52,6 +51,8 @@ namespace Sydelia.SimTradeV4.Client.DocCheck
 		public string[] CheckDocX(string AnXML)
 		{
 			double ab = 1.0;
+			ScoresAll = 30.0;
+			ScoresDst = 30.0;
 			string msg1 = "";
 			string st1 = "";
 			string st2 = "";

@@ -64,12 +64,6 @@ namespace Sydelia.SimTradeV4.Client.DocCheck
 			Degree=PubFun.GetDocPassRate("79");
 			string M0003=PubFun.GetBusinessNo(sM0001,sM0002);
             DataSet ds_Business=PubFun.GetBusinessData(sM0001,M0003);
-			// Row 0 of the business data must exist; its M0132 and M0133 columns name the upper
-			// and down companies.
-			DataSet ds_CompanyInfo_UpperCompany=PubFun.GetCompanyInfo(ds_Business.Tables[0].Rows[0]["M0132"].ToString());
-			DataSet ds_CompanyInfo_DownCompany=PubFun.GetCompanyInfo(ds_Business.Tables[0].Rows[0]["M0133"].ToString());
-			
-			docM07.LoadXml(PubFun.GetContractInfo(sM0001,M0003));
 			
 			//获取单据xml信息
 			XmlDocument docM30=new XmlDocument();
@@ -90,6 +84,13 @@ namespace Sydelia.SimTradeV4.Client.DocCheck
 
 			try
 			{
+				// Row 0 of the business data must exist, or the catch fails the form; its M0132 and
+				// M0133 columns name the upper and down companies.
+				DataSet ds_CompanyInfo_UpperCompany=PubFun.GetCompanyInfo(ds_Business.Tables[0].Rows[0]["M0132"].ToString());
+				DataSet ds_CompanyInfo_DownCompany=PubFun.GetCompanyInfo(ds_Business.Tables[0].Rows[0]["M0133"].ToString());
+
+				docM07.LoadXml(PubFun.GetContractInfo(sM0001,M0003));
+
 				// An empty AnXML means the form is read from column M0018 as UTF-8 bytes. If that
 				// column is empty, XMLstr stays "" and LoadXml throws, which lands in the catch
 				// and fails the form.
