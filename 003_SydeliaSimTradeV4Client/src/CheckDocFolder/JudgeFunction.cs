@@ -252,8 +252,9 @@ namespace Sydelia.SimTradeV4.Client.CheckDocFolder
             StrStandard = StrStandard.ToLower().Replace( "\r\n" , " " );
             StrAnalys = StrAnalys.ToLower().Replace( "\r\n" , " " );
 
-            // GetBanJiao strips every space, so "ship 100 bags" becomes the two tokens "ship" and
-            // "100bags". StringAnalyser1 keeps the spaces and separates the words.
+            // GetBanJiao strips every space, so "ship 100 bags" becomes the tokens "ship", "100"
+            // and "bags", but "ship bags" becomes the single token "shipbags". StringAnalyser1
+            // keeps the spaces and separates the words.
             StrStandard = GetBanJiao( StrStandard );
             StrAnalys = GetBanJiao( StrAnalys );
 
@@ -287,9 +288,8 @@ namespace Sydelia.SimTradeV4.Client.CheckDocFolder
             {
                 if( StrAnalyserIsEng( Str_1 ) )
                 {
-                    // Flushing the pending token here is a no-op in practice: Str_2 is always
-                    // empty when a new run starts, because every run ends through the else or Chs
-                    // branch, which clears it.
+                    // A letter run can start right after a digit run, as in "100kg", so the pending
+                    // digit token is counted here first.
                     if( Str_2 != "" )
                     {
                         if( StrCheck.IndexOf( Str_2 ) >= 0 )
@@ -429,6 +429,7 @@ namespace Sydelia.SimTradeV4.Client.CheckDocFolder
                             nSameStrnum++;
                         nAllStrnum++;
                     }
+                    Str_2 = "";
                     Str_2 += Str_1.Substring( 0 , 1 ).ToString();
                     Str_1 = Str_1.Substring( 1 , Str_1.Length - 1 );
                     while( StrAnalyserIsEng( Str_1 ) || StrAnalyserIsTru( Str_1 , 39 ) || StrAnalyserIsTru( Str_1 , 45 ) )
@@ -459,6 +460,7 @@ namespace Sydelia.SimTradeV4.Client.CheckDocFolder
                             nSameStrnum++;
                         nAllStrnum++;
                     }
+                    Str_2 = "";
                     Str_2 += Str_1.Substring( 0 , 1 ).ToString();
                     Str_1 = Str_1.Substring( 1 , Str_1.Length - 1 );
                     while( StrAnalyserIsInt( Str_1 ) || StrAnalyserIsTru( Str_1 , 46 ) )
@@ -944,6 +946,7 @@ namespace Sydelia.SimTradeV4.Client.CheckDocFolder
                             nSameStrnum++;
                         nAllStrnum++;
                     }
+                    Str_2 = "";
                     Str_2 += Str_1.Substring( 0 , 1 ).ToString();
                     Str_1 = Str_1.Substring( 1 , Str_1.Length - 1 );
                     while( StrAnalyserIsEng( Str_1 ) || StrAnalyserIsTru( Str_1 , 39 ) || StrAnalyserIsTru( Str_1 , 45 ) )
@@ -974,6 +977,7 @@ namespace Sydelia.SimTradeV4.Client.CheckDocFolder
                             nSameStrnum++;
                         nAllStrnum++;
                     }
+                    Str_2 = "";
                     Str_2 += Str_1.Substring( 0 , 1 ).ToString();
                     Str_1 = Str_1.Substring( 1 , Str_1.Length - 1 );
                     while( StrAnalyserIsInt( Str_1 ) || StrAnalyserIsTru( Str_1 , 46 ) )
@@ -1078,6 +1082,7 @@ namespace Sydelia.SimTradeV4.Client.CheckDocFolder
                             nSameStrnum++;
                         nAllStrnum++;
                     }
+                    Str_2 = "";
                     Str_2 += Str_1.Substring( 0 , 1 ).ToString();
                     Str_1 = Str_1.Substring( 1 , Str_1.Length - 1 );
                     while( StrAnalyserIsEng( Str_1 ) || StrAnalyserIsTru( Str_1 , 39 ) || StrAnalyserIsTru( Str_1 , 45 ) )
@@ -1108,6 +1113,7 @@ namespace Sydelia.SimTradeV4.Client.CheckDocFolder
                             nSameStrnum++;
                         nAllStrnum++;
                     }
+                    Str_2 = "";
                     Str_2 += Str_1.Substring( 0 , 1 ).ToString();
                     Str_1 = Str_1.Substring( 1 , Str_1.Length - 1 );
                     while( StrAnalyserIsInt( Str_1 ) || StrAnalyserIsTru( Str_1 , 46 ) )
