@@ -100,9 +100,9 @@ namespace Sydelia.SimTradeV4.Client.DocCheck
 
                 string resultStr = "";
                 // The text is rebuilt with whitespace trimmed on each side of every "(", e.g. "TEN
-                // ( 10 ) CARTONS" becomes "TEN (10 ) CARTONS". With no "(" at all, resultStr stays
-                // empty.
-                if (strM0405Arr.Length > 1)
+                // ( 10 ) CARTONS" becomes "TEN (10 ) CARTONS". With no "(" at all, resultStr is
+                // the trimmed text.
+                if (strM0405Arr.Length > 0)
                 {
                     for (int j = 0; j < strM0405Arr.Length; j++)
                     {
@@ -118,12 +118,12 @@ namespace Sydelia.SimTradeV4.Client.DocCheck
                 }
 
                 // A second pass trims around every ")", giving "TEN (10) CARTONS". If there is no
-                // ")", strM0405Result stays empty and that empty string is what gets compared.
+                // ")", strM0405Result is the first pass's result trimmed.
                 string[] strM0405ArrResult = resultStr.Split(')');
 
 
                string  strM0405Result = "";
-                if (strM0405ArrResult.Length > 1)
+                if (strM0405ArrResult.Length > 0)
                 {
                     for (int x = 0; x < strM0405ArrResult.Length; x++)
                     {
