@@ -81,6 +81,15 @@ namespace Sydelia.Tests
 				Assert.True(client.WaitFor("result RegComplete done", 30, mark));
 				Assert.DoesNotContain(sim.Log.ToArray(), line => line.ToString().Contains("33319"));
 
+				// Registered meanwhile: the server's refusal is shown, and the client goes on.
+				SetCompany("A0445", 1);
+				mark = client.Trace.Length;
+				client.Call("RegComplete@RegCompany", Fields());
+				AnswerYes(client);
+				Prompt(client, mark, "公司已完成注册，不能重复提交。");
+				Assert.True(client.WaitFor("result RegComplete done", 30, mark));
+				SetCompany("A0445", 0);
+
 				mark = client.Trace.Length;
 				client.Call("RegComplete@RegCompany", Fields());
 				AnswerYes(client);
