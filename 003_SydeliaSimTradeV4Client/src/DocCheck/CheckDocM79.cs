@@ -58,10 +58,6 @@ namespace Sydelia.SimTradeV4.Client.DocCheck
 			string st2 = "";
 
 			PublicFunction pf = new PublicFunction();
-			DataSet dsCompanyInfo = null;
-			DataSet dsTradeInfo = null;
-			DataSet dsCompanyInfo1 = null;
-			DataSet dsCompanyInfo2 = null;
 
 			// 定义返回的错误信息字符串【可以增加JS语句】
 			StringBuilder msg = new StringBuilder();
@@ -79,14 +75,14 @@ namespace Sydelia.SimTradeV4.Client.DocCheck
 
 			try
 			{
-				dsCompanyInfo = pf.GetCompanyInfo(sM0001);
+				DataSet dsCompanyInfo = pf.GetCompanyInfo(sM0001);
 				// The company, business and contract lookups below index Rows[0] directly, so an empty
 				// result throws and the catch marks the form failed.
 				Degree = pf.GetDocPassRate("79");
 				string no = pf.GetBusinessNo(sM0001, sM0002);
-				dsTradeInfo = pf.GetBusinessData(sM0001, no);
-				dsCompanyInfo1 = pf.GetCompanyInfo(dsTradeInfo.Tables[0].Rows[0]["M0132"].ToString());
-				dsCompanyInfo2 = pf.GetCompanyInfo(dsTradeInfo.Tables[0].Rows[0]["M0133"].ToString());
+				DataSet dsTradeInfo = pf.GetBusinessData(sM0001, no);
+				DataSet dsCompanyInfo1 = pf.GetCompanyInfo(dsTradeInfo.Tables[0].Rows[0]["M0132"].ToString());
+				DataSet dsCompanyInfo2 = pf.GetCompanyInfo(dsTradeInfo.Tables[0].Rows[0]["M0133"].ToString());
 				////合约，系统表单，如备案表单被修改，已这里为准
 				docM07.LoadXml(pf.GetContractInfo(sM0001, no));
 				pf.GetM30(sM0001,no);

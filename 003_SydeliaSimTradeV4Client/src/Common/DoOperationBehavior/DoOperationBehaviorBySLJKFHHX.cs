@@ -10,8 +10,7 @@ namespace Sydelia.SimTradeV4.Client.Common.DoOperationBehavior
     {
         public OperationResult Execute(M01 m01, string docList, string companyNo,CompanyType ctType)
         {
-            // The data object is fetched and submitted
-            // under the import payment type.
+            // The data object is fetched and submitted under the import payment type.
             OperationDataByDirect data = OperationWaiter.Instance.GetOperationData(OperationType.申领进口付汇核销单) as OperationDataByDirect;
 
             data.M0101 = m01.M0101;
