@@ -4,6 +4,7 @@ using System.Data;
 using System.Data.OleDb;
 using System.IO;
 using System.Runtime.InteropServices;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Threading;
 using System.Web;
@@ -1012,6 +1013,7 @@ namespace Sydelia.SimTradeV4.Client.Common
 			}
             
 			BinaryFormatter formatter = new BinaryFormatter();
+			formatter.Binder = new SyncDataBinder();
 			DataSet ds;
           
 			using(MemoryStream ms = new MemoryStream(uncompressBytes))
@@ -1021,6 +1023,25 @@ namespace Sydelia.SimTradeV4.Client.Common
 			}
 
 			return ds;
+		}
+
+		/// <summary>
+		/// 只让数据集和它序列化时带的类型反序列化，其他类型一律拒绝。
+		/// </summary>
+		private class SyncDataBinder : SerializationBinder
+		{
+			private static readonly Type[] allowedTypes = { typeof(DataSet), typeof(DataTable), typeof(SerializationFormat),
+				typeof(SchemaSerializationMode), typeof(PropertyCollection), typeof(Version), typeof(ArrayList), typeof(BitArray), typeof(Hashtable) };
+
+			public override Type BindToType(string assemblyName, string typeName)
+			{
+				foreach (Type type in allowedTypes)
+				{
+					if (type.FullName == typeName)
+						return type;
+				}
+				throw new SerializationException(typeName);
+			}
 		}
       
 		[DllImport("ZLIB1.dll", CallingConvention = CallingConvention.Cdecl)]
