@@ -241,6 +241,13 @@ namespace Sydelia.Tests
 				Assert.Contains("C0001 33317", sim.Log.ToArray());
 				Assert.Equal("N", Flag(client, 1302, 8));
 				Assert.Equal("N", ((string)Server("SELECT M0108 FROM M01 WHERE M0101 = 'C0001' AND M0102 = 1302")).Substring(7, 1));
+				Close(client);
+
+				// A step that the server takes, but one of the tables that it syncs fails: the client says so.
+				sim.Sync.FailTable = "R01";
+				Open(client, "08", "3");
+				Choose(client, 1302);
+				Prompt(client, Submit(client, "0"), "同步表失败");
 			}
 		}
 

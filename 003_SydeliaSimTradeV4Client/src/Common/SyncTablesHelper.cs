@@ -72,7 +72,7 @@ namespace Sydelia.SimTradeV4.Client.Common
         /// 同步指定的表
         /// </summary>
         /// <param name="tableName">要同步的表的名字。</param>
-        /// <returns>布尔值，指定对所有指定的表同步是否成功。 出现超时也返回true。</returns>
+        /// <returns>布尔值，指定对所有指定的表同步是否成功。 出现超时返回false。</returns>
         public bool Sync(params string[] tableName)
         {
             // These handlers are detached by CancelEvent when the call finishes.
@@ -89,10 +89,6 @@ namespace Sydelia.SimTradeV4.Client.Common
             // calling it on the UI thread freezes the form meanwhile.
             m_synTableEvent.WaitOne();
             m_synTableEvent.Reset();
-
-            // This assignment overwrites the value set by the result handler, so failure and
-            // timeout both return true.
-            m_bSyncSuccess = true;
 
             return m_bSyncSuccess;
         }
