@@ -32,12 +32,12 @@ namespace Sydelia.Logger.Appender
 			} 
 			catch (System.ComponentModel.Win32Exception ex)
 			{
-				// Only errors 1500 and 1501 mark the log as closed; any other Win32 error still
-				// leaves the flag true with no EventLog created.
+				// Any Win32 error here leaves no EventLog created, so the log is marked as closed.
 				switch ( ex.NativeErrorCode )
 				{
 					case 1500:
 					case 1501:
+					default:
 						//日志系统尚未打开，可能是系统IIS Web服务器用户权限不够
 						isEventLogOpen = false;
 						break;
