@@ -59,8 +59,9 @@ namespace Sydelia.SimTradeV4.Client
 
         /// <summary>
         /// A class rather than a struct, so it is passed by reference as the pointer that
-        /// HttpSendRequestEx expects.
+        /// HttpSendRequestEx expects; its fields are laid out in the native order.
         /// </summary>
+        [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Auto)]
         public class INTERNET_BUFFERS
         {
             public uint dwStructSize;       // used for API versioning. Set to sizeof(INTERNET_BUFFERS)
@@ -68,7 +69,7 @@ namespace Sydelia.SimTradeV4.Client
             public string lpcszHeader;    // pointer to headers (may be NULL)
             public uint dwHeadersLength;  // length of headers if not NULL
             public uint dwHeadersTotal;   // size of headers if not enough buffer
-            public byte[] lpvBuffer;          // pointer to data buffer (may be NULL)
+            public IntPtr lpvBuffer;          // pointer to data buffer (may be NULL)
             public uint dwBufferLength;   // length of data buffer if not NULL
             public uint dwBufferTotal;    // total size of chunk, or content-length if not chunked
             public uint dwOffsetLow;      // used for read-ranges (only used in HttpSendRequest2)

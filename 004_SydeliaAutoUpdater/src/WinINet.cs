@@ -132,6 +132,7 @@ namespace Sydelia.AutoUpdater
 
 		// INTERNET_BUFFERS
 		// http://msdn.microsoft.com/library/en-us/wininet/wininet/internet_buffers_str.asp
+		[StructLayout(LayoutKind.Sequential, CharSet = CharSet.Auto)]
 		public class INTERNET_BUFFERS
 		{
 			/// <summary>
@@ -143,7 +144,7 @@ namespace Sydelia.AutoUpdater
 			public string lpcszHeader;
 			public uint dwHeadersLength;
 			public uint dwHeadersTotal;
-			public byte[] lpvBuffer;
+			public IntPtr lpvBuffer;
 			public uint dwBufferLength;
 			public uint dwBufferTotal;
 			public uint dwOffsetLow;
