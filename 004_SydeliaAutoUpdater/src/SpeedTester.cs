@@ -147,21 +147,22 @@ namespace Sydelia.AutoUpdater
             // An HTTP request handle
             IntPtr hRequest = IntPtr.Zero;
 
-            string url;
-            if (server.Path.EndsWith("/") || server.Path.EndsWith("\\"))
-            {
-                url = server.Path + "test.zip";
-            }
-            else
-            {
-                url = server.Path + "/test.zip";
-            }
             // The timing includes connection setup and any proxy login dialog, not only the
             // transfer.
             DateTime startTime = DateTime.Now;
 
             try
             {
+                string url;
+                if (server.Path.EndsWith("/") || server.Path.EndsWith("\\"))
+                {
+                    url = server.Path + "test.zip";
+                }
+                else
+                {
+                    url = server.Path + "/test.zip";
+                }
+
                 #region Open request
 
                 Uri uri = new Uri(url);
