@@ -208,7 +208,7 @@ class Client {
 		[Fact]
 		public void ALargeChangedFileIsDownloadedWithItsProgressShownThenTheLauncherRestartsAndStartsTheClient()
 		{
-			byte[] large = new byte[4000000];
+			byte[] large = new byte[40000000];
 			new Random(1).NextBytes(large);
 			File.WriteAllBytes(Path.Combine(root, "site", "update", "large.bin"), large);
 			HttpServer site = new HttpServer(0, Path.Combine(root, "site"));
