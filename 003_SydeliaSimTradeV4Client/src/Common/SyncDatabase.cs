@@ -1030,7 +1030,7 @@ namespace Sydelia.SimTradeV4.Client.Common
 		/// </summary>
 		private class SyncDataBinder : SerializationBinder
 		{
-			private static readonly Type[] allowedTypes = { typeof(DataSet), typeof(DataTable), typeof(SerializationFormat),
+			private static readonly Type[] allowedTypes = { typeof(DataSet), typeof(SerializationFormat),
 				typeof(SchemaSerializationMode), typeof(PropertyCollection), typeof(Version), typeof(ArrayList), typeof(BitArray), typeof(Hashtable) };
 
 			public override Type BindToType(string assemblyName, string typeName)
